@@ -44,13 +44,13 @@ namespace Core.Lorvovan.Firmware
         }
 
         /// <summary>
-        /// Builds block indexBlock; returns null when the target image type is NoImage or the index
+        /// Builds block indexBlock; returns null when the target image type is None or the index
         /// is past the end.
         /// </summary>
         private Update getTransferDataBlock(int indexBlock)
         {
             Update update = new Update();
-            if (base.imageHeaderTarget.imageType == ImageType.NoImage)
+            if (base.imageHeaderTarget.imageType == ImageType.None)
             {
                 return null;
             }

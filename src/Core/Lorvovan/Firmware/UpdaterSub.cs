@@ -40,13 +40,13 @@ namespace Core.Lorvovan.Firmware
         }
 
         /// <summary>
-        /// Builds block indexBlock; returns null for NoImage, for an index past the end, or when
+        /// Builds block indexBlock; returns null for None, for an index past the end, or when
         /// the copy throws.
         /// </summary>
         private Update getTransferDataBlock(int indexBlock)
         {
             Update update = new Update();
-            if (base.imageHeaderTarget.imageType == ImageType.NoImage)
+            if (base.imageHeaderTarget.imageType == ImageType.None)
             {
                 return null;
             }

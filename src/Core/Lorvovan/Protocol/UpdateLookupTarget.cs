@@ -1,5 +1,5 @@
 using Core.Communication;
-using Core.Lorvovan.Firmware.Updater;
+using static Core.Lorvovan.Firmware.Updater;
 
 namespace Core.Lorvovan.Protocol
 {
