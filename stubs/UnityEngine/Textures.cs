@@ -1,0 +1,248 @@
+// Stands in for the Unity engine: Texture, Texture2D (pixels held in memory), WebCamTexture fed by the host.
+using System;
+using System.IO;
+using System.IO.Compression;
+
+namespace UnityEngine
+{
+    public enum TextureFormat
+    {
+        RGB24 = 3,
+        RGBA32 = 4
+    }
+
+    public class Texture : Object
+    {
+        internal int m_Width;
+        internal int m_Height;
+
+        public virtual int width { get { return m_Width; } }
+        public virtual int height { get { return m_Height; } }
+
+        public IntPtr GetNativeTexturePtr()
+        {
+            return new IntPtr(GetInstanceID());
+        }
+    }
+
+    public class Texture2D : Texture
+    {
+        Color32[] m_Pixels;
+        TextureFormat m_Format;
+
+        public Texture2D(int width, int height)
+            : this(width, height, TextureFormat.RGBA32, true)
+        {
+        }
+
+        public Texture2D(int width, int height, TextureFormat format, bool mipmap)
+        {
+            m_Width = width;
+            m_Height = height;
+            m_Format = format;
+            m_Pixels = new Color32[width * height];
+        }
+
+        public TextureFormat format { get { return m_Format; } }
+
+        public bool Resize(int width, int height)
+        {
+            m_Width = width;
+            m_Height = height;
+            m_Pixels = new Color32[width * height];
+            return true;
+        }
+
+        public void Apply()
+        {
+        }
+
+        public Color32[] GetPixels32()
+        {
+            return (Color32[])m_Pixels.Clone();
+        }
+
+        public void SetPixels32(Color32[] colors)
+        {
+            Array.Copy(colors, m_Pixels, Math.Min(colors.Length, m_Pixels.Length));
+        }
+
+        // Raw rows in the texture's format (RGB24: 3 bytes a pixel, RGBA32: 4).
+        public void LoadRawTextureData(byte[] data)
+        {
+            int bpp = m_Format == TextureFormat.RGB24 ? 3 : 4;
+            if (data.Length < m_Pixels.Length * bpp)
+                throw new UnityException("LoadRawTextureData: not enough data provided (will result in overread).");
+            for (int i = 0; i < m_Pixels.Length; i++)
+            {
+                int o = i * bpp;
+                m_Pixels[i] = new Color32(data[o], data[o + 1], data[o + 2], bpp == 4 ? data[o + 3] : (byte)255);
+            }
+        }
+
+        // A plain RGBA PNG of the pixels (rows bottom-up in Unity, so written top row first).
+        public byte[] EncodeToPNG()
+        {
+            MemoryStream raw = new MemoryStream();
+            for (int y = m_Height - 1; y >= 0; y--)
+            {
+                raw.WriteByte(0);
+                for (int x = 0; x < m_Width; x++)
+                {
+                    Color32 c = m_Pixels[y * m_Width + x];
+                    raw.WriteByte(c.r);
+                    raw.WriteByte(c.g);
+                    raw.WriteByte(c.b);
+                    raw.WriteByte(c.a);
+                }
+            }
+            MemoryStream z = new MemoryStream();
+            using (ZLibStream zs = new ZLibStream(z, CompressionLevel.Fastest, true))
+                raw.WriteTo(zs);
+            MemoryStream png = new MemoryStream();
+            png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 }, 0, 8);
+            byte[] header = new byte[13];
+            PutInt(header, 0, m_Width);
+            PutInt(header, 4, m_Height);
+            header[8] = 8;
+            header[9] = 6;
+            Chunk(png, "IHDR", header);
+            Chunk(png, "IDAT", z.ToArray());
+            Chunk(png, "IEND", new byte[0]);
+            return png.ToArray();
+        }
+
+        static void PutInt(byte[] b, int o, int v)
+        {
+            b[o] = (byte)(v >> 24);
+            b[o + 1] = (byte)(v >> 16);
+            b[o + 2] = (byte)(v >> 8);
+            b[o + 3] = (byte)v;
+        }
+
+        static void Chunk(Stream s, string type, byte[] data)
+        {
+            byte[] len = new byte[4];
+            PutInt(len, 0, data.Length);
+            s.Write(len, 0, 4);
+            byte[] body = new byte[4 + data.Length];
+            for (int i = 0; i < 4; i++)
+                body[i] = (byte)type[i];
+            Array.Copy(data, 0, body, 4, data.Length);
+            s.Write(body, 0, body.Length);
+            byte[] crc = new byte[4];
+            PutInt(crc, 0, (int)Crc32(body));
+            s.Write(crc, 0, 4);
+        }
+
+        static uint Crc32(byte[] data)
+        {
+            uint c = 0xFFFFFFFF;
+            foreach (byte b in data)
+            {
+                c ^= b;
+                for (int k = 0; k < 8; k++)
+                    c = (c & 1) != 0 ? 0xEDB88320 ^ (c >> 1) : c >> 1;
+            }
+            return c ^ 0xFFFFFFFF;
+        }
+    }
+
+    public struct WebCamDevice
+    {
+        public string name { get; internal set; }
+        public bool isFrontFacing { get; internal set; }
+    }
+
+    // The camera shows the last frame the host gave (EngineHost.SetCameraFrame).
+    public class WebCamTexture : Texture
+    {
+        static Color32[] s_Pixels;
+        static int s_FrameWidth;
+        static int s_FrameHeight;
+        static int s_Serial;
+        static int s_SeenSerial;
+        static int s_UpdatedFrame = -1;
+
+        bool m_Playing;
+
+        public WebCamTexture(string deviceName, int requestedWidth, int requestedHeight)
+        {
+            this.deviceName = deviceName;
+            m_Width = requestedWidth;
+            m_Height = requestedHeight;
+        }
+
+        public static WebCamDevice[] devices
+        {
+            get
+            {
+                WebCamDevice d = new WebCamDevice();
+                d.name = "Camera 0";
+                d.isFrontFacing = true;
+                return new WebCamDevice[] { d };
+            }
+        }
+
+        public string deviceName { get; set; }
+        public bool isPlaying { get { return m_Playing; } }
+        public int videoRotationAngle { get { return 0; } }
+
+        public override int width { get { return s_Pixels != null ? s_FrameWidth : m_Width; } }
+        public override int height { get { return s_Pixels != null ? s_FrameHeight : m_Height; } }
+
+        // True in the frame after the host gave a new picture.
+        public bool didUpdateThisFrame { get { return m_Playing && s_UpdatedFrame == Time.frameCount; } }
+
+        public void Play()
+        {
+            m_Playing = true;
+        }
+
+        public void Stop()
+        {
+            m_Playing = false;
+        }
+
+        public Color32[] GetPixels32()
+        {
+            return GetPixels32(null);
+        }
+
+        public Color32[] GetPixels32(Color32[] colors)
+        {
+            Color32[] src = s_Pixels ?? new Color32[m_Width * m_Height];
+            if (colors == null || colors.Length != src.Length)
+                return (Color32[])src.Clone();
+            Array.Copy(src, colors, src.Length);
+            return colors;
+        }
+
+        internal static void SetFrame(Color32[] pixels, int width, int height)
+        {
+            s_Pixels = (Color32[])pixels.Clone();
+            s_FrameWidth = width;
+            s_FrameHeight = height;
+            s_Serial++;
+        }
+
+        internal static void NoteFrame()
+        {
+            if (s_Serial != s_SeenSerial)
+            {
+                s_SeenSerial = s_Serial;
+                s_UpdatedFrame = Time.frameCount;
+            }
+        }
+
+        internal static void ResetAll()
+        {
+            s_Pixels = null;
+            s_FrameWidth = 0;
+            s_FrameHeight = 0;
+            s_Serial = 0;
+            s_SeenSerial = 0;
+            s_UpdatedFrame = -1;
+        }
+    }
+}
