@@ -410,7 +410,7 @@ public class FirmwareDownloader : MonoBehaviour
             }
         }
 
-        if (LanneBex.Manager.PairingManager.instance.pairingMode == LanneBex.Manager.PairingManager.PairingMode.Undefined)
+        if (LanneBex.Manager.PairingManager.instance.pairingMode == LanneBex.Manager.PairingManager.PairingMode.None)
         {
             LanneBex.Manager.PairingManager.instance.ResetUpdateLocationCorrect();
             LanneBex.Manager.PairingManager.instance.onUpdateLocationCorrect = null;

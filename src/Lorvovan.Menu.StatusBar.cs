@@ -143,7 +143,7 @@ namespace Lorvovan. Menu
 
 		public void ButtonMyInfo()
 		{
-			if (PairingManager.instance.pairingMode != PairingManager.PairingMode.PairingNone) {
+			if (PairingManager.instance.pairingMode != PairingManager.PairingMode.None) {
 				PairingManager.instance.SendCheckFirmVersion();
 			}
 			
@@ -152,7 +152,7 @@ namespace Lorvovan. Menu
 
 		public void ButtonModeChange()
 		{
-			if (PairingManager.instance.pairingMode == PairingManager.PairingMode.PairingNone) {
+			if (PairingManager.instance.pairingMode == PairingManager.PairingMode.None) {
 				PopupManager.instance.CreatePopup(PopupMessage.PleasePairing, uiCamera, trUiRoot, null, null, null);
 			} else {
 				// Mode change is blocked in these two scene indices even when paired.
@@ -779,7 +779,7 @@ namespace Lorvovan. Menu
 				SetLevel(GlobalInstance.Instance.m_Login.UserLv);
 			}
 
-			if (PairingManager.instance.pairingMode != PairingManager.PairingMode.PairingNone) {
+			if (PairingManager.instance.pairingMode != PairingManager.PairingMode.None) {
 				EnableSignalIcon();
 				EnableBattery();
 				signalOn.SetActive(true);

@@ -154,7 +154,7 @@ public class MyInfo : MonoBehaviour
     {
         // Unpaired, the tab opens at once with no device read. Paired, the counters are requested
         // first, and the tab switches only in CompleteLorvovanInfo.
-        if (PairingManager.instance.pairingMode == PairingMode.Off)
+        if (PairingManager.instance.pairingMode == PairingManager.PairingMode.None)
         {   
             ChangeTab(TabInfo.Tab_Drive);
         }
@@ -178,7 +178,7 @@ public class MyInfo : MonoBehaviour
 
     public void ButtonFlight()
     {
-        if (PairingManager.instance.pairingMode == PairingMode.Off)
+        if (PairingManager.instance.pairingMode == PairingManager.PairingMode.None)
         {   
             ChangeTab(TabInfo.Tab_Flight);
         }
@@ -261,7 +261,7 @@ public class MyInfo : MonoBehaviour
 
             // The firmware button is hidden while unpaired. When paired, it stays visible from the
             // line above.
-            if (PairingManager.instance.pairingMode == PairingMode.Off)
+            if (PairingManager.instance.pairingMode == PairingManager.PairingMode.None)
             {
                 if (firmwarePopupButton != null)
                 { 
@@ -318,7 +318,7 @@ public class MyInfo : MonoBehaviour
     public void ButtonFirmware()
     {
         // The popup opens only while paired, matching the button's visibility.
-        if (PairingManager.instance.pairingMode != PairingMode.Off)
+        if (PairingManager.instance.pairingMode != PairingManager.PairingMode.None)
         {
             firmwarePopup.SetActive(true);
         }   

@@ -1,6 +1,5 @@
 using System;
 using BLE.Bridge;
-using BLE.Data;
 using UnityEngine;
 using Object = UnityEngine.Object;
 
@@ -38,8 +37,9 @@ namespace BLE.Bridge
 						if ( _instance == null)
 						{
 							var gameObj = new GameObject("BleBridge");
-							_instance = gameObj.AddComponent<BluetoothBridge>();
+							// The device goes first: the bridge's Awake hands it to ADBleBridge.init.
 							bluetoothDevice = gameObj.AddComponent<BluetoothLeDevice>();
+							_instance = gameObj.AddComponent<BluetoothBridge>();
 						}
 						else
 						{

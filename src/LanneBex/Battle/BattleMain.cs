@@ -261,7 +261,7 @@ namespace LanneBex.Battle
                 {
                     if (quickMenu != null && !quickMenu.IsSubMenuShow() && !quickMenu.IsShow())
                     {
-                        if (PairingManager.instance.pairingMode == LorvovanEventType.PAIRING_MODE_SIMULATION)
+                        if (PairingManager.instance.pairingMode == PairingManager.PairingMode.None)
                         {
                             ButtonBackAction();
                         }
@@ -866,7 +866,7 @@ namespace LanneBex.Battle
             m_TextWait.SetActive(false);
             GetComponent<Animation>().Play(clipName);
             // In simulation no landing state arrives, so the result is created here directly.
-            if (PairingManager.instance.pairingMode == LorvovanEventType.PAIRING_MODE_SIMULATION)
+            if (PairingManager.instance.pairingMode == PairingManager.PairingMode.None)
             {
                 if (!quickMenu.IsShow() && !quickMenu.IsSubMenuShow())
                 {
@@ -1003,7 +1003,7 @@ namespace LanneBex.Battle
         }
         void CheckLorvovanDataType(byte[] data)
         {
-            if (PairingManager.instance.pairingMode == LorvovanEventType.PAIRING_MODE_SIMULATION || isEnablePopup)
+            if (PairingManager.instance.pairingMode == PairingManager.PairingMode.None || isEnablePopup)
             {
                 return;
             }
@@ -1884,7 +1884,7 @@ namespace LanneBex.Battle
             GlobalBattle.instance.m_RedTeam.Clear();
             GlobalBattle.instance.m_BlueTeam.Clear();
             GlobalBattle.instance.DestroyObject();
-            if (PairingManager.instance.pairingMode != LorvovanEventType.PAIRING_MODE_SIMULATION)
+            if (PairingManager.instance.pairingMode != PairingManager.PairingMode.None)
             {
                 if (PairingManager.instance.m_ModeLorvovan == Core.Lorvovan.Protocol.ModeLorvovan.Drive || PairingManager.instance.m_ModeLorvovan == Core.Lorvovan.Protocol.ModeLorvovan.DriveFPV)
                 {

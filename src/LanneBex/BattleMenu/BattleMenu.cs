@@ -170,7 +170,7 @@ namespace LanneBex.BattleMenu
 
 			// Runs every frame. While unpaired it keeps calling CancelBattleReady, which sends an
 			// unready packet only while this user's entry still has ready == 1.
-			if(PairingManager.instance.pairingMode == PairingMode.NONE)
+			if(PairingManager.instance.pairingMode == PairingManager.PairingMode.None)
 				CancelBattleReady();
 		}
 
@@ -405,7 +405,7 @@ namespace LanneBex.BattleMenu
 			}
 			else
 			{
-				if(PairingManager.instance.pairingMode != PairingMode.NONE)
+				if(PairingManager.instance.pairingMode != PairingManager.PairingMode.None)
 				{
 					if(prevLorvovanMode.modeLorvovan == ModeLorvovan.Drive || prevLorvovanMode.modeLorvovan == ModeLorvovan.DriveFPV)
 						PairingManager.instance.SendDriveLed();
@@ -471,7 +471,7 @@ namespace LanneBex.BattleMenu
 		
 		public void ButtonOfflineStart()
 		{
-			if(PairingManager.instance.pairingMode == PairingMode.NONE)
+			if(PairingManager.instance.pairingMode == PairingManager.PairingMode.None)
 			{
 				PopupManager.instance.CreatePopup(PopupMessage.PleasePairing, uiCamera, trUiRoot);
 				return;
@@ -517,7 +517,7 @@ namespace LanneBex.BattleMenu
 			if(isDisabledButton == true)
 				return;
 
-			if(PairingManager.instance.pairingMode == PairingMode.NONE)
+			if(PairingManager.instance.pairingMode == PairingManager.PairingMode.None)
 			{
 				PopupManager.instance.CreatePopup(PopupMessage.PleasePairing, uiCamera, trUiRoot);
 				return;
@@ -547,7 +547,7 @@ namespace LanneBex.BattleMenu
 			if(m_isAllReady == false)
 				return;
 
-			if(PairingManager.instance.pairingMode == PairingMode.NONE)
+			if(PairingManager.instance.pairingMode == PairingManager.PairingMode.None)
 			{
 				PopupManager.instance.CreatePopup(PopupMessage.PleasePairing, uiCamera, trUiRoot);
 				return;
@@ -1466,7 +1466,7 @@ namespace LanneBex.BattleMenu
 			GlobalBattle.instance.m_BlueTeam.Clear();
 			GlobalBattle.instance.DestroyObject();
 
-			if(PairingManager.instance.pairingMode != PairingMode.NONE)
+			if(PairingManager.instance.pairingMode != PairingManager.PairingMode.None)
 			{
 				if(prevLorvovanMode.modeLorvovan == ModeLorvovan.Drive || prevLorvovanMode.modeLorvovan == ModeLorvovan.DriveFPV)
 					PairingManager.instance.SendDriveLed();

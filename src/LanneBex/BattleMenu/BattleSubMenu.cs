@@ -199,7 +199,7 @@ namespace LanneBex.BattleMenu
         {
             // Battle needs a paired drone that is not in an FPV mode; the same checks guard both
             // offline and online entry.
-            if (PairingManager.instance.pairingMode == PairingMode.PAIRING_NOT)
+            if (PairingManager.instance.pairingMode == PairingManager.PairingMode.None)
             {
                 PopupManager.instance.CreatePopup(PopupMessage.PleasePairing, uiCamera, trUiRoot);
                 return;
@@ -219,7 +219,7 @@ namespace LanneBex.BattleMenu
 
         public void ButtonOnline()
         {
-            if (PairingManager.instance.pairingMode == PairingMode.PAIRING_NOT)
+            if (PairingManager.instance.pairingMode == PairingManager.PairingMode.None)
             {
                 PopupManager.instance.CreatePopup(PopupMessage.PleasePairing, uiCamera, trUiRoot);
                 return;

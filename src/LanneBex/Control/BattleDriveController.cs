@@ -2,14 +2,10 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 
-using Core.Serial;
 using Core.Lorvovan.Protocol;
-using LanneBex.Sound;
 using LanneBex.Global;
 using LanneBex.Manager;
-using LanneBex.UI;
 
-using ExMethods;
 
 namespace LanneBex.Control {
     public class BattleDriveController : MonoBehaviour {
@@ -444,7 +440,7 @@ namespace LanneBex.Control {
             Debug.Log("1.PressDrive");
 
             // check paring mode 
-            if (PairingManager.instance.pairingMode == PairingManager.PairingMode.NOT_CONNECTED)
+            if (PairingManager.instance.pairingMode == PairingManager.PairingMode.None)
             {
                 return;
             }

@@ -5,7 +5,6 @@ using LanneBex.Manager;
 using LanneBex.Global;
 using Core.Lorvovan.Protocol;
 using UnityEngine;
-using UnityEngine.UI;
 
 namespace LanneBex.Control
 {

@@ -1,11 +1,9 @@
 using UnityEngine;
 using System.Collections.Generic;
 using LanneBex.Manager;
-using LanneBex.Event;
 using Core.Lorvovan.Protocol;
 using LanneBex.Global;
 using System;
-using Utils;
 
 namespace LanneBex.Control
 {
@@ -384,7 +382,7 @@ namespace LanneBex.Control
 		public void PressDrive()
 		{
 			// Without a paired drone nothing changes and control stays off.
-			if(PairingManager.instance.pairingMode == PairingManager.PairingMode.NoPairing)
+			if(PairingManager.instance.pairingMode == PairingManager.PairingMode.None)
 			{
 				return;
 			}

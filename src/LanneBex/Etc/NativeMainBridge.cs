@@ -9,6 +9,18 @@ namespace LanneBex.Etc
 /// </summary>
 public class NativeMainBridge : MonoBehaviour
 {
+    // Saved-setting codes (SecurityPlayerPrefs defaults). Pairing: 2 is Wi-Fi.
+    public enum ConnectType { DEVICE = 1 }
+    // Control types: 1 is motion, 2 the joystick.
+    public enum DriveControlType { ARM = 2 }
+    public enum FlightControlType { MODE_TWO = 2 }
+    // Flight mode: 1 is RC (2 absolute).
+    public enum LorvovanMode { FLIGHT = 1 }
+    // Camera: 1 HD, 2 VGA, 3 SD.
+    public enum Resolution { LOW = 3 }
+    // Voice commands: 9 marks registration done, so ON asks for it.
+    public enum VoiceRegist { ON = 1 }
+
     static private NativeMainBridge _instance = null;
     private ADMainBridge bridge;
 

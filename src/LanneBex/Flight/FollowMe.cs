@@ -16,7 +16,7 @@ using System;
 using System.IO;
 
 using Network;
-using Network.DorreniaPacket;
+using static Network.DorreniaPacket;
 
 namespace LanneBex.Flight
 {
@@ -194,9 +194,9 @@ namespace LanneBex.Flight
 				{
 					if(m_LoadingBar == null)
 					{
-						// Back is ignored while flying unless in logger pairing mode, so the scene
+						// Back is ignored while flying unless no drone is paired, so the scene
 						// cannot be left mid-flight.
-						if(PairingManager.instance.pairingMode == ePairingMode.Logger ||
+						if(PairingManager.instance.pairingMode == PairingManager.PairingMode.None ||
 							m_LorvovanState.modeFlight != ModeFlight.Flight)
 						{
 							ButtonBackAction();

@@ -9,8 +9,7 @@ using LanneBex.Manager;
 using Lorvovan.Menu;
 using Core.Lorvovan.Protocol;
 using Network;
-using Network.DorreniaPacket;
-using Network.DorreniaProtocol;
+using static Network.DorreniaPacket;
 
 namespace LanneBex.Flight
 {
@@ -110,7 +109,7 @@ namespace LanneBex.Flight
                 {
                     // While paired and in the air, Back is swallowed, so leaving the screen cannot
                     // drop control of a flying drone.
-                    if (PairingManager.instance.pairingMode != EnumPairingMode.None && m_LorvovanState.modeFlight == ModeFlight.Flight)
+                    if (PairingManager.instance.pairingMode != PairingManager.PairingMode.None && m_LorvovanState.modeFlight == ModeFlight.Flight)
                     {
                         return;
                     }

@@ -2,7 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections;
 using Core.Lorvovan.Protocol;
-using Network.DorreniaPacket;
+using static Network.DorreniaPacket;
 
 using LanneBex.Control;
 using LanneBex.Global;

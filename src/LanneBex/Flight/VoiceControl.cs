@@ -117,7 +117,7 @@ namespace LanneBex.Flight
 
         private State m_LorvovanState;
         private FlightState m_FlightState;
-        private Control m_Control;
+        private Core.Lorvovan.Protocol.Control m_Control;
 
         private string sSprLanguage;
         
@@ -248,7 +248,7 @@ namespace LanneBex.Flight
                         // Leaving the screen by Escape is allowed only when the drone is
                         // disconnected or not in Flight mode. ButtonBackAction checks Flight again
                         // on its own.
-                        if (PairingManager.instance.pairingMode == PairingMode.Disconnect || m_LorvovanState.modeFlight != ModeFlight.Flight)
+                        if (PairingManager.instance.pairingMode == PairingManager.PairingMode.None || m_LorvovanState.modeFlight != ModeFlight.Flight)
                         {
                             ButtonBackAction();
                         }
@@ -907,7 +907,7 @@ namespace LanneBex.Flight
                 // Outside registration, nothing is started when no drone is connected. isVoice and
                 // isWaitResult are still set and the timeout is still scheduled, so StopVoice will
                 // report a timeout later.
-                if (PairingManager.instance.pairingMode == PairingMode.Disconnect)
+                if (PairingManager.instance.pairingMode == PairingManager.PairingMode.None)
                 {
                     return;
                 }
@@ -2736,7 +2736,7 @@ namespace LanneBex.Flight
                 }
             }
             sndSfx = GameObject.Find("SFX").GetComponent<AudioSource>();
-            m_Control = new Control();
+            m_Control = new Core.Lorvovan.Protocol.Control();
             // m_Control and m_LorvovanState are created only here. Update and ApplyStatus use them,
             // so they must not run their sending paths before this point.
             m_LorvovanState = new State();

@@ -735,7 +735,7 @@ namespace LanneBex.Global
 		}
 
 		public void AddBuyItem( SecurityPlayerPrefs.PlayerPrefsBuyItem item ) {
-			if(ItemManager.Instance.GetEquipStyle(item.itemNum.Value) == EquipType.Flight) {
+			if(ItemManager.Instance.GetEquipStyle(item.itemNum.Value) == LanneBex.Item.EquipStyle.Flight) {
 				SecurityPlayerPrefs.Instance.buyFlightItem.Add( item );
 			}
 			else {

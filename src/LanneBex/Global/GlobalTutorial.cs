@@ -5,10 +5,8 @@ using UnityEngine;
 
 using System;
 
-using LanneBex.UI;
 
 using LanneBex.Global;
-using LanneBex.Global.Save;
 using Random = UnityEngine.Random;
 using LanneBex.Manager;
 
@@ -48,7 +46,7 @@ namespace LanneBex.Global
             }
         }
 
-        void OnDestory()
+        void OnDestroy()
         {
             instance = null;
         }

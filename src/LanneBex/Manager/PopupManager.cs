@@ -134,7 +134,7 @@ namespace LanneBex.Manager
         /// Create 일반 팝업
         /// </summary>
         public void CreatePopup(PopupMessage messageType, UICamera _uiCamera, Transform parentTrans, 
-                                System.Action _okAction, System.Action _yesAction, System.Action _noAction)
+                                System.Action _okAction = null, System.Action _yesAction = null, System.Action _noAction = null)
         {
             uiCamera = _uiCamera;
             isDestoryed = false;
@@ -183,7 +183,7 @@ namespace LanneBex.Manager
         /// Create 일반 팝업
         /// </summary>
         public void CreatePopup(string message, PopupMessage messageType, UICamera _uiCamera, Transform parentTrans,
-                                        System.Action _okAction, System.Action _yesAction, System.Action _noAction)
+                                        System.Action _okAction = null, System.Action _yesAction = null, System.Action _noAction = null)
         {
             uiCamera = _uiCamera;
             isDestoryed = false;

@@ -26,7 +26,7 @@ namespace LanneBex.Tutorial
 				instance = this;
 			}
 		}
-		void OnDestory(){
+		void OnDestroy(){
 			instance = null;
 		}
 		public int GuideArrowType

@@ -1,7 +1,6 @@
 using System.IO;
 using UnityEngine;
 using System.Collections;
-using LanneBex.Model;
 using Core.Lorvovan.Protocol;
 using LanneBex.Common;
 using LanneBex.Control;

@@ -210,7 +210,7 @@ namespace Lorvovan.Menu
 		public void ButtonSoloPlay() 
 		{
 			// 페어링이 안되어있으면 솔로 플레이 못함.
-			if(PairingManager.instance.pairingMode == eMODE.DISCONNECT)
+			if(PairingManager.instance.pairingMode == PairingManager.PairingMode.None)
 			{
 				PopupManager.instance.CreatePopup(PopupMessage.PleasePairing,uiCamera,trUiRoot,
 				                                  null,null,null);

@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using Core.Lorvovan;
 using LanneBex.Global;
 using LanneBex.Manager;
-using LanneBex.Konashi;
 using LanneBex.Security;
 
 namespace Lorvovan.Menu
@@ -498,7 +497,7 @@ namespace Lorvovan.Menu
         {
             // Wi-Fi connection is refused while any pairing mode is active, and a popup is shown
             // instead.
-            if(PairingManager.instance.pairingMode != eTYPE_KONASHI.eNONE)
+            if(PairingManager.instance.pairingMode != PairingManager.PairingMode.None)
             {
                 LanneBex.Manager.PopupManager.instance.CreateAutoPopup(LanneBex.Manager.PopupMessage.AlreadyPairing, uiCamera, trUiRoot);
                 return;

@@ -564,7 +564,7 @@ namespace Lorvovan.Menu
 
             // Reverts the vehicle's LEDs to the last applied colours stored in GlobalInstance. Any
             // preview left by unapplied slider moves is discarded.
-            if (PairingManager.instance.pairingMode != PairingManager.ePairingMode.None)
+            if (PairingManager.instance.pairingMode != PairingManager.PairingMode.None)
             {
                 // The mode the vehicle was in when the screen opened picks the colour set here,
                 // not the tab currently shown.
@@ -1352,7 +1352,7 @@ namespace Lorvovan.Menu
                 // changeLedColorTime (0.05 s), which all twelve colour sliders share. A change
                 // that arrives inside the window is stored but not sent. The vehicle may then show
                 // a slightly older colour until the next change, a tab switch, or Back.
-                if (PairingManager.instance.pairingMode != PairingManager.ePairingMode.None &&
+                if (PairingManager.instance.pairingMode != PairingManager.PairingMode.None &&
                     Time.time - checkChangeLedColorTime >= changeLedColorTime)
                 {
                     // All six channels of the current mode are sent together, so the other five
@@ -1383,7 +1383,7 @@ namespace Lorvovan.Menu
 
                 EnableApplyButtonOn();
 
-                if (PairingManager.instance.pairingMode != PairingManager.ePairingMode.None &&
+                if (PairingManager.instance.pairingMode != PairingManager.PairingMode.None &&
                     Time.time - checkChangeLedColorTime >= changeLedColorTime)
                 {
                     PairingManager.instance.SendChangeLedColor
@@ -1411,7 +1411,7 @@ namespace Lorvovan.Menu
 
                 EnableApplyButtonOn();
 
-                if (PairingManager.instance.pairingMode != PairingManager.ePairingMode.None &&
+                if (PairingManager.instance.pairingMode != PairingManager.PairingMode.None &&
                     Time.time - checkChangeLedColorTime >= changeLedColorTime)
                 {
                     PairingManager.instance.SendChangeLedColor
@@ -1439,7 +1439,7 @@ namespace Lorvovan.Menu
 
                 EnableApplyButtonOn();
 
-                if (PairingManager.instance.pairingMode != PairingManager.ePairingMode.None &&
+                if (PairingManager.instance.pairingMode != PairingManager.PairingMode.None &&
                     Time.time - checkChangeLedColorTime >= changeLedColorTime)
                 {
                     PairingManager.instance.SendChangeLedColor
@@ -1467,7 +1467,7 @@ namespace Lorvovan.Menu
 
                 EnableApplyButtonOn();
 
-                if (PairingManager.instance.pairingMode != PairingManager.ePairingMode.None &&
+                if (PairingManager.instance.pairingMode != PairingManager.PairingMode.None &&
                     Time.time - checkChangeLedColorTime >= changeLedColorTime)
                 {
                     PairingManager.instance.SendChangeLedColor
@@ -1495,7 +1495,7 @@ namespace Lorvovan.Menu
 
                 EnableApplyButtonOn();
 
-                if (PairingManager.instance.pairingMode != PairingManager.ePairingMode.None &&
+                if (PairingManager.instance.pairingMode != PairingManager.PairingMode.None &&
                     Time.time - checkChangeLedColorTime >= changeLedColorTime)
                 {
                     PairingManager.instance.SendChangeLedColor
@@ -1575,7 +1575,7 @@ namespace Lorvovan.Menu
 
                 EnableApplyButtonOn();
 
-                if (PairingManager.instance.pairingMode != PairingManager.ePairingMode.None &&
+                if (PairingManager.instance.pairingMode != PairingManager.PairingMode.None &&
                     Time.time - checkChangeLedColorTime >= changeLedColorTime)
                 {
                     // Flight colour sliders send the flight channel set. The preview therefore
@@ -1606,7 +1606,7 @@ namespace Lorvovan.Menu
 
                 EnableApplyButtonOn();
 
-                if (PairingManager.instance.pairingMode != PairingManager.ePairingMode.None &&
+                if (PairingManager.instance.pairingMode != PairingManager.PairingMode.None &&
                     Time.time - checkChangeLedColorTime >= changeLedColorTime)
                 {
                     PairingManager.instance.SendChangeLedColor
@@ -1634,7 +1634,7 @@ namespace Lorvovan.Menu
 
                 EnableApplyButtonOn();
 
-                if (PairingManager.instance.pairingMode != PairingManager.ePairingMode.None &&
+                if (PairingManager.instance.pairingMode != PairingManager.PairingMode.None &&
                     Time.time - checkChangeLedColorTime >= changeLedColorTime)
                 {
                     PairingManager.instance.SendChangeLedColor
@@ -1662,7 +1662,7 @@ namespace Lorvovan.Menu
 
                 EnableApplyButtonOn();
 
-                if (PairingManager.instance.pairingMode != PairingManager.ePairingMode.None &&
+                if (PairingManager.instance.pairingMode != PairingManager.PairingMode.None &&
                     Time.time - checkChangeLedColorTime >= changeLedColorTime)
                 {
                     PairingManager.instance.SendChangeLedColor
@@ -1690,7 +1690,7 @@ namespace Lorvovan.Menu
 
                 EnableApplyButtonOn();
 
-                if (PairingManager.instance.pairingMode != PairingManager.ePairingMode.None &&
+                if (PairingManager.instance.pairingMode != PairingManager.PairingMode.None &&
                     Time.time - checkChangeLedColorTime >= changeLedColorTime)
                 {
                     PairingManager.instance.SendChangeLedColor
@@ -1718,7 +1718,7 @@ namespace Lorvovan.Menu
 
                 EnableApplyButtonOn();
 
-                if (PairingManager.instance.pairingMode != PairingManager.ePairingMode.None &&
+                if (PairingManager.instance.pairingMode != PairingManager.PairingMode.None &&
                     Time.time - checkChangeLedColorTime >= changeLedColorTime)
                 {
                     PairingManager.instance.SendChangeLedColor
@@ -1875,7 +1875,7 @@ namespace Lorvovan.Menu
 
             // Switching tabs previews that mode's current colours, including any unapplied edits,
             // on the vehicle. This bypasses the 0.05 s throttle.
-            if (PairingManager.instance.pairingMode != PairingManager.ePairingMode.None)
+            if (PairingManager.instance.pairingMode != PairingManager.PairingMode.None)
             {
                 PairingManager.instance.SendChangeLedColor
                     (
@@ -1910,7 +1910,7 @@ namespace Lorvovan.Menu
             }
 
             // The flight tab previews the flight colour set in the same way.
-            if (PairingManager.instance.pairingMode != PairingManager.ePairingMode.None)
+            if (PairingManager.instance.pairingMode != PairingManager.PairingMode.None)
             {
                 PairingManager.instance.SendChangeLedColor
                     (

@@ -8,7 +8,6 @@ using LanneBex.Common;
 using LanneBex.Etc;
 using LanneBex.Security;
 
-using Facebook.MiniJSON;
 using System.IO;
 using Core.Lorvovan;
 using Core.Lorvovan.Protocol;
@@ -76,7 +75,7 @@ namespace Lorvovan.Menu
             // quick menu, sub menu, device popup or loading bar is open.
             if (Input.GetKeyDown(KeyCode.Escape) && isStartScene && quickMenu != null && !quickMenu.IsSubMenuShow() && !quickMenu.IsShow() && selectDeviceObject == null && m_LoadingBar == null)
             {
-                if (PairingManager.instance.pairingMode == PairingMode.Disconnect)
+                if (PairingManager.instance.pairingMode == PairingManager.PairingMode.None)
                 {
                     sceneManager.MoveScene("MainMenu");
                 }

@@ -7,7 +7,6 @@ using LanneBex.Manager;
 using LanneBex.Etc;
 using LanneBex.Common;
 
-using Facebook.MiniJSON;
 using Core.Lorvovan.Protocol;
 using Network;
 
@@ -98,7 +97,7 @@ namespace Lorvovan.Menu
         /// </summary>
         public void ButtonFollowMe()
         {
-            if (PairingManager.instance.pairingMode == PairingMode.Disconnect)
+            if (PairingManager.instance.pairingMode == PairingManager.PairingMode.None)
             {
                 PopupManager.instance.CreatePopup(PopupMessage.PleasePairing, uiCamera, trUiRoot, null);
             }
@@ -123,7 +122,7 @@ namespace Lorvovan.Menu
         /// </summary>
         public void ButtonPattern()
         {
-            if (PairingManager.instance.pairingMode == PairingMode.Disconnect)
+            if (PairingManager.instance.pairingMode == PairingManager.PairingMode.None)
             {
                 PopupManager.instance.CreatePopup(PopupMessage.PleasePairing, uiCamera, trUiRoot, null);
             }
@@ -144,7 +143,7 @@ namespace Lorvovan.Menu
 
         public void ButtonVoice()
         {
-            if (PairingManager.instance.pairingMode == PairingMode.Disconnect)
+            if (PairingManager.instance.pairingMode == PairingManager.PairingMode.None)
             {
                 PopupManager.instance.CreatePopup(PopupMessage.PleasePairing, uiCamera, trUiRoot, null);
             }

@@ -6,7 +6,9 @@ namespace Core.Lorvovan.Protocol
         FlightEvent,
         DriveEvent,
         CarEvent,
-        ResetHeading
+        ResetHeading,
+        // Option is a ModeLorvovan (PairingManager.SendDriveModeLed/SendFlightModeLed).
+        ModeChange
     }
 
     /// <summary>

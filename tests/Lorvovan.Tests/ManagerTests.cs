@@ -1,0 +1,127 @@
+using System;
+using System.IO;
+using System.IO.Compression;
+using System.Text;
+using LanneBex.Common;
+using LanneBex.Etc;
+using LanneBex.Manager;
+using UnityEngine;
+using Xunit;
+
+namespace Lorvovan.Tests
+{
+    /// <summary>
+    /// Tables and popups of the managers.
+    /// </summary>
+    [Collection("Engine")]
+    public class ManagerTests
+    {
+        // A table as the tools write it: gzip of "rows\tcols\t" and the cells, tab-separated.
+        static byte[] GzipTable(string text)
+        {
+            MemoryStream ms = new MemoryStream();
+            using (GZipStream gz = new GZipStream(ms, CompressionLevel.Optimal, true))
+            {
+                byte[] raw = Encoding.UTF8.GetBytes(text);
+                gz.Write(raw, 0, raw.Length);
+            }
+            return ms.ToArray();
+        }
+
+        [Fact]
+        public void ExcelReaderReadsAGzipTableWithNilCells()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "lorvovan-res-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(folder, "Data"));
+            File.WriteAllBytes(Path.Combine(folder, "Data", "Table.bytes"),
+                GzipTable("3\t3\tname\tcount\tflag\tfirst\t2.1\tTRUE\t_nil\t_nil\tfalse"));
+            string saved = EngineHost.ResourcesFolder;
+            EngineHost.ResourcesFolder = folder;
+            ExcelReader reader = new ExcelReader();
+            try
+            {
+                Assert.True(reader.LoadAsset("Data/Table"));
+            }
+            finally
+            {
+                EngineHost.ResourcesFolder = saved;
+            }
+
+            Assert.Equal(3, reader.RowsCount);
+            Assert.Equal(3, reader.ColumnsCount);
+            Assert.Equal("first", reader.GetString(1, 0));
+            Assert.Equal(3, reader.GetInt(1, 1));
+            Assert.True(reader.GetBoolean(1, 2));
+            // _nil cells read as null, 0 and false.
+            Assert.Null(reader.GetString(2, 0));
+            Assert.Equal(0f, reader.GetFloat(2, 1));
+            Assert.False(reader.GetBoolean(2, 2));
+            // Past the table: empty, not an error.
+            Assert.Equal(string.Empty, reader.GetString(3, 0));
+        }
+    
+        // The popup prefab as the Resources folder holds it: the Popup script, its clip player and
+        // the widgets it sets.
+        static GameObject PopupPrefab(string name)
+        {
+            GameObject go = new GameObject(name);
+            go.AddComponent<Animation>();
+            Popup popup = go.AddComponent<Popup>();
+            popup.m_ButtonYES = Child(go, "Button Yes");
+            popup.m_ButtonNO = Child(go, "Button No");
+            popup.maskBG = Child(go, "Mask");
+            popup.bg = Child(go, "BG").AddComponent<UISprite>();
+            popup.bgCollider = popup.bg.gameObject.AddComponent<BoxCollider2D>();
+            popup.messageLabel = Child(go, "Message").AddComponent<UILabel>();
+            return go;
+        }
+
+        static GameObject Child(GameObject parent, string name)
+        {
+            GameObject child = new GameObject(name);
+            child.transform.parent = parent.transform;
+            return child;
+        }
+
+        [Theory]
+        [InlineData(PopupMessage.ComingSoon, "Coming soon.", "ok")]
+        [InlineData(PopupMessage.WouldQuit, "Do you want to quit?", "yes")]
+        [InlineData(PopupMessage.WouldQuit, "Do you want to quit?", "no")]
+        public void PopupShowsTheRowTextAndRunsTheActionOfItsButton(PopupMessage message, string text, string button)
+        {
+            StateTests.StartApp(Path.GetTempPath());
+            StateTests.ClearSingleton(typeof(PopupManager));
+            EngineHost.RegisterPrefab("Common/Popup_Normal", PopupPrefab("Popup_Normal"));
+            EngineHost.RegisterPrefab("Common/Popup_Select", PopupPrefab("Popup_Select"));
+            PopupManager manager = new GameObject("Popup Manager").AddComponent<PopupManager>();
+            manager.textAsset = Resources.Load("Common/PopupMessage") as TextAsset;
+            UICamera uiCamera = new GameObject("Camera").AddComponent<UICamera>();
+            uiCamera.eventReceiverMask = 1 << LayerMask.NameToLayer("Default");
+            Transform uiRoot = new GameObject("UI Root").transform;
+            EngineHost.Frame();
+
+            string fired = null;
+            manager.CreatePopup(message, uiCamera, uiRoot, () => fired += "ok", () => fired += "yes", () => fired += "no");
+            Popup popup = uiRoot.GetComponentInChildren<Popup>();
+
+            Assert.True(manager.IsShow());
+            Assert.Equal(text, popup.messageLabel.text);
+            Assert.Equal(button != "ok", popup.m_ButtonYES.activeSelf);
+            Assert.True(uiCamera.eventReceiverMask == 1 << LayerMask.NameToLayer("Popup"));
+
+            if (button == "ok")
+                popup.ButtonOk();
+            else if (button == "yes")
+                popup.ButtonYes();
+            else
+                popup.ButtonNo();
+            Assert.True(popup.GetComponent<Animation>().IsPlaying("Popup_close"));
+            popup.EndHideAni(); // the close clip's end event
+            EngineHost.Advance(0.2f);
+
+            Assert.Equal(button, fired);
+            Assert.False(manager.IsShow());
+            Assert.True(uiCamera.eventReceiverMask == 1 << LayerMask.NameToLayer("Default"));
+        }
+    }
+}
