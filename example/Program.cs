@@ -3,7 +3,7 @@
 // written, so the run stops at the first of those and names it.
 using System;
 using System.IO;
-using Devices;
+using Stubs.Devices;
 using LanneBex.Global;
 using LanneBex.Manager;
 using LanneBex.Menu;
@@ -80,8 +80,6 @@ static class Program
         popupManager.textAsset = Resources.Load("Common/PopupMessage") as TextAsset;
 
         new GameObject("Shop Manager").AddComponent<ShopManager>();
-
-        new GameObject("Pairing Manager").AddComponent<PairingManager>();
 
         new GameObject("Pairing Manager").AddComponent<PairingManager>();
 

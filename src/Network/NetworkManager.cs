@@ -250,7 +250,7 @@ namespace Network
 			switch( (DorreniaPacket.SC_Packet)command )
 			{
 			case DorreniaPacket.SC_Packet.PSC_CH_DO_LOGIN:
-			case DorreniaPacket.SC_Packet.PSC_GM_DO_LOGIN2:
+			case DorreniaPacket.SC_Packet.PSC_DO_DIRECT_LOGIN:
 				{
 					DorreniaPacket.SCDoLogin packet = new DorreniaPacket.SCDoLogin( m_receivePacket );
 					m_receivePacket = null;
@@ -302,7 +302,7 @@ namespace Network
 				}
 				break;
 			
-			case DorreniaPacket.SC_Packet.PSC_GM_DO_LOGIN:
+			case DorreniaPacket.SC_Packet.PSC_DIRECT_LOGIN:
 				{
 					DorreniaPacket.GameLogin( m_receivePacket );
 					m_receivePacket = null;
@@ -368,7 +368,7 @@ namespace Network
 			switch( (DorreniaPacket.SC_Packet)command )
 			{
 			case DorreniaPacket.SC_Packet.PSC_CH_DO_LOGIN:
-			case DorreniaPacket.SC_Packet.PSC_GM_DO_LOGIN2:
+			case DorreniaPacket.SC_Packet.PSC_DO_DIRECT_LOGIN:
 				{
 					DorreniaPacket.SCDoLogin packet = new DorreniaPacket.SCDoLogin( m_receivePacket );
 					m_receivePacket = null;
@@ -536,7 +536,7 @@ namespace Network
 				}
 				break;
 				
-			case DorreniaPacket.SC_Packet.PSC_ROOM_MEMBER_IN:
+			case DorreniaPacket.SC_Packet.PSC_MEMBER_IN:
 				{
 					DorreniaPacket.MemberIn( m_receivePacket );
 					m_receivePacket = null;
@@ -546,7 +546,7 @@ namespace Network
 				}
 				break;
 				
-			case DorreniaPacket.SC_Packet.PSC_ROOM_MEMBER_OUT:
+			case DorreniaPacket.SC_Packet.PSC_MEMBER_OUT:
 				{
 					DorreniaPacket.MemberOut( m_receivePacket );
 					m_receivePacket = null;
@@ -556,7 +556,7 @@ namespace Network
 				}
 				break;
 				
-			case DorreniaPacket.SC_Packet.PSC_DRON_CHARTERS:
+			case DorreniaPacket.SC_Packet.PSC_MEMBER_DRON:
 				{
 					DorreniaPacket.ChangeMemberDrone( m_receivePacket );
 					m_receivePacket = null;
@@ -576,7 +576,7 @@ namespace Network
 				}
 				break;
 				
-			case DorreniaPacket.SC_Packet.PSC_ROOM_DRONE:
+			case DorreniaPacket.SC_Packet.PSC_DRON_CHARTERS:
 				{
 					DorreniaPacket.ChangeMyDrone( m_receivePacket );
 					m_receivePacket = null;
@@ -750,7 +750,7 @@ namespace Network
 				}
 				break;
 				
-			case DorreniaPacket.SC_Packet.PSC_WAR_DEAD:
+			case DorreniaPacket.SC_Packet.PSC_WAR_USER_DIE:
 				{
 					DorreniaPacket.BattleUserDie( m_receivePacket );
 					m_receivePacket = null;
@@ -790,7 +790,7 @@ namespace Network
 				}
 				break;
 
-			case DorreniaPacket.SC_Packet.PSC_ROOM_MEMBER_IN:
+			case DorreniaPacket.SC_Packet.PSC_MEMBER_IN:
 				{
 					DorreniaPacket.MemberIn( m_receivePacket );
 					m_receivePacket = null;
@@ -800,7 +800,7 @@ namespace Network
 				}
 				break;
 
-			case DorreniaPacket.SC_Packet.PSC_ROOM_MEMBER_OUT:
+			case DorreniaPacket.SC_Packet.PSC_MEMBER_OUT:
 				{
 					DorreniaPacket.MemberOut( m_receivePacket );
 					m_receivePacket = null;
@@ -810,7 +810,7 @@ namespace Network
 				}
 				break;
 
-			case DorreniaPacket.SC_Packet.PSC_DRON_CHARTERS:
+			case DorreniaPacket.SC_Packet.PSC_MEMBER_DRON:
 				{
 					DorreniaPacket.ChangeMemberDrone( m_receivePacket );
 					m_receivePacket = null;
@@ -820,7 +820,7 @@ namespace Network
 				}
 				break;
 
-			case DorreniaPacket.SC_Packet.PSC_ROOM_DRONE:
+			case DorreniaPacket.SC_Packet.PSC_DRON_CHARTERS:
 				{
 					DorreniaPacket.ChangeMyDrone( m_receivePacket );
 					m_receivePacket = null;

@@ -8,7 +8,7 @@ using System.IO;
 using System.Text;
 using UnityEngine;
 
-namespace Devices
+namespace Stubs.Devices
 {
     public class AndroidActivity
     {

@@ -62,6 +62,7 @@ namespace UnityEngine
 
             RunDestroys();
             DeliverMessages();
+            RunPosted();
 
             foreach (MonoBehaviour mb in LiveScripts())
             {
@@ -287,6 +288,35 @@ namespace UnityEngine
             }
         }
 
+        // ---- work from other threads ----
+
+        static readonly ConcurrentQueue<Action> s_Posted = new ConcurrentQueue<Action>();
+
+        // Thread-safe; the action runs on the next Frame, before the scripts' Update (socket events).
+        public static void Post(Action action)
+        {
+            s_Posted.Enqueue(action);
+        }
+
+        static void RunPosted()
+        {
+            Action a;
+            while (s_Posted.TryDequeue(out a))
+                a();
+        }
+
+        // ---- addresses ----
+
+        // Fixed host in the code (203.0.113.10, 192.168.100.1 ...) -> host to use instead; empty by default.
+        // Applied where the stand-ins open connections (WWW, AsyncSocket).
+        public static Dictionary<string, string> HostMap = new Dictionary<string, string>();
+
+        internal static string MapHost(string host)
+        {
+            string mapped;
+            return host != null && HostMap.TryGetValue(host, out mapped) ? mapped : host;
+        }
+
         // ---- levels ----
 
         public static string RequestedLevel;
@@ -373,6 +403,10 @@ namespace UnityEngine
             s_Destroys.Clear();
             string[] dropped;
             while (s_Messages.TryDequeue(out dropped))
+            {
+            }
+            Action droppedAction;
+            while (s_Posted.TryDequeue(out droppedAction))
             {
             }
             lock (s_Plugins)

@@ -127,15 +127,18 @@ namespace UnityEngine
         {
             try
             {
+                // The fixed host of the code goes to the host EngineHost.HostMap names.
+                UriBuilder target = new UriBuilder(m_Url);
+                target.Host = EngineHost.MapHost(target.Host);
                 HttpRequestMessage request;
                 if (form != null)
                 {
-                    request = new HttpRequestMessage(HttpMethod.Post, m_Url);
+                    request = new HttpRequestMessage(HttpMethod.Post, target.Uri);
                     request.Content = new FormUrlEncodedContent(form.m_Fields);
                 }
                 else
                 {
-                    request = new HttpRequestMessage(HttpMethod.Get, m_Url);
+                    request = new HttpRequestMessage(HttpMethod.Get, target.Uri);
                 }
                 using (HttpResponseMessage response = await s_Client.SendAsync(request, HttpCompletionOption.ResponseHeadersRead))
                 {

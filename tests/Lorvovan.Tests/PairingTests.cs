@@ -37,7 +37,7 @@ namespace Lorvovan.Tests
             Application.platform = RuntimePlatform.Android;
             Application.persistentDataPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "lorvovan-pairing-" + Guid.NewGuid().ToString("N"));
             System.IO.Directory.CreateDirectory(Application.persistentDataPath);
-            global::Devices.AndroidActivity.Register();
+            Stubs.Devices.AndroidActivity.Register();
             plugin = DroneBlePlugin.Register(drones);
 
             manager = new GameObject("Pairing Manager").AddComponent<PairingManager>();

@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 using System.Reflection;
-using Devices;
+using Stubs.Devices;
 using LanneBex.Etc;
 using LanneBex.Security;
 using UnityEngine;

@@ -1,5 +1,4 @@
 using LanneBex.Global; 
-using LanneBex.Util;
 using UnityEngine;
 
 namespace LanneBex.Battle

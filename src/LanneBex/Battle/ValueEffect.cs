@@ -20,7 +20,7 @@ namespace LanneBex.Battle
 			int nTen = value / 10;
 			int nOne = value % 10;
 
-			if(type == ValueType.Damage)
+			if(type == ValueType.Damage_Value)
 			{
 				// For damage, each position is read and written back unchanged, so digits stay
 				// where they were placed.

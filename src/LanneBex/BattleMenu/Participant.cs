@@ -4,7 +4,7 @@ using System.Text;
 using LanneBex;
 using LanneBex.Global;
 using LanneBex.Manager;
-using Protocol;
+using LanneBex.Etc;
 
 namespace LanneBex.BattleMenu
 {
@@ -194,7 +194,7 @@ namespace LanneBex.BattleMenu
 			nTp					= member.tp;
 			nHp					= member.hp;
 		
-			if( GlobalBattle.instance.battleMode == BATTLE_MODE.NORMAL )
+			if( GlobalBattle.instance.battleMode == (int)BattleType.Normal )
 			{
 				nItemNum[0] = member.flightSlotOne;
 				nItemNum[1] = member.flightSlotTwo;

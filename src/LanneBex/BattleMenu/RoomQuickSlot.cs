@@ -2,7 +2,6 @@ using UnityEngine;
 using LanneBex;
 using LanneBex.Global;
 using LanneBex.Manager;
-using Protocol;
 
 
 namespace LanneBex.BattleMenu

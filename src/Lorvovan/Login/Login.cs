@@ -563,7 +563,7 @@ public class Login : MonoBehaviour
             // 이미 있는 닉네임입니다.
             // 다른 닉네임을 물색 하세요.
         }
-        else if (e_Nickname_Result >= TYPE_PSC_NICKNAME_UPDATE.TYPE_NICKNAME_UPDATE_CHAR ||
+        else if (e_Nickname_Result >= TYPE_PSC_NICKNAME_UPDATE.TYPE_NICKNAME_UPDATE_CAN_NOT_USE ||
                  e_Nickname_Result == TYPE_PSC_NICKNAME_UPDATE.TYPE_NICKNAME_UPDATE_GM_1 ||
                  e_Nickname_Result == TYPE_PSC_NICKNAME_UPDATE.TYPE_NICKNAME_UPDATE_GM_2 ||
                  e_Nickname_Result == TYPE_PSC_NICKNAME_UPDATE.TYPE_NICKNAME_UPDATE_GM_3)
