@@ -34,6 +34,9 @@ static class Program
         Application.streamingAssetsPath = Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
         EngineHost.ResourcesFolder = Path.Combine(AppContext.BaseDirectory, "Resources");
         EngineHost.LevelNames = Scenes;
+        // The fixed addresses in the code (game and web server, update check, FPV camera) are this machine.
+        foreach (string fixedHost in new[] { "203.0.113.10", "192.168.0.56", "192.168.100.1" })
+            EngineHost.HostMap[fixedHost] = "127.0.0.1";
         AndroidActivity.Register();
         // The BLE plugin stand-in with one simulated drone in range.
         Stubs.Devices.DroneBlePlugin.Register(new Stubs.Devices.Drone("LanneBex_01", "C3:20:DF:00:00:01", -48));

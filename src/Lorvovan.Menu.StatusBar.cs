@@ -6,6 +6,7 @@ using LanneBex. Global;
 using LanneBex. Security;
 using LanneBex. Manager;
 using Core. Lorvovan.Protocol;
+using Light = Core.Lorvovan.Protocol.Light;
 
 namespace Lorvovan. Menu
 {
@@ -106,6 +107,14 @@ namespace Lorvovan. Menu
 			} else if (sceneLevel == SceneLevel.SCENE_BATTLE || sceneLevel == SceneLevel.SCENE_FOLLOWME || sceneLevel == SceneLevel.SCENE_PATTERN || sceneLevel == SceneLevel.SCENE_SINGLE || sceneLevel == SceneLevel.SCENE_VOICECONTROL) {
 				HideLorvovanModel();
 			}
+		}
+
+		/// <summary>
+		/// Invoked a second after a reconnect: shows the model of the mode the drone reports.
+		/// </summary>
+		private void ApplyLorvovanModel()
+		{
+			ChangeLorvovanModel(PairingManager.instance.m_ModeLorvovan);
 		}
 
 		private void BackgroundPairingSuccessAction()

@@ -122,6 +122,7 @@ public class ViewRegister : MonoBehaviour
 					isVerification = false;
 					labelButtonCancel.text = stringTable[25];
 					labelMessage.text = stringTable[24];
+					return;
 				}
 				else
 				{

@@ -264,6 +264,7 @@ public class ViewResetPassword : MonoBehaviour
 			{
 				resetProgress = ResetPasswordProgress.CHECK_EMAIL;
 				gameObject.SetActive(false);
+				return;
 			}
 
 			WWW www = new WWW("http://203.0.113.10/Lorvovan/reset.php", form);

@@ -923,7 +923,7 @@ namespace Network
 
 				Byte[] ip = new Byte[MAX_IP_LEN];
 				Array.Copy(packet, offset, ip, 0, MAX_IP_LEN - 1);
-				channel.IP = enc.GetString(ip);
+				channel.IP = enc.GetString(ip).TrimEnd('\0');
 				offset += MAX_IP_LEN;
 
 				channel.port = BitConverter.ToUInt16(packet, offset);			offset += 2;
@@ -932,7 +932,7 @@ namespace Network
 
 				Byte[] name = new Byte[MAX_CHANNEL_NAME];
 				Array.Copy(packet, offset, name, 0, MAX_CHANNEL_NAME - 1);
-				channel.name = enc.GetString(name);
+				channel.name = enc.GetString(name).TrimEnd('\0');
 				offset += MAX_CHANNEL_NAME;
 
 				NetworkManager.instance.m_ChannelList.Add(channel);
@@ -1072,6 +1072,7 @@ namespace Network
 			int offset = 7;
 
 			TYPE_PSC_DIRECT_LOGIN result = (TYPE_PSC_DIRECT_LOGIN)packet[offset];	offset++;
+			NetworkManager.instance.m_nResult = (int)result;
 
 			if (result != TYPE_PSC_DIRECT_LOGIN.TYPE_PSC_DIRECT_LOGIN_OK)
 			{
@@ -1374,10 +1375,10 @@ namespace Network
 			SecurityPlayerPrefs.Instance.saveSlot.flightTwoItemNum.Value = flightTwo;
 			SecurityPlayerPrefs.Instance.saveSlot.flightThreeItemNum.Value = flightThree;
 			SecurityPlayerPrefs.Instance.saveSlot.flightFourItemNum.Value = flightFour;
-			SecurityPlayerPrefs.Instance.saveSlot.flightOneItemNum.Value = flightOne;
-			SecurityPlayerPrefs.Instance.saveSlot.flightTwoItemNum.Value = flightTwo;
-			SecurityPlayerPrefs.Instance.saveSlot.flightThreeItemNum.Value = flightThree;
-			SecurityPlayerPrefs.Instance.saveSlot.flightFourItemNum.Value = flightFour;
+			SecurityPlayerPrefs.Instance.saveSlot.driveOneItemNum.Value = driveOne;
+			SecurityPlayerPrefs.Instance.saveSlot.driveTwoItemNum.Value = driveTwo;
+			SecurityPlayerPrefs.Instance.saveSlot.driveThreeItemNum.Value = driveThree;
+			SecurityPlayerPrefs.Instance.saveSlot.driveFourItemNum.Value = driveFour;
 		}
 
 		// PSC_ROOM_IN

@@ -211,7 +211,7 @@ namespace Network
 
         private void OnErrorSetting(object sender, AsyncSocketErrorEventArgs e)
         {
-            if (_isConnecting)
+            if (_isConnectingSettting)
             {
                 // 등록했던 이벤트 해제 후 초기화
                 m_clientSetting.OnClose -= new AsyncSocketCloseEventHandler(this.OnCloseSetting);

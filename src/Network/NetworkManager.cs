@@ -150,10 +150,13 @@ namespace Network
 
 			if(m_UsePacketList.Count > 0)
 			{
+				m_TempReceivePacket = m_receivePacket;		// unfinished next frame, kept
 				m_receivePacket = m_UsePacketList[0];
 
 				ReceivePacket();
 				m_UsePacketList.RemoveAt(0);
+				m_receivePacket = m_TempReceivePacket;
+				m_TempReceivePacket = null;
 			}
 
 		}

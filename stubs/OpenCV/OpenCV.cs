@@ -211,18 +211,15 @@ namespace OpenCV
             colors = webCamTexture.GetPixels32(colors);
             if (mat.m_Mat.Rows != height || mat.m_Mat.Cols != width || mat.m_Mat.Type() != OpenCvSharp.MatType.CV_8UC4)
                 mat.m_Mat.Create(height, width, OpenCvSharp.MatType.CV_8UC4);
-            byte[] data = new byte[width * height * 4];
+            OpenCvSharp.Vec4b[] data = new OpenCvSharp.Vec4b[width * height];
             for (int y = 0; y < height; y++)
             {
                 int src = (height - 1 - y) * width;
-                int dst = y * width * 4;
+                int dst = y * width;
                 for (int x = 0; x < width; x++)
                 {
                     Color32 c = colors[src + x];
-                    data[dst + x * 4] = c.r;
-                    data[dst + x * 4 + 1] = c.g;
-                    data[dst + x * 4 + 2] = c.b;
-                    data[dst + x * 4 + 3] = c.a;
+                    data[dst + x] = new OpenCvSharp.Vec4b(c.r, c.g, c.b, c.a);
                 }
             }
             mat.m_Mat.SetArray(data);

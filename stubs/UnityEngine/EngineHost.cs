@@ -302,7 +302,16 @@ namespace UnityEngine
         {
             Action a;
             while (s_Posted.TryDequeue(out a))
-                a();
+            {
+                try
+                {
+                    a();
+                }
+                catch (Exception e)
+                {
+                    Debug.LogException(e);
+                }
+            }
         }
 
         // ---- addresses ----

@@ -103,6 +103,67 @@ namespace Lorvovan.Tests
         }
 
         [Fact]
+        public void PairingScreenScansListsAndConnectsTheChosenDrone()
+        {
+            Start(new Drone("LanneBex_01", DroneAddress, -48));
+
+            // What the scene holds: the UI root with its camera and status bar (only looked up by
+            // the screen, so its own start is left out), the row prefab, and the screen's fields.
+            GameObject uiRoot = new GameObject("UI Root");
+            Child(uiRoot, "Camera").AddComponent<UICamera>();
+            Child(uiRoot, "StatusBar(Clone)").AddComponent<Lorvovan.Menu.StatusBar>().enabled = false;
+
+            GameObject rowPrefab = new GameObject("BluetoothScanList");
+            Lorvovan.Menu.BluetoothScanDevice row = rowPrefab.AddComponent<Lorvovan.Menu.BluetoothScanDevice>();
+            row.nameLabel = Child(rowPrefab, "Name").AddComponent<UILabel>();
+            row.rssiLabel = Child(rowPrefab, "Rssi").AddComponent<UILabel>();
+            row.check = Child(rowPrefab, "Check");
+            row.boxOn = Child(rowPrefab, "BoxOn");
+            EngineHost.RegisterPrefab("Pairing/BluetoothScanList", rowPrefab);
+
+            GameObject screen = new GameObject("Pairing(Clone)");
+            screen.AddComponent<StringManager>();
+            Lorvovan.Menu.Pairing pairing = screen.AddComponent<Lorvovan.Menu.Pairing>();
+            pairing.main = Child(screen, "Main");
+            pairing.main.AddComponent<Animation>();
+            pairing.pageOne = Child(screen, "Page1");
+            pairing.pageTwo = Child(screen, "Page2", false);
+            pairing.pageThree = Child(screen, "Page3", false);
+            pairing.searchText = Child(screen, "SearchText", false);
+            pairing.connectText = Child(screen, "ConnectText", false);
+            pairing.buttonChangeNameOff = Child(screen, "ChangeNameOff");
+            pairing.buttonChangeNameOn = Child(screen, "ChangeNameOn", false);
+            pairing.buttonConnectOff = Child(screen, "ConnectOff");
+            pairing.buttonConnectOn = Child(screen, "ConnectOn", false);
+            pairing.buttonChangeNameLabel = Child(screen, "ChangeNameLabel").AddComponent<UILabel>();
+            pairing.buttonConnectLabel = Child(screen, "ConnectLabel").AddComponent<UILabel>();
+            pairing.trScanListGrid = Child(screen, "Grid").transform;
+            pairing.uiScrollView = Child(screen, "ScrollView").AddComponent<UIScrollView>();
+            EngineHost.RunFrames(2);
+
+            pairing.ButtonBluetooth();
+            Assert.True(EngineHost.RunUntil(() => pairing.pageThree.activeSelf, 300));
+            Lorvovan.Menu.BluetoothScanDevice shown = pairing.trScanListGrid.GetComponentsInChildren<Lorvovan.Menu.BluetoothScanDevice>()[0];
+            Assert.Equal(DroneAddress, shown.GetAddress());
+            Assert.Equal("LanneBex_01", shown.nameLabel.text);
+            Assert.Equal("-48", shown.rssiLabel.text);
+
+            shown.SendMessage("OnClick");
+            Assert.True(pairing.buttonConnectOn.activeSelf);
+            pairing.ButtonConnect();
+            Assert.True(EngineHost.RunUntil(() => manager.pairingMode == PairingManager.PairingMode.PairingBluetooth, 100));
+            Assert.Equal(DroneAddress, GlobalInstance.Instance.PairingDevice.address);
+        }
+
+        static GameObject Child(GameObject parent, string name, bool active = true)
+        {
+            GameObject child = new GameObject(name);
+            child.transform.parent = parent.transform;
+            child.SetActive(active);
+            return child;
+        }
+
+        [Fact]
         public void ScanThatFindsNothingStillEnds()
         {
             Drone off = new Drone("LanneBex_01", DroneAddress, -48) { PoweredOn = false };

@@ -1315,11 +1315,11 @@ namespace LanneBex.Battle
             uint droneDefaultATK = 0;
             // Offline, the attacker's attack comes only from its drone type. Any type other than
             // tiger or rhino uses the wolf stats.
-            if (droneType == (int)DorreniaPacket.TYPE_DRONE.TYPE_DRONE_TIGER)
+            if (droneType == (int)DorreniaPacket.TYPE_DRON_CHARTERS.TYPE_DRON_CHARTERS_TIGER)
             {
                 droneDefaultATK = GlobalInstance.Instance.offlineTigerStatus.ATK;
             }
-            else if (droneType == (int)DorreniaPacket.TYPE_DRONE.TYPE_DRONE_RHINO)
+            else if (droneType == (int)DorreniaPacket.TYPE_DRON_CHARTERS.TYPE_DRON_CHARTERS_RHINO)
             {
                 droneDefaultATK = GlobalInstance.Instance.offlineRhinoStatus.ATK;
             }
@@ -1436,11 +1436,11 @@ namespace LanneBex.Battle
         Core.Lorvovan.Protocol.Light.Colors GetEyeLed()
         {
             Core.Lorvovan.Protocol.Light.Colors eye = Core.Lorvovan.Protocol.Light.Colors.White;
-            if (GlobalInstance.Instance.m_Login.DroneType == (int)DorreniaPacket.TYPE_DRONE.TYPE_DRONE_RHINO)
+            if (GlobalInstance.Instance.m_Login.DroneType == (int)DorreniaPacket.TYPE_DRON_CHARTERS.TYPE_DRON_CHARTERS_RHINO)
             {
                 eye = Core.Lorvovan.Protocol.Light.Colors.Magenta;
             }
-            else if (GlobalInstance.Instance.m_Login.DroneType == (int)DorreniaPacket.TYPE_DRONE.TYPE_DRONE_WOLF)
+            else if (GlobalInstance.Instance.m_Login.DroneType == (int)DorreniaPacket.TYPE_DRON_CHARTERS.TYPE_DRON_CHARTERS_WOOLF)
             {
                 eye = Core.Lorvovan.Protocol.Light.Colors.Yellow;
             }
@@ -1724,7 +1724,7 @@ namespace LanneBex.Battle
                 {
                     // TP regenerates 30 per tick for wolf drones and 10 for others, clamped to the
                     // original TP.
-                    GlobalBattle.instance.m_BuffPlayer.tp += (uint)(GlobalBattle.instance.m_OriginalPlayer.droneType == (int)DorreniaPacket.TYPE_DRONE.TYPE_DRONE_WOLF ? 30 : 10);
+                    GlobalBattle.instance.m_BuffPlayer.tp += (uint)(GlobalBattle.instance.m_OriginalPlayer.droneType == (int)DorreniaPacket.TYPE_DRON_CHARTERS.TYPE_DRON_CHARTERS_WOOLF ? 30 : 10);
                     if (GlobalBattle.instance.m_BuffPlayer.tp > GlobalBattle.instance.m_OriginalPlayer.tp)
                     {
                         GlobalBattle.instance.m_BuffPlayer.tp = GlobalBattle.instance.m_OriginalPlayer.tp;
@@ -1936,11 +1936,11 @@ namespace LanneBex.Battle
         void SendRepeatShotCommand()
         {
             Core.Lorvovan.Protocol.LedEventCommandIr ledCommand = new Core.Lorvovan.Protocol.LedEventCommandIr();
-            if (GlobalInstance.Instance.m_Login.DroneType == (int)DorreniaPacket.TYPE_DRONE.TYPE_DRONE_TIGER)
+            if (GlobalInstance.Instance.m_Login.DroneType == (int)DorreniaPacket.TYPE_DRON_CHARTERS.TYPE_DRON_CHARTERS_TIGER)
             {
                 ledCommand.ledEvent.color = Core.Lorvovan.Protocol.Light.Colors.SkyBlue;
             }
-            else if (GlobalInstance.Instance.m_Login.DroneType == (int)DorreniaPacket.TYPE_DRONE.TYPE_DRONE_RHINO)
+            else if (GlobalInstance.Instance.m_Login.DroneType == (int)DorreniaPacket.TYPE_DRON_CHARTERS.TYPE_DRON_CHARTERS_RHINO)
             {
                 ledCommand.ledEvent.color = Core.Lorvovan.Protocol.Light.Colors.Pink;
             }
@@ -2461,7 +2461,7 @@ namespace LanneBex.Battle
         public void UseHealItem(ItemStatus item)
         {
             byte u1 = 1;
-            NetworkManager.instance.KeepConnect(DorreniaPacket.CS_Packet.PCS_WAR_HP, u1, m_MyInfo.UserIndex, item.HpUpDown);
+            NetworkManager.instance.KeepConnect(DorreniaPacket.CS_Packet.PCS_WAR_HP, u1, m_MyInfo.UserIndex, (uint)item.HpUpDown);
         }
         void UseItemEffect(ItemStatus item)
         {

@@ -18,7 +18,7 @@ using LanneBex.Slot;
 using LanneBex.Item;
 
 using Network;
-using Network.DorreniaPacket;
+using static Network.DorreniaPacket;
 
 namespace LanneBex.BattleMenu
 {
@@ -684,7 +684,7 @@ namespace LanneBex.BattleMenu
 			}
 			else
 			{
-				uint addlevel = GlobalBattle.instance.roomInfoRed[placeNum].level >= GlobalInstance.Instance.MaxLevel ? GlobalInstance.Instance.MaxLevel : GlobalBattle.instance.roomInfoRed[placeNum].level - 1;
+				uint addlevel = GlobalBattle.instance.roomInfoRed[placeNum].level >= GlobalInstance.Instance.MaxLevel ? GlobalInstance.Instance.MaxLevel : (uint)(GlobalBattle.instance.roomInfoRed[placeNum].level - 1);
 				gradeatk = GlobalInstance.Instance.GetCharacterAttack(GlobalBattle.instance.roomInfoRed[placeNum].droneType);
 				gradedef = GlobalInstance.Instance.GetCharacterDefense(GlobalBattle.instance.roomInfoRed[placeNum].droneType);
 				grademaxhp = GlobalInstance.Instance.GetCharacterHP(GlobalBattle.instance.roomInfoRed[placeNum].droneType);

@@ -362,6 +362,17 @@ namespace LanneBex.BattleMenu
             Network.NetworkManager.instance.CreateConnect(ReceiveDone, ErrorDone, Network.DorreniaPacket.CS_Packet.PCS_CH_USER_LOGIN);
         }
 
+        /// <summary>
+        /// Logs in to the only channel: like ButtonChannelListOK, the channel-server link is dropped
+        /// first and the game-server login follows once it is gone. The loading bar is still up.
+        /// </summary>
+        void ButtonGameLogin()
+        {
+            Network.NetworkManager.instance.KeepConnect(Network.DorreniaPacket.CS_Packet.PCS_CLIENT_DISCONNECT);
+
+            StartCoroutine(TryLoginGameServer());
+        }
+
         void ConnectGameServer()
         {
             Debug.Log("1.ConnectGameLogin : " + nSelectChannelNum);
@@ -482,9 +493,7 @@ namespace LanneBex.BattleMenu
                 {
                     nSelectChannelNum = 0;
 
-                    // The single channel is chosen automatically after a one-second delay. The
-                    // name passed to Invoke must match a method on this component exactly, or
-                    // nothing will run.
+                    // The single channel is chosen automatically after a one-second delay.
                     Invoke("ButtonGameLogin", 1f);
                 }
                 else
@@ -863,9 +872,7 @@ namespace LanneBex.BattleMenu
 
         public void ChannelDisconnectDone()
         {
-            // The names passed to Invoke are looked up at run time, so the target method must
-            // exist on this component under exactly that name.
-            Invoke("ConnectGameLogin", 1f);
+            Invoke("ConnectGameServer", 1f);
         }
 
         void GameDisconnectDone()

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 
 using LanneBex.Manager;
 using LanneBex.Global;
+using static LanneBex.Etc.NativeMainBridge;
 namespace LanneBex.Control
 {
     public class FollowMeFlightController : MonoBehaviour

@@ -3,6 +3,7 @@ using System;
 
 using LanneBex.Manager;
 using LanneBex.Global;
+using static LanneBex.Etc.NativeMainBridge;
 
 namespace LanneBex.Control
 {
@@ -276,7 +277,7 @@ namespace LanneBex.Control
                 m_bLeverY = 0;
 
                 m_trLever.localPosition = m_vLeverPostion;
-                m_trLever.localPosition = m_vDefaultPostion;
+                m_Transform.position = m_vDefaultPostion;
             }
             else
             {

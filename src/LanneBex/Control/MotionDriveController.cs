@@ -400,10 +400,9 @@ namespace LanneBex.Control
                     else
                     {
                         this.gyroRoll = v.z < 0 ? v.z + 5 : v.z - 5;
-                        // This overwrites the line above, so the result is the raw angle, with
-                        // anything beyond ±80 set to ±75. For example, 30 gives 30 and 85 gives
-                        // 75.
-                        this.gyroRoll = v.z > 80 ? 75 : v.z < -80 ? -75 : v.z;
+                        // Beyond ±80 the offset angle is held at ±75. For example, 30 gives 25
+                        // and 85 gives 75.
+                        this.gyroRoll = v.z > 80 ? 75 : v.z < -80 ? -75 : this.gyroRoll;
                     }
 
                 }

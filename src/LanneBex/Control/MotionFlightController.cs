@@ -481,22 +481,21 @@ namespace LanneBex.Control
                     else
                         v.z = -v.z;
 
-                    // Like the roll handling below, ±5 degrees is a dead zone. The second
-                    // assignment overwrites the first, so the value is the raw angle, with
-                    // anything beyond ±45 set to ±40.
+                    // Like the roll handling below, ±5 degrees is a dead zone. Beyond it the
+                    // angle is offset by 5, and held at ±40 beyond ±45.
                     if ((v.x > -5) && (v.x < 5))
                         this.gyroPitch = 0;
                     else
                     {
                         this.gyroPitch = v.x < 0 ? v.x + 5 : v.x - 5;
-                        this.gyroPitch = v.x > 45 ? 40 : v.x < -45 ? -40 : v.x;
+                        this.gyroPitch = v.x > 45 ? 40 : v.x < -45 ? -40 : this.gyroPitch;
                     }
                     if ((v.z > -5) && (v.z < 5))
                         this.gyroRoll = 0;
                     else
                     {
                         this.gyroRoll = v.z < 0 ? v.z + 5 : v.z - 5;
-                        this.gyroRoll = v.z > 45 ? 40 : v.z < -45 ? -40 : v.z;
+                        this.gyroRoll = v.z > 45 ? 40 : v.z < -45 ? -40 : this.gyroRoll;
                     }
                 }
             }

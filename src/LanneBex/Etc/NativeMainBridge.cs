@@ -12,8 +12,11 @@ public class NativeMainBridge : MonoBehaviour
     // Saved-setting codes (SecurityPlayerPrefs defaults). Pairing: 2 is Wi-Fi.
     public enum ConnectType { DEVICE = 1 }
     // Control types: 1 is motion, 2 the joystick.
-    public enum DriveControlType { ARM = 2 }
+    public enum DriveControlType { Type1 = 1, ARM = 2 }
     public enum FlightControlType { MODE_TWO = 2 }
+    // Stick layouts (Joystick, FollowMeFlightController): the numbers the controllers test with == 1 / == 2.
+    public enum DriveControlMode { Mode1 = 1, Mode2 = 2 }
+    public enum FlightControlMode { Mode1 = 1 }
     // Flight mode: 1 is RC (2 absolute).
     public enum LorvovanMode { FLIGHT = 1 }
     // Camera: 1 HD, 2 VGA, 3 SD.

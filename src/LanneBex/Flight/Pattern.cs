@@ -10,6 +10,7 @@ using Lorvovan.Menu;
 using Core.Lorvovan.Protocol;
 using Network;
 using static Network.DorreniaPacket;
+using Light = Core.Lorvovan.Protocol.Light;
 
 namespace LanneBex.Flight
 {

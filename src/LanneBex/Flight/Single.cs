@@ -501,9 +501,7 @@ namespace LanneBex.Flight
                     case ModeFlight.Ready:
                         if (lorvovanState.sensorOrientation != SensorOrientation.Normal)
                         {
-                            // The turn-over guard checks flightControl, not motionFlightControl,
-                            // so the enable branch depends on the joystick controller's flag.
-                            if (flightControl.IsEnabledTurnOver() == false && quickMenu.IsShow() == false && quickMenu.IsSubMenuShow() == false)
+                            if (motionFlightControl.IsEnabledTurnOver() == false && quickMenu.IsShow() == false && quickMenu.IsSubMenuShow() == false)
                             {
                                 motionFlightControl.EnableTurnOver();
 

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using LanneBex.Global;
-using LanneBex.Network;
+using Network;
 using System;
 
 namespace LanneBex.Item
@@ -39,7 +39,7 @@ namespace LanneBex.Item
 			// A control item with zero or negative duration skips this check, but each Apply
 			// method below still refuses while any debuff is held, except Emp online.
 			if( item.DurationTime > 0 && deBuffItem.Count > 0 )return;
-			switch(item.ItemNum)
+			switch((Item_Number)item.ItemNum)
 			{
 			case Item_Number.ItemNum_Demon: ApplyDemon( item );	break;
 			case Item_Number.ItemNum_Emp: ApplyEmp( item ); break;
@@ -541,7 +541,7 @@ namespace LanneBex.Item
 		/// </summary>
 		public void ProcessEnermyAttack( ItemStatus item )
 		{
-			switch(item.ItemNum)
+			switch((Item_Number)item.ItemNum)
 			{
 			case Item_Number.ItemNum_WaterBomb: ApplyWaterBomb( item); break;
 			case Item_Number.ItemNum_Virus: ApplyVirus(); break;
@@ -559,7 +559,7 @@ namespace LanneBex.Item
 		{
 
 			bool applyEffect = false;
-			switch(item.ItemNum)
+			switch((Item_Number)item.ItemNum)
 			{
 			case Item_Number.ItemNum_Cure:  applyEffect = ApplyCure( item ); break;
 			case Item_Number.ItemNum_Recovery: applyEffect = ApplyRecovery( item ); break;
@@ -575,14 +575,14 @@ namespace LanneBex.Item
 
 		private void RemoveDebuffAttack( ItemStatus item )
 		{
-			if( item.ItemNum == Item_Number.ItemNum_WaterBomb )
+			if( (Item_Number)item.ItemNum == Item_Number.ItemNum_WaterBomb )
 				RemoveWaterBomb();
 		}
 		
 		
 		private void RemoveDebuffControl( ItemStatus item )
 		{
-			switch(item.ItemNum)
+			switch((Item_Number)item.ItemNum)
 			{
 			// The pending timer is cancelled before removing early, so the removal cannot run a
 			// second time and invoke the callback again.

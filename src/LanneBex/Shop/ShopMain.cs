@@ -9,7 +9,7 @@ using LanneBex.Item;
 using LanneBex.Manager;
 using LanneBex.Security;
 using Core.Lorvovan.Protocol;
-using Network.DorreniaPacket;
+using static Network.DorreniaPacket;
 
 using System;
 

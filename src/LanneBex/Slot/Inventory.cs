@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 using Network;
 using System.Collections.Generic;
-using Network.DorreniaPacket;
+using static Network.DorreniaPacket;
 using LanneBex.Global;
 using LanneBex.Security;
 using LanneBex.Item;

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using LanneBex.Item;
-using Network.DorreniaPacket;
+using static Network.DorreniaPacket;
 using LanneBex.Global;
 using LanneBex.Manager;
 
@@ -156,10 +156,6 @@ namespace LanneBex.Slot
             }
         }
 
-        /// <summary>
-        /// The parameter hides the dropItem field, so the null assignment at the end clears only
-        /// the parameter.
-        /// </summary>
         void DropItem(InvenSlot dropItem)
         {
             if( dropItem != null )
@@ -187,7 +183,7 @@ namespace LanneBex.Slot
                     EquipItem(dropItem.GetItem());
                 }
             }
-            dropItem = null;
+            this.dropItem = null;
         }
 
         /// <summary>

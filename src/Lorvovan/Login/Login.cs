@@ -2,7 +2,7 @@ using LanneBex.Etc;
 using LanneBex.Global;
 using LanneBex.Manager;
 using Network;
-using Network.DorreniaPacket;
+using static Network.DorreniaPacket;
 using LanneBex.Security;
 using LanneBex.Common;
 using System;

@@ -3,7 +3,7 @@ using System;
 using System.Collections;
 
 using Network;
-using Network.DorreniaPacket;
+using static Network.DorreniaPacket;
 using LanneBex.Global;
 using LanneBex.Manager;
 using LanneBex.Common;

@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.IO;
 
-using LanneBex.Background;
 using LanneBex.Global;
 using LanneBex.Manager;
 using Network;

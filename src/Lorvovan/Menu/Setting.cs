@@ -345,9 +345,9 @@ namespace Lorvovan.Menu
             //// Trim
             trimDriveRollSlider.value = TrimToSlideValue(driveTrimWheel, trimDriveRollSlider.parameterMaxValue);
             trimFlightPitchSlider.value = TrimToSlideValue(flightTrimPitch, trimFlightPitchSlider.parameterMaxValue);
-            trimFlightRollSlider.value = TrimToSlideValue(flightTrimRoll, trimFlightPitchSlider.parameterMaxValue);
-            trimFlightThrottleSlider.value = TrimToSlideValue(flightTrimThrottle, trimFlightPitchSlider.parameterMaxValue);
-            trimFlightYawSlider.value = TrimToSlideValue(flightTrimYaw, trimFlightPitchSlider.parameterMaxValue);
+            trimFlightRollSlider.value = TrimToSlideValue(flightTrimRoll, trimFlightRollSlider.parameterMaxValue);
+            trimFlightThrottleSlider.value = TrimToSlideValue(flightTrimThrottle, trimFlightThrottleSlider.parameterMaxValue);
+            trimFlightYawSlider.value = TrimToSlideValue(flightTrimYaw, trimFlightYawSlider.parameterMaxValue);
 
             //// Color
             colorDriveEyeRedSlider.value = ColorToSlideValue(driveEyeColorRed, colorDriveEyeRedSlider.parameterMaxValue);
