@@ -57,6 +57,17 @@ namespace Lorvovan.Tests
             }
         }
 
+        // The pairing menu's scan, then a connect to the first drone listed.
+        void ScanAndConnectFirst()
+        {
+            Assert.True(Scan());
+            bool connected = false;
+            manager.pairingMenuBtCompleteAction = () => connected = true;
+            GlobalInstance.Instance.PairingDevice = manager.bluetoothScanDevices.listDevices[0];
+            manager.BluetoothConnect(null, true, false);
+            Assert.True(EngineHost.RunUntil(() => connected, 100));
+        }
+
         bool Scan()
         {
             bool ended = false;
@@ -199,12 +210,7 @@ namespace Lorvovan.Tests
         {
             Drone drone = new Drone("LanneBex_01", DroneAddress, -48);
             Start(drone);
-            Assert.True(Scan());
-            bool connected = false;
-            manager.statusBarBtCompleteAction = () => connected = true;
-            GlobalInstance.Instance.PairingDevice = manager.bluetoothScanDevices.listDevices[0];
-            manager.BluetoothConnect(null, true, false);
-            Assert.True(EngineHost.RunUntil(() => connected, 100));
+            ScanAndConnectFirst();
 
             bool disconnected = false;
             manager.statusBarBtDisconnectAction = () => disconnected = true;
@@ -222,12 +228,7 @@ namespace Lorvovan.Tests
         {
             Drone drone = new Drone("LanneBex_01", DroneAddress, -48) { MainVersion = 7, SubVersion = 4, FlightTime = 90000, TakeOffCount = 12, LandingCount = 11, AccidentCount = 1 };
             Start(drone);
-            Assert.True(Scan());
-            bool connected = false;
-            manager.pairingMenuBtCompleteAction = () => connected = true;
-            GlobalInstance.Instance.PairingDevice = manager.bluetoothScanDevices.listDevices[0];
-            manager.BluetoothConnect(null, true, false);
-            Assert.True(EngineHost.RunUntil(() => connected, 100));
+            ScanAndConnectFirst();
 
             int informations = 0;
             manager.onUpdateInformation = () => informations++;
