@@ -7,6 +7,7 @@ using Core.Lorvovan;
 using Core.Lorvovan.Protocol;
 using LanneBex.Global;
 using LanneBex.Security;
+using Network;
 using Light = Core.Lorvovan.Protocol.Light;
 using DeviceType = Core.Lorvovan.Firmware.Updater.DeviceType;
 
@@ -17,7 +18,7 @@ namespace LanneBex.Manager
 	/// camera module), sends every frame to it and hands each received frame on by its first byte.
 	/// Lives on a first-scene object and survives scene loads.
 	/// </summary>
-	public partial class PairingManager : MonoBehaviour
+	public class PairingManager : MonoBehaviour
 	{
 		/// <summary>
 		/// The link state; None is every "not paired" case.
@@ -88,6 +89,11 @@ namespace LanneBex.Manager
 		private bool isConnecting;
 		private bool isBackgroundConnect;
 		private PairingMode backgroundMode = PairingMode.None;
+
+		// The Wi-Fi link goes over Network.LorvovanFPVClient, which reports on socket threads;
+		// the reports run on the next Update.
+		private LorvovanFPVClient m_FPVClient;
+		private Queue<Action> m_WifiEvents = new Queue<Action>();
 
 		#region PROPERTY
 		/// <summary>
@@ -386,7 +392,7 @@ namespace LanneBex.Manager
 
 		#region WIFI
 		/// <summary>
-		/// Connects the FPV camera module over Wi-Fi (see PairingManager.Wifi.cs).
+		/// Connects the FPV camera module over Wi-Fi.
 		/// </summary>
 		public void WifiConnect(Transform trParent, bool isPairingMenu, bool isBackground)
 		{
@@ -460,12 +466,63 @@ namespace LanneBex.Manager
 			SendSettingWifi(FPV_SETTING_VERSION, new byte[] { 0 });
 		}
 
-		// Implemented by PairingManager.Wifi.cs over Network.LorvovanFPVClient.
-		partial void ConnectWifi();
-		partial void UpdateWifi();
-		partial void SendDataWifi(byte[] data);
-		partial void SendFirmwareWifi(byte command, byte[] firmware);
-		partial void SendSettingWifi(byte command, byte[] data);
+		private void ConnectWifi()
+		{
+			if (m_FPVClient == null)
+			{
+				m_FPVClient = new LorvovanFPVClient();
+				m_FPVClient.connectAction = delegate { PostWifiEvent(WifiConnected); };
+				m_FPVClient.errorAction = delegate { PostWifiEvent(WifiConnectFail); };
+				m_FPVClient.closeAction = delegate { PostWifiEvent(WifiDisconnected); };
+				m_FPVClient.actionFPVRecv = delegate(string address, string characteristic, byte[] data)
+				{
+					PostWifiEvent(delegate { ReceiveData(data); });
+				};
+			}
+
+			m_FPVClient.Connect();
+		}
+
+		private void UpdateWifi()
+		{
+			while (true)
+			{
+				Action wifiEvent;
+				lock (m_WifiEvents)
+				{
+					if (m_WifiEvents.Count == 0)
+						return;
+					wifiEvent = m_WifiEvents.Dequeue();
+				}
+				wifiEvent();
+			}
+		}
+
+		private void SendDataWifi(byte[] data)
+		{
+			if (m_FPVClient != null)
+				m_FPVClient.SendPacket(data);
+		}
+
+		private void SendFirmwareWifi(byte command, byte[] firmware)
+		{
+			if (m_FPVClient != null)
+				m_FPVClient.SendFirmware(command, firmware);
+		}
+
+		private void SendSettingWifi(byte command, byte[] data)
+		{
+			if (m_FPVClient != null)
+				m_FPVClient.SendPacketSetting(command, data);
+		}
+
+		private void PostWifiEvent(Action wifiEvent)
+		{
+			lock (m_WifiEvents)
+			{
+				m_WifiEvents.Enqueue(wifiEvent);
+			}
+		}
 		#endregion
 
 		#region BACKGROUND
