@@ -16,6 +16,7 @@ namespace Stubs.Devices
         public const byte TypeLedModeCommand = 0x22;
         public const byte TypeLedModeColor2 = 0x25;
         public const byte TypeLedModeDefaultColor2 = 0x2D;
+        public const byte TypeLedEventCommand = 0x28;
         public const byte TypeTrimAll = 0x34;
         public const byte TypeIrMessage = 0x40;
         public const byte TypeState = 0x41;
@@ -145,6 +146,15 @@ namespace Stubs.Devices
                     if (frame.Length == 6)
                     {
                         ApplyCommand(frame[4], frame[5]);
+                        SendAck(type);
+                    }
+                    break;
+
+                case TypeLedEventCommand:
+                    // LED event (event, colour, interval, repeat), then the command.
+                    if (frame.Length == 7)
+                    {
+                        ApplyCommand(frame[5], frame[6]);
                         SendAck(type);
                     }
                     break;

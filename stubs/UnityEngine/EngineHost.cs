@@ -317,13 +317,26 @@ namespace UnityEngine
         // ---- addresses ----
 
         // Fixed host in the code (203.0.113.10, 192.168.100.1 ...) -> host to use instead; empty by default.
-        // Applied where the stand-ins open connections (WWW, AsyncSocket).
+        // Applied where the stand-ins open connections (WWW, AsyncSocket). A value may carry a port
+        // ("127.0.0.1:8080"): WWW uses it for the code's port-less URLs; socket callers give their own port.
         public static Dictionary<string, string> HostMap = new Dictionary<string, string>();
 
         internal static string MapHost(string host)
         {
             string mapped;
-            return host != null && HostMap.TryGetValue(host, out mapped) ? mapped : host;
+            if (host == null || !HostMap.TryGetValue(host, out mapped))
+                return host;
+            int colon = mapped.IndexOf(':');
+            return colon > 0 ? mapped.Substring(0, colon) : mapped;
+        }
+
+        internal static int MapPort(string host, int port)
+        {
+            string mapped;
+            if (host == null || !HostMap.TryGetValue(host, out mapped))
+                return port;
+            int colon = mapped.IndexOf(':');
+            return colon > 0 ? int.Parse(mapped.Substring(colon + 1)) : port;
         }
 
         // ---- levels ----

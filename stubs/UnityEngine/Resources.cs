@@ -72,7 +72,8 @@ namespace UnityEngine
         }
     }
 
-    // An asset bundle over a file's bytes: its main asset (and any asset asked for by name) is a TextAsset of them.
+    // An asset bundle over a file's bytes: its main asset (and any asset asked for by name) is a TextAsset of them,
+    // or a copy of the prefab the host registered under the bundle's file name.
     public class AssetBundle : Object
     {
         readonly byte[] m_Bytes;
@@ -87,6 +88,11 @@ namespace UnityEngine
         {
             get
             {
+                // A bundle of a prefab (UI parts): the host registers the prefab under the bundle's
+                // file name, e.g. "QuickMenu.unity3d".
+                GameObject prefab = EngineHost.FindPrefab(name + ".unity3d");
+                if (prefab != null)
+                    return CloneAsset(prefab, new System.Collections.Generic.Dictionary<Object, Object>(System.Collections.Generic.ReferenceEqualityComparer.Instance));
                 TextAsset asset = new TextAsset(m_Bytes);
                 asset.name = name;
                 return asset;

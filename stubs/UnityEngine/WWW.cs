@@ -129,6 +129,7 @@ namespace UnityEngine
             {
                 // The fixed host of the code goes to the host EngineHost.HostMap names.
                 UriBuilder target = new UriBuilder(m_Url);
+                target.Port = EngineHost.MapPort(target.Host, target.Port);
                 target.Host = EngineHost.MapHost(target.Host);
                 HttpRequestMessage request;
                 if (form != null)

@@ -62,7 +62,7 @@ namespace Lorvovan.Tests
     
         // The popup prefab as the Resources folder holds it: the Popup script, its clip player and
         // the widgets it sets.
-        static GameObject PopupPrefab(string name)
+        internal static GameObject PopupPrefab(string name)
         {
             GameObject go = new GameObject(name);
             go.AddComponent<Animation>();

@@ -21,9 +21,10 @@ namespace Lorvovan.Tests
         const string DroneAddress = "C3:20:DF:00:00:01";
 
         DroneBlePlugin plugin;
+        internal Stubs.Devices.AndroidActivity activity;
         PairingManager manager;
 
-        void Start(params Drone[] drones)
+        internal void Start(params Drone[] drones)
         {
             EngineHost.Reset();
             // The singletons outlive the engine's objects, as they would a Unity player restart.
@@ -37,7 +38,7 @@ namespace Lorvovan.Tests
             Application.platform = RuntimePlatform.Android;
             Application.persistentDataPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "lorvovan-pairing-" + Guid.NewGuid().ToString("N"));
             System.IO.Directory.CreateDirectory(Application.persistentDataPath);
-            Stubs.Devices.AndroidActivity.Register();
+            activity = Stubs.Devices.AndroidActivity.Register();
             plugin = DroneBlePlugin.Register(drones);
 
             manager = new GameObject("Pairing Manager").AddComponent<PairingManager>();
@@ -58,7 +59,7 @@ namespace Lorvovan.Tests
         }
 
         // The pairing menu's scan, then a connect to the first drone listed.
-        void ScanAndConnectFirst()
+        internal void ScanAndConnectFirst()
         {
             Assert.True(Scan());
             bool connected = false;

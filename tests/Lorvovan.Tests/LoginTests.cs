@@ -1,0 +1,190 @@
+using System;
+using System.IO;
+using System.Threading;
+using LanneBex.Common;
+using LanneBex.Global;
+using LanneBex.Manager;
+using LanneBex.Security;
+using Lorvovan.Login;
+using Network;
+using Stubs.Servers;
+using UnityEngine;
+using Xunit;
+
+namespace Lorvovan.Tests
+{
+    /// <summary>
+    /// The Login scene: e-mail and password typed, login pressed; Login and NetworkManager go through
+    /// the channel server and the game server (the server stand-in) and on to MainMenu.
+    /// </summary>
+    [Collection("Engine")]
+    public class LoginTests : IDisposable
+    {
+        readonly GameServer server = new GameServer();
+        readonly string dataFolder = Path.Combine(Path.GetTempPath(), "lorvovan-login-" + Guid.NewGuid().ToString("N"));
+        GameServer.Account account;
+        Lorvovan.Login.Login login;
+        FadeScreen fade;
+
+        public LoginTests()
+        {
+            Directory.CreateDirectory(dataFolder);
+            account = server.AddAccount("pilot@example.com", "wings123", "Pilot");
+            account.Level = 3;
+            account.Exp = 120;
+            account.DP = 4500;
+            account.FlightTime = 95;
+            account.Win = 7;
+            account.AddItem(1001);
+            account.AddItem(1004);
+            account.FlightSlots[0] = 1001;
+            account.FlightSlots[2] = 1004;
+            account.DriveSlots[1] = 2002;
+        }
+
+        public void Dispose()
+        {
+            server.Dispose();
+            EngineHost.Reset();
+            Directory.Delete(dataFolder, true);
+        }
+
+        static GameObject Child(Transform parent, string name)
+        {
+            GameObject go = new GameObject(name);
+            go.transform.parent = parent;
+            return go;
+        }
+
+        // The first scene's persistent managers, then the Login scene (index 2) with what it holds and
+        // its inspector values, run until the fade ends and the login view takes input.
+        void OpenLoginScene()
+        {
+            StateTests.StartApp(dataFolder);
+            StateTests.ClearSingleton(typeof(PopupManager));
+            NetworkManager.instance = null;
+            PairingManager.instance = null;
+            EngineHost.HostMap["203.0.113.10"] = "127.0.0.1";
+            EngineHost.RegisterPrefab("Common/Popup_Normal", ManagerTests.PopupPrefab("Popup_Normal"));
+            EngineHost.RegisterPrefab("Common/LoadingBar_Normal", new GameObject("LoadingBar_Normal"));
+
+            EngineHost.SetLoadedLevel(0, "Init");
+            new GameObject("Popup Manager").AddComponent<PopupManager>().textAsset = Resources.Load("Common/PopupMessage") as TextAsset;
+            new GameObject("Pairing Manager").AddComponent<PairingManager>();
+            NetworkManager network = new GameObject("Network Manager").AddComponent<NetworkManager>();
+            network.Service_IP = "203.0.113.10";
+            network.Port = server.ChannelPort;
+            network.PingTime = 10f;
+
+            EngineHost.SetLoadedLevel(2, "Login");
+            LoadSceneManager loadManager = new GameObject("Load Manager").AddComponent<LoadSceneManager>();
+            loadManager.m_sScene = new[] { "Login" };
+            loadManager.m_MaxInitScript = 2;
+            Transform uiRoot = new GameObject("UI Root").transform;
+            Child(uiRoot, "Camera").AddComponent<UICamera>();
+            GameObject fadeObject = Child(uiRoot, "FadeScreen");
+            fadeObject.AddComponent<Animation>();
+            fade = fadeObject.AddComponent<FadeScreen>();
+            fade.m_LoadingScene = Child(fadeObject.transform, "Loading Scene");
+
+            GameObject loginObject = new GameObject("Login");
+            loginObject.AddComponent<StringManager>();
+            login = loginObject.AddComponent<Lorvovan.Login.Login>();
+            Transform t = loginObject.transform;
+            login.viewDefault = Child(t, "View Default");
+            login.viewRegister = Child(t, "View Register");
+            login.viewRegister.AddComponent<MemberRegistration>();
+            login.viewRegister.SetActive(false);
+            login.m_DefaultLogin = Child(t, "Default Login");
+            login.m_Channel = Child(t, "Channel");
+            login.m_Nickname = Child(t, "Nickname");
+            login.m_InputLoginEmail = Child(t, "Input Email").AddComponent<UIInput>();
+            login.m_InputLoginPwd = Child(t, "Input Password").AddComponent<UIInput>();
+            login.m_InputNickname = Child(t, "Input Nickname").AddComponent<UIInput>();
+            login.m_EmailInputOn = Child(t, "Email On");
+            login.m_EmailInputOff = Child(t, "Email Off");
+            login.m_PasswordInputOn = Child(t, "Password On");
+            login.m_PasswordInputOff = Child(t, "Password Off");
+            login.m_EmailText = Child(t, "Email Text");
+            login.m_PasswordText = Child(t, "Password Text");
+            login.verLabel = Child(t, "Version").AddComponent<UILabel>();
+
+            Assert.True(EngineHost.RunUntil(() => fade.GetComponent<Animation>().IsPlaying("FadeScreen"), 300));
+            fade.EndFade(); // the fade clip's end event
+        }
+
+        // The user types into the login inputs and presses the login button.
+        void TypeAndLogin(string email, string password)
+        {
+            login.ButtonInputEmail();
+            login.m_InputLoginEmail.value = email;
+            login.ReleaseInputEmail();
+            login.ButtonInputPassword();
+            login.m_InputLoginPwd.value = password;
+            login.ReleaseInputPassword();
+            login.ButtonChannelLogin();
+        }
+
+        static bool RunUntil(Func<bool> done)
+        {
+            return EngineHost.RunUntil(() =>
+            {
+                Thread.Sleep(2);
+                return done();
+            }, 3000);
+        }
+
+        [Fact]
+        public void LoginReachesTheGameServerSavesAndEntersMainMenu()
+        {
+            OpenLoginScene();
+            TypeAndLogin("pilot@example.com", "wings123");
+
+            Assert.True(RunUntil(() => EngineHost.RequestedLevel != null));
+            Assert.Equal("MainMenu", EngineHost.RequestedLevel);
+            GlobalInstance.LoginInfo info = GlobalInstance.Instance.m_Login;
+            Assert.True(GlobalInstance.Instance.IsLogin);
+            Assert.Equal(0, GlobalInstance.Instance.LoginChannel);
+            Assert.Equal(account.UserIndex, info.UserIndex);
+            Assert.Equal("Pilot", info.NickName);
+            Assert.Equal(3, info.UserLv);
+            Assert.Equal(120u, info.UserExp);
+            Assert.Equal(4500u, info.DP);
+            Assert.Equal(95u, info.FlightTime);
+            Assert.Equal(7u, info.BattleWin);
+
+            // What was saved is what a new start reads back: the items, the slots and the account
+            // for the next auto login.
+            StateTests.StartApp(dataFolder);
+            SecurityPlayerPrefs prefs = SecurityPlayerPrefs.Instance;
+            prefs.LoadBuyItem();
+            prefs.LoadSlot();
+            prefs.LoadAccount();
+            Assert.Equal(new uint[] { 1001, 1004 }, prefs.buyFlightItem.ConvertAll(i => i.itemNum.Value).ToArray());
+            Assert.Equal(new uint[] { 1, 2 }, prefs.buyFlightItem.ConvertAll(i => i.itemDBNum.Value).ToArray());
+            Assert.Equal(1001u, prefs.saveSlot.flightOneItemNum.Value);
+            Assert.Equal(1004u, prefs.saveSlot.flightThreeItemNum.Value);
+            Assert.Equal(2002u, prefs.saveSlot.driveTwoItemNum.Value);
+            Assert.Equal("pilot@example.com", prefs.saveAccount.email.Value);
+            Assert.Equal(99, prefs.saveAccount.auto.Value);
+        }
+
+        [Fact]
+        public void AWrongPasswordShowsItsPopupAndStaysOnLogin()
+        {
+            OpenLoginScene();
+            TypeAndLogin("pilot@example.com", "wings124");
+
+            PopupManager popups = PopupManager.instance;
+            Assert.True(RunUntil(() => popups.IsShow() && !NetworkManager.instance.IsConnect()));
+            EngineHost.RunFrames(60);
+
+            Popup popup = GameObject.Find("UI Root").GetComponentInChildren<Popup>();
+            Assert.Equal("The account or password is not valid.", popup.messageLabel.text);
+            Assert.Null(EngineHost.RequestedLevel);
+            Assert.False(GlobalInstance.Instance.IsLogin);
+            Assert.Null(GameObject.Find("LoadingBar_Normal(Clone)"));
+            Assert.Single(GameObject.Find("UI Root").GetComponentsInChildren<Popup>());
+        }
+    }
+}

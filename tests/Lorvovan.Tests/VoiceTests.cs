@@ -1,0 +1,249 @@
+using System.IO;
+using System.Reflection;
+using LanneBex.Common;
+using LanneBex.Etc;
+using LanneBex.Flight;
+using LanneBex.Global;
+using LanneBex.Manager;
+using LanneBex.Security;
+using Stubs.Devices;
+using UnityEngine;
+using Xunit;
+
+namespace Lorvovan.Tests
+{
+    /// <summary>
+    /// Voice commands: the VoiceControl screen over a paired drone. What the user says reaches the
+    /// activity stand-in, comes back to "Main Bridge" as VoiceResult, and VoiceControl matches it
+    /// against the saved words and sends commands and Control frames through PairingManager.
+    /// </summary>
+    [Collection("Engine")]
+    public class VoiceTests
+    {
+        Drone drone;
+        AndroidActivity activity;
+        VoiceControl voice;
+
+        // A paired drone, the words of an earlier registration (unless none was done), and the
+        // VoiceControl scene started up to its fade's end.
+        void StartScreen(bool registered = true)
+        {
+            drone = new Drone("LanneBex_01", "C3:20:DF:00:00:01", -48);
+            PairingTests pairing = new PairingTests();
+            pairing.Start(drone);
+            pairing.ScanAndConnectFirst();
+            activity = pairing.activity;
+
+            if (registered)
+            {
+                SecurityPlayerPrefs.PlayerPrefsVoice saved = SecurityPlayerPrefs.Instance.saveVoiceControl;
+                saved.voiceRegist.Value = 9;
+                saved.wordTakeoff.Add("take off");
+                saved.wordForward.Add("go forward");
+                saved.wordLanding.Add("land now");
+            }
+
+            EngineHost.SetLoadedLevel((int)SceneLevel.SCENE_VOICECONTROL, "VoiceControl");
+
+            // The UI bundles the screen loads: the quick menu and the status bar prefabs.
+            string bundles = Path.Combine(Application.persistentDataPath, "bundles");
+            Directory.CreateDirectory(bundles);
+            GlobalInstance.Instance.BundlePath = bundles;
+            Lorvovan.Menu.QuickMenu quickMenu = Prefab<Lorvovan.Menu.QuickMenu>("QuickMenu");
+            quickMenu.gameObject.AddComponent<Animation>();
+            Bundle(bundles, quickMenu.gameObject);
+            Lorvovan.Menu.StatusBar statusBar = Prefab<Lorvovan.Menu.StatusBar>("StatusBar");
+            statusBar.buttonBack.AddComponent<UISprite>();
+            statusBar.batteryPoint.AddComponent<Animation>();
+            Bundle(bundles, statusBar.gameObject);
+
+            // The scene: load manager, UI root with camera and fade screen, the screen's popups and
+            // menus found by name, the SFX source, and the VoiceControl object.
+            LoadSceneManager loadManager = new GameObject("Load Manager").AddComponent<LoadSceneManager>();
+            loadManager.m_sBG = new[] { "VoiceControl BG" };
+            loadManager.m_sScene = new[] { "VoiceControl" };
+            loadManager.m_MaxInitScript = 1;
+            GameObject uiRoot = new GameObject("UI Root");
+            Child(uiRoot, "Camera").AddComponent<UICamera>();
+            GameObject fadeObject = Child(uiRoot, "FadeScreen");
+            fadeObject.AddComponent<Animation>();
+            FadeScreen fade = fadeObject.AddComponent<FadeScreen>();
+            fade.m_LoadingScene = Child(fadeObject, "Loading");
+            new GameObject("SFX").AddComponent<AudioSource>();
+
+            GameObject checkCommand = Child(Child(uiRoot, "Command"), "Check Command");
+            Child(checkCommand, "Title Command").AddComponent<UILabel>();
+            Child(uiRoot, "UnAvailable Popup");
+            GameObject register = Child(uiRoot, "CommandRegister Popup");
+            foreach (string name in new[] { "Button Ok", "Button Finish", "Mic", "Icon Listen", "TextBox" })
+                Child(register, name);
+            Child(register, "Text").AddComponent<UILabel>();
+            GameObject textIcon = Child(register, "Text Icon");
+            textIcon.AddComponent<UISprite>();
+            textIcon.AddComponent<InsertImage>();
+
+            GameObject screen = Child(uiRoot, "VoiceControl");
+            screen.AddComponent<StringManager>();
+            voice = screen.AddComponent<VoiceControl>();
+            voice.checkcommandMenu = checkCommand;
+            voice.clipSfx = new[] { new AudioClip(), new AudioClip() };
+            voice.maxLoadAssetCount = 2;
+            Fill(voice);
+
+            // The fade plays once the screen's script has loaded; its end is an animation event.
+            Assert.True(EngineHost.RunUntil(() => !fade.m_LoadingScene.activeSelf, 100));
+            fadeObject.SendMessage("EndFade");
+            // A State report of the drone (Ready) reaches the screen.
+            EngineHost.Advance(1f);
+        }
+
+        // The mic button, then what the recogniser heard (best candidate first).
+        void Say(params string[] heard)
+        {
+            voice.ButtonStartVoice();
+            Assert.True(activity.IsListening);
+            activity.Hear(heard);
+            EngineHost.Frame();
+        }
+
+        [Fact]
+        public void TakeOffWordThenMoveWordFlyTheDrone()
+        {
+            StartScreen();
+
+            Say("take off");
+            Assert.Equal(1, drone.TakeOffCount);
+            Assert.Equal(3, drone.ModeFlight);
+
+            // Once the drone reports Flight, a move word drives the Control stream for 2 s.
+            EngineHost.Advance(1f);
+            Say("go forward");
+            EngineHost.Advance(0.1f);
+            Assert.Equal(new sbyte[] { 0, 50, 0, 0 }, drone.LastControl);
+        }
+
+        // On the ground only the take-off word counts. A saved phrase matches when it contains what
+        // was heard, and every candidate is tried in turn.
+        [Theory]
+        [InlineData(true, "take")]
+        [InlineData(true, "hello", "take off")]
+        [InlineData(false, "hello")]
+        [InlineData(false, "take off now")]
+        [InlineData(false, "go forward")]
+        public void OnTheGroundOnlyTheTakeOffWordIsSent(bool takesOff, params string[] heard)
+        {
+            StartScreen();
+            int before = drone.Received.Count;
+
+            Say(heard);
+            EngineHost.Advance(0.5f);
+            Assert.Equal(takesOff ? 1 : 0, drone.TakeOffCount);
+            if (!takesOff)
+            {
+                // Nothing but PairingManager's State requests, and the fail sound.
+                Assert.All(drone.Received.GetRange(before, drone.Received.Count - before), f => Assert.Equal(Drone.TypeRequest, f[0]));
+                Assert.Same(voice.clipSfx[1], GameObject.Find("SFX").GetComponent<AudioSource>().clip);
+            }
+        }
+
+        // A move word drives the Control stream for 2 s, then only trim is sent; landing ends the
+        // stream.
+        [Fact]
+        public void AMoveLastsTwoSecondsAndLandingEndsTheControlStream()
+        {
+            StartScreen();
+            Say("take off");
+            EngineHost.Advance(1f);
+
+            Say("go forward");
+            EngineHost.Advance(2.1f);
+            Assert.Equal(new sbyte[] { 0, 0, 0, 0 }, drone.LastControl);
+
+            Say("land");
+            Assert.Equal(1, drone.LandingCount);
+            int before = drone.Received.Count;
+            EngineHost.Advance(0.5f);
+            Assert.DoesNotContain(drone.Received.GetRange(before, drone.Received.Count - before), f => f[0] == Drone.TypeControl);
+        }
+
+        // No result within 10 s is a timeout (fail sound); the mic can be used again after it.
+        [Fact]
+        public void SilenceTimesOutAndTheMicWorksAgain()
+        {
+            StartScreen();
+            voice.ButtonStartVoice();
+            EngineHost.Advance(10.1f);
+            Assert.Same(voice.clipSfx[1], GameObject.Find("SFX").GetComponent<AudioSource>().clip);
+            Assert.False(activity.IsListening);
+            Assert.Equal(0, drone.TakeOffCount);
+
+            Say("take off");
+            Assert.Equal(1, drone.TakeOffCount);
+        }
+
+        // First run: the registration popup takes three samples per command, Takeoff to TurnRight.
+        // A sample that a word already held contains is not kept but still counts. Finish saves the
+        // words, and they fly the drone.
+        [Fact]
+        public void RegisteredWordsAreSavedAndFlyTheDrone()
+        {
+            StartScreen(false);
+            voice.ButtonRegisterNext();
+            for (int command = 1; command <= 12; command++)
+            {
+                for (int sample = 1; sample <= 3; sample++)
+                {
+                    string word = command == 1 && sample == 1 ? "take off" : command == 2 && sample == 1 ? "take" : "word " + (char)('a' + command) + sample;
+                    Say(word);
+                }
+            }
+            voice.ButtonRegisterFinish();
+
+            SecurityPlayerPrefs.PlayerPrefsVoice saved = SecurityPlayerPrefs.Instance.saveVoiceControl;
+            Assert.Equal(9, saved.voiceRegist.Value);
+            Assert.Equal(new[] { "take off", "word b2", "word b3" }, saved.wordTakeoff);
+            Assert.Equal(new[] { "word c2", "word c3" }, saved.wordLanding);
+            Assert.Equal(new[] { "word m1", "word m2", "word m3" }, saved.wordTurnRight);
+
+            EngineHost.Advance(1f);
+            Say("take off");
+            Assert.Equal(1, drone.TakeOffCount);
+        }
+
+        static GameObject Child(GameObject parent, string name, bool active = true)
+        {
+            GameObject child = new GameObject(name);
+            child.transform.parent = parent.transform;
+            child.SetActive(active);
+            return child;
+        }
+
+        // A prefab's inspector references: one child per GameObject or component field left empty.
+        static T Prefab<T>(string name) where T : MonoBehaviour
+        {
+            T script = new GameObject(name).AddComponent<T>();
+            Fill(script);
+            return script;
+        }
+
+        static void Fill(MonoBehaviour script)
+        {
+            foreach (FieldInfo f in script.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
+            {
+                if (f.GetValue(script) != null)
+                    continue;
+                if (f.FieldType == typeof(GameObject))
+                    f.SetValue(script, Child(script.gameObject, f.Name));
+                else if (typeof(Component).IsAssignableFrom(f.FieldType))
+                    f.SetValue(script, Child(script.gameObject, f.Name).AddComponent(f.FieldType));
+            }
+        }
+
+        // A bundle file whose main asset is the prefab.
+        static void Bundle(string folder, GameObject prefab)
+        {
+            File.WriteAllBytes(Path.Combine(folder, prefab.name + ".unity3d"), new byte[0]);
+            EngineHost.RegisterPrefab(prefab.name + ".unity3d", prefab);
+        }
+    }
+}
