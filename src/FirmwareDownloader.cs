@@ -388,8 +388,10 @@ public class FirmwareDownloader : MonoBehaviour
                     }
                     else if (_updateMain.state == Core.Lorvovan.Firmware.Updater.State.UpdateComplete)
                     {
+                        LanneBex.Manager.PairingManager.instance.FirmwareUpdating = false;
                         LanneBex.Manager.PairingManager.instance.ResetUpdateLocationCorrect();
                         LanneBex.Manager.PairingManager.instance.onUpdateLocationCorrect = null;
+                        LanneBex.Manager.PairingManager.instance.SendBLELookup();
                         gameObject.SetActive(false);
                     }
 
@@ -412,6 +414,7 @@ public class FirmwareDownloader : MonoBehaviour
 
         if (LanneBex.Manager.PairingManager.instance.pairingMode == LanneBex.Manager.PairingManager.PairingMode.None)
         {
+            LanneBex.Manager.PairingManager.instance.FirmwareUpdating = false;
             LanneBex.Manager.PairingManager.instance.ResetUpdateLocationCorrect();
             LanneBex.Manager.PairingManager.instance.onUpdateLocationCorrect = null;
             LanneBex.Manager.PairingManager.instance.SendBLELookup();

@@ -1,6 +1,7 @@
 // Stands in for the drone itself (main board firmware): decodes the frames written to it with its
 // own small code and answers as the drone does (State reports, Ack, UpdateInformation for a lookup,
-// counts for a request). Frames are [1 byte type][body], multi-byte fields little-endian.
+// counts for a request, firmware update blocks written into the image slot they name). Frames are
+// [1 byte type][body], multi-byte fields little-endian.
 using System;
 using System.Collections.Generic;
 
@@ -55,6 +56,19 @@ namespace Stubs.Devices
         public ushort MainVersion = 3;
         public ushort SubVersion = 2;
 
+        // Firmware of the two boards (device type 1 main, 2 sub): the slot each runs (1 = image A,
+        // 2 = image B) and the image each slot holds (index 1 = A, 2 = B) once an update wrote it.
+        public byte MainImage = 1;
+        public byte SubImage = 1;
+        public readonly byte[][] MainSlots = new byte[3][];
+        public readonly byte[][] SubSlots = new byte[3][];
+
+        // The image being written: board and slot from its header, bytes so far, next block expected.
+        uint m_UpdateDevice;
+        byte m_UpdateSlot;
+        byte[] m_UpdateImage;
+        ushort m_NextBlock;
+
         public ulong FlightTime;
         public ushort TakeOffCount;
         public ushort LandingCount;
@@ -65,7 +79,7 @@ namespace Stubs.Devices
         // Every frame written to the drone, as written.
         public readonly List<byte[]> Received = new List<byte[]>();
 
-        // Set by the plugin while connected: sends a frame to the phone.
+        // Set by the plugin (or the FPV camera's drone link) while connected: sends a frame to the phone.
         internal Action<byte[]> Notify;
 
         readonly DateTime _bootTime = DateTime.UtcNow;
@@ -187,10 +201,7 @@ namespace Stubs.Devices
                 case TypeUpdate:
                     // Block index, 16 bytes: the next expected block is reported back.
                     if (frame.Length == 19)
-                    {
-                        ushort next = (ushort)((frame[1] | (frame[2] << 8)) + 1);
-                        Send(new byte[] { TypeUpdateLocationCorrect, (byte)next, (byte)(next >> 8) });
-                    }
+                        TakeUpdateBlock((ushort)(frame[1] | (frame[2] << 8)), frame);
                     break;
 
                 default:
@@ -261,15 +272,57 @@ namespace Stubs.Devices
             Send(frame);
         }
 
-        // Device types: 1 main, 2 sub. The running image is A (1); mode 0 (no update running).
-        void SendUpdateInformation(uint deviceType)
+        // Block 0 starts an image and carries its 16-byte header: the length (main: u32 bytes at 2;
+        // sub: u16 words of 4 at 4), the version (u16 at 9), the image type (byte 11; 1/3/5 are A,
+        // 2/4/6 are B) and the device type (u32 at 12). Blocks are taken in order only; each answer
+        // names the next block expected, so a lost block is sent again. With the last byte in, the
+        // board keeps the image in that slot, runs it from then on and reports Complete.
+        void TakeUpdateBlock(ushort index, byte[] frame)
+        {
+            const int data = 3;
+            if (index == 0)
+            {
+                m_UpdateDevice = GetUInt32(frame, data + 12);
+                m_UpdateSlot = (byte)(frame[data + 11] % 2 == 1 ? 1 : 2);
+                int length = m_UpdateDevice == 1 ? (int)GetUInt32(frame, data + 2) : (frame[data + 4] | (frame[data + 5] << 8)) * 4;
+                m_UpdateImage = new byte[length];
+                m_NextBlock = 0;
+            }
+            if (m_UpdateImage != null && index == m_NextBlock)
+            {
+                Array.Copy(frame, data, m_UpdateImage, index * 16, Math.Min(16, m_UpdateImage.Length - index * 16));
+                m_NextBlock++;
+            }
+            Send(new byte[] { TypeUpdateLocationCorrect, (byte)m_NextBlock, (byte)(m_NextBlock >> 8) });
+
+            if (m_UpdateImage == null || m_NextBlock * 16 < m_UpdateImage.Length)
+                return;
+            ushort version = (ushort)(m_UpdateImage[9] | (m_UpdateImage[10] << 8));
+            if (m_UpdateDevice == 1)
+            {
+                MainSlots[m_UpdateSlot] = m_UpdateImage;
+                MainImage = m_UpdateSlot;
+                MainVersion = version;
+            }
+            else
+            {
+                SubSlots[m_UpdateSlot] = m_UpdateImage;
+                SubImage = m_UpdateSlot;
+                SubVersion = version;
+            }
+            m_UpdateImage = null;
+            SendUpdateInformation(m_UpdateDevice, 2);
+        }
+
+        // Device types: 1 main, 2 sub; the board's running slot; mode 0 none, 2 update complete.
+        void SendUpdateInformation(uint deviceType, byte mode = 0)
         {
             ushort version = deviceType == 1 ? MainVersion : SubVersion;
             byte[] frame = new byte[12];
             frame[0] = TypeUpdateInformation;
-            frame[1] = 0;
+            frame[1] = mode;
             PutUInt32(frame, 2, deviceType);
-            frame[6] = 1;
+            frame[6] = deviceType == 1 ? MainImage : SubImage;
             PutUInt16(frame, 7, version);
             frame[9] = 16;
             frame[10] = 3;

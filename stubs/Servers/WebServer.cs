@@ -4,6 +4,7 @@
 // CHECK_NEW_PASSWORD sets the password). Plain HTTP/1.1 on 127.0.0.1; forms are url-encoded POSTs,
 // answers JSON. Accounts and codes live in memory. The mail is the user's side: a code "sent" is kept
 // in a mailbox the host reads (CodeMailedTo). Accounts are this server's own, apart from GameServer's.
+// Files the host puts in (AddFile: firmware version JSON, images) are served as they are at their path.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -32,6 +33,7 @@ namespace Stubs.Servers
         readonly Dictionary<string, string> m_ResetCodes = new Dictionary<string, string>();
         readonly Dictionary<string, string> m_Mailbox = new Dictionary<string, string>();
         readonly List<Socket> m_Links = new List<Socket>();
+        readonly Dictionary<string, byte[]> m_Files = new Dictionary<string, byte[]>();
         readonly Socket m_Listener;
         volatile bool m_Stopped;
 
@@ -52,6 +54,13 @@ namespace Stubs.Servers
             Thread t = new Thread(Accept);
             t.IsBackground = true;
             t.Start();
+        }
+
+        // Serves content at path (e.g. "/Lorvovan/firmwareFPV.php") from now on.
+        public void AddFile(string path, byte[] content)
+        {
+            lock (m_Lock)
+                m_Files[path] = content;
         }
 
         public void AddAccount(string email, string password, string country)
@@ -146,11 +155,14 @@ namespace Stubs.Servers
                     int query = path.IndexOf('?');
                     if (query >= 0)
                         path = path.Substring(0, query);
-                    string answer = Answer(path, ParseForm(Encoding.UTF8.GetString(body)));
+                    byte[] file;
+                    lock (m_Lock)
+                        m_Files.TryGetValue(path, out file);
+                    string answer = file != null ? null : Answer(path, ParseForm(Encoding.UTF8.GetString(body)));
 
-                    byte[] content = Encoding.UTF8.GetBytes(answer ?? "Not Found");
-                    string head = (answer != null ? "HTTP/1.1 200 OK" : "HTTP/1.1 404 Not Found") + "\r\n"
-                        + "Content-Type: " + (answer != null ? "application/json" : "text/plain") + "; charset=utf-8\r\n"
+                    byte[] content = file ?? Encoding.UTF8.GetBytes(answer ?? "Not Found");
+                    string head = (file != null || answer != null ? "HTTP/1.1 200 OK" : "HTTP/1.1 404 Not Found") + "\r\n"
+                        + "Content-Type: " + (file != null ? "application/octet-stream" : (answer != null ? "application/json" : "text/plain") + "; charset=utf-8") + "\r\n"
                         + "Content-Length: " + content.Length + "\r\n"
                         + "Connection: close\r\n\r\n";
                     byte[] headBytes = Encoding.ASCII.GetBytes(head);

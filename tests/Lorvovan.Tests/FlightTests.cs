@@ -63,7 +63,7 @@ namespace Lorvovan.Tests
             return area;
         }
 
-        static Joystick Lever(GameObject parent, string tag, float x)
+        internal static Joystick Lever(GameObject parent, string tag, float x)
         {
             GameObject lever = Child(parent, tag);
             lever.transform.localPosition = new Vector3(x, -150f, 0f);

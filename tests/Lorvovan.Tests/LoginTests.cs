@@ -20,7 +20,7 @@ namespace Lorvovan.Tests
     [Collection("Engine")]
     public class LoginTests : IDisposable
     {
-        readonly GameServer server = new GameServer();
+        internal readonly GameServer server = new GameServer();
         readonly string dataFolder = Path.Combine(Path.GetTempPath(), "lorvovan-login-" + Guid.NewGuid().ToString("N"));
         GameServer.Account account;
         Lorvovan.Login.Login login;
@@ -58,7 +58,7 @@ namespace Lorvovan.Tests
 
         // The first scene's persistent managers, then the Login scene (index 2) with what it holds and
         // its inspector values, run until the fade ends and the login view takes input.
-        void OpenLoginScene()
+        internal void OpenLoginScene()
         {
             StateTests.StartApp(dataFolder);
             StateTests.ClearSingleton(typeof(PopupManager));
@@ -114,7 +114,7 @@ namespace Lorvovan.Tests
         }
 
         // The user types into the login inputs and presses the login button.
-        void TypeAndLogin(string email, string password)
+        internal void TypeAndLogin(string email, string password)
         {
             login.ButtonInputEmail();
             login.m_InputLoginEmail.value = email;
@@ -125,7 +125,7 @@ namespace Lorvovan.Tests
             login.ButtonChannelLogin();
         }
 
-        static bool RunUntil(Func<bool> done)
+        internal static bool RunUntil(Func<bool> done)
         {
             return EngineHost.RunUntil(() =>
             {

@@ -20,9 +20,9 @@ namespace Lorvovan.Tests
     {
         const string DroneAddress = "C3:20:DF:00:00:01";
 
-        DroneBlePlugin plugin;
+        internal DroneBlePlugin plugin;
         internal Stubs.Devices.AndroidActivity activity;
-        PairingManager manager;
+        internal PairingManager manager;
 
         internal void Start(params Drone[] drones)
         {
@@ -45,7 +45,7 @@ namespace Lorvovan.Tests
             manager.StartUp();
         }
 
-        static void ResetSingleton(Type type)
+        internal static void ResetSingleton(Type type)
         {
             foreach (FieldInfo f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
             {

@@ -210,7 +210,7 @@ namespace Lorvovan.Tests
             Assert.Equal(1, drone.TakeOffCount);
         }
 
-        static GameObject Child(GameObject parent, string name, bool active = true)
+        internal static GameObject Child(GameObject parent, string name, bool active = true)
         {
             GameObject child = new GameObject(name);
             child.transform.parent = parent.transform;
@@ -219,14 +219,14 @@ namespace Lorvovan.Tests
         }
 
         // A prefab's inspector references: one child per GameObject or component field left empty.
-        static T Prefab<T>(string name) where T : MonoBehaviour
+        internal static T Prefab<T>(string name) where T : MonoBehaviour
         {
             T script = new GameObject(name).AddComponent<T>();
             Fill(script);
             return script;
         }
 
-        static void Fill(MonoBehaviour script)
+        internal static void Fill(MonoBehaviour script)
         {
             foreach (FieldInfo f in script.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
             {
@@ -240,7 +240,7 @@ namespace Lorvovan.Tests
         }
 
         // A bundle file whose main asset is the prefab.
-        static void Bundle(string folder, GameObject prefab)
+        internal static void Bundle(string folder, GameObject prefab)
         {
             File.WriteAllBytes(Path.Combine(folder, prefab.name + ".unity3d"), new byte[0]);
             EngineHost.RegisterPrefab(prefab.name + ".unity3d", prefab);

@@ -936,6 +936,8 @@ namespace LanneBex.Control
                 return;
             }
 
+            // A follow start still pending from StartFollowMe must not turn it back on.
+            CancelInvoke("IsFollowMeTrue");
             this.isFollowMe = false;
 
             this.pitchDir = 0;

@@ -119,6 +119,8 @@ namespace LanneBex.Tutorial
 		private void StartScene()
 		{
 			quickMenu = m_QuickMenuObject.GetComponent<QuickMenu>();
+			// The scene's status bar (nothing here loads one, and a private field gets no scene value).
+			uiStatusBar = trUiRoot.GetComponentInChildren<StatusBar>();
 			uiStatusBar.buttonBackAction = ButtonBackAction;
 
 			m_DroneController.dragLeftLeverAction = DragLeftLeverAction;

@@ -60,10 +60,9 @@ namespace Core.Lorvovan.Firmware
             {
                 this.timeStart = DateTime.Now.Ticks / 0x2710L;
                 this.indexBlockUpdateStart = this.indexBlockNext;
-                // Ceiling division minus one; a 40-byte image gives (40+15)/16-1 = 2, so the end
-                // index is the last block, and with the strict check below that block is never
-                // returned.
-                this.indexBlockEnd = ((base.arrayImage.Length + 15) / 0x10) - 1;
+                // The block count (ceiling division); a 40-byte image gives 3, so the last block
+                // (padded) is sent too, as the drone needs every byte of the image.
+                this.indexBlockEnd = (base.arrayImage.Length + 15) / 0x10;
             }
             if (indexBlock < this.indexBlockEnd)
             {

@@ -1,0 +1,305 @@
+using System;
+using System.Collections.Generic;
+using LanneBex.BattleMenu;
+using LanneBex.Common;
+using LanneBex.Global;
+using LanneBex.Manager;
+using Stubs.Devices;
+using Stubs.Servers;
+using UnityEngine;
+using Xunit;
+
+namespace Lorvovan.Tests
+{
+    /// <summary>
+    /// An online battle on the game server stand-in: room and lobby (BattleSubMenu, BattleMenu)
+    /// with a second player (RemotePlayer), then the war (BattleMain) with the simulated drone.
+    /// </summary>
+    [Collection("Engine")]
+    public class BattleTests : IDisposable
+    {
+        const ushort PcsRoomIn = 18;
+        const ushort PcsWarReady = 22;
+        const ushort PcsLoadingEnd = 25;
+        const ushort PcsWarAttack = 26;
+        const ushort PscRoomIn = 24;
+        const ushort PscWarStart = 32;
+        const ushort PscWarAttack = 35;
+
+        readonly LoginTests login = new LoginTests();
+        readonly List<IDisposable> others = new List<IDisposable>();
+        readonly Drone drone = new Drone("LanneBex_01", "C3:20:DF:00:00:01", -48);
+        GameServer.Account ace;
+        string bundles;
+
+        public BattleTests()
+        {
+            ace = login.server.AddAccount("ace@example.com", "pass1234", "Ace");
+            login.server.AddAccount("bot@example.com", "pass1234", "Bot");
+        }
+
+        public void Dispose()
+        {
+            foreach (IDisposable d in others)
+                d.Dispose();
+            login.Dispose();
+        }
+
+        // Logged in (ShopTests.LogInToMainMenu) and paired with the simulated drone, which reports
+        // flight mode.
+        void LogInAndPair()
+        {
+            bundles = ShopTests.LogInToMainMenu(login, "ace@example.com", "pass1234");
+            PairingTests.ResetSingleton(typeof(BLE.Bridge.BluetoothBridge));
+            PairingTests.ResetSingleton(typeof(BLE.Bridge.ADBleBridge));
+            PairingTests pairing = new PairingTests();
+            pairing.plugin = DroneBlePlugin.Register(drone);
+            pairing.manager = PairingManager.instance;
+            pairing.manager.StartUp();
+            pairing.ScanAndConnectFirst();
+            drone.SendState();
+            Assert.True(EngineHost.RunUntil(() => PairingManager.instance.m_LorvovanState != null, 50));
+        }
+
+        // A scene's common part: load manager, UI root with camera and fade screen.
+        static FadeScreen Scene(int level, string name)
+        {
+            EngineHost.SetLoadedLevel(level, name);
+            LoadSceneManager loadManager = new GameObject("Load Manager").AddComponent<LoadSceneManager>();
+            loadManager.m_sScene = new[] { name };
+            loadManager.m_MaxInitScript = 1;
+            GameObject uiRoot = new GameObject("UI Root");
+            GameObject camera = VoiceTests.Child(uiRoot, "Camera");
+            camera.AddComponent<Camera>();
+            camera.AddComponent<UICamera>();
+            GameObject fadeObject = VoiceTests.Child(uiRoot, "FadeScreen");
+            fadeObject.AddComponent<Animation>();
+            FadeScreen fade = fadeObject.AddComponent<FadeScreen>();
+            fade.m_LoadingScene = VoiceTests.Child(fadeObject, "Loading");
+            return fade;
+        }
+
+        // The fade ends (its clip's end event) once the scene's scripts are set up.
+        static void EndFade(FadeScreen fade)
+        {
+            Assert.True(EngineHost.RunUntil(() => fade.GetComponent<Animation>().IsPlaying("FadeScreen"), 300));
+            fade.EndFade();
+        }
+
+        // The bundles the battle screens load: BattleSubMenu (with the animations its buttons
+        // play), the quick menu and the status bar.
+        GameObject MenuBundles()
+        {
+            BattleSubMenu subMenu = VoiceTests.Prefab<BattleSubMenu>("BattleSubMenu");
+            subMenu.gameObject.AddComponent<StringManager>();
+            foreach (GameObject view in new[] { subMenu.m_Mode, subMenu.m_CreateRoom, subMenu.m_Password, subMenu.m_Channel })
+                view.AddComponent<Animation>();
+            VoiceTests.Bundle(bundles, subMenu.gameObject);
+            Lorvovan.Menu.QuickMenu quickMenu = VoiceTests.Prefab<Lorvovan.Menu.QuickMenu>("QuickMenu");
+            quickMenu.gameObject.AddComponent<Animation>();
+            VoiceTests.Bundle(bundles, quickMenu.gameObject);
+            Lorvovan.Menu.StatusBar statusBar = VoiceTests.Prefab<Lorvovan.Menu.StatusBar>("StatusBar");
+            statusBar.buttonBack.AddComponent<UISprite>();
+            statusBar.batteryPoint.AddComponent<Animation>();
+            VoiceTests.Bundle(bundles, statusBar.gameObject);
+            return subMenu.gameObject;
+        }
+
+        static Participant[] Members(GameObject parent, string team)
+        {
+            Participant[] members = new Participant[4];
+            for (int i = 0; i < 4; i++)
+            {
+                members[i] = VoiceTests.Child(parent, team + " " + (i + 1)).AddComponent<Participant>();
+                VoiceTests.Fill(members[i]);
+            }
+            return members;
+        }
+
+        static UISprite[] Sprites(GameObject parent, string name)
+        {
+            UISprite[] sprites = new UISprite[4];
+            for (int i = 0; i < 4; i++)
+                sprites[i] = VoiceTests.Child(parent, name + " " + (i + 1)).AddComponent<UISprite>();
+            return sprites;
+        }
+
+        // MainMenu's battle button opens BattleSubMenu; online with one channel goes on to the
+        // BattleMenu scene, with the objects that scene holds (GlobalBattle and the lobby screen).
+        BattleMenu OpenBattleMenu()
+        {
+            GameObject subMenuPrefab = MenuBundles();
+            Scene((int)SceneLevel.SCENE_MAINMENU, "MainMenu");
+            BattleSubMenu mode = UnityEngine.Object.Instantiate(subMenuPrefab).GetComponent<BattleSubMenu>();
+            mode.EnableBattleMode();
+            EngineHost.RunFrames(2);
+            mode.ButtonOnline();
+            Assert.True(mode.m_Mode.GetComponent<Animation>().IsPlaying("BattleMode_close"));
+            mode.EndBattleModeCloseAni();
+            Assert.Equal("BattleMenu", EngineHost.RequestedLevel);
+            Assert.True(GlobalInstance.Instance.IsBattleOnline);
+
+            FadeScreen fade = Scene((int)SceneLevel.SCENE_BATTLEMENU, "BattleMenu");
+            StateTests.ClearSingleton(typeof(GlobalBattle));
+            new GameObject("Global Battle").AddComponent<GlobalBattle>();
+            GameObject screen = new GameObject("BattleMenu");
+            screen.AddComponent<StringManager>();
+            BattleMenu menu = screen.AddComponent<BattleMenu>();
+            menu.m_RedMember = Members(screen, "Red");
+            menu.m_BlueMember = Members(screen, "Blue");
+            menu.m_QuickSlot = VoiceTests.Child(screen, "Quick Slot").AddComponent<RoomQuickSlot>();
+            menu.m_QuickSlot.m_Slot = Sprites(screen, "Slot Icon");
+            menu.m_ItemIcon = Sprites(screen, "Item Icon");
+            menu.m_StatusSlot = Sprites(screen, "Status Slot");
+            menu.maxLoadAssetCount = 1;
+            VoiceTests.Fill(menu);
+            menu.m_ButtonBattleStart.AddComponent<UISprite>();
+            EndFade(fade);
+            return menu;
+        }
+
+        // The leader makes a room; a second player joins it by key (blue team) and gets ready; the
+        // leader's Start sends WAR_START and, with the server's OK, the battle scene is asked for
+        // with both teams and the server's values.
+        RemotePlayer MakeRoomAndStart()
+        {
+            LogInAndPair();
+            BattleMenu menu = OpenBattleMenu();
+            BattleSubMenu subMenu = null;
+            Assert.True(LoginTests.RunUntil(() => (subMenu = GameObject.Find("UI Root").GetComponentInChildren<BattleSubMenu>()) != null && subMenu.m_CreateRoom.activeSelf));
+            EngineHost.RunFrames(2);
+            subMenu.ButtonCreateRoom();
+            Assert.True(LoginTests.RunUntil(() => subMenu.m_CreateRoom.GetComponent<Animation>().IsPlaying("CreateRoom_close")));
+            subMenu.EndRoomCloseAni();
+            uint roomKey = GlobalBattle.instance.m_Room.roomKey;
+            Assert.NotEqual(0u, roomKey);
+            Assert.Equal(roomKey.ToString(), menu.m_PasswordLabel.text);
+            Assert.Equal("Ace", menu.m_RedMember[0].m_NameLabel.text);
+
+            RemotePlayer bot = new RemotePlayer(login.server, "bot@example.com", "pass1234");
+            others.Add(bot);
+            bot.Send(PcsRoomIn, BitConverter.GetBytes(roomKey));
+            Assert.Equal(1, bot.Take(PscRoomIn)[0]);
+            Assert.True(LoginTests.RunUntil(() => GlobalBattle.instance.roomInfoBlue.Count == 1));
+            Assert.True(LoginTests.RunUntil(() => menu.m_BlueMember[0].gameObject.activeSelf));
+            Assert.Equal("Bot", menu.m_BlueMember[0].m_NameLabel.text);
+
+            bot.Send(PcsWarReady, 1);
+            Assert.True(LoginTests.RunUntil(() => GlobalBattle.instance.roomInfoBlue[0].ready == 1));
+            EngineHost.RunFrames(2);
+            menu.ButtonStart();
+            Assert.True(LoginTests.RunUntil(() => EngineHost.RequestedLevel == "Battle"));
+            byte[] start = bot.Take(PscWarStart);
+            Assert.Equal(1, start[0]);
+            Assert.Equal(start[1], GlobalBattle.instance.GroupKey);
+            Assert.Single(GlobalBattle.instance.m_RedTeam);
+            Assert.Single(GlobalBattle.instance.m_BlueTeam);
+            Assert.Equal(200u, GlobalBattle.instance.m_RedTeam[0].attack);
+            return bot;
+        }
+
+        static T[] Parts<T>(GameObject parent, string name, int count) where T : Component
+        {
+            T[] parts = new T[count];
+            for (int i = 0; i < count; i++)
+            {
+                parts[i] = VoiceTests.Child(parent, name + " " + (i + 1)).AddComponent<T>();
+                if (parts[i] is MonoBehaviour script)
+                    VoiceTests.Fill(script);
+            }
+            return parts;
+        }
+
+        // The Battle scene (level 8): its UI root with the two effect sound sources, and the
+        // battle screen with member widgets, item slots, the flight and drive controls and the
+        // item effect manager.
+        LanneBex.Battle.BattleMain OpenBattle()
+        {
+            FadeScreen fade = Scene((int)SceneLevel.SCENE_BATTLE, "Battle");
+            GameObject.Find("Load Manager").GetComponent<LoadSceneManager>().m_sBG = new[] { "Battle BG" };
+            GameObject uiRoot = GameObject.Find("UI Root");
+            uiRoot.transform.FindChild("Camera").gameObject.AddComponent<AudioListener>();
+            VoiceTests.Child(uiRoot, "Sound_Effect 1").AddComponent<AudioSource>();
+            VoiceTests.Child(uiRoot, "Sound_Effect 2").AddComponent<AudioSource>();
+            LanneBex.Battle.ValueEffect number = VoiceTests.Prefab<LanneBex.Battle.ValueEffect>("ValueEffect");
+            number.gameObject.AddComponent<Animation>();
+            EngineHost.RegisterPrefab("Battle/ValueEffect", number.gameObject);
+
+            GameObject screen = new GameObject("Battle");
+            screen.AddComponent<Animation>();
+            LanneBex.Battle.BattleMain battle = screen.AddComponent<LanneBex.Battle.BattleMain>();
+            battle.m_BlueTeam = Parts<LanneBex.Battle.Member>(screen, "Blue", 4);
+            battle.m_RedTeam = Parts<LanneBex.Battle.Member>(screen, "Red", 4);
+            battle.m_ItemCooltime = Parts<LanneBex.Common.Cooltime>(screen, "Cooltime", 4);
+            battle.m_TimeSecSprite = Parts<UISprite>(screen, "Time Sec", 2);
+            battle.itemSlotBG = Parts<UISprite>(screen, "Slot BG", 4);
+            battle.m_ItemSlotIcon = Parts<UISprite>(screen, "Slot Icon", 4);
+            battle.itemSlotOff = Array.ConvertAll(Parts<Transform>(screen, "Slot Off", 4), t => t.gameObject);
+            battle.clipSfx = new AudioClip[15];
+            battle.maxLoadAssetCount = 1;
+            VoiceTests.Fill(battle);
+            battle.flightControl.leftLeverGauge = Parts<UISprite>(battle.flightControl.gameObject, "Left Gauge", 4);
+            battle.flightControl.rightLeverGauge = Parts<UISprite>(battle.flightControl.gameObject, "Right Gauge", 4);
+            VoiceTests.Fill(battle.flightControl);
+            VoiceTests.Fill(battle.driveControl);
+            VoiceTests.Fill(battle.itemEffect);
+            foreach (LanneBex.Control.Joystick lever in screen.GetComponentsInChildren<LanneBex.Control.Joystick>())
+            {
+                VoiceTests.Fill(lever);
+                VoiceTests.Child(lever.gameObject, "BG").AddComponent<UISprite>();
+                lever.m_Tag = lever.name.StartsWith("m_Left") || lever.name.StartsWith("left") ? "LeftLever" : "RightLever";
+            }
+            foreach (GameObject text in new[] { battle.m_TextWait, battle.m_TextReady, battle.m_TextStart, battle.m_TextVictory, battle.m_TextDefeat, battle.m_TextDraw, battle.textGameOver, battle.m_DamageEffect })
+                text.SetActive(false);
+            EndFade(fade);
+            return battle;
+        }
+
+        // The war: both loaded (LOADING_END), the ready count, take-off; the drone's IR receiver
+        // reports a hit from the blue player, the app works out the damage and reports it
+        // (WAR_ATTACK), the server's HP comes back to every member; then the blue player reports
+        // the red player's hit that takes its last HP: the server ends the war, red wins.
+        [Fact]
+        public void ABattleIsPlayedFromTheRoomToTheWarsEnd()
+        {
+            RemotePlayer bot = MakeRoomAndStart();
+            LanneBex.Battle.BattleMain battle = OpenBattle();
+            Assert.True(battle.m_TextWait.activeSelf);
+            bot.Send(PcsLoadingEnd);
+            Assert.True(LoginTests.RunUntil(() => battle.m_TextReady.activeSelf));
+            Assert.Equal(login.server.ReadyTime, GlobalBattle.instance.battleReadyTime);
+            Assert.Equal("Bot", battle.m_BlueTeam[0].UserName);
+            EngineHost.Advance(login.server.ReadyTime + 1f);
+            Assert.True(battle.m_TextStart.activeSelf);
+
+            battle.flightControl.ButtonTakeoff();
+            drone.SendState();
+            EngineHost.Frame();
+            Assert.Equal(Core.Lorvovan.Protocol.ModeFlight.Flight, PairingManager.instance.m_LorvovanState.modeFlight);
+
+            // IR data: [blue team << 4 | place 0][group key][drone type][item].
+            byte groupKey = GlobalBattle.instance.GroupKey;
+            drone.SendIrMessage(0, BitConverter.ToUInt32(new byte[] { 2 << 4, groupKey, 1, 0 }, 0));
+            Assert.True(LoginTests.RunUntil(() => GlobalBattle.instance.m_RedTeam[0].hp < 500));
+            byte[] hit = bot.Take(PscWarAttack);
+            uint hp = BitConverter.ToUInt32(hit, 8);
+            Assert.Equal(bot.UserIndex, BitConverter.ToUInt32(hit, 0));
+            Assert.Equal(ace.UserIndex, BitConverter.ToUInt32(hit, 4));
+            Assert.InRange(hp, 400u, 499u);
+            Assert.Equal(hp, GlobalBattle.instance.m_RedTeam[0].hp);
+            Assert.Equal(hp, battle.m_RedTeam[0].CurrentHP);
+
+            List<byte> report = new List<byte>(BitConverter.GetBytes(500u));
+            report.AddRange(BitConverter.GetBytes((ushort)0));
+            report.AddRange(BitConverter.GetBytes(ace.UserIndex));
+            bot.Send(PcsWarAttack, report.ToArray());
+            Assert.True(LoginTests.RunUntil(() => GlobalBattle.instance.isBattleEnd));
+            Assert.True(battle.m_TextVictory.activeSelf);
+            Assert.True(battle.GetComponent<Animation>().IsPlaying("BattleText_Victory"));
+            Assert.Equal(1, GlobalBattle.instance.winTeam);
+            Assert.Equal(1u, GlobalBattle.instance.m_RedTeam[0].ranking);
+            Assert.Equal(1, GlobalBattle.instance.m_RedTeam[0].killCount);
+            Assert.Equal(1u, ace.Win);
+        }
+    }
+}

@@ -1,0 +1,216 @@
+using System;
+using System.IO;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using Core.Lorvovan.Protocol;
+using LanneBex.Manager;
+using Network;
+using Network.Communication;
+using Stubs.Devices;
+using Stubs.Servers;
+using UnityEngine;
+using Xunit;
+
+namespace Lorvovan.Tests
+{
+    /// <summary>
+    /// The FPV camera module over Wi-Fi: PairingManager -> LorvovanFPVClient -> the camera stand-in on
+    /// 127.0.0.1:23000/23001 (the code's 192.168.100.1) with a simulated drone behind it, and the
+    /// camera's firmware update from the web server stand-in.
+    /// </summary>
+    [Collection("Engine")]
+    public class FpvTests : IDisposable
+    {
+        const string CameraHost = "192.168.100.1";
+        const string WebHost = "203.0.113.10";
+
+        readonly Drone drone = new Drone("LanneBex_FPV", "C3:20:DF:00:00:09", -40);
+        FpvCamera camera;
+        WebServer web;
+
+        public void Dispose()
+        {
+            if (camera != null)
+                camera.Dispose();
+            if (web != null)
+                web.Dispose();
+            EngineHost.HostMap.Remove(CameraHost);
+            EngineHost.HostMap.Remove(WebHost);
+            EngineHost.Reset();
+        }
+
+        // The app with its Pairing Manager (no drone in BLE range) and the camera's address mapped here.
+        static PairingManager StartApp()
+        {
+            new PairingTests().Start();
+            EngineHost.HostMap[CameraHost] = "127.0.0.1";
+            return PairingManager.instance;
+        }
+
+        static bool RunUntil(Func<bool> done)
+        {
+            return EngineHost.RunUntil(() =>
+            {
+                Thread.Sleep(1);
+                return done();
+            }, 3000);
+        }
+
+        // The pairing menu's Wi-Fi connect; true once the menu is told it is paired.
+        static bool WifiConnect(PairingManager manager)
+        {
+            bool connected = false;
+            manager.pairingMenuWifiCompleteAction = () => connected = true;
+            manager.WifiConnect(null, true, false);
+            return RunUntil(() => connected);
+        }
+
+        // Paired over Wi-Fi with the settings link up too.
+        PairingManager StartPaired()
+        {
+            PairingManager manager = StartApp();
+            camera = new FpvCamera(drone);
+            Assert.True(WifiConnect(manager));
+            // The client's settings link is up (the camera accepting it is not enough: the client
+            // learns of it a frame later).
+            FieldInfo field = typeof(PairingManager).GetField("m_FPVClient", BindingFlags.NonPublic | BindingFlags.Instance);
+            Assert.True(RunUntil(() => ((LorvovanFPVClient)field.GetValue(manager)).IsConnectedAPSetting));
+            return manager;
+        }
+
+        [Fact]
+        public void WifiPairingRelaysFramesThroughTheCameraToTheDroneAndBack()
+        {
+            PairingManager manager = StartApp();
+            camera = new FpvCamera(drone);
+            drone.ModeLorvovan = (byte)ModeLorvovan.Drive;
+            drone.Battery = 57;
+
+            Assert.True(WifiConnect(manager));
+            Assert.Equal(PairingManager.PairingMode.PairingWifi, manager.pairingMode);
+
+            byte[] frame = new Control { roll = -20, pitch = 35, yaw = 0, throttle = 100 }.ToTransferDataBlock();
+            manager.SendData(frame);
+            Assert.True(RunUntil(() => drone.LastControl != null));
+            Assert.Contains(drone.Received, r => ((ReadOnlySpan<byte>)r).SequenceEqual(frame));
+            Assert.Equal(new sbyte[] { -20, 35, 0, 100 }, drone.LastControl);
+
+            byte[] sceneFrame = null;
+            manager.sceneReceiveData = data => { if (data[0] == (byte)DataType.State) sceneFrame = data; };
+            drone.SendState();
+            Assert.True(RunUntil(() => sceneFrame != null));
+            Assert.Equal(57, manager.m_LorvovanState.battery);
+            Assert.Equal(ModeLorvovan.Drive, manager.m_ModeLorvovan);
+        }
+
+        [Fact]
+        public void FirmwareUpdateDownloadsTheImageAndUploadsItToTheCamera()
+        {
+            StartPaired();
+            web = new WebServer();
+            EngineHost.HostMap[WebHost] = "127.0.0.1:" + web.Port;
+            // Two whole 1024-byte chunks and a short last one.
+            byte[] image = new byte[2500];
+            new System.Random(2500).NextBytes(image);
+            web.AddFile("/Lorvovan/firmwareFPV.php", Encoding.UTF8.GetBytes(
+                "{\"version\":3,\"url\":\"http://" + WebHost + "/Lorvovan/fpv\",\"filename\":\"fpv_3.bin\"}"));
+            web.AddFile("/Lorvovan/fpv/fpv_3.bin", image);
+
+            // The firmware screen as its scene holds it.
+            GameObject screen = new GameObject("FPV Firmware Update");
+            FPVFirmwareUpdateManager update = screen.AddComponent<FPVFirmwareUpdateManager>();
+            update.downloader = new GameObject("Downloader").AddComponent<FPVFirmwareDownloader>();
+            update.btnUpdate = new GameObject("Button Update").AddComponent<UIButton>();
+            update.btnCheck = new GameObject("Button Check").AddComponent<UIButton>();
+            update.btnDone = new GameObject("Button Done").AddComponent<UIButton>();
+            update.btnUpdate.gameObject.SetActive(false);
+            EngineHost.Frame();
+
+            update.FPVVersionCheck();
+            update.VersionCheck();
+            Assert.True(RunUntil(() => update.btnUpdate.gameObject.activeSelf));
+            Assert.False(update.btnCheck.gameObject.activeSelf);
+
+            update.StartDownload();
+            Assert.False(update.btnUpdate.gameObject.activeSelf);
+            Assert.True(RunUntil(() => update.ValidUpdate()));
+            Assert.True(update.btnUpdate.gameObject.activeSelf);
+            Assert.Equal(image, File.ReadAllBytes(Path.Combine(Application.persistentDataPath, "fpv", "fpv_3.bin")));
+
+            update.StartDownload();
+            Assert.True(RunUntil(() => camera.Firmware != null));
+            Assert.Equal(image, camera.Firmware);
+            Assert.True(update.btnDone.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void WifiConnectFailsWithoutTheCameraThenRetriesAndLosesTheLinkWhenItGoes()
+        {
+            PairingManager manager = StartApp();
+            bool failed = false;
+            manager.pairingMenuWifiConnectFailAction = () => failed = true;
+            manager.WifiConnect(null, true, false);
+            Assert.True(RunUntil(() => failed));
+            Assert.Equal(PairingManager.PairingMode.None, manager.pairingMode);
+
+            camera = new FpvCamera(drone);
+            Assert.True(WifiConnect(manager));
+
+            bool lost = false;
+            manager.statusBarWifiDisconnectAction = () => lost = true;
+            camera.Dispose();
+            camera = null;
+            Assert.True(RunUntil(() => lost));
+            Assert.Equal(PairingManager.PairingMode.None, manager.pairingMode);
+        }
+
+        // The camera drops a control frame that fails its check and relays the good one after it.
+        [Theory]
+        [InlineData("crc")]
+        [InlineData("payload")]
+        [InlineData("header")]
+        public void CameraDropsADamagedControlFrame(string damage)
+        {
+            EngineHost.Reset();
+            camera = new FpvCamera(drone);
+            byte[] bad = ControlPacket(new byte[] { 0x10, 1, 2, 3, 4 });
+            if (damage == "crc")
+                bad[bad.Length - 1] ^= 0x01;
+            else if (damage == "payload")
+                bad[5] ^= 0x01;
+            else
+                bad[1] = 0x56;
+            byte[] good = new byte[] { 0x10, 5, 6, 7, 8 };
+
+            using (TcpClient link = new TcpClient("127.0.0.1", FpvCamera.ControlPort))
+            {
+                NetworkStream stream = link.GetStream();
+                stream.Write(bad, 0, bad.Length);
+                byte[] packet = ControlPacket(good);
+                stream.Write(packet, 0, packet.Length);
+                Assert.True(RunUntil(() => drone.Received.Count > 0));
+            }
+            Assert.Single(drone.Received);
+            Assert.Equal(good, drone.Received[0]);
+        }
+
+        // The control frame as the client lays it out, with the project's CRC16.
+        static byte[] ControlPacket(byte[] droneFrame)
+        {
+            byte[] data = new byte[droneFrame.Length + 1];
+            data[0] = droneFrame[0];
+            data[1] = (byte)(droneFrame.Length - 1);
+            Array.Copy(droneFrame, 1, data, 2, droneFrame.Length - 1);
+            ushort crc = CRC16.getCrc(data);
+            byte[] packet = new byte[data.Length + 4];
+            packet[0] = 0x0A;
+            packet[1] = 0x55;
+            Array.Copy(data, 0, packet, 2, data.Length);
+            packet[packet.Length - 2] = (byte)crc;
+            packet[packet.Length - 1] = (byte)(crc >> 8);
+            return packet;
+        }
+    }
+}
