@@ -152,6 +152,7 @@ public class FPVController : MonoBehaviour {
                     if (streamFrameThread != null && streamFrameThread.ThreadState == System.Threading.ThreadState.Unstarted)
                     {
                         streamFrameThread.Start();
+                        StartCoroutine(CallPluginAtEndOfFrames());
                     }
 
                     int currSize = getPictureSize();
@@ -159,8 +160,8 @@ public class FPVController : MonoBehaviour {
                     if (currSize > 0)
                     {
 						// The texture is created once and resized when the reported picture size
-						// changes. It is handed to the plugin by native pointer, and the
-						// end-of-frame upload coroutine starts at the same time.
+						// changes. It is handed to the plugin by native pointer; the end-of-frame
+						// upload coroutine starts with each connection's decode thread.
 						if (currSize != pictureSize)
 	                    {
 							if (rtspTexture == null)
@@ -173,7 +174,6 @@ public class FPVController : MonoBehaviour {
 		                        SetTextureFromUnity(rtspTexture.GetNativeTexturePtr());
 
             		            texID = rtspTexture.GetNativeTexturePtr().ToInt32();
-                            	StartCoroutine(CallPluginAtEndOfFrames());
 							}
 							else
 							{
@@ -379,12 +379,13 @@ public class FPVController : MonoBehaviour {
 		{
 			isConnectionWaiting = true;
 			
-			if (streamConnectThread == null)
+			if (streamConnectThread == null || streamConnectThread.ThreadState == System.Threading.ThreadState.Stopped)
 			{
 				streamConnectThread = new Thread(openVideoStream);
 			}
 			if (streamFrameThread == null)
 			{
+				_frameThread = true;
 				streamFrameThread = new Thread(onFrameMove);
 			}
 			

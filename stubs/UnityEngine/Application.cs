@@ -1,6 +1,7 @@
 // Stands in for the Unity engine: Application, Screen, Handheld and GL, with settings the host may change.
 using System;
 using System.IO;
+using System.Runtime.InteropServices;
 
 namespace UnityEngine
 {
@@ -157,8 +158,16 @@ namespace UnityEngine
 
     public static class GL
     {
+        [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+        delegate void RenderEvent(int eventID);
+
+        // Runs the plugin's render function, then takes back the textures it may have written.
         public static void IssuePluginEvent(IntPtr callback, int eventID)
         {
+            if (callback == IntPtr.Zero)
+                return;
+            Marshal.GetDelegateForFunctionPointer<RenderEvent>(callback)(eventID);
+            Texture2D.ReadBackNative();
         }
     }
 }

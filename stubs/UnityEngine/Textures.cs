@@ -1,7 +1,11 @@
-// Stands in for the Unity engine: Texture, Texture2D (pixels held in memory), WebCamTexture fed by the host.
+// Stands in for the Unity engine: Texture, Texture2D (pixels held in memory; a memory file as its native
+// texture for plugins), WebCamTexture fed by the host.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
+using System.Runtime.InteropServices;
+using Microsoft.Win32.SafeHandles;
 
 namespace UnityEngine
 {
@@ -19,7 +23,7 @@ namespace UnityEngine
         public virtual int width { get { return m_Width; } }
         public virtual int height { get { return m_Height; } }
 
-        public IntPtr GetNativeTexturePtr()
+        public virtual IntPtr GetNativeTexturePtr()
         {
             return new IntPtr(GetInstanceID());
         }
@@ -45,16 +49,82 @@ namespace UnityEngine
 
         public TextureFormat format { get { return m_Format; } }
 
+        // The texture's memory on the graphics side, made when a native plugin asks for it: a memory
+        // file of the raw rows in the texture's format, whose descriptor is the native handle. Apply and
+        // Resize write the pixels there; after a plugin's render event (GL.IssuePluginEvent) they are
+        // read back from it.
+        SafeFileHandle m_Native;
+        static readonly List<WeakReference<Texture2D>> s_Native = new List<WeakReference<Texture2D>>();
+
+        [DllImport("libc", SetLastError = true)]
+        static extern int memfd_create(string name, uint flags);
+
+        public override IntPtr GetNativeTexturePtr()
+        {
+            if (m_Native == null)
+            {
+                int fd = memfd_create("texture", 0);
+                if (fd < 0)
+                    throw new UnityException("memfd_create failed: " + Marshal.GetLastPInvokeError());
+                m_Native = new SafeFileHandle(new IntPtr(fd), true);
+                lock (s_Native)
+                    s_Native.Add(new WeakReference<Texture2D>(this));
+                Upload();
+            }
+            return m_Native.DangerousGetHandle();
+        }
+
+        int BytesPerPixel { get { return m_Format == TextureFormat.RGB24 ? 3 : 4; } }
+
+        void Upload()
+        {
+            if (m_Native == null)
+                return;
+            int bpp = BytesPerPixel;
+            byte[] raw = new byte[m_Pixels.Length * bpp];
+            for (int i = 0; i < m_Pixels.Length; i++)
+            {
+                raw[i * bpp] = m_Pixels[i].r;
+                raw[i * bpp + 1] = m_Pixels[i].g;
+                raw[i * bpp + 2] = m_Pixels[i].b;
+                if (bpp == 4)
+                    raw[i * bpp + 3] = m_Pixels[i].a;
+            }
+            RandomAccess.SetLength(m_Native, raw.Length);
+            RandomAccess.Write(m_Native, raw, 0);
+        }
+
+        // The pixels of every texture handed to a plugin, back from their native memory.
+        internal static void ReadBackNative()
+        {
+            List<Texture2D> textures = new List<Texture2D>();
+            lock (s_Native)
+            {
+                s_Native.RemoveAll(w => !w.TryGetTarget(out _));
+                foreach (WeakReference<Texture2D> w in s_Native)
+                    if (w.TryGetTarget(out Texture2D t))
+                        textures.Add(t);
+            }
+            foreach (Texture2D t in textures)
+            {
+                byte[] raw = new byte[t.m_Pixels.Length * t.BytesPerPixel];
+                if (RandomAccess.Read(t.m_Native, raw, 0) == raw.Length)
+                    t.LoadRawTextureData(raw);
+            }
+        }
+
         public bool Resize(int width, int height)
         {
             m_Width = width;
             m_Height = height;
             m_Pixels = new Color32[width * height];
+            Upload();
             return true;
         }
 
         public void Apply()
         {
+            Upload();
         }
 
         public Color32[] GetPixels32()

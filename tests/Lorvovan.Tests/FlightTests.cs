@@ -20,13 +20,13 @@ namespace Lorvovan.Tests
     [Collection("Engine")]
     public class FlightTests
     {
-        Drone drone;
-        PairingManager manager;
-        GameObject uiRoot;
+        internal Drone drone;
+        internal PairingManager manager;
+        internal GameObject uiRoot;
 
         // A drone paired over Bluetooth, the saved settings applied (as Intro does), the Single scene
         // loaded, and its UI camera: orthographic, one world unit per screen pixel, centred at 0.
-        void Pair(ModeLorvovan mode)
+        internal void Pair(ModeLorvovan mode)
         {
             drone = new Drone("LanneBex_01", "C3:20:DF:00:00:01", -48) { ModeLorvovan = (byte)mode };
             PairingTests pairing = new PairingTests();

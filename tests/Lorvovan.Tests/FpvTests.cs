@@ -42,14 +42,14 @@ namespace Lorvovan.Tests
         }
 
         // The app with its Pairing Manager (no drone in BLE range) and the camera's address mapped here.
-        static PairingManager StartApp()
+        internal static PairingManager StartApp()
         {
             new PairingTests().Start();
             EngineHost.HostMap[CameraHost] = "127.0.0.1";
             return PairingManager.instance;
         }
 
-        static bool RunUntil(Func<bool> done)
+        internal static bool RunUntil(Func<bool> done)
         {
             return EngineHost.RunUntil(() =>
             {
@@ -59,7 +59,7 @@ namespace Lorvovan.Tests
         }
 
         // The pairing menu's Wi-Fi connect; true once the menu is told it is paired.
-        static bool WifiConnect(PairingManager manager)
+        internal static bool WifiConnect(PairingManager manager)
         {
             bool connected = false;
             manager.pairingMenuWifiCompleteAction = () => connected = true;

@@ -180,10 +180,12 @@ namespace LanneBex.Manager
 		}
 
 		/// <summary>
-		/// The status bar's first-run reconnect: a scan that connects the saved drone.
+		/// The status bar's first-run reconnect: a scan that connects the saved drone, which is
+		/// looked for again in the background when it is not found or its link is lost.
 		/// </summary>
 		public void BluetoothAutoScan(Transform trUiRoot, UICamera uiCamera)
 		{
+			isBackgroundPairing = true;
 			BluetoothScan(trUiRoot, false, false);
 		}
 
@@ -401,10 +403,11 @@ namespace LanneBex.Manager
 		}
 
 		/// <summary>
-		/// The status bar's first-run reconnect over Wi-Fi.
+		/// The status bar's first-run reconnect over Wi-Fi, repeated in the background as above.
 		/// </summary>
 		public void WifiAutoConnect(Transform trUiRoot, UICamera uiCamera)
 		{
+			isBackgroundPairing = true;
 			WifiConnect(trUiRoot, false, false);
 		}
 
@@ -550,8 +553,11 @@ namespace LanneBex.Manager
 			if (pairingMode != PairingMode.None || isConnecting || isScanning)
 				return;
 
+			// With no drone connected yet in this run, the saved ones are scanned for.
 			if (backgroundMode == PairingMode.PairingWifi)
 				WifiConnect(null, false, true);
+			else if (string.IsNullOrEmpty(GlobalInstance.Instance.PairingDevice.address))
+				BluetoothScan(null, false, true);
 			else
 				BluetoothConnect(null, false, true);
 		}
