@@ -1,6 +1,6 @@
 // Stand-in for the app's Android activity (com.unity3d.player.UnityPlayer.currentActivity) as
 // the native bridge (LanneBex.Etc.ADMainBridge) calls it: files, permissions, sensors, voice
-// recognition, network state and vibration. Callbacks go back the Unity way, by UnitySendMessage
+// recognition, a DroneFighter serial controller, network state and vibration. Callbacks go back the Unity way, by UnitySendMessage
 // to the named GameObject on the next frame.
 using System;
 using System.Collections.Generic;
@@ -158,10 +158,37 @@ namespace Stubs.Devices
             Send(objectName, method, Format(x.ToString(), y.ToString(), z.ToString()));
         }
 
-        // No DroneFighter controller is attached to this device.
-        public int isDroneFighterAvailable(string objectName) { return 0; }
-        public void startDroneFighterControl(string objectName) { }
-        public void stopDroneFighterControl() { }
+        #endregion
+
+        #region DroneFighter serial controller (fed by the host)
+
+        // Whether a DroneFighter controller is plugged in; none unless the host attaches one.
+        public bool DroneFighterAttached;
+        string droneFighterObject;
+
+        public int isDroneFighterAvailable(string objectName) { return DroneFighterAttached ? 1 : 0; }
+        public void startDroneFighterControl(string objectName) { droneFighterObject = DroneFighterAttached ? objectName : null; }
+        public void stopDroneFighterControl() { droneFighterObject = null; }
+
+        public bool IsDroneFighterStarted { get { return droneFighterObject != null; } }
+
+        /// <summary>
+        /// Host side: one serial report of the controller, its fields in order (the code reads the event
+        /// at 1 and the sticks at 3 to 6, raw -128..127); a single field reports it unplugged. Sent as
+        /// ReceiveSerialData while control is started.
+        /// </summary>
+        public void PushSerial(params string[] fields)
+        {
+            if (droneFighterObject == null)
+                return;
+            string objectName = droneFighterObject;
+            if (fields.Length == 1)
+            {
+                DroneFighterAttached = false;
+                droneFighterObject = null;
+            }
+            Send(objectName, "ReceiveSerialData", Format(fields));
+        }
 
         #endregion
 

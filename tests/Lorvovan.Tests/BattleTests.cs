@@ -95,13 +95,7 @@ namespace Lorvovan.Tests
             foreach (GameObject view in new[] { subMenu.m_Mode, subMenu.m_CreateRoom, subMenu.m_Password, subMenu.m_Channel })
                 view.AddComponent<Animation>();
             VoiceTests.Bundle(bundles, subMenu.gameObject);
-            Lorvovan.Menu.QuickMenu quickMenu = VoiceTests.Prefab<Lorvovan.Menu.QuickMenu>("QuickMenu");
-            quickMenu.gameObject.AddComponent<Animation>();
-            VoiceTests.Bundle(bundles, quickMenu.gameObject);
-            Lorvovan.Menu.StatusBar statusBar = VoiceTests.Prefab<Lorvovan.Menu.StatusBar>("StatusBar");
-            statusBar.buttonBack.AddComponent<UISprite>();
-            statusBar.batteryPoint.AddComponent<Animation>();
-            VoiceTests.Bundle(bundles, statusBar.gameObject);
+            VoiceTests.MenuBundles(bundles);
             return subMenu.gameObject;
         }
 

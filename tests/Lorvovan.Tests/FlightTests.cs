@@ -23,6 +23,7 @@ namespace Lorvovan.Tests
         internal Drone drone;
         internal PairingManager manager;
         internal GameObject uiRoot;
+        internal AndroidActivity activity;
 
         // A drone paired over Bluetooth, the saved settings applied (as Intro does), the Single scene
         // loaded, and its UI camera: orthographic, one world unit per screen pixel, centred at 0.
@@ -32,13 +33,14 @@ namespace Lorvovan.Tests
             PairingTests pairing = new PairingTests();
             pairing.Start(drone);
             pairing.ScanAndConnectFirst();
+            activity = pairing.activity;
             manager = PairingManager.instance;
             GlobalInstance.Instance.ApplyDroneSetting();
             Assert.True(EngineHost.RunUntil(() => manager.m_ModeLorvovan == mode, 60));
 
             EngineHost.SetLoadedLevel((int)SceneLevel.SCENE_SINGLE, "Single");
             uiRoot = new GameObject("UI Root");
-            GameObject camera = Child(uiRoot, "Camera");
+            GameObject camera = VoiceTests.Child(uiRoot, "Camera");
             camera.AddComponent<UICamera>();
             camera.AddComponent<Camera>().orthographicSize = Screen.height / 2f;
         }
@@ -47,7 +49,7 @@ namespace Lorvovan.Tests
         // their knob and "BG" sprite, start/stop buttons, gauges and the photo UI.
         GameObject Controller(string name, out GameObject leftArea, out GameObject rightArea, out Joystick left, out Joystick right)
         {
-            GameObject go = Child(uiRoot, name);
+            GameObject go = VoiceTests.Child(uiRoot, name);
             leftArea = Area(go, "LeftArea", -Screen.width / 4f);
             rightArea = Area(go, "RightArea", Screen.width / 4f);
             left = Lever(go, "LeftLever", -Screen.width / 4f);
@@ -57,7 +59,7 @@ namespace Lorvovan.Tests
 
         static GameObject Area(GameObject parent, string name, float x)
         {
-            GameObject area = Child(parent, name);
+            GameObject area = VoiceTests.Child(parent, name);
             area.transform.localPosition = new Vector3(x, 0f, 0f);
             area.AddComponent<BoxCollider2D>().size = new Vector2(Screen.width / 2f, Screen.height);
             return area;
@@ -65,18 +67,18 @@ namespace Lorvovan.Tests
 
         internal static Joystick Lever(GameObject parent, string tag, float x)
         {
-            GameObject lever = Child(parent, tag);
+            GameObject lever = VoiceTests.Child(parent, tag);
             lever.transform.localPosition = new Vector3(x, -150f, 0f);
             lever.AddComponent<Animation>();
-            UISprite bg = Child(lever, "BG").AddComponent<UISprite>();
+            UISprite bg = VoiceTests.Child(lever, "BG").AddComponent<UISprite>();
             Joystick stick = lever.AddComponent<Joystick>();
             stick.leverSprite = bg;
             stick.m_Tag = tag;
-            stick.m_Lever = Child(lever, "Knob");
+            stick.m_Lever = VoiceTests.Child(lever, "Knob");
             return stick;
         }
 
-        FlightController BuildFlightController()
+        internal FlightController BuildFlightController()
         {
             GameObject leftArea, rightArea;
             Joystick left, right;
@@ -86,20 +88,20 @@ namespace Lorvovan.Tests
             flight.m_RightLeverArea = rightArea;
             flight.m_LeftLever = left;
             flight.m_RightLever = right;
-            flight.buttonStart = Child(go, "Start");
-            flight.buttonStop = Child(go, "Stop");
-            flight.buttonLanding = Child(go, "Landing", false);
-            flight.buttonResetHeading = Child(go, "ResetHeading");
-            flight.buttonTurnOver = Child(go, "TurnOver");
-            flight.photoUI = Child(go, "PhotoUI");
+            flight.buttonStart = VoiceTests.Child(go, "Start");
+            flight.buttonStop = VoiceTests.Child(go, "Stop");
+            flight.buttonLanding = VoiceTests.Child(go, "Landing", false);
+            flight.buttonResetHeading = VoiceTests.Child(go, "ResetHeading");
+            flight.buttonTurnOver = VoiceTests.Child(go, "TurnOver");
+            flight.photoUI = VoiceTests.Child(go, "PhotoUI");
             flight.leftLeverGauge = new UISprite[0];
             flight.rightLeverGauge = new UISprite[0];
-            flight.m_Indicator = Child(go, "Indicator");
-            flight.m_LeftGauge = Child(go, "LeftGauge");
-            flight.m_RightGauge = Child(go, "RightGauge");
-            flight.m_trIndicatorRoll = Child(flight.m_Indicator, "Roll").transform;
-            flight.m_trIndicatorPitchUp = Child(flight.m_Indicator, "PitchUp").transform;
-            flight.m_trIndicatorPitchDown = Child(flight.m_Indicator, "PitchDown").transform;
+            flight.m_Indicator = VoiceTests.Child(go, "Indicator");
+            flight.m_LeftGauge = VoiceTests.Child(go, "LeftGauge");
+            flight.m_RightGauge = VoiceTests.Child(go, "RightGauge");
+            flight.m_trIndicatorRoll = VoiceTests.Child(flight.m_Indicator, "Roll").transform;
+            flight.m_trIndicatorPitchUp = VoiceTests.Child(flight.m_Indicator, "PitchUp").transform;
+            flight.m_trIndicatorPitchDown = VoiceTests.Child(flight.m_Indicator, "PitchDown").transform;
             return flight;
         }
 
@@ -126,14 +128,6 @@ namespace Lorvovan.Tests
             return new Touch { fingerId = id, position = at, phase = phase };
         }
 
-        static GameObject Child(GameObject parent, string name, bool active = true)
-        {
-            GameObject child = new GameObject(name);
-            child.transform.parent = parent.transform;
-            child.SetActive(active);
-            return child;
-        }
-
         [Fact]
         public void TakeOffFlyWithTheSticksAndLand()
         {
@@ -142,7 +136,7 @@ namespace Lorvovan.Tests
 
             // Single's own (private) take-off and landing handlers, registered as its StartScene
             // registers them; Single sits on an inactive object so its scene start does not run.
-            SingleScreen single = Child(uiRoot, "Single", false).AddComponent<SingleScreen>();
+            SingleScreen single = VoiceTests.Child(uiRoot, "Single", false).AddComponent<SingleScreen>();
             single.flightControl = flight;
             flight.takeoffAction = (Action)Delegate.CreateDelegate(typeof(Action), single, "TakeoffAction");
             flight.landingAction = (Action)Delegate.CreateDelegate(typeof(Action), single, "LandingAction");
@@ -193,13 +187,13 @@ namespace Lorvovan.Tests
             drive.rightLeverArea = rightArea;
             drive.leftLever = left;
             drive.rightLever = right;
-            drive.buttonStart = Child(go, "Start");
-            drive.buttonStop = Child(go, "Stop", false);
+            drive.buttonStart = VoiceTests.Child(go, "Start");
+            drive.buttonStop = VoiceTests.Child(go, "Stop", false);
             drive.leftLeverGauge = new UISprite[0];
             drive.rightLeverGauge = new UISprite[0];
-            drive.leftGauge = Child(go, "LeftGauge");
-            drive.rightGauge = Child(go, "RightGauge");
-            drive.photoUI = Child(go, "PhotoUI");
+            drive.leftGauge = VoiceTests.Child(go, "LeftGauge");
+            drive.rightGauge = VoiceTests.Child(go, "RightGauge");
+            drive.photoUI = VoiceTests.Child(go, "PhotoUI");
             // As Single.StartScene in drive mode with joystick control.
             drive.ChangeLever();
             EngineHost.RunFrames(3);

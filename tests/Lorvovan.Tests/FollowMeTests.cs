@@ -54,13 +54,7 @@ namespace Lorvovan.Tests
             string bundles = Path.Combine(Application.persistentDataPath, "bundles");
             Directory.CreateDirectory(bundles);
             GlobalInstance.Instance.BundlePath = bundles;
-            Lorvovan.Menu.QuickMenu quickMenu = VoiceTests.Prefab<Lorvovan.Menu.QuickMenu>("QuickMenu");
-            quickMenu.gameObject.AddComponent<Animation>();
-            VoiceTests.Bundle(bundles, quickMenu.gameObject);
-            Lorvovan.Menu.StatusBar statusBar = VoiceTests.Prefab<Lorvovan.Menu.StatusBar>("StatusBar");
-            statusBar.buttonBack.AddComponent<UISprite>();
-            statusBar.batteryPoint.AddComponent<Animation>();
-            VoiceTests.Bundle(bundles, statusBar.gameObject);
+            VoiceTests.MenuBundles(bundles);
 
             // The scene: load manager, UI root with camera and fade screen, the camera view, the
             // direction arrows, the camera sign, the SFX source, both controllers with their own

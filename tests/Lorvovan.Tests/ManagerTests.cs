@@ -67,20 +67,13 @@ namespace Lorvovan.Tests
             GameObject go = new GameObject(name);
             go.AddComponent<Animation>();
             Popup popup = go.AddComponent<Popup>();
-            popup.m_ButtonYES = Child(go, "Button Yes");
-            popup.m_ButtonNO = Child(go, "Button No");
-            popup.maskBG = Child(go, "Mask");
-            popup.bg = Child(go, "BG").AddComponent<UISprite>();
+            popup.m_ButtonYES = VoiceTests.Child(go, "Button Yes");
+            popup.m_ButtonNO = VoiceTests.Child(go, "Button No");
+            popup.maskBG = VoiceTests.Child(go, "Mask");
+            popup.bg = VoiceTests.Child(go, "BG").AddComponent<UISprite>();
             popup.bgCollider = popup.bg.gameObject.AddComponent<BoxCollider2D>();
-            popup.messageLabel = Child(go, "Message").AddComponent<UILabel>();
+            popup.messageLabel = VoiceTests.Child(go, "Message").AddComponent<UILabel>();
             return go;
-        }
-
-        static GameObject Child(GameObject parent, string name)
-        {
-            GameObject child = new GameObject(name);
-            child.transform.parent = parent.transform;
-            return child;
         }
 
         [Theory]

@@ -31,7 +31,7 @@ namespace Lorvovan.Tests
         // A new app start with the drone in range (a saved pairing: it was paired in an earlier run):
         // the first scene's managers, then the MainMenu scene (load manager, UI root with camera and
         // fade screen, the MainMenu object) with its bundles, run up to the fade's end.
-        internal void OpenMainMenu(bool savedPairing)
+        internal void OpenMainMenu(bool savedPairing, Action<string> moreBundles = null)
         {
             StateTests.StartApp(Path.Combine(Path.GetTempPath(), "lorvovan-menu-" + Guid.NewGuid().ToString("N")));
             Directory.CreateDirectory(Application.persistentDataPath);
@@ -56,18 +56,14 @@ namespace Lorvovan.Tests
             EngineHost.RegisterPrefab("Common/Popup_Select", ManagerTests.PopupPrefab("Popup_Select"));
             string bundles = Path.Combine(Application.persistentDataPath, "bundles");
             Directory.CreateDirectory(bundles);
-            QuickMenu quickMenu = VoiceTests.Prefab<QuickMenu>("QuickMenu");
-            quickMenu.gameObject.AddComponent<Animation>();
-            VoiceTests.Bundle(bundles, quickMenu.gameObject);
-            StatusBar bar = VoiceTests.Prefab<StatusBar>("StatusBar");
-            bar.buttonBack.AddComponent<UISprite>();
-            bar.batteryPoint.AddComponent<Animation>();
-            VoiceTests.Bundle(bundles, bar.gameObject);
+            VoiceTests.MenuBundles(bundles);
             Lorvovan.SubMenu.ModeChange modeChange = VoiceTests.Prefab<Lorvovan.SubMenu.ModeChange>("ModeChange");
             modeChange.gameObject.AddComponent<Animation>();
             modeChange.viewBluetooth.SetActive(false); // Start turns on one of the two views
             modeChange.viewWifi.SetActive(false);
             VoiceTests.Bundle(bundles, modeChange.gameObject);
+            if (moreBundles != null)
+                moreBundles(bundles);
 
             // Init: the persistent managers, and the first-run flag it sets.
             EngineHost.SetLoadedLevel(0, "Init");
@@ -155,6 +151,157 @@ namespace Lorvovan.Tests
             StateTests.ClearSingleton(typeof(SecurityPlayerPrefs));
             SecurityPlayerPrefs.Instance.LoadDroneSetting();
             Assert.Equal((uint)mode, SecurityPlayerPrefs.Instance.saveDroneSetting.deviceType.Value);
+        }
+
+        // A menu scene opened from the main menu: load manager, UI root with camera and fade screen,
+        // then what the scene adds, run up to the fade's end.
+        static GameObject OpenScene(SceneLevel level, string name, int maxInitScript, Action<GameObject> build)
+        {
+            EngineHost.SetLoadedLevel((int)level, name);
+            LoadSceneManager loadManager = new GameObject("Load Manager").AddComponent<LoadSceneManager>();
+            loadManager.m_sBG = new[] { name + " BG" };
+            loadManager.m_sScene = new[] { name };
+            loadManager.m_MaxInitScript = maxInitScript;
+            GameObject uiRoot = new GameObject("UI Root");
+            VoiceTests.Child(uiRoot, "Camera").AddComponent<UICamera>();
+            GameObject fadeObject = VoiceTests.Child(uiRoot, "FadeScreen");
+            fadeObject.AddComponent<Animation>();
+            FadeScreen fade = fadeObject.AddComponent<FadeScreen>();
+            fade.m_LoadingScene = VoiceTests.Child(fadeObject, "Loading");
+            build(uiRoot);
+
+            Assert.True(EngineHost.RunUntil(() => fade.GetComponent<Animation>().IsPlaying("FadeScreen"), 300));
+            fade.EndFade();
+            EngineHost.RequestedLevel = null;
+            return uiRoot;
+        }
+
+        // The simulator scene with its status bar, three stage icons (the left arrow hidden on the
+        // first) and the stage table in the bundle folder.
+        SimulatorMenu OpenSimulatorMenu()
+        {
+            menu.ButtonSimulator();
+            Assert.Equal("SimulatorMenu", EngineHost.RequestedLevel);
+            string data = Path.Combine(GlobalInstance.Instance.BundlePath, "Data");
+            Directory.CreateDirectory(data);
+            File.Copy(Path.Combine(Application.streamingAssetsPath, "Data", "StageInfo.unity3d"), Path.Combine(data, "StageInfo.unity3d"));
+
+            SimulatorMenu simulator = null;
+            OpenScene(SceneLevel.SCENE_SIMULATORMENU, "SimulatorMenu", 1, uiRoot =>
+            {
+                statusBar = VoiceTests.Prefab<StatusBar>("StatusBar");
+                statusBar.transform.parent = uiRoot.transform;
+                GameObject screen = VoiceTests.Child(uiRoot, "SimulatorMenu");
+                simulator = screen.AddComponent<SimulatorMenu>();
+                simulator.stage = new StageInfo[3];
+                for (int i = 0; i < 3; i++)
+                {
+                    simulator.stage[i] = VoiceTests.Prefab<StageInfo>("Stage " + (i + 1));
+                    simulator.stage[i].transform.parent = screen.transform;
+                    simulator.stage[i].iconStage.gameObject.AddComponent<BoxCollider2D>();
+                }
+                VoiceTests.Fill(simulator);
+                simulator.buttonLeft.SetActive(false);
+                simulator.maxLoadAssetCount = 2;
+            });
+            return simulator;
+        }
+
+        // The stages come from the table (stage 1 open, 2 and 3 locked); the scene's status bar shows
+        // the level once logged in; the centred open stage moves to the Tutorial scene.
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void SimulatorListsTheTableStagesAndTheFirstOpensTheTutorial(bool loggedIn)
+        {
+            OpenMainMenu(false);
+            GlobalInstance.Instance.IsLogin = loggedIn;
+            GlobalInstance.Instance.m_Login.UserLv = 7;
+            SimulatorMenu simulator = OpenSimulatorMenu();
+
+            Assert.Equal("Stage 1", simulator.stageNameLabel.text);
+            Assert.True(simulator.stageCursor.activeSelf);
+            Assert.Equal("Stage_02", simulator.stage[1].iconStage.spriteName);
+            Assert.True(simulator.stage[1].IsLock());
+            Assert.Equal(loggedIn ? "7" : "", statusBar.levelLabel.text);
+
+            simulator.stage[0].ButtonIcon();
+            Assert.Equal("Tutorial", EngineHost.RequestedLevel);
+            Assert.Equal(SceneLevel.SCENE_SIMULATORMENU, GlobalInstance.Instance.PrevScene);
+        }
+
+        // The arrows move the centre and hide at the ends; a locked stage or one off the centre
+        // does not open the tutorial; Escape goes back to the main menu.
+        [Fact]
+        public void OnlyTheCentredOpenStageStartsTheTutorial()
+        {
+            OpenMainMenu(false);
+            SimulatorMenu simulator = OpenSimulatorMenu();
+
+            simulator.ButtonRight();
+            Assert.Equal("Stage 2", simulator.stageNameLabel.text);
+            Assert.False(simulator.stageCursor.activeSelf);
+            Assert.True(simulator.buttonLeft.activeSelf);
+            simulator.stage[1].ButtonIcon();
+            simulator.stage[0].ButtonIcon();
+            Assert.Null(EngineHost.RequestedLevel);
+
+            simulator.ButtonRight();
+            Assert.Equal("Stage 3", simulator.stageNameLabel.text);
+            Assert.False(simulator.buttonRight.activeSelf);
+            simulator.ButtonLeft();
+            simulator.ButtonLeft();
+            Assert.False(simulator.buttonLeft.activeSelf);
+            Assert.True(simulator.stageCursor.activeSelf);
+
+            Input.PressKey(KeyCode.Escape);
+            EngineHost.Frame();
+            Assert.Equal("MainMenu", EngineHost.RequestedLevel);
+        }
+
+        // The special-features scene with its quick menu and status bar bundles.
+        SpecialMenu OpenSpecialMenu()
+        {
+            menu.ButtonSpecial();
+            Assert.Equal("SpecialMenu", EngineHost.RequestedLevel);
+            SpecialMenu special = null;
+            OpenScene(SceneLevel.SCENE_SPECIALMENU, "SpecialMenu", 2, uiRoot => special = new GameObject("SpecialMenu").AddComponent<SpecialMenu>());
+            return special;
+        }
+
+        // Each feature asks for a paired drone first; once paired it opens its scene.
+        [Theory]
+        [InlineData("ButtonFollowMe", "FollowMe")]
+        [InlineData("ButtonPattern", "Pattern")]
+        [InlineData("ButtonVoice", "VoiceControl")]
+        public void SpecialFeaturesNeedAPairedDroneThenOpenTheirScene(string button, string scene)
+        {
+            OpenMainMenu(false);
+            SpecialMenu special = OpenSpecialMenu();
+
+            special.SendMessage(button);
+            Assert.Equal("Please pair a drone first.", ShownPopup().messageLabel.text);
+            Assert.Null(EngineHost.RequestedLevel);
+
+            new PairingTests { plugin = plugin, manager = PairingManager.instance }.ScanAndConnectFirst();
+            special.SendMessage(button);
+            Assert.Equal(scene, EngineHost.RequestedLevel);
+            Assert.Equal(SceneLevel.SCENE_SPECIALMENU, GlobalInstance.Instance.PrevScene);
+        }
+
+        // Patterns fly: a drone that reports a drive mode gets the change-mode popup instead.
+        [Fact]
+        public void PatternIsRefusedWhileTheDroneDrives()
+        {
+            OpenMainMenu(false);
+            SpecialMenu special = OpenSpecialMenu();
+            drone.ModeLorvovan = (byte)ModeLorvovan.Drive;
+            new PairingTests { plugin = plugin, manager = PairingManager.instance }.ScanAndConnectFirst();
+            EngineHost.Advance(1f); // a State report of the drone
+
+            special.ButtonPattern();
+            Assert.Equal("Please change the drone to flight mode.", ShownPopup().messageLabel.text);
+            Assert.Null(EngineHost.RequestedLevel);
         }
     }
 }

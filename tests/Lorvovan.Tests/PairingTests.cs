@@ -122,35 +122,35 @@ namespace Lorvovan.Tests
             // What the scene holds: the UI root with its camera and status bar (only looked up by
             // the screen, so its own start is left out), the row prefab, and the screen's fields.
             GameObject uiRoot = new GameObject("UI Root");
-            Child(uiRoot, "Camera").AddComponent<UICamera>();
-            Child(uiRoot, "StatusBar(Clone)").AddComponent<Lorvovan.Menu.StatusBar>().enabled = false;
+            VoiceTests.Child(uiRoot, "Camera").AddComponent<UICamera>();
+            VoiceTests.Child(uiRoot, "StatusBar(Clone)").AddComponent<Lorvovan.Menu.StatusBar>().enabled = false;
 
             GameObject rowPrefab = new GameObject("BluetoothScanList");
             Lorvovan.Menu.BluetoothScanDevice row = rowPrefab.AddComponent<Lorvovan.Menu.BluetoothScanDevice>();
-            row.nameLabel = Child(rowPrefab, "Name").AddComponent<UILabel>();
-            row.rssiLabel = Child(rowPrefab, "Rssi").AddComponent<UILabel>();
-            row.check = Child(rowPrefab, "Check");
-            row.boxOn = Child(rowPrefab, "BoxOn");
+            row.nameLabel = VoiceTests.Child(rowPrefab, "Name").AddComponent<UILabel>();
+            row.rssiLabel = VoiceTests.Child(rowPrefab, "Rssi").AddComponent<UILabel>();
+            row.check = VoiceTests.Child(rowPrefab, "Check");
+            row.boxOn = VoiceTests.Child(rowPrefab, "BoxOn");
             EngineHost.RegisterPrefab("Pairing/BluetoothScanList", rowPrefab);
 
             GameObject screen = new GameObject("Pairing(Clone)");
             screen.AddComponent<StringManager>();
             Lorvovan.Menu.Pairing pairing = screen.AddComponent<Lorvovan.Menu.Pairing>();
-            pairing.main = Child(screen, "Main");
+            pairing.main = VoiceTests.Child(screen, "Main");
             pairing.main.AddComponent<Animation>();
-            pairing.pageOne = Child(screen, "Page1");
-            pairing.pageTwo = Child(screen, "Page2", false);
-            pairing.pageThree = Child(screen, "Page3", false);
-            pairing.searchText = Child(screen, "SearchText", false);
-            pairing.connectText = Child(screen, "ConnectText", false);
-            pairing.buttonChangeNameOff = Child(screen, "ChangeNameOff");
-            pairing.buttonChangeNameOn = Child(screen, "ChangeNameOn", false);
-            pairing.buttonConnectOff = Child(screen, "ConnectOff");
-            pairing.buttonConnectOn = Child(screen, "ConnectOn", false);
-            pairing.buttonChangeNameLabel = Child(screen, "ChangeNameLabel").AddComponent<UILabel>();
-            pairing.buttonConnectLabel = Child(screen, "ConnectLabel").AddComponent<UILabel>();
-            pairing.trScanListGrid = Child(screen, "Grid").transform;
-            pairing.uiScrollView = Child(screen, "ScrollView").AddComponent<UIScrollView>();
+            pairing.pageOne = VoiceTests.Child(screen, "Page1");
+            pairing.pageTwo = VoiceTests.Child(screen, "Page2", false);
+            pairing.pageThree = VoiceTests.Child(screen, "Page3", false);
+            pairing.searchText = VoiceTests.Child(screen, "SearchText", false);
+            pairing.connectText = VoiceTests.Child(screen, "ConnectText", false);
+            pairing.buttonChangeNameOff = VoiceTests.Child(screen, "ChangeNameOff");
+            pairing.buttonChangeNameOn = VoiceTests.Child(screen, "ChangeNameOn", false);
+            pairing.buttonConnectOff = VoiceTests.Child(screen, "ConnectOff");
+            pairing.buttonConnectOn = VoiceTests.Child(screen, "ConnectOn", false);
+            pairing.buttonChangeNameLabel = VoiceTests.Child(screen, "ChangeNameLabel").AddComponent<UILabel>();
+            pairing.buttonConnectLabel = VoiceTests.Child(screen, "ConnectLabel").AddComponent<UILabel>();
+            pairing.trScanListGrid = VoiceTests.Child(screen, "Grid").transform;
+            pairing.uiScrollView = VoiceTests.Child(screen, "ScrollView").AddComponent<UIScrollView>();
             EngineHost.RunFrames(2);
 
             pairing.ButtonBluetooth();
@@ -165,14 +165,6 @@ namespace Lorvovan.Tests
             pairing.ButtonConnect();
             Assert.True(EngineHost.RunUntil(() => manager.pairingMode == PairingManager.PairingMode.PairingBluetooth, 100));
             Assert.Equal(DroneAddress, GlobalInstance.Instance.PairingDevice.address);
-        }
-
-        static GameObject Child(GameObject parent, string name, bool active = true)
-        {
-            GameObject child = new GameObject(name);
-            child.transform.parent = parent.transform;
-            child.SetActive(active);
-            return child;
         }
 
         [Fact]

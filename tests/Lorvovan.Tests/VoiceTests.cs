@@ -49,13 +49,7 @@ namespace Lorvovan.Tests
             string bundles = Path.Combine(Application.persistentDataPath, "bundles");
             Directory.CreateDirectory(bundles);
             GlobalInstance.Instance.BundlePath = bundles;
-            Lorvovan.Menu.QuickMenu quickMenu = Prefab<Lorvovan.Menu.QuickMenu>("QuickMenu");
-            quickMenu.gameObject.AddComponent<Animation>();
-            Bundle(bundles, quickMenu.gameObject);
-            Lorvovan.Menu.StatusBar statusBar = Prefab<Lorvovan.Menu.StatusBar>("StatusBar");
-            statusBar.buttonBack.AddComponent<UISprite>();
-            statusBar.batteryPoint.AddComponent<Animation>();
-            Bundle(bundles, statusBar.gameObject);
+            MenuBundles(bundles);
 
             // The scene: load manager, UI root with camera and fade screen, the screen's popups and
             // menus found by name, the SFX source, and the VoiceControl object.
@@ -237,6 +231,18 @@ namespace Lorvovan.Tests
                 else if (typeof(Component).IsAssignableFrom(f.FieldType))
                     f.SetValue(script, Child(script.gameObject, f.Name).AddComponent(f.FieldType));
             }
+        }
+
+        // The quick menu and status bar prefabs that the screens load from their bundles.
+        internal static void MenuBundles(string folder)
+        {
+            Lorvovan.Menu.QuickMenu quickMenu = Prefab<Lorvovan.Menu.QuickMenu>("QuickMenu");
+            quickMenu.gameObject.AddComponent<Animation>();
+            Bundle(folder, quickMenu.gameObject);
+            Lorvovan.Menu.StatusBar statusBar = Prefab<Lorvovan.Menu.StatusBar>("StatusBar");
+            statusBar.buttonBack.AddComponent<UISprite>();
+            statusBar.batteryPoint.AddComponent<Animation>();
+            Bundle(folder, statusBar.gameObject);
         }
 
         // A bundle file whose main asset is the prefab.

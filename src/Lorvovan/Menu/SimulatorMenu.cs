@@ -579,6 +579,8 @@ namespace Lorvovan.Menu
             quickMenu = quickMenuObject.GetComponent<QuickMenu>();
             // The quick menu calls this to put this screen's network handlers back.
             quickMenu.rollBackNetworkReceiveDone = SetNetworkReceiveDone;
+            // The scene's status bar (this screen loads none, and a private field gets no scene value).
+            uiStatusBar = trUiRoot.GetComponentInChildren<StatusBar>();
 
             //!< main menu level
             if (GlobalInstance.Instance.IsLogin)
