@@ -109,19 +109,11 @@ namespace Lorvovan. Menu
 			}
 		}
 
-		/// <summary>
-		/// Invoked a second after a reconnect: shows the model of the mode the drone reports.
-		/// </summary>
-		private void ApplyLorvovanModel()
-		{
-			ChangeLorvovanModel(PairingManager.instance.m_ModeLorvovan);
-		}
-
 		private void BackgroundPairingSuccessAction()
 		{
 			EnableBattery();
 			EnableSignalIcon();
-			Invoke("ApplyLorvovanModel", 1F);
+			Invoke("ShowLorvovanModel", 1F);
 			
 			if (sceneLevel != SceneLevel.SCENE_BATTLEMENU && sceneLevel != SceneLevel.SCENE_BATTLE) {
 				CreateModeChange();
@@ -774,6 +766,7 @@ namespace Lorvovan. Menu
 
 		private void ShowLorvovanModel()
 		{
+			ChangeLorvovanModel(PairingManager.instance.m_ModeLorvovan);
 		}
 
 		public void StartScene()
@@ -893,7 +886,7 @@ namespace Lorvovan. Menu
 				if (sceneLevel != SceneLevel.SCENE_BATTLEMENU && sceneLevel != SceneLevel.SCENE_BATTLE) {
 					CreateModeChange();
 				} else {
-					Invoke("ApplyLorvovanModel", 1F);
+					Invoke("ShowLorvovanModel", 1F);
 				}
 			} else {
 				StartCoroutine(CheckPairingMenuDestroy());

@@ -126,6 +126,12 @@ namespace AsyncSocket
             m_Socket = s;
             m_Connected = false;
             string host = EngineHost.MapHost(ip);
+            if (!EngineHost.IsThisMachine(host))
+            {
+                // No other machine is called: an unmapped host fails as an unreachable one would.
+                Deliver(s, RaiseError);
+                return true;
+            }
             Task.Run(async () =>
             {
                 try

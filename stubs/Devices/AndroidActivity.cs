@@ -113,9 +113,12 @@ namespace Stubs.Devices
 
         public int setBluetooth(bool isEnabled) { return 1; }
 
+        // The phone's network state, as the host sets it (not this machine's).
+        public bool NetworkOn = true;
+
         public int IsNetworkOn()
         {
-            return System.Net.NetworkInformation.NetworkInterface.GetIsNetworkAvailable() ? 1 : 0;
+            return NetworkOn ? 1 : 0;
         }
 
         public void setVibrate(string millisecond)

@@ -110,7 +110,12 @@ namespace Stubs.Devices
 
         public bool SendState()
         {
-            return Send(new byte[] { TypeState, ModeLorvovan, 0, ModeFlight, ModeDrive, 1, 0, Battery });
+            return Send(StateFrame());
+        }
+
+        internal byte[] StateFrame()
+        {
+            return new byte[] { TypeState, ModeLorvovan, 0, ModeFlight, ModeDrive, 1, 0, Battery };
         }
 
         /// <summary>

@@ -185,8 +185,7 @@ namespace Stubs.Devices
             Drone drone = Connected(peripheralId);
             if (drone == null)
                 return;
-            byte[] state = { Drone.TypeState, drone.ModeLorvovan, 0, drone.ModeFlight, drone.ModeDrive, 1, 0, drone.Battery };
-            Send("OnUpdateCharacteristicValue", drone.Address + "|" + characteristicId + "|" + Convert.ToBase64String(state));
+            Send("OnUpdateCharacteristicValue", drone.Address + "|" + characteristicId + "|" + Convert.ToBase64String(drone.StateFrame()));
         }
 
         public void writeCharacteristicWithIdentifiers(string peripheralId, string serviceId, string characteristicId, byte[] data)

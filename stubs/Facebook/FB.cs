@@ -104,10 +104,13 @@ namespace Facebook.Unity
             // Only a test may set this: the answer of the next payments (e.g. a completed order).
             // Null, the default, means the user cancels the dialog and nothing is paid.
             public static IDictionary<string, object> TestAnswer;
+            // The product of the last dialog opened, as the host sees it.
+            public static string LastProduct;
 
             public static void Pay(string product, string action, int quantity, int? quantityMin, int? quantityMax,
                 string requestId, string pricepointId, string testCurrency, FacebookDelegate<IPayResult> callback)
             {
+                LastProduct = product;
                 Result r = new Result();
                 if (TestAnswer == null)
                 {

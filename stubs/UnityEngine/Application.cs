@@ -68,7 +68,6 @@ namespace UnityEngine
         }
 
         public static int loadedLevel { get { return EngineHost.s_LoadedLevel; } }
-        public static string loadedLevelName { get { return EngineHost.s_LoadedLevelName; } }
 
         public static void LoadLevel(string name)
         {
@@ -78,18 +77,6 @@ namespace UnityEngine
         public static void LoadLevel(int index)
         {
             EngineHost.RequestLevel(EngineHost.LevelName(index));
-        }
-
-        public static AsyncOperation LoadLevelAsync(string levelName)
-        {
-            EngineHost.RequestLevel(levelName);
-            return new AsyncOperation();
-        }
-
-        public static AsyncOperation LoadLevelAsync(int index)
-        {
-            EngineHost.RequestLevel(EngineHost.LevelName(index));
-            return new AsyncOperation();
         }
 
         public static void Quit()

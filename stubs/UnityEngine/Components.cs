@@ -120,13 +120,6 @@ namespace UnityEngine
             return transform.position + transform.rotation * local;
         }
 
-        public Vector3 WorldToScreenPoint(Vector3 position)
-        {
-            Vector3 local = Quaternion.Inverse(transform.rotation) * (position - transform.position);
-            float vx = orthographicSize > 0f ? (local.x / (orthographicSize * aspect) + 1f) * 0.5f : 0f;
-            float vy = orthographicSize > 0f ? (local.y / orthographicSize + 1f) * 0.5f : 0f;
-            return new Vector3(vx * Screen.width, vy * Screen.height, local.z);
-        }
     }
 
     public class AudioListener : Behaviour
@@ -161,10 +154,6 @@ namespace UnityEngine
         public void Stop()
         {
             m_Playing = false;
-        }
-
-        public void PlayOneShot(AudioClip clip)
-        {
         }
     }
 

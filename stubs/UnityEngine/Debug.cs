@@ -12,19 +12,9 @@ namespace UnityEngine
             Write(Console.Out, message);
         }
 
-        public static void LogWarning(object message)
-        {
-            Write(Console.Out, "Warning: " + message);
-        }
-
         public static void LogError(object message)
         {
             Write(Console.Error, "Error: " + message);
-        }
-
-        public static void LogFormat(string format, params object[] args)
-        {
-            Log(string.Format(format, args));
         }
 
         public static void LogException(Exception exception)

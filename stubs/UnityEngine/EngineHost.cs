@@ -214,14 +214,6 @@ namespace UnityEngine
             s_Invokes.RemoveAll(e => e.cancelled);
         }
 
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-        {
-            foreach (InvokeEntry e in s_Invokes)
-                if (!e.cancelled && ReferenceEquals(e.owner, owner) && (method == null || e.method == method))
-                    return true;
-            return false;
-        }
-
         static void RunInvokes()
         {
             foreach (InvokeEntry e in s_Invokes.ToArray())
@@ -330,6 +322,14 @@ namespace UnityEngine
             return colon > 0 ? mapped.Substring(0, colon) : mapped;
         }
 
+        // Only this machine is ever contacted: a host that HostMap does not send here is refused.
+        internal static bool IsThisMachine(string host)
+        {
+            System.Net.IPAddress address;
+            return string.Equals(host, "localhost", StringComparison.OrdinalIgnoreCase)
+                || (System.Net.IPAddress.TryParse(host, out address) && System.Net.IPAddress.IsLoopback(address));
+        }
+
         internal static int MapPort(string host, int port)
         {
             string mapped;
@@ -347,7 +347,6 @@ namespace UnityEngine
         public static bool QuitRequested;
 
         internal static int s_LoadedLevel;
-        internal static string s_LoadedLevelName = "";
 
         internal static void RequestLevel(string name)
         {
@@ -371,7 +370,6 @@ namespace UnityEngine
         {
             GameObject.UnloadScene();
             s_LoadedLevel = index;
-            s_LoadedLevelName = name;
         }
 
         // ---- Android plugins ----

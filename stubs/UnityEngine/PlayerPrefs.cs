@@ -1,6 +1,5 @@
 // Stands in for the Unity engine: PlayerPrefs, kept in a file in Application.persistentDataPath.
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Text;
 
@@ -11,11 +10,11 @@ namespace UnityEngine
         const string FileName = "playerprefs.txt";
 
         static readonly object s_Lock = new object();
-        static Dictionary<string, object> s_Values;
+        static Dictionary<string, string> s_Values;
         static string s_LoadedFrom;
 
         // The file of the current persistentDataPath; read again when that path changes.
-        static Dictionary<string, object> Values
+        static Dictionary<string, string> Values
         {
             get
             {
@@ -29,34 +28,14 @@ namespace UnityEngine
             }
         }
 
-        public static void SetInt(string key, int value) { Set(key, value); }
-        public static void SetFloat(string key, float value) { Set(key, value); }
         public static void SetString(string key, string value) { Set(key, value ?? ""); }
-
-        public static int GetInt(string key, int defaultValue = 0)
-        {
-            lock (s_Lock)
-            {
-                object v;
-                return Values.TryGetValue(key, out v) && v is int ? (int)v : defaultValue;
-            }
-        }
-
-        public static float GetFloat(string key, float defaultValue = 0f)
-        {
-            lock (s_Lock)
-            {
-                object v;
-                return Values.TryGetValue(key, out v) && v is float ? (float)v : defaultValue;
-            }
-        }
 
         public static string GetString(string key, string defaultValue = "")
         {
             lock (s_Lock)
             {
-                object v;
-                return Values.TryGetValue(key, out v) && v is string ? (string)v : defaultValue;
+                string v;
+                return Values.TryGetValue(key, out v) ? v : defaultValue;
             }
         }
 
@@ -75,22 +54,13 @@ namespace UnityEngine
             }
         }
 
-        public static void DeleteAll()
-        {
-            lock (s_Lock)
-            {
-                Values.Clear();
-                Write();
-            }
-        }
-
         public static void Save()
         {
             lock (s_Lock)
                 Write();
         }
 
-        static void Set(string key, object value)
+        static void Set(string key, string value)
         {
             lock (s_Lock)
             {
@@ -99,38 +69,28 @@ namespace UnityEngine
             }
         }
 
-        // One line per key: kind (i/f/s), key and value, tab-separated and escaped.
+        // One line per key: key and value, tab-separated and escaped.
         static void Write()
         {
             StringBuilder sb = new StringBuilder();
-            foreach (KeyValuePair<string, object> pair in s_Values)
+            foreach (KeyValuePair<string, string> pair in s_Values)
             {
-                string kind = pair.Value is int ? "i" : pair.Value is float ? "f" : "s";
-                string value = pair.Value is float ? ((float)pair.Value).ToString("R", CultureInfo.InvariantCulture) : pair.Value.ToString();
-                sb.Append(kind).Append('\t').Append(Escape(pair.Key)).Append('\t').Append(Escape(value)).Append('\n');
+                sb.Append(Escape(pair.Key)).Append('\t').Append(Escape(pair.Value)).Append('\n');
             }
             Directory.CreateDirectory(Path.GetDirectoryName(s_LoadedFrom));
             File.WriteAllText(s_LoadedFrom, sb.ToString(), Encoding.UTF8);
         }
 
-        static Dictionary<string, object> Load(string path)
+        static Dictionary<string, string> Load(string path)
         {
-            Dictionary<string, object> values = new Dictionary<string, object>();
+            Dictionary<string, string> values = new Dictionary<string, string>();
             if (!File.Exists(path))
                 return values;
             foreach (string line in File.ReadAllLines(path, Encoding.UTF8))
             {
                 string[] parts = line.Split('\t');
-                if (parts.Length != 3)
-                    continue;
-                string key = Unescape(parts[1]);
-                string value = Unescape(parts[2]);
-                if (parts[0] == "i")
-                    values[key] = int.Parse(value, CultureInfo.InvariantCulture);
-                else if (parts[0] == "f")
-                    values[key] = float.Parse(value, CultureInfo.InvariantCulture);
-                else
-                    values[key] = value;
+                if (parts.Length == 2)
+                    values[Unescape(parts[0])] = Unescape(parts[1]);
             }
             return values;
         }

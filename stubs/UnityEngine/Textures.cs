@@ -132,11 +132,6 @@ namespace UnityEngine
             return (Color32[])m_Pixels.Clone();
         }
 
-        public void SetPixels32(Color32[] colors)
-        {
-            Array.Copy(colors, m_Pixels, Math.Min(colors.Length, m_Pixels.Length));
-        }
-
         // Raw rows in the texture's format (RGB24: 3 bytes a pixel, RGBA32: 4).
         public void LoadRawTextureData(byte[] data)
         {

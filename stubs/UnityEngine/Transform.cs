@@ -86,15 +86,6 @@ namespace UnityEngine
             }
         }
 
-        public int childCount { get { return m_Children.Count; } }
-
-        public Transform GetChild(int index)
-        {
-            if (index < 0 || index >= m_Children.Count)
-                throw new UnityException("Transform child out of bounds");
-            return m_Children[index];
-        }
-
         // Finds a child by name, or a descendant by an "A/B" path; inactive ones too.
         public Transform Find(string name)
         {

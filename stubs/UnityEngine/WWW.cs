@@ -19,7 +19,7 @@ namespace UnityEngine
 
     public class WWW : IDisposable
     {
-        static readonly HttpClient s_Client = new HttpClient();
+        static readonly HttpClient s_Client = new HttpClient(new SocketsHttpHandler { UseProxy = false });
 
         readonly string m_Url;
         readonly object m_Lock = new object();
@@ -40,7 +40,21 @@ namespace UnityEngine
         {
             m_Url = url;
             if (url != null && (url.StartsWith("http://", StringComparison.OrdinalIgnoreCase) || url.StartsWith("https://", StringComparison.OrdinalIgnoreCase)))
-                Task.Run(() => DownloadHttp(form));
+            {
+                // The fixed host of the code goes to the host EngineHost.HostMap names; no other machine is called.
+                UriBuilder target = new UriBuilder(url);
+                target.Port = EngineHost.MapPort(target.Host, target.Port);
+                target.Host = EngineHost.MapHost(target.Host);
+                if (EngineHost.IsThisMachine(target.Host))
+                {
+                    Task.Run(() => DownloadHttp(target.Uri, form));
+                }
+                else
+                {
+                    m_Error = "Couldn't resolve host " + target.Host + " (not mapped to this machine by EngineHost.HostMap)";
+                    m_Done = true;
+                }
+            }
             else
                 ReadFile();
         }
@@ -123,23 +137,19 @@ namespace UnityEngine
             m_Done = true;
         }
 
-        async Task DownloadHttp(WWWForm form)
+        async Task DownloadHttp(Uri target, WWWForm form)
         {
             try
             {
-                // The fixed host of the code goes to the host EngineHost.HostMap names.
-                UriBuilder target = new UriBuilder(m_Url);
-                target.Port = EngineHost.MapPort(target.Host, target.Port);
-                target.Host = EngineHost.MapHost(target.Host);
                 HttpRequestMessage request;
                 if (form != null)
                 {
-                    request = new HttpRequestMessage(HttpMethod.Post, target.Uri);
+                    request = new HttpRequestMessage(HttpMethod.Post, target);
                     request.Content = new FormUrlEncodedContent(form.m_Fields);
                 }
                 else
                 {
-                    request = new HttpRequestMessage(HttpMethod.Get, target.Uri);
+                    request = new HttpRequestMessage(HttpMethod.Get, target);
                 }
                 using (HttpResponseMessage response = await s_Client.SendAsync(request, HttpCompletionOption.ResponseHeadersRead))
                 {

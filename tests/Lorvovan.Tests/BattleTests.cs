@@ -65,17 +65,8 @@ namespace Lorvovan.Tests
         static FadeScreen Scene(int level, string name)
         {
             EngineHost.SetLoadedLevel(level, name);
-            LoadSceneManager loadManager = new GameObject("Load Manager").AddComponent<LoadSceneManager>();
-            loadManager.m_sScene = new[] { name };
-            loadManager.m_MaxInitScript = 1;
-            GameObject uiRoot = new GameObject("UI Root");
-            GameObject camera = VoiceTests.Child(uiRoot, "Camera");
-            camera.AddComponent<Camera>();
-            camera.AddComponent<UICamera>();
-            GameObject fadeObject = VoiceTests.Child(uiRoot, "FadeScreen");
-            fadeObject.AddComponent<Animation>();
-            FadeScreen fade = fadeObject.AddComponent<FadeScreen>();
-            fade.m_LoadingScene = VoiceTests.Child(fadeObject, "Loading");
+            FadeScreen fade = TestScene.Scene(name, null, 1, out GameObject uiRoot);
+            uiRoot.transform.FindChild("Camera").gameObject.AddComponent<Camera>();
             return fade;
         }
 
@@ -90,12 +81,12 @@ namespace Lorvovan.Tests
         // play), the quick menu and the status bar.
         GameObject MenuBundles()
         {
-            BattleSubMenu subMenu = VoiceTests.Prefab<BattleSubMenu>("BattleSubMenu");
+            BattleSubMenu subMenu = TestScene.Prefab<BattleSubMenu>("BattleSubMenu");
             subMenu.gameObject.AddComponent<StringManager>();
             foreach (GameObject view in new[] { subMenu.m_Mode, subMenu.m_CreateRoom, subMenu.m_Password, subMenu.m_Channel })
                 view.AddComponent<Animation>();
-            VoiceTests.Bundle(bundles, subMenu.gameObject);
-            VoiceTests.MenuBundles(bundles);
+            TestScene.Bundle(bundles, subMenu.gameObject);
+            TestScene.MenuBundles(bundles);
             return subMenu.gameObject;
         }
 
@@ -104,8 +95,8 @@ namespace Lorvovan.Tests
             Participant[] members = new Participant[4];
             for (int i = 0; i < 4; i++)
             {
-                members[i] = VoiceTests.Child(parent, team + " " + (i + 1)).AddComponent<Participant>();
-                VoiceTests.Fill(members[i]);
+                members[i] = TestScene.Child(parent, team + " " + (i + 1)).AddComponent<Participant>();
+                TestScene.Fill(members[i]);
             }
             return members;
         }
@@ -114,7 +105,7 @@ namespace Lorvovan.Tests
         {
             UISprite[] sprites = new UISprite[4];
             for (int i = 0; i < 4; i++)
-                sprites[i] = VoiceTests.Child(parent, name + " " + (i + 1)).AddComponent<UISprite>();
+                sprites[i] = TestScene.Child(parent, name + " " + (i + 1)).AddComponent<UISprite>();
             return sprites;
         }
 
@@ -141,12 +132,12 @@ namespace Lorvovan.Tests
             BattleMenu menu = screen.AddComponent<BattleMenu>();
             menu.m_RedMember = Members(screen, "Red");
             menu.m_BlueMember = Members(screen, "Blue");
-            menu.m_QuickSlot = VoiceTests.Child(screen, "Quick Slot").AddComponent<RoomQuickSlot>();
+            menu.m_QuickSlot = TestScene.Child(screen, "Quick Slot").AddComponent<RoomQuickSlot>();
             menu.m_QuickSlot.m_Slot = Sprites(screen, "Slot Icon");
             menu.m_ItemIcon = Sprites(screen, "Item Icon");
             menu.m_StatusSlot = Sprites(screen, "Status Slot");
             menu.maxLoadAssetCount = 1;
-            VoiceTests.Fill(menu);
+            TestScene.Fill(menu);
             menu.m_ButtonBattleStart.AddComponent<UISprite>();
             EndFade(fade);
             return menu;
@@ -160,10 +151,10 @@ namespace Lorvovan.Tests
             LogInAndPair();
             BattleMenu menu = OpenBattleMenu();
             BattleSubMenu subMenu = null;
-            Assert.True(LoginTests.RunUntil(() => (subMenu = GameObject.Find("UI Root").GetComponentInChildren<BattleSubMenu>()) != null && subMenu.m_CreateRoom.activeSelf));
+            Assert.True(TestScene.RunUntil(() => (subMenu = GameObject.Find("UI Root").GetComponentInChildren<BattleSubMenu>()) != null && subMenu.m_CreateRoom.activeSelf, sleepMs: 2));
             EngineHost.RunFrames(2);
             subMenu.ButtonCreateRoom();
-            Assert.True(LoginTests.RunUntil(() => subMenu.m_CreateRoom.GetComponent<Animation>().IsPlaying("CreateRoom_close")));
+            Assert.True(TestScene.RunUntil(() => subMenu.m_CreateRoom.GetComponent<Animation>().IsPlaying("CreateRoom_close"), sleepMs: 2));
             subMenu.EndRoomCloseAni();
             uint roomKey = GlobalBattle.instance.m_Room.roomKey;
             Assert.NotEqual(0u, roomKey);
@@ -174,15 +165,15 @@ namespace Lorvovan.Tests
             others.Add(bot);
             bot.Send(PcsRoomIn, BitConverter.GetBytes(roomKey));
             Assert.Equal(1, bot.Take(PscRoomIn)[0]);
-            Assert.True(LoginTests.RunUntil(() => GlobalBattle.instance.roomInfoBlue.Count == 1));
-            Assert.True(LoginTests.RunUntil(() => menu.m_BlueMember[0].gameObject.activeSelf));
+            Assert.True(TestScene.RunUntil(() => GlobalBattle.instance.roomInfoBlue.Count == 1, sleepMs: 2));
+            Assert.True(TestScene.RunUntil(() => menu.m_BlueMember[0].gameObject.activeSelf, sleepMs: 2));
             Assert.Equal("Bot", menu.m_BlueMember[0].m_NameLabel.text);
 
             bot.Send(PcsWarReady, 1);
-            Assert.True(LoginTests.RunUntil(() => GlobalBattle.instance.roomInfoBlue[0].ready == 1));
+            Assert.True(TestScene.RunUntil(() => GlobalBattle.instance.roomInfoBlue[0].ready == 1, sleepMs: 2));
             EngineHost.RunFrames(2);
             menu.ButtonStart();
-            Assert.True(LoginTests.RunUntil(() => EngineHost.RequestedLevel == "Battle"));
+            Assert.True(TestScene.RunUntil(() => EngineHost.RequestedLevel == "Battle", sleepMs: 2));
             byte[] start = bot.Take(PscWarStart);
             Assert.Equal(1, start[0]);
             Assert.Equal(start[1], GlobalBattle.instance.GroupKey);
@@ -197,9 +188,9 @@ namespace Lorvovan.Tests
             T[] parts = new T[count];
             for (int i = 0; i < count; i++)
             {
-                parts[i] = VoiceTests.Child(parent, name + " " + (i + 1)).AddComponent<T>();
+                parts[i] = TestScene.Child(parent, name + " " + (i + 1)).AddComponent<T>();
                 if (parts[i] is MonoBehaviour script)
-                    VoiceTests.Fill(script);
+                    TestScene.Fill(script);
             }
             return parts;
         }
@@ -213,9 +204,9 @@ namespace Lorvovan.Tests
             GameObject.Find("Load Manager").GetComponent<LoadSceneManager>().m_sBG = new[] { "Battle BG" };
             GameObject uiRoot = GameObject.Find("UI Root");
             uiRoot.transform.FindChild("Camera").gameObject.AddComponent<AudioListener>();
-            VoiceTests.Child(uiRoot, "Sound_Effect 1").AddComponent<AudioSource>();
-            VoiceTests.Child(uiRoot, "Sound_Effect 2").AddComponent<AudioSource>();
-            LanneBex.Battle.ValueEffect number = VoiceTests.Prefab<LanneBex.Battle.ValueEffect>("ValueEffect");
+            TestScene.Child(uiRoot, "Sound_Effect 1").AddComponent<AudioSource>();
+            TestScene.Child(uiRoot, "Sound_Effect 2").AddComponent<AudioSource>();
+            LanneBex.Battle.ValueEffect number = TestScene.Prefab<LanneBex.Battle.ValueEffect>("ValueEffect");
             number.gameObject.AddComponent<Animation>();
             EngineHost.RegisterPrefab("Battle/ValueEffect", number.gameObject);
 
@@ -231,16 +222,16 @@ namespace Lorvovan.Tests
             battle.itemSlotOff = Array.ConvertAll(Parts<Transform>(screen, "Slot Off", 4), t => t.gameObject);
             battle.clipSfx = new AudioClip[15];
             battle.maxLoadAssetCount = 1;
-            VoiceTests.Fill(battle);
+            TestScene.Fill(battle);
             battle.flightControl.leftLeverGauge = Parts<UISprite>(battle.flightControl.gameObject, "Left Gauge", 4);
             battle.flightControl.rightLeverGauge = Parts<UISprite>(battle.flightControl.gameObject, "Right Gauge", 4);
-            VoiceTests.Fill(battle.flightControl);
-            VoiceTests.Fill(battle.driveControl);
-            VoiceTests.Fill(battle.itemEffect);
+            TestScene.Fill(battle.flightControl);
+            TestScene.Fill(battle.driveControl);
+            TestScene.Fill(battle.itemEffect);
             foreach (LanneBex.Control.Joystick lever in screen.GetComponentsInChildren<LanneBex.Control.Joystick>())
             {
-                VoiceTests.Fill(lever);
-                VoiceTests.Child(lever.gameObject, "BG").AddComponent<UISprite>();
+                TestScene.Fill(lever);
+                TestScene.Child(lever.gameObject, "BG").AddComponent<UISprite>();
                 lever.m_Tag = lever.name.StartsWith("m_Left") || lever.name.StartsWith("left") ? "LeftLever" : "RightLever";
             }
             foreach (GameObject text in new[] { battle.m_TextWait, battle.m_TextReady, battle.m_TextStart, battle.m_TextVictory, battle.m_TextDefeat, battle.m_TextDraw, battle.textGameOver, battle.m_DamageEffect })
@@ -260,7 +251,7 @@ namespace Lorvovan.Tests
             LanneBex.Battle.BattleMain battle = OpenBattle();
             Assert.True(battle.m_TextWait.activeSelf);
             bot.Send(PcsLoadingEnd);
-            Assert.True(LoginTests.RunUntil(() => battle.m_TextReady.activeSelf));
+            Assert.True(TestScene.RunUntil(() => battle.m_TextReady.activeSelf, sleepMs: 2));
             Assert.Equal(login.server.ReadyTime, GlobalBattle.instance.battleReadyTime);
             Assert.Equal("Bot", battle.m_BlueTeam[0].UserName);
             EngineHost.Advance(login.server.ReadyTime + 1f);
@@ -274,7 +265,7 @@ namespace Lorvovan.Tests
             // IR data: [blue team << 4 | place 0][group key][drone type][item].
             byte groupKey = GlobalBattle.instance.GroupKey;
             drone.SendIrMessage(0, BitConverter.ToUInt32(new byte[] { 2 << 4, groupKey, 1, 0 }, 0));
-            Assert.True(LoginTests.RunUntil(() => GlobalBattle.instance.m_RedTeam[0].hp < 500));
+            Assert.True(TestScene.RunUntil(() => GlobalBattle.instance.m_RedTeam[0].hp < 500, sleepMs: 2));
             byte[] hit = bot.Take(PscWarAttack);
             uint hp = BitConverter.ToUInt32(hit, 8);
             Assert.Equal(bot.UserIndex, BitConverter.ToUInt32(hit, 0));
@@ -287,7 +278,7 @@ namespace Lorvovan.Tests
             report.AddRange(BitConverter.GetBytes((ushort)0));
             report.AddRange(BitConverter.GetBytes(ace.UserIndex));
             bot.Send(PcsWarAttack, report.ToArray());
-            Assert.True(LoginTests.RunUntil(() => GlobalBattle.instance.isBattleEnd));
+            Assert.True(TestScene.RunUntil(() => GlobalBattle.instance.isBattleEnd, sleepMs: 2));
             Assert.True(battle.m_TextVictory.activeSelf);
             Assert.True(battle.GetComponent<Animation>().IsPlaying("BattleText_Victory"));
             Assert.Equal(1, GlobalBattle.instance.winTeam);

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Text;
-using System.Threading;
 using Core.Lorvovan.Firmware;
 using Core.Lorvovan.Protocol;
 using LanneBex.Manager;
@@ -52,22 +51,6 @@ namespace Lorvovan.Tests
             return image;
         }
 
-        static bool RunUntil(Func<bool> done)
-        {
-            return EngineHost.RunUntil(() =>
-            {
-                Thread.Sleep(1);
-                return done();
-            }, 3000);
-        }
-
-        static T Part<T>(Transform parent, string name) where T : Component
-        {
-            GameObject go = new GameObject(name);
-            go.transform.parent = parent;
-            return go.AddComponent<T>();
-        }
-
         // The server holds version 7 (main 4, sub 3) and its images; the drone (main 3, sub 2) is
         // paired and looked up, as MyInfo's start does; the update screen is open and checked.
         FirmwareUpdateManager OpenCheckedScreen(byte runningSlot = 1)
@@ -96,24 +79,24 @@ namespace Lorvovan.Tests
             // The popup as its scene holds it: labels, update button, and the downloader (inactive
             // until an update starts) with its bars and percentage label.
             FirmwareUpdateManager screen = new GameObject("FirmwareUpdate").AddComponent<FirmwareUpdateManager>();
-            Transform t = screen.transform;
+            GameObject t = screen.gameObject;
             screen.versionURL = VersionUrl;
-            screen.lblTitle = Part<UILabel>(t, "Title");
-            screen.lblCurrent = Part<UILabel>(t, "Current");
-            screen.btnUpdate = Part<UIButton>(t, "Update Button");
-            screen.lblUpdate = Part<UILabel>(t, "Update");
-            screen.btnCheckLabel = Part<UILabel>(t, "Check Label");
-            screen.btnUpdateLabel = Part<UILabel>(t, "Update Label");
-            screen.btnDoneLabel = Part<UILabel>(t, "Done Label");
-            screen.downloader = Part<FirmwareDownloader>(t, "Downloader");
-            screen.downloader.progressBar = Part<UIProgressBar>(screen.downloader.transform, "Bar");
-            screen.downloader.progressSubBar = Part<UIProgressBar>(screen.downloader.transform, "Sub Bar");
-            screen.downloader.lblPercentage = Part<UILabel>(screen.downloader.transform, "Percentage");
+            screen.lblTitle = TestScene.Child(t, "Title").AddComponent<UILabel>();
+            screen.lblCurrent = TestScene.Child(t, "Current").AddComponent<UILabel>();
+            screen.btnUpdate = TestScene.Child(t, "Update Button").AddComponent<UIButton>();
+            screen.lblUpdate = TestScene.Child(t, "Update").AddComponent<UILabel>();
+            screen.btnCheckLabel = TestScene.Child(t, "Check Label").AddComponent<UILabel>();
+            screen.btnUpdateLabel = TestScene.Child(t, "Update Label").AddComponent<UILabel>();
+            screen.btnDoneLabel = TestScene.Child(t, "Done Label").AddComponent<UILabel>();
+            screen.downloader = TestScene.Child(t, "Downloader").AddComponent<FirmwareDownloader>();
+            screen.downloader.progressBar = TestScene.Child(screen.downloader.gameObject, "Bar").AddComponent<UIProgressBar>();
+            screen.downloader.progressSubBar = TestScene.Child(screen.downloader.gameObject, "Sub Bar").AddComponent<UIProgressBar>();
+            screen.downloader.lblPercentage = TestScene.Child(screen.downloader.gameObject, "Percentage").AddComponent<UILabel>();
             screen.downloader.gameObject.SetActive(false);
 
-            Assert.True(RunUntil(() => screen.lblCurrent.text == "Current version : 3.2"));
+            Assert.True(TestScene.RunUntil(() => screen.lblCurrent.text == "Current version : 3.2"));
             screen.VersionCheck();
-            Assert.True(RunUntil(() => screen.btnUpdate.gameObject.activeSelf));
+            Assert.True(TestScene.RunUntil(() => screen.btnUpdate.gameObject.activeSelf));
             Assert.Equal("New version : 4.3", screen.lblUpdate.text);
             return screen;
         }
@@ -127,13 +110,13 @@ namespace Lorvovan.Tests
             FirmwareUpdateManager screen = OpenCheckedScreen(runningSlot);
 
             screen.VersionUpdate();
-            Assert.True(RunUntil(() => !screen.downloader.gameObject.activeSelf));
+            Assert.True(TestScene.RunUntil(() => !screen.downloader.gameObject.activeSelf));
 
             Assert.Equal(Image(DeviceType.LorvovanMain, writtenSlot == 1 ? ImageType.EncryptedImageA : ImageType.EncryptedImageB, 4, MainLength), drone.MainSlots[writtenSlot]);
             Assert.Equal(Image(DeviceType.LorvovanSub, writtenSlot == 1 ? ImageType.RawImageA : ImageType.RawImageB, 3, SubLength), drone.SubSlots[writtenSlot]);
             Assert.Equal("100%", screen.downloader.lblPercentage.text);
             Assert.False(PairingManager.instance.FirmwareUpdating);
-            Assert.True(RunUntil(() => screen.lblCurrent.text == "Current version : 4.3"));
+            Assert.True(TestScene.RunUntil(() => screen.lblCurrent.text == "Current version : 4.3"));
         }
 
         [Fact]
@@ -142,9 +125,9 @@ namespace Lorvovan.Tests
             FirmwareUpdateManager screen = OpenCheckedScreen();
 
             screen.VersionUpdate();
-            Assert.True(RunUntil(() => PairingManager.instance.FirmwareUpdating));
+            Assert.True(TestScene.RunUntil(() => PairingManager.instance.FirmwareUpdating));
             pairing.plugin.Drop(drone);
-            Assert.True(RunUntil(() => !screen.downloader.gameObject.activeSelf));
+            Assert.True(TestScene.RunUntil(() => !screen.downloader.gameObject.activeSelf));
 
             Assert.Null(drone.SubSlots[2]);
             Assert.Equal(2, drone.SubVersion);

@@ -40,7 +40,7 @@ namespace Lorvovan.Tests
 
             EngineHost.SetLoadedLevel((int)SceneLevel.SCENE_SINGLE, "Single");
             uiRoot = new GameObject("UI Root");
-            GameObject camera = VoiceTests.Child(uiRoot, "Camera");
+            GameObject camera = TestScene.Child(uiRoot, "Camera");
             camera.AddComponent<UICamera>();
             camera.AddComponent<Camera>().orthographicSize = Screen.height / 2f;
         }
@@ -49,7 +49,7 @@ namespace Lorvovan.Tests
         // their knob and "BG" sprite, start/stop buttons, gauges and the photo UI.
         GameObject Controller(string name, out GameObject leftArea, out GameObject rightArea, out Joystick left, out Joystick right)
         {
-            GameObject go = VoiceTests.Child(uiRoot, name);
+            GameObject go = TestScene.Child(uiRoot, name);
             leftArea = Area(go, "LeftArea", -Screen.width / 4f);
             rightArea = Area(go, "RightArea", Screen.width / 4f);
             left = Lever(go, "LeftLever", -Screen.width / 4f);
@@ -59,7 +59,7 @@ namespace Lorvovan.Tests
 
         static GameObject Area(GameObject parent, string name, float x)
         {
-            GameObject area = VoiceTests.Child(parent, name);
+            GameObject area = TestScene.Child(parent, name);
             area.transform.localPosition = new Vector3(x, 0f, 0f);
             area.AddComponent<BoxCollider2D>().size = new Vector2(Screen.width / 2f, Screen.height);
             return area;
@@ -67,14 +67,14 @@ namespace Lorvovan.Tests
 
         internal static Joystick Lever(GameObject parent, string tag, float x)
         {
-            GameObject lever = VoiceTests.Child(parent, tag);
+            GameObject lever = TestScene.Child(parent, tag);
             lever.transform.localPosition = new Vector3(x, -150f, 0f);
             lever.AddComponent<Animation>();
-            UISprite bg = VoiceTests.Child(lever, "BG").AddComponent<UISprite>();
+            UISprite bg = TestScene.Child(lever, "BG").AddComponent<UISprite>();
             Joystick stick = lever.AddComponent<Joystick>();
             stick.leverSprite = bg;
             stick.m_Tag = tag;
-            stick.m_Lever = VoiceTests.Child(lever, "Knob");
+            stick.m_Lever = TestScene.Child(lever, "Knob");
             return stick;
         }
 
@@ -88,20 +88,20 @@ namespace Lorvovan.Tests
             flight.m_RightLeverArea = rightArea;
             flight.m_LeftLever = left;
             flight.m_RightLever = right;
-            flight.buttonStart = VoiceTests.Child(go, "Start");
-            flight.buttonStop = VoiceTests.Child(go, "Stop");
-            flight.buttonLanding = VoiceTests.Child(go, "Landing", false);
-            flight.buttonResetHeading = VoiceTests.Child(go, "ResetHeading");
-            flight.buttonTurnOver = VoiceTests.Child(go, "TurnOver");
-            flight.photoUI = VoiceTests.Child(go, "PhotoUI");
+            flight.buttonStart = TestScene.Child(go, "Start");
+            flight.buttonStop = TestScene.Child(go, "Stop");
+            flight.buttonLanding = TestScene.Child(go, "Landing", false);
+            flight.buttonResetHeading = TestScene.Child(go, "ResetHeading");
+            flight.buttonTurnOver = TestScene.Child(go, "TurnOver");
+            flight.photoUI = TestScene.Child(go, "PhotoUI");
             flight.leftLeverGauge = new UISprite[0];
             flight.rightLeverGauge = new UISprite[0];
-            flight.m_Indicator = VoiceTests.Child(go, "Indicator");
-            flight.m_LeftGauge = VoiceTests.Child(go, "LeftGauge");
-            flight.m_RightGauge = VoiceTests.Child(go, "RightGauge");
-            flight.m_trIndicatorRoll = VoiceTests.Child(flight.m_Indicator, "Roll").transform;
-            flight.m_trIndicatorPitchUp = VoiceTests.Child(flight.m_Indicator, "PitchUp").transform;
-            flight.m_trIndicatorPitchDown = VoiceTests.Child(flight.m_Indicator, "PitchDown").transform;
+            flight.m_Indicator = TestScene.Child(go, "Indicator");
+            flight.m_LeftGauge = TestScene.Child(go, "LeftGauge");
+            flight.m_RightGauge = TestScene.Child(go, "RightGauge");
+            flight.m_trIndicatorRoll = TestScene.Child(flight.m_Indicator, "Roll").transform;
+            flight.m_trIndicatorPitchUp = TestScene.Child(flight.m_Indicator, "PitchUp").transform;
+            flight.m_trIndicatorPitchDown = TestScene.Child(flight.m_Indicator, "PitchDown").transform;
             return flight;
         }
 
@@ -136,7 +136,7 @@ namespace Lorvovan.Tests
 
             // Single's own (private) take-off and landing handlers, registered as its StartScene
             // registers them; Single sits on an inactive object so its scene start does not run.
-            SingleScreen single = VoiceTests.Child(uiRoot, "Single", false).AddComponent<SingleScreen>();
+            SingleScreen single = TestScene.Child(uiRoot, "Single", false).AddComponent<SingleScreen>();
             single.flightControl = flight;
             flight.takeoffAction = (Action)Delegate.CreateDelegate(typeof(Action), single, "TakeoffAction");
             flight.landingAction = (Action)Delegate.CreateDelegate(typeof(Action), single, "LandingAction");
@@ -187,13 +187,13 @@ namespace Lorvovan.Tests
             drive.rightLeverArea = rightArea;
             drive.leftLever = left;
             drive.rightLever = right;
-            drive.buttonStart = VoiceTests.Child(go, "Start");
-            drive.buttonStop = VoiceTests.Child(go, "Stop", false);
+            drive.buttonStart = TestScene.Child(go, "Start");
+            drive.buttonStop = TestScene.Child(go, "Stop", false);
             drive.leftLeverGauge = new UISprite[0];
             drive.rightLeverGauge = new UISprite[0];
-            drive.leftGauge = VoiceTests.Child(go, "LeftGauge");
-            drive.rightGauge = VoiceTests.Child(go, "RightGauge");
-            drive.photoUI = VoiceTests.Child(go, "PhotoUI");
+            drive.leftGauge = TestScene.Child(go, "LeftGauge");
+            drive.rightGauge = TestScene.Child(go, "RightGauge");
+            drive.photoUI = TestScene.Child(go, "PhotoUI");
             // As Single.StartScene in drive mode with joystick control.
             drive.ChangeLever();
             EngineHost.RunFrames(3);

@@ -54,48 +54,39 @@ namespace Lorvovan.Tests
             string bundles = Path.Combine(Application.persistentDataPath, "bundles");
             Directory.CreateDirectory(bundles);
             GlobalInstance.Instance.BundlePath = bundles;
-            VoiceTests.MenuBundles(bundles);
+            TestScene.MenuBundles(bundles);
 
             // The scene: load manager, UI root with camera and fade screen, the camera view, the
             // direction arrows, the camera sign, the SFX source, both controllers with their own
             // follow buttons (each finds them by name while the other is inactive; the one the
             // mode does not use starts inactive, as FollowMe.Start leaves it), and the FollowMe
             // object.
-            LoadSceneManager loadManager = new GameObject("Load Manager").AddComponent<LoadSceneManager>();
-            loadManager.m_sBG = new[] { "FollowMe BG" };
-            loadManager.m_sScene = new[] { "FollowMe" };
-            loadManager.m_MaxInitScript = 1;
-            GameObject uiRoot = new GameObject("UI Root");
-            VoiceTests.Child(uiRoot, "Camera").AddComponent<UICamera>();
-            GameObject fadeObject = VoiceTests.Child(uiRoot, "FadeScreen");
-            fadeObject.AddComponent<Animation>();
-            FadeScreen fade = fadeObject.AddComponent<FadeScreen>();
-            fade.m_LoadingScene = VoiceTests.Child(fadeObject, "Loading");
+            FadeScreen fade = TestScene.Scene("FollowMe", "FollowMe BG", 1, out GameObject uiRoot);
             new GameObject("SFX").AddComponent<AudioSource>();
             new GameObject("CameraView").AddComponent<MeshRenderer>();
             foreach (string name in new[] { "Arrow BG", "Arrow Front", "Arrow Back" })
-                VoiceTests.Child(uiRoot, name);
-            arrowLeft = VoiceTests.Child(uiRoot, "Arrow Left");
-            arrowRight = VoiceTests.Child(uiRoot, "Arrow Right");
-            VoiceTests.Child(uiRoot, "Camera Sign").AddComponent<Animation>();
+                TestScene.Child(uiRoot, name);
+            arrowLeft = TestScene.Child(uiRoot, "Arrow Left");
+            arrowRight = TestScene.Child(uiRoot, "Arrow Right");
+            TestScene.Child(uiRoot, "Camera Sign").AddComponent<Animation>();
 
             bool flightMode = mode == ModeLorvovan.Flight;
-            GameObject flightObject = VoiceTests.Child(uiRoot, "FlightControl", flightMode);
+            GameObject flightObject = TestScene.Child(uiRoot, "FlightControl", flightMode);
             flight = flightObject.AddComponent<FollowMeFlightController>();
             flight.m_LeftLever = FlightTests.Lever(flightObject, "LeftLever", -Screen.width / 4f);
             flight.m_RightLever = FlightTests.Lever(flightObject, "RightLever", Screen.width / 4f);
-            VoiceTests.Child(flightObject, "Follow On");
-            VoiceTests.Child(flightObject, "Follow Off");
-            VoiceTests.Fill(flight);
-            GameObject driveObject = VoiceTests.Child(uiRoot, "DriveControl", !flightMode);
+            TestScene.Child(flightObject, "Follow On");
+            TestScene.Child(flightObject, "Follow Off");
+            TestScene.Fill(flight);
+            GameObject driveObject = TestScene.Child(uiRoot, "DriveControl", !flightMode);
             drive = driveObject.AddComponent<FollowMeDriveController>();
             drive.leftLever = FlightTests.Lever(driveObject, "LeftLever", -Screen.width / 4f);
             drive.rightLever = FlightTests.Lever(driveObject, "RightLever", Screen.width / 4f);
-            VoiceTests.Child(driveObject, "Follow On");
-            VoiceTests.Child(driveObject, "Follow Off");
-            VoiceTests.Fill(drive);
+            TestScene.Child(driveObject, "Follow On");
+            TestScene.Child(driveObject, "Follow Off");
+            TestScene.Fill(drive);
 
-            GameObject screen = VoiceTests.Child(uiRoot, "FollowMe");
+            GameObject screen = TestScene.Child(uiRoot, "FollowMe");
             screen.AddComponent<StringManager>();
             FollowMe followMe = screen.AddComponent<FollowMe>();
             followMe.flightControl = flight;
@@ -108,7 +99,7 @@ namespace Lorvovan.Tests
             for (int i = 0; i < 100 && fade.m_LoadingScene.activeSelf; i++)
                 Show(0, 0);
             Assert.False(fade.m_LoadingScene.activeSelf);
-            fadeObject.SendMessage("EndFade");
+            fade.SendMessage("EndFade");
             EngineHost.Advance(1f);
         }
 

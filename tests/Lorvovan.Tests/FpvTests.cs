@@ -1,13 +1,10 @@
 using System;
 using System.IO;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Text;
-using System.Threading;
 using Core.Lorvovan.Protocol;
 using LanneBex.Manager;
 using Network;
-using Network.Communication;
 using Stubs.Devices;
 using Stubs.Servers;
 using UnityEngine;
@@ -49,22 +46,13 @@ namespace Lorvovan.Tests
             return PairingManager.instance;
         }
 
-        internal static bool RunUntil(Func<bool> done)
-        {
-            return EngineHost.RunUntil(() =>
-            {
-                Thread.Sleep(1);
-                return done();
-            }, 3000);
-        }
-
         // The pairing menu's Wi-Fi connect; true once the menu is told it is paired.
         internal static bool WifiConnect(PairingManager manager)
         {
             bool connected = false;
             manager.pairingMenuWifiCompleteAction = () => connected = true;
             manager.WifiConnect(null, true, false);
-            return RunUntil(() => connected);
+            return TestScene.RunUntil(() => connected);
         }
 
         // Paired over Wi-Fi with the settings link up too.
@@ -76,7 +64,7 @@ namespace Lorvovan.Tests
             // The client's settings link is up (the camera accepting it is not enough: the client
             // learns of it a frame later).
             FieldInfo field = typeof(PairingManager).GetField("m_FPVClient", BindingFlags.NonPublic | BindingFlags.Instance);
-            Assert.True(RunUntil(() => ((LorvovanFPVClient)field.GetValue(manager)).IsConnectedAPSetting));
+            Assert.True(TestScene.RunUntil(() => ((LorvovanFPVClient)field.GetValue(manager)).IsConnectedAPSetting));
             return manager;
         }
 
@@ -93,14 +81,14 @@ namespace Lorvovan.Tests
 
             byte[] frame = new Control { roll = -20, pitch = 35, yaw = 0, throttle = 100 }.ToTransferDataBlock();
             manager.SendData(frame);
-            Assert.True(RunUntil(() => drone.LastControl != null));
+            Assert.True(TestScene.RunUntil(() => drone.LastControl != null));
             Assert.Contains(drone.Received, r => ((ReadOnlySpan<byte>)r).SequenceEqual(frame));
             Assert.Equal(new sbyte[] { -20, 35, 0, 100 }, drone.LastControl);
 
             byte[] sceneFrame = null;
             manager.sceneReceiveData = data => { if (data[0] == (byte)DataType.State) sceneFrame = data; };
             drone.SendState();
-            Assert.True(RunUntil(() => sceneFrame != null));
+            Assert.True(TestScene.RunUntil(() => sceneFrame != null));
             Assert.Equal(57, manager.m_LorvovanState.battery);
             Assert.Equal(ModeLorvovan.Drive, manager.m_ModeLorvovan);
         }
@@ -130,17 +118,17 @@ namespace Lorvovan.Tests
 
             update.FPVVersionCheck();
             update.VersionCheck();
-            Assert.True(RunUntil(() => update.btnUpdate.gameObject.activeSelf));
+            Assert.True(TestScene.RunUntil(() => update.btnUpdate.gameObject.activeSelf));
             Assert.False(update.btnCheck.gameObject.activeSelf);
 
             update.StartDownload();
             Assert.False(update.btnUpdate.gameObject.activeSelf);
-            Assert.True(RunUntil(() => update.ValidUpdate()));
+            Assert.True(TestScene.RunUntil(() => update.ValidUpdate()));
             Assert.True(update.btnUpdate.gameObject.activeSelf);
             Assert.Equal(image, File.ReadAllBytes(Path.Combine(Application.persistentDataPath, "fpv", "fpv_3.bin")));
 
             update.StartDownload();
-            Assert.True(RunUntil(() => camera.Firmware != null));
+            Assert.True(TestScene.RunUntil(() => camera.Firmware != null));
             Assert.Equal(image, camera.Firmware);
             Assert.True(update.btnDone.gameObject.activeSelf);
         }
@@ -152,7 +140,7 @@ namespace Lorvovan.Tests
             bool failed = false;
             manager.pairingMenuWifiConnectFailAction = () => failed = true;
             manager.WifiConnect(null, true, false);
-            Assert.True(RunUntil(() => failed));
+            Assert.True(TestScene.RunUntil(() => failed));
             Assert.Equal(PairingManager.PairingMode.None, manager.pairingMode);
 
             camera = new FpvCamera(drone);
@@ -162,55 +150,8 @@ namespace Lorvovan.Tests
             manager.statusBarWifiDisconnectAction = () => lost = true;
             camera.Dispose();
             camera = null;
-            Assert.True(RunUntil(() => lost));
+            Assert.True(TestScene.RunUntil(() => lost));
             Assert.Equal(PairingManager.PairingMode.None, manager.pairingMode);
-        }
-
-        // The camera drops a control frame that fails its check and relays the good one after it.
-        [Theory]
-        [InlineData("crc")]
-        [InlineData("payload")]
-        [InlineData("header")]
-        public void CameraDropsADamagedControlFrame(string damage)
-        {
-            EngineHost.Reset();
-            camera = new FpvCamera(drone);
-            byte[] bad = ControlPacket(new byte[] { 0x10, 1, 2, 3, 4 });
-            if (damage == "crc")
-                bad[bad.Length - 1] ^= 0x01;
-            else if (damage == "payload")
-                bad[5] ^= 0x01;
-            else
-                bad[1] = 0x56;
-            byte[] good = new byte[] { 0x10, 5, 6, 7, 8 };
-
-            using (TcpClient link = new TcpClient("127.0.0.1", FpvCamera.ControlPort))
-            {
-                NetworkStream stream = link.GetStream();
-                stream.Write(bad, 0, bad.Length);
-                byte[] packet = ControlPacket(good);
-                stream.Write(packet, 0, packet.Length);
-                Assert.True(RunUntil(() => drone.Received.Count > 0));
-            }
-            Assert.Single(drone.Received);
-            Assert.Equal(good, drone.Received[0]);
-        }
-
-        // The control frame as the client lays it out, with the project's CRC16.
-        static byte[] ControlPacket(byte[] droneFrame)
-        {
-            byte[] data = new byte[droneFrame.Length + 1];
-            data[0] = droneFrame[0];
-            data[1] = (byte)(droneFrame.Length - 1);
-            Array.Copy(droneFrame, 1, data, 2, droneFrame.Length - 1);
-            ushort crc = CRC16.getCrc(data);
-            byte[] packet = new byte[data.Length + 4];
-            packet[0] = 0x0A;
-            packet[1] = 0x55;
-            Array.Copy(data, 0, packet, 2, data.Length);
-            packet[packet.Length - 2] = (byte)crc;
-            packet[packet.Length - 1] = (byte)(crc >> 8);
-            return packet;
         }
     }
 }

@@ -106,7 +106,7 @@ namespace Lorvovan.Tests
         static bool NewFrameShown(FPVController view)
         {
             int shown = ShownFrame(view);
-            return FpvTests.RunUntil(() =>
+            return TestScene.RunUntil(() =>
             {
                 int now = ShownFrame(view);
                 return now > 0 && now != shown;
@@ -121,9 +121,9 @@ namespace Lorvovan.Tests
             UIPanel panel;
             FPVController view = View(out panel);
 
-            Assert.True(FpvTests.RunUntil(() => view.IsConnected));
+            Assert.True(TestScene.RunUntil(() => view.IsConnected));
             Assert.Equal(0.5f, panel.alpha);
-            Assert.True(FpvTests.RunUntil(() => ShownFrame(view) > 0));
+            Assert.True(TestScene.RunUntil(() => ShownFrame(view) > 0));
             Texture2D texture = (Texture2D)view.GetComponent<Renderer>().material.mainTexture;
             Assert.Equal(640, texture.width);
             Assert.Equal(480, texture.height);
@@ -148,18 +148,18 @@ namespace Lorvovan.Tests
             PairWifi();
             UIPanel panel;
             FPVController view = View(out panel);
-            Assert.True(FpvTests.RunUntil(() => ShownFrame(view) > 0));
+            Assert.True(TestScene.RunUntil(() => ShownFrame(view) > 0));
 
             camera.Dispose();
             unsetenv(StreamVariable);
-            Assert.True(FpvTests.RunUntil(() => !view.IsConnected));
+            Assert.True(TestScene.RunUntil(() => !view.IsConnected));
             Assert.NotEqual(PairingManager.PairingMode.PairingWifi, manager.pairingMode);
             Assert.Equal(Color.black, view.GetComponent<Renderer>().material.color);
             RunFor(2.5f);
             Assert.False(view.IsConnected);
 
             PairWifi();
-            Assert.True(FpvTests.RunUntil(() => view.IsConnected));
+            Assert.True(TestScene.RunUntil(() => view.IsConnected));
             Assert.True(NewFrameShown(view));
         }
 
@@ -174,8 +174,8 @@ namespace Lorvovan.Tests
             Assert.False(view.IsConnected);
 
             PairWifi();
-            Assert.True(FpvTests.RunUntil(() => view.IsConnected));
-            Assert.True(FpvTests.RunUntil(() => ShownFrame(view) > 0));
+            Assert.True(TestScene.RunUntil(() => view.IsConnected));
+            Assert.True(TestScene.RunUntil(() => ShownFrame(view) > 0));
         }
     }
 }

@@ -31,7 +31,7 @@ namespace Lorvovan.Tests
             FlightTests scene = new FlightTests();
             scene.Pair(ModeLorvovan.Flight);
             FlightController flight = scene.BuildFlightController();
-            SingleScreen single = VoiceTests.Child(scene.uiRoot, "Single", false).AddComponent<SingleScreen>();
+            SingleScreen single = TestScene.Child(scene.uiRoot, "Single", false).AddComponent<SingleScreen>();
             single.flightControl = flight;
             flight.takeoffAction = (Action)Delegate.CreateDelegate(typeof(Action), single, "TakeoffAction");
             flight.landingAction = (Action)Delegate.CreateDelegate(typeof(Action), single, "LandingAction");
@@ -95,7 +95,7 @@ namespace Lorvovan.Tests
             EngineHost.Reset();
             GamePadSetting wizard = new GameObject("GamePad Setting").AddComponent<GamePadSetting>();
             foreach (string arrow in Arrows)
-                typeof(GamePadSetting).GetField(arrow).SetValue(wizard, VoiceTests.Child(wizard.gameObject, arrow, false));
+                typeof(GamePadSetting).GetField(arrow).SetValue(wizard, TestScene.Child(wizard.gameObject, arrow, false));
             EngineHost.Frame();
             return wizard;
         }

@@ -29,14 +29,14 @@ namespace Lorvovan.Tests
             helpMain.page = new GameObject[10];
             for (int i = 0; i < 10; i++)
             {
-                HelpPage page = VoiceTests.Child(help, "Page " + (i + 1)).AddComponent<HelpPage>();
+                HelpPage page = TestScene.Child(help, "Page " + (i + 1)).AddComponent<HelpPage>();
                 page.pageNum = i + 1;
-                page.text = new[] { VoiceTests.Child(page.gameObject, "Text").AddComponent<UILabel>() };
+                page.text = new[] { TestScene.Child(page.gameObject, "Text").AddComponent<UILabel>() };
                 helpMain.page[i] = page.gameObject;
             }
-            VoiceTests.Fill(helpMain);
+            TestScene.Fill(helpMain);
             helpMain.button.AddComponent<Animation>();
-            VoiceTests.Bundle(GlobalInstance.Instance.BundlePath, help);
+            TestScene.Bundle(GlobalInstance.Instance.BundlePath, help);
             return helpMain;
         }
 

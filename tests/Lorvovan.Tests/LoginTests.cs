@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Threading;
 using LanneBex.Common;
 using LanneBex.Global;
 using LanneBex.Manager;
@@ -49,13 +48,6 @@ namespace Lorvovan.Tests
             Directory.Delete(dataFolder, true);
         }
 
-        static GameObject Child(Transform parent, string name)
-        {
-            GameObject go = new GameObject(name);
-            go.transform.parent = parent;
-            return go;
-        }
-
         // The first scene's persistent managers, then the Login scene (index 2) with what it holds and
         // its inspector values, run until the fade ends and the login view takes input.
         internal void OpenLoginScene()
@@ -77,37 +69,29 @@ namespace Lorvovan.Tests
             network.PingTime = 10f;
 
             EngineHost.SetLoadedLevel(2, "Login");
-            LoadSceneManager loadManager = new GameObject("Load Manager").AddComponent<LoadSceneManager>();
-            loadManager.m_sScene = new[] { "Login" };
-            loadManager.m_MaxInitScript = 2;
-            Transform uiRoot = new GameObject("UI Root").transform;
-            Child(uiRoot, "Camera").AddComponent<UICamera>();
-            GameObject fadeObject = Child(uiRoot, "FadeScreen");
-            fadeObject.AddComponent<Animation>();
-            fade = fadeObject.AddComponent<FadeScreen>();
-            fade.m_LoadingScene = Child(fadeObject.transform, "Loading Scene");
+            fade = TestScene.Scene("Login", null, 2, out _);
 
             GameObject loginObject = new GameObject("Login");
             loginObject.AddComponent<StringManager>();
             login = loginObject.AddComponent<Lorvovan.Login.Login>();
-            Transform t = loginObject.transform;
-            login.viewDefault = Child(t, "View Default");
-            login.viewRegister = Child(t, "View Register");
+            GameObject t = loginObject;
+            login.viewDefault = TestScene.Child(t, "View Default");
+            login.viewRegister = TestScene.Child(t, "View Register");
             login.viewRegister.AddComponent<MemberRegistration>();
             login.viewRegister.SetActive(false);
-            login.m_DefaultLogin = Child(t, "Default Login");
-            login.m_Channel = Child(t, "Channel");
-            login.m_Nickname = Child(t, "Nickname");
-            login.m_InputLoginEmail = Child(t, "Input Email").AddComponent<UIInput>();
-            login.m_InputLoginPwd = Child(t, "Input Password").AddComponent<UIInput>();
-            login.m_InputNickname = Child(t, "Input Nickname").AddComponent<UIInput>();
-            login.m_EmailInputOn = Child(t, "Email On");
-            login.m_EmailInputOff = Child(t, "Email Off");
-            login.m_PasswordInputOn = Child(t, "Password On");
-            login.m_PasswordInputOff = Child(t, "Password Off");
-            login.m_EmailText = Child(t, "Email Text");
-            login.m_PasswordText = Child(t, "Password Text");
-            login.verLabel = Child(t, "Version").AddComponent<UILabel>();
+            login.m_DefaultLogin = TestScene.Child(t, "Default Login");
+            login.m_Channel = TestScene.Child(t, "Channel");
+            login.m_Nickname = TestScene.Child(t, "Nickname");
+            login.m_InputLoginEmail = TestScene.Child(t, "Input Email").AddComponent<UIInput>();
+            login.m_InputLoginPwd = TestScene.Child(t, "Input Password").AddComponent<UIInput>();
+            login.m_InputNickname = TestScene.Child(t, "Input Nickname").AddComponent<UIInput>();
+            login.m_EmailInputOn = TestScene.Child(t, "Email On");
+            login.m_EmailInputOff = TestScene.Child(t, "Email Off");
+            login.m_PasswordInputOn = TestScene.Child(t, "Password On");
+            login.m_PasswordInputOff = TestScene.Child(t, "Password Off");
+            login.m_EmailText = TestScene.Child(t, "Email Text");
+            login.m_PasswordText = TestScene.Child(t, "Password Text");
+            login.verLabel = TestScene.Child(t, "Version").AddComponent<UILabel>();
 
             Assert.True(EngineHost.RunUntil(() => fade.GetComponent<Animation>().IsPlaying("FadeScreen"), 300));
             fade.EndFade(); // the fade clip's end event
@@ -125,22 +109,13 @@ namespace Lorvovan.Tests
             login.ButtonChannelLogin();
         }
 
-        internal static bool RunUntil(Func<bool> done)
-        {
-            return EngineHost.RunUntil(() =>
-            {
-                Thread.Sleep(2);
-                return done();
-            }, 3000);
-        }
-
         [Fact]
         public void LoginReachesTheGameServerSavesAndEntersMainMenu()
         {
             OpenLoginScene();
             TypeAndLogin("pilot@example.com", "wings123");
 
-            Assert.True(RunUntil(() => EngineHost.RequestedLevel != null));
+            Assert.True(TestScene.RunUntil(() => EngineHost.RequestedLevel != null, sleepMs: 2));
             Assert.Equal("MainMenu", EngineHost.RequestedLevel);
             GlobalInstance.LoginInfo info = GlobalInstance.Instance.m_Login;
             Assert.True(GlobalInstance.Instance.IsLogin);
@@ -176,7 +151,7 @@ namespace Lorvovan.Tests
             TypeAndLogin("pilot@example.com", "wings124");
 
             PopupManager popups = PopupManager.instance;
-            Assert.True(RunUntil(() => popups.IsShow() && !NetworkManager.instance.IsConnect()));
+            Assert.True(TestScene.RunUntil(() => popups.IsShow() && !NetworkManager.instance.IsConnect(), sleepMs: 2));
             EngineHost.RunFrames(60);
 
             Popup popup = GameObject.Find("UI Root").GetComponentInChildren<Popup>();

@@ -67,12 +67,12 @@ namespace Lorvovan.Tests
             GameObject go = new GameObject(name);
             go.AddComponent<Animation>();
             Popup popup = go.AddComponent<Popup>();
-            popup.m_ButtonYES = VoiceTests.Child(go, "Button Yes");
-            popup.m_ButtonNO = VoiceTests.Child(go, "Button No");
-            popup.maskBG = VoiceTests.Child(go, "Mask");
-            popup.bg = VoiceTests.Child(go, "BG").AddComponent<UISprite>();
+            popup.m_ButtonYES = TestScene.Child(go, "Button Yes");
+            popup.m_ButtonNO = TestScene.Child(go, "Button No");
+            popup.maskBG = TestScene.Child(go, "Mask");
+            popup.bg = TestScene.Child(go, "BG").AddComponent<UISprite>();
             popup.bgCollider = popup.bg.gameObject.AddComponent<BoxCollider2D>();
-            popup.messageLabel = VoiceTests.Child(go, "Message").AddComponent<UILabel>();
+            popup.messageLabel = TestScene.Child(go, "Message").AddComponent<UILabel>();
             return go;
         }
 
@@ -82,7 +82,7 @@ namespace Lorvovan.Tests
         [InlineData(PopupMessage.WouldQuit, "Do you want to quit?", "no")]
         public void PopupShowsTheRowTextAndRunsTheActionOfItsButton(PopupMessage message, string text, string button)
         {
-            StateTests.StartApp(Path.GetTempPath());
+            StateTests.StartApp(Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "lorvovan-popup-" + Guid.NewGuid().ToString("N"))).FullName);
             StateTests.ClearSingleton(typeof(PopupManager));
             EngineHost.RegisterPrefab("Common/Popup_Normal", PopupPrefab("Popup_Normal"));
             EngineHost.RegisterPrefab("Common/Popup_Select", PopupPrefab("Popup_Select"));

@@ -56,12 +56,12 @@ namespace Lorvovan.Tests
             EngineHost.RegisterPrefab("Common/Popup_Select", ManagerTests.PopupPrefab("Popup_Select"));
             string bundles = Path.Combine(Application.persistentDataPath, "bundles");
             Directory.CreateDirectory(bundles);
-            VoiceTests.MenuBundles(bundles);
-            Lorvovan.SubMenu.ModeChange modeChange = VoiceTests.Prefab<Lorvovan.SubMenu.ModeChange>("ModeChange");
+            TestScene.MenuBundles(bundles);
+            Lorvovan.SubMenu.ModeChange modeChange = TestScene.Prefab<Lorvovan.SubMenu.ModeChange>("ModeChange");
             modeChange.gameObject.AddComponent<Animation>();
             modeChange.viewBluetooth.SetActive(false); // Start turns on one of the two views
             modeChange.viewWifi.SetActive(false);
-            VoiceTests.Bundle(bundles, modeChange.gameObject);
+            TestScene.Bundle(bundles, modeChange.gameObject);
             if (moreBundles != null)
                 moreBundles(bundles);
 
@@ -73,15 +73,7 @@ namespace Lorvovan.Tests
             GlobalInstance.Instance.BundlePath = bundles;
 
             EngineHost.SetLoadedLevel((int)SceneLevel.SCENE_MAINMENU, "MainMenu");
-            LoadSceneManager loadManager = new GameObject("Load Manager").AddComponent<LoadSceneManager>();
-            loadManager.m_sScene = new[] { "MainMenu" };
-            loadManager.m_MaxInitScript = 2;
-            GameObject uiRoot = new GameObject("UI Root");
-            VoiceTests.Child(uiRoot, "Camera").AddComponent<UICamera>();
-            GameObject fadeObject = VoiceTests.Child(uiRoot, "FadeScreen");
-            fadeObject.AddComponent<Animation>();
-            FadeScreen fade = fadeObject.AddComponent<FadeScreen>();
-            fade.m_LoadingScene = VoiceTests.Child(fadeObject, "Loading");
+            FadeScreen fade = TestScene.Scene("MainMenu", null, 2, out GameObject uiRoot);
             menu = new GameObject("MainMenu").AddComponent<MainMenu>();
 
             Assert.True(EngineHost.RunUntil(() => fade.GetComponent<Animation>().IsPlaying("FadeScreen"), 300));
@@ -158,16 +150,7 @@ namespace Lorvovan.Tests
         static GameObject OpenScene(SceneLevel level, string name, int maxInitScript, Action<GameObject> build)
         {
             EngineHost.SetLoadedLevel((int)level, name);
-            LoadSceneManager loadManager = new GameObject("Load Manager").AddComponent<LoadSceneManager>();
-            loadManager.m_sBG = new[] { name + " BG" };
-            loadManager.m_sScene = new[] { name };
-            loadManager.m_MaxInitScript = maxInitScript;
-            GameObject uiRoot = new GameObject("UI Root");
-            VoiceTests.Child(uiRoot, "Camera").AddComponent<UICamera>();
-            GameObject fadeObject = VoiceTests.Child(uiRoot, "FadeScreen");
-            fadeObject.AddComponent<Animation>();
-            FadeScreen fade = fadeObject.AddComponent<FadeScreen>();
-            fade.m_LoadingScene = VoiceTests.Child(fadeObject, "Loading");
+            FadeScreen fade = TestScene.Scene(name, name + " BG", maxInitScript, out GameObject uiRoot);
             build(uiRoot);
 
             Assert.True(EngineHost.RunUntil(() => fade.GetComponent<Animation>().IsPlaying("FadeScreen"), 300));
@@ -189,18 +172,18 @@ namespace Lorvovan.Tests
             SimulatorMenu simulator = null;
             OpenScene(SceneLevel.SCENE_SIMULATORMENU, "SimulatorMenu", 1, uiRoot =>
             {
-                statusBar = VoiceTests.Prefab<StatusBar>("StatusBar");
+                statusBar = TestScene.Prefab<StatusBar>("StatusBar");
                 statusBar.transform.parent = uiRoot.transform;
-                GameObject screen = VoiceTests.Child(uiRoot, "SimulatorMenu");
+                GameObject screen = TestScene.Child(uiRoot, "SimulatorMenu");
                 simulator = screen.AddComponent<SimulatorMenu>();
                 simulator.stage = new StageInfo[3];
                 for (int i = 0; i < 3; i++)
                 {
-                    simulator.stage[i] = VoiceTests.Prefab<StageInfo>("Stage " + (i + 1));
+                    simulator.stage[i] = TestScene.Prefab<StageInfo>("Stage " + (i + 1));
                     simulator.stage[i].transform.parent = screen.transform;
                     simulator.stage[i].iconStage.gameObject.AddComponent<BoxCollider2D>();
                 }
-                VoiceTests.Fill(simulator);
+                TestScene.Fill(simulator);
                 simulator.buttonLeft.SetActive(false);
                 simulator.maxLoadAssetCount = 2;
             });

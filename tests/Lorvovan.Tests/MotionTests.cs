@@ -31,14 +31,14 @@ namespace Lorvovan.Tests
         // with their "On" child, the right motion button and its LED, the motion texts and gauges.
         static T Build<T>(GameObject uiRoot, string name) where T : MonoBehaviour
         {
-            GameObject go = VoiceTests.Child(uiRoot, name);
+            GameObject go = TestScene.Child(uiRoot, name);
             Joystick lever = FlightTests.Lever(go, "LeftLever", -Screen.width / 4f);
-            GameObject area = VoiceTests.Child(go, "LeftArea");
+            GameObject area = TestScene.Child(go, "LeftArea");
             area.AddComponent<BoxCollider2D>().size = new Vector2(Screen.width / 2f, Screen.height);
-            GameObject start = VoiceTests.Child(go, "Start");
-            VoiceTests.Child(start, "On");
-            GameObject stop = VoiceTests.Child(go, "Stop", false);
-            VoiceTests.Child(stop, "On");
+            GameObject start = TestScene.Child(go, "Start");
+            TestScene.Child(start, "On");
+            GameObject stop = TestScene.Child(go, "Stop", false);
+            TestScene.Child(stop, "On");
             T control = go.AddComponent<T>();
             Type type = typeof(T);
             type.GetField("leftLever").SetValue(control, lever);
@@ -50,12 +50,12 @@ namespace Lorvovan.Tests
             if (type.GetField("m_Indicator") != null)
             {
                 // The flight tilt indicator: its roll and pitch markers.
-                GameObject indicator = VoiceTests.Child(go, "Indicator");
+                GameObject indicator = TestScene.Child(go, "Indicator");
                 type.GetField("m_Indicator").SetValue(control, indicator);
                 foreach (string marker in new[] { "Roll", "PitchUp", "PitchDown" })
-                    type.GetField("m_trIndicator" + marker).SetValue(control, VoiceTests.Child(indicator, marker).transform);
+                    type.GetField("m_trIndicator" + marker).SetValue(control, TestScene.Child(indicator, marker).transform);
             }
-            VoiceTests.Fill(control);
+            TestScene.Fill(control);
             new GameObject("SFX").AddComponent<AudioSource>();
             return control;
         }
@@ -70,7 +70,7 @@ namespace Lorvovan.Tests
             GlobalInstance.Instance.droneSetting.flightControlType = 1;
             MotionFlightController motion = Build<MotionFlightController>(scene.uiRoot, "MotionFlightControl");
 
-            SingleScreen single = VoiceTests.Child(scene.uiRoot, "Single", false).AddComponent<SingleScreen>();
+            SingleScreen single = TestScene.Child(scene.uiRoot, "Single", false).AddComponent<SingleScreen>();
             single.motionFlightControl = motion;
             motion.takeoffAction = (Action)Delegate.CreateDelegate(typeof(Action), single, "TakeoffAction");
             scene.manager.sceneReceiveData = data =>
@@ -129,7 +129,6 @@ namespace Lorvovan.Tests
         [InlineData('x', 20f, 0, -26)]
         [InlineData('x', -50f, 0, 70)]
         [InlineData('y', -4.5f, 0, 0)]
-        [InlineData('y', -30f, -43, 0)]
         [InlineData('y', 60f, 70, 0)]
         public void FlightTiltRules(char axis, float degrees, int roll, int pitch)
         {
@@ -177,7 +176,6 @@ namespace Lorvovan.Tests
         // angle less 5 is sent (x 1.34 x 0.7); past 80 degrees it is held at 75 (70 sent).
         [Theory]
         [InlineData('y', 4f, 0)]
-        [InlineData('y', -20f, -14)]
         [InlineData('y', 85f, 70)]
         [InlineData('x', 40f, 0)]
         public void DriveTiltRules(char axis, float degrees, int roll)

@@ -122,35 +122,35 @@ namespace Lorvovan.Tests
             // What the scene holds: the UI root with its camera and status bar (only looked up by
             // the screen, so its own start is left out), the row prefab, and the screen's fields.
             GameObject uiRoot = new GameObject("UI Root");
-            VoiceTests.Child(uiRoot, "Camera").AddComponent<UICamera>();
-            VoiceTests.Child(uiRoot, "StatusBar(Clone)").AddComponent<Lorvovan.Menu.StatusBar>().enabled = false;
+            TestScene.Child(uiRoot, "Camera").AddComponent<UICamera>();
+            TestScene.Child(uiRoot, "StatusBar(Clone)").AddComponent<Lorvovan.Menu.StatusBar>().enabled = false;
 
             GameObject rowPrefab = new GameObject("BluetoothScanList");
             Lorvovan.Menu.BluetoothScanDevice row = rowPrefab.AddComponent<Lorvovan.Menu.BluetoothScanDevice>();
-            row.nameLabel = VoiceTests.Child(rowPrefab, "Name").AddComponent<UILabel>();
-            row.rssiLabel = VoiceTests.Child(rowPrefab, "Rssi").AddComponent<UILabel>();
-            row.check = VoiceTests.Child(rowPrefab, "Check");
-            row.boxOn = VoiceTests.Child(rowPrefab, "BoxOn");
+            row.nameLabel = TestScene.Child(rowPrefab, "Name").AddComponent<UILabel>();
+            row.rssiLabel = TestScene.Child(rowPrefab, "Rssi").AddComponent<UILabel>();
+            row.check = TestScene.Child(rowPrefab, "Check");
+            row.boxOn = TestScene.Child(rowPrefab, "BoxOn");
             EngineHost.RegisterPrefab("Pairing/BluetoothScanList", rowPrefab);
 
             GameObject screen = new GameObject("Pairing(Clone)");
             screen.AddComponent<StringManager>();
             Lorvovan.Menu.Pairing pairing = screen.AddComponent<Lorvovan.Menu.Pairing>();
-            pairing.main = VoiceTests.Child(screen, "Main");
+            pairing.main = TestScene.Child(screen, "Main");
             pairing.main.AddComponent<Animation>();
-            pairing.pageOne = VoiceTests.Child(screen, "Page1");
-            pairing.pageTwo = VoiceTests.Child(screen, "Page2", false);
-            pairing.pageThree = VoiceTests.Child(screen, "Page3", false);
-            pairing.searchText = VoiceTests.Child(screen, "SearchText", false);
-            pairing.connectText = VoiceTests.Child(screen, "ConnectText", false);
-            pairing.buttonChangeNameOff = VoiceTests.Child(screen, "ChangeNameOff");
-            pairing.buttonChangeNameOn = VoiceTests.Child(screen, "ChangeNameOn", false);
-            pairing.buttonConnectOff = VoiceTests.Child(screen, "ConnectOff");
-            pairing.buttonConnectOn = VoiceTests.Child(screen, "ConnectOn", false);
-            pairing.buttonChangeNameLabel = VoiceTests.Child(screen, "ChangeNameLabel").AddComponent<UILabel>();
-            pairing.buttonConnectLabel = VoiceTests.Child(screen, "ConnectLabel").AddComponent<UILabel>();
-            pairing.trScanListGrid = VoiceTests.Child(screen, "Grid").transform;
-            pairing.uiScrollView = VoiceTests.Child(screen, "ScrollView").AddComponent<UIScrollView>();
+            pairing.pageOne = TestScene.Child(screen, "Page1");
+            pairing.pageTwo = TestScene.Child(screen, "Page2", false);
+            pairing.pageThree = TestScene.Child(screen, "Page3", false);
+            pairing.searchText = TestScene.Child(screen, "SearchText", false);
+            pairing.connectText = TestScene.Child(screen, "ConnectText", false);
+            pairing.buttonChangeNameOff = TestScene.Child(screen, "ChangeNameOff");
+            pairing.buttonChangeNameOn = TestScene.Child(screen, "ChangeNameOn", false);
+            pairing.buttonConnectOff = TestScene.Child(screen, "ConnectOff");
+            pairing.buttonConnectOn = TestScene.Child(screen, "ConnectOn", false);
+            pairing.buttonChangeNameLabel = TestScene.Child(screen, "ChangeNameLabel").AddComponent<UILabel>();
+            pairing.buttonConnectLabel = TestScene.Child(screen, "ConnectLabel").AddComponent<UILabel>();
+            pairing.trScanListGrid = TestScene.Child(screen, "Grid").transform;
+            pairing.uiScrollView = TestScene.Child(screen, "ScrollView").AddComponent<UIScrollView>();
             EngineHost.RunFrames(2);
 
             pairing.ButtonBluetooth();

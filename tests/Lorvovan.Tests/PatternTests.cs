@@ -42,7 +42,7 @@ namespace Lorvovan.Tests
             string bundles = Path.Combine(Application.persistentDataPath, "bundles");
             Directory.CreateDirectory(bundles);
             GlobalInstance.Instance.BundlePath = bundles;
-            VoiceTests.MenuBundles(bundles);
+            TestScene.MenuBundles(bundles);
             GameObject drawLine = new GameObject("DrawLine");
             drawLine.AddComponent<LineRenderer>();
             EngineHost.RegisterPrefab("Flight/DrawLine", drawLine);
@@ -50,44 +50,34 @@ namespace Lorvovan.Tests
             // The scene: load manager, UI root with its camera (one world unit per screen pixel,
             // centred at 0) and fade screen, the SFX source, the flight controller with its levers
             // and buttons, and the Pattern screen with its draw area in the middle of the screen.
-            LoadSceneManager loadManager = new GameObject("Load Manager").AddComponent<LoadSceneManager>();
-            loadManager.m_sBG = new[] { "Pattern BG" };
-            loadManager.m_sScene = new[] { "Pattern" };
-            loadManager.m_MaxInitScript = 1;
-            GameObject uiRoot = new GameObject("UI Root");
-            GameObject camera = VoiceTests.Child(uiRoot, "Camera");
-            camera.AddComponent<UICamera>();
-            camera.AddComponent<Camera>().orthographicSize = Screen.height / 2f;
-            GameObject fadeObject = VoiceTests.Child(uiRoot, "FadeScreen");
-            fadeObject.AddComponent<Animation>();
-            FadeScreen fade = fadeObject.AddComponent<FadeScreen>();
-            fade.m_LoadingScene = VoiceTests.Child(fadeObject, "Loading");
+            FadeScreen fade = TestScene.Scene("Pattern", "Pattern BG", 1, out GameObject uiRoot);
+            uiRoot.transform.FindChild("Camera").gameObject.AddComponent<Camera>().orthographicSize = Screen.height / 2f;
             new GameObject("SFX").AddComponent<AudioSource>();
 
-            GameObject flightObject = VoiceTests.Child(uiRoot, "FlightControl");
+            GameObject flightObject = TestScene.Child(uiRoot, "FlightControl");
             flight = flightObject.AddComponent<PatternFlightController>();
             flight.leftLever = FlightTests.Lever(flightObject, "LeftLever", -Screen.width / 4f);
             flight.rightLever = FlightTests.Lever(flightObject, "RightLever", Screen.width / 4f);
-            flight.rightLeverArea = VoiceTests.Child(flightObject, "RightArea");
+            flight.rightLeverArea = TestScene.Child(flightObject, "RightArea");
             flight.rightLeverArea.transform.localPosition = new Vector3(Screen.width / 4f, 0f, 0f);
             flight.rightLeverArea.AddComponent<BoxCollider2D>().size = new Vector2(Screen.width / 2f, Screen.height);
-            VoiceTests.Fill(flight);
+            TestScene.Fill(flight);
 
-            GameObject screen = VoiceTests.Child(uiRoot, "Pattern");
+            GameObject screen = TestScene.Child(uiRoot, "Pattern");
             screen.AddComponent<StringManager>();
             pattern = screen.AddComponent<Pattern>();
             pattern.flightControl = flight;
-            pattern.drawArea = VoiceTests.Child(screen, "DrawArea");
+            pattern.drawArea = TestScene.Child(screen, "DrawArea");
             pattern.drawArea.AddComponent<BoxCollider2D>().size = new Vector2(800f, 500f);
             pattern.drawArea.AddComponent<Animation>();
-            pattern.pointer = VoiceTests.Child(uiRoot, "Pointer").transform;
+            pattern.pointer = TestScene.Child(uiRoot, "Pointer").transform;
             pattern.clipSfx = new[] { new AudioClip() };
             pattern.maxLoadAssetCount = 1;
-            VoiceTests.Fill(pattern);
+            TestScene.Fill(pattern);
 
             // The fade plays once the screen has loaded; its end is an animation event.
             Assert.True(EngineHost.RunUntil(() => !fade.m_LoadingScene.activeSelf, 100));
-            fadeObject.SendMessage("EndFade");
+            fade.SendMessage("EndFade");
             EngineHost.Advance(1f);
         }
 

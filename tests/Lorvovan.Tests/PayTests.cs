@@ -1,3 +1,4 @@
+using Facebook.Unity;
 using Facebook.Unity.Example;
 using LanneBex.Global;
 using UnityEngine;
@@ -22,7 +23,7 @@ namespace Lorvovan.Tests
             pay.PressButton = "Call Pay";
 
             pay.gameObject.SendMessage("OnGUI");
-            Assert.Null(pay.PressButton);
+            Assert.Equal("https://example.invalid/og/coins.html", FB.Canvas.LastProduct);
             Assert.Null(pay.LastResponse);
             EngineHost.Frame();
 

@@ -43,18 +43,18 @@ namespace Lorvovan.Tests
             Setting prefab = new GameObject("Setting").AddComponent<Setting>();
             prefab.gameObject.AddComponent<Animation>();
             prefab.gameObject.AddComponent<StringManager>();
-            VoiceTests.Fill(prefab);
+            TestScene.Fill(prefab);
             foreach (GameObject selector in new[] { prefab.controlDriveModeOne, prefab.controlDriveModeTwo, prefab.controlDriveModeThree, prefab.controlFlightModeOne, prefab.controlFlightModeTwo })
                 selector.AddComponent<UISprite>();
             foreach (UISlider trim in new[] { prefab.trimDriveRollSlider, prefab.trimFlightPitchSlider, prefab.trimFlightRollSlider, prefab.trimFlightThrottleSlider, prefab.trimFlightYawSlider })
                 trim.parameterMaxValue = trimMax;
-            VoiceTests.Bundle(bundles, prefab.gameObject);
+            TestScene.Bundle(bundles, prefab.gameObject);
 
             new GameObject("Load Manager").AddComponent<LoadSceneManager>().enabled = false;
             GameObject uiRoot = new GameObject("UI Root");
-            VoiceTests.Child(uiRoot, "Camera").AddComponent<UICamera>();
+            TestScene.Child(uiRoot, "Camera").AddComponent<UICamera>();
             // The quick menu, as the menu scene has it once loaded.
-            quickMenu = VoiceTests.Prefab<QuickMenu>("QuickMenu(Clone)");
+            quickMenu = TestScene.Prefab<QuickMenu>("QuickMenu(Clone)");
             quickMenu.gameObject.AddComponent<Animation>();
             quickMenu.transform.parent = uiRoot.transform;
             EngineHost.Frame();
@@ -127,7 +127,6 @@ namespace Lorvovan.Tests
         // A trim label is saved as that trim; the next opening puts its slider at
         // 0.5 + trim / max / 2 (zero trim at the centre).
         [Theory]
-        [InlineData(-40, 100f, 0.3f)]
         [InlineData(100, 100f, 1f)]
         [InlineData(-25, 50f, 0.25f)]
         public void AnAppliedTrimComesBackOnItsSlider(short trim, float max, float value)

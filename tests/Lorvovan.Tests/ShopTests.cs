@@ -49,10 +49,10 @@ namespace Lorvovan.Tests
                 File.Copy(file, Path.Combine(bundles, "Data", Path.GetFileName(file)));
             GlobalInstance.Instance.BundlePath = bundles;
             StateTests.ClearSingleton(typeof(ItemManager));
-            Assert.True(LoginTests.RunUntil(() => ItemManager.Instance.GetCount() > 0));
+            Assert.True(TestScene.RunUntil(() => ItemManager.Instance.GetCount() > 0, sleepMs: 2));
 
             login.TypeAndLogin(email, password);
-            Assert.True(LoginTests.RunUntil(() => EngineHost.RequestedLevel == "MainMenu"));
+            Assert.True(TestScene.RunUntil(() => EngineHost.RequestedLevel == "MainMenu", sleepMs: 2));
             EngineHost.SetLoadedLevel((int)SceneLevel.SCENE_MAINMENU, "MainMenu");
             EngineHost.RegisterPrefab("Common/LoadingBar", new GameObject("LoadingBar"));
             return bundles;
@@ -60,7 +60,7 @@ namespace Lorvovan.Tests
 
         UICamera UiRoot()
         {
-            GameObject camera = VoiceTests.Child(new GameObject("UI Root"), "Camera");
+            GameObject camera = TestScene.Child(new GameObject("UI Root"), "Camera");
             camera.AddComponent<Camera>();
             return camera.AddComponent<UICamera>();
         }
@@ -72,35 +72,35 @@ namespace Lorvovan.Tests
             GameObject column = new GameObject("InventorySlot");
             for (int i = 1; i <= 3; i++)
             {
-                InvenSlot slot = VoiceTests.Child(column, "Slot " + i).AddComponent<InvenSlot>();
+                InvenSlot slot = TestScene.Child(column, "Slot " + i).AddComponent<InvenSlot>();
                 slot.gameObject.AddComponent<BoxCollider2D>();
-                VoiceTests.Fill(slot);
+                TestScene.Fill(slot);
             }
-            VoiceTests.Bundle(bundles, column);
+            TestScene.Bundle(bundles, column);
 
             uiCamera = UiRoot();
             GameObject screen = new GameObject("Inventory");
             screen.AddComponent<StringManager>();
             screen.AddComponent<Animation>();
             Inventory inventory = screen.AddComponent<Inventory>();
-            inventory.m_ItemGrid = VoiceTests.Child(screen, "Grid").transform;
+            inventory.m_ItemGrid = TestScene.Child(screen, "Grid").transform;
             inventory.quickSlot = new QuickSlot[4];
             for (int i = 0; i < 4; i++)
             {
-                inventory.quickSlot[i] = VoiceTests.Child(screen, "Quick Slot " + (i + 1)).AddComponent<QuickSlot>();
+                inventory.quickSlot[i] = TestScene.Child(screen, "Quick Slot " + (i + 1)).AddComponent<QuickSlot>();
                 inventory.quickSlot[i].m_SlotNum = i;
-                VoiceTests.Fill(inventory.quickSlot[i]);
+                TestScene.Fill(inventory.quickSlot[i]);
             }
-            inventory.dragItem = VoiceTests.Child(screen, "Drag Item").AddComponent<DragItem>();
+            inventory.dragItem = TestScene.Child(screen, "Drag Item").AddComponent<DragItem>();
             inventory.dragItem.gameObject.AddComponent<BoxCollider2D>();
-            VoiceTests.Fill(inventory.dragItem);
+            TestScene.Fill(inventory.dragItem);
             inventory.dragItem.m_Icon.gameObject.AddComponent<Animation>();
-            VoiceTests.Fill(inventory);
+            TestScene.Fill(inventory);
             inventory.SetCamera(uiCamera);
 
             EngineHost.RunFrames(2);
             inventory.EndOpenAni();
-            Assert.True(LoginTests.RunUntil(() => inventory.m_ItemSlot != null && inventory.m_ItemSlot[0] != null && inventory.m_ItemSlot[0].GetItem() != null));
+            Assert.True(TestScene.RunUntil(() => inventory.m_ItemSlot != null && inventory.m_ItemSlot[0] != null && inventory.m_ItemSlot[0].GetItem() != null, sleepMs: 2));
             return inventory;
         }
 
@@ -131,7 +131,7 @@ namespace Lorvovan.Tests
 
             DragOnto(waterBomb, inventory.quickSlot[0], inventory.dragItem);
             Assert.True(inventory.quickSlot[0].IsServerWork());
-            Assert.True(LoginTests.RunUntil(() => QuickSlotManager.instance.IsItemExists(0, 0)));
+            Assert.True(TestScene.RunUntil(() => QuickSlotManager.instance.IsItemExists(0, 0), sleepMs: 2));
             Assert.Equal((ushort)1, ace.FlightSlots[0]);
             Assert.Equal(1u, QuickSlotManager.instance.GetItemNum(0, 0));
             Assert.True(inventory.quickSlot[0].iconSpr.enabled);
@@ -141,7 +141,7 @@ namespace Lorvovan.Tests
             Assert.Equal(1u, SecurityPlayerPrefs.Instance.saveSlot.flightOneItemNum.Value);
 
             inventory.quickSlot[0].SendMessage("OnDoubleClick");
-            Assert.True(LoginTests.RunUntil(() => !QuickSlotManager.instance.IsItemExists(0, 0)));
+            Assert.True(TestScene.RunUntil(() => !QuickSlotManager.instance.IsItemExists(0, 0), sleepMs: 2));
             Assert.Equal((ushort)0, ace.FlightSlots[0]);
             Assert.Equal((ushort)12, ace.FlightSlots[1]);
             Assert.False(waterBomb.iconDisabled.activeSelf);
@@ -165,12 +165,12 @@ namespace Lorvovan.Tests
                     ShopManager.instance.LoadShopFile();
             }, null);
             login.server.PutOnSale(new GameServer.Product { ProductNum = 101, ItemNum = 1 }, new GameServer.Product { ProductNum = 115, ItemNum = 15 });
-            Assert.True(LoginTests.RunUntil(() => ShopManager.instance.GetItemCount() == 2 && ShopManager.instance.GetPaidDP(0) > 0));
+            Assert.True(TestScene.RunUntil(() => ShopManager.instance.GetItemCount() == 2 && ShopManager.instance.GetPaidDP(0) > 0, sleepMs: 2));
 
-            ShopItem entry = VoiceTests.Prefab<ShopItem>("ShopItem");
+            ShopItem entry = TestScene.Prefab<ShopItem>("ShopItem");
             entry.ownedIcon.AddComponent<UILabel>();
             entry.ownedIcon.AddComponent<LanneBex.Etc.TextLocalization>();
-            VoiceTests.Bundle(bundles, entry.gameObject);
+            TestScene.Bundle(bundles, entry.gameObject);
 
             uiCamera = UiRoot();
             new GameObject("Load Manager").AddComponent<LoadSceneManager>().m_sScene = new[] { "MainMenu" };
@@ -178,16 +178,16 @@ namespace Lorvovan.Tests
             screen.AddComponent<StringManager>();
             screen.AddComponent<Animation>();
             ShopMain shop = screen.AddComponent<ShopMain>();
-            shop.scrollViewTrans = VoiceTests.Child(screen, "Scroll View").transform;
+            shop.scrollViewTrans = TestScene.Child(screen, "Scroll View").transform;
             shop.scrollViewTrans.gameObject.AddComponent<UIPanel>();
             shop.scrollViewTrans.gameObject.AddComponent<UIScrollView>();
-            shop.itemListGridTrans = VoiceTests.Child(screen, "Grid").transform;
+            shop.itemListGridTrans = TestScene.Child(screen, "Grid").transform;
             shop.paidDPLabel = new UILabel[4];
             for (int i = 0; i < 4; i++)
-                shop.paidDPLabel[i] = VoiceTests.Child(screen, "DP " + i).AddComponent<UILabel>();
-            VoiceTests.Fill(shop);
+                shop.paidDPLabel[i] = TestScene.Child(screen, "DP " + i).AddComponent<UILabel>();
+            TestScene.Fill(shop);
             shop.SetUICamera(uiCamera);
-            Assert.True(LoginTests.RunUntil(() => shop.itemListGridTrans.GetComponentsInChildren<ShopItem>().Length == 2));
+            Assert.True(TestScene.RunUntil(() => shop.itemListGridTrans.GetComponentsInChildren<ShopItem>().Length == 2, sleepMs: 2));
             return shop;
         }
 
@@ -213,7 +213,7 @@ namespace Lorvovan.Tests
             shop.ButtonBuyPopup();
             shop.ButtonBuyItem();
 
-            Assert.True(LoginTests.RunUntil(() => PopupManager.instance.IsShow()));
+            Assert.True(TestScene.RunUntil(() => PopupManager.instance.IsShow(), sleepMs: 2));
             Assert.Equal("The purchase is complete.", ShownPopup().messageLabel.text);
             Assert.Contains(ace.Items, i => i.ItemNum == 15);
             Assert.True(entries[1].ownedIcon.activeSelf);
@@ -237,7 +237,7 @@ namespace Lorvovan.Tests
             confirm.ButtonYes();
             confirm.EndHideAni();
 
-            Assert.True(LoginTests.RunUntil(() => ShownPopup() != null && ShownPopup() != confirm && ShownPopup().messageLabel.text != null));
+            Assert.True(TestScene.RunUntil(() => ShownPopup() != null && ShownPopup() != confirm && ShownPopup().messageLabel.text != null, sleepMs: 2));
             Assert.Equal("The purchase failed.", ShownPopup().messageLabel.text);
             Assert.Equal(dp, GlobalInstance.Instance.m_Login.DP);
             Assert.Equal(dp, ace.DP);

@@ -29,9 +29,9 @@ namespace Lorvovan.Tests
                 SecurityPlayerPrefs.Instance.saveTutorial.tutorialPairing.Value = tutorialDone; // as Intro loads it
                 Directory.CreateDirectory(Path.Combine(bundles, "Data"));
                 File.Copy(Path.Combine(Application.streamingAssetsPath, "Data", "TutorialPairing.unity3d"), Path.Combine(bundles, "Data", "TutorialPairing.unity3d"));
-                VoiceTests.Bundle(bundles, TutorialPrefab());
-                VoiceTests.Bundle(bundles, PairingPrefab());
-                EngineHost.RegisterPrefab("Pairing/BluetoothScanList", VoiceTests.Prefab<BluetoothScanDevice>("BluetoothScanList").gameObject);
+                TestScene.Bundle(bundles, TutorialPrefab());
+                TestScene.Bundle(bundles, PairingPrefab());
+                EngineHost.RegisterPrefab("Pairing/BluetoothScanList", TestScene.Prefab<BluetoothScanDevice>("BluetoothScanList").gameObject);
             });
             quickMenu = GameObject.Find("UI Root").GetComponentInChildren<QuickMenu>();
             EngineHost.RunFrames(5);
@@ -46,17 +46,17 @@ namespace Lorvovan.Tests
             GameObject root = new GameObject("Tutorial_Pairing");
             root.AddComponent<StringManager>();
             TutorialPairing script = root.AddComponent<TutorialPairing>();
-            script.mask = VoiceTests.Child(root, "Mask");
-            script.doNotShowAgain = VoiceTests.Child(root, "DoNotShowAgain");
-            script.checkMark = VoiceTests.Child(script.doNotShowAgain, "CheckMark", false);
+            script.mask = TestScene.Child(root, "Mask");
+            script.doNotShowAgain = TestScene.Child(root, "DoNotShowAgain");
+            script.checkMark = TestScene.Child(script.doNotShowAgain, "CheckMark", false);
             script.tutorial = new GameObject[6];
             for (int i = 0; i < 6; i++)
-                script.tutorial[i] = VoiceTests.Child(root, "Tutorial " + (i + 1), false);
+                script.tutorial[i] = TestScene.Child(root, "Tutorial " + (i + 1), false);
             foreach (int panel in new[] { 1, 5 })
             {
-                GameObject box = VoiceTests.Child(script.tutorial[panel - 1], "Text Box");
-                VoiceTests.Child(box, "Text " + panel + "-1");
-                VoiceTests.Child(box, "Text " + panel + "-2", false);
+                GameObject box = TestScene.Child(script.tutorial[panel - 1], "Text Box");
+                TestScene.Child(box, "Text " + panel + "-1");
+                TestScene.Child(box, "Text " + panel + "-2", false);
             }
             return root;
         }
@@ -67,8 +67,8 @@ namespace Lorvovan.Tests
             GameObject root = new GameObject("Pairing");
             root.AddComponent<StringManager>();
             Pairing pairing = root.AddComponent<Pairing>();
-            pairing.trScanListGrid = VoiceTests.Child(root, "Grid").transform;
-            VoiceTests.Fill(pairing);
+            pairing.trScanListGrid = TestScene.Child(root, "Grid").transform;
+            TestScene.Fill(pairing);
             pairing.main.AddComponent<Animation>();
             foreach (GameObject hidden in new[] { pairing.pageTwo, pairing.pageThree, pairing.pageFour, pairing.pageFive, pairing.searchText, pairing.connectText,
                 pairing.buttonChangeNameOn, pairing.buttonConnectOn, pairing.buttonCreateNameOn })

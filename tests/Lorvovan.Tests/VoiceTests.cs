@@ -1,5 +1,4 @@
 using System.IO;
-using System.Reflection;
 using LanneBex.Common;
 using LanneBex.Etc;
 using LanneBex.Flight;
@@ -49,44 +48,35 @@ namespace Lorvovan.Tests
             string bundles = Path.Combine(Application.persistentDataPath, "bundles");
             Directory.CreateDirectory(bundles);
             GlobalInstance.Instance.BundlePath = bundles;
-            MenuBundles(bundles);
+            TestScene.MenuBundles(bundles);
 
             // The scene: load manager, UI root with camera and fade screen, the screen's popups and
             // menus found by name, the SFX source, and the VoiceControl object.
-            LoadSceneManager loadManager = new GameObject("Load Manager").AddComponent<LoadSceneManager>();
-            loadManager.m_sBG = new[] { "VoiceControl BG" };
-            loadManager.m_sScene = new[] { "VoiceControl" };
-            loadManager.m_MaxInitScript = 1;
-            GameObject uiRoot = new GameObject("UI Root");
-            Child(uiRoot, "Camera").AddComponent<UICamera>();
-            GameObject fadeObject = Child(uiRoot, "FadeScreen");
-            fadeObject.AddComponent<Animation>();
-            FadeScreen fade = fadeObject.AddComponent<FadeScreen>();
-            fade.m_LoadingScene = Child(fadeObject, "Loading");
+            FadeScreen fade = TestScene.Scene("VoiceControl", "VoiceControl BG", 1, out GameObject uiRoot);
             new GameObject("SFX").AddComponent<AudioSource>();
 
-            GameObject checkCommand = Child(Child(uiRoot, "Command"), "Check Command");
-            Child(checkCommand, "Title Command").AddComponent<UILabel>();
-            Child(uiRoot, "UnAvailable Popup");
-            GameObject register = Child(uiRoot, "CommandRegister Popup");
+            GameObject checkCommand = TestScene.Child(TestScene.Child(uiRoot, "Command"), "Check Command");
+            TestScene.Child(checkCommand, "Title Command").AddComponent<UILabel>();
+            TestScene.Child(uiRoot, "UnAvailable Popup");
+            GameObject register = TestScene.Child(uiRoot, "CommandRegister Popup");
             foreach (string name in new[] { "Button Ok", "Button Finish", "Mic", "Icon Listen", "TextBox" })
-                Child(register, name);
-            Child(register, "Text").AddComponent<UILabel>();
-            GameObject textIcon = Child(register, "Text Icon");
+                TestScene.Child(register, name);
+            TestScene.Child(register, "Text").AddComponent<UILabel>();
+            GameObject textIcon = TestScene.Child(register, "Text Icon");
             textIcon.AddComponent<UISprite>();
             textIcon.AddComponent<InsertImage>();
 
-            GameObject screen = Child(uiRoot, "VoiceControl");
+            GameObject screen = TestScene.Child(uiRoot, "VoiceControl");
             screen.AddComponent<StringManager>();
             voice = screen.AddComponent<VoiceControl>();
             voice.checkcommandMenu = checkCommand;
             voice.clipSfx = new[] { new AudioClip(), new AudioClip() };
             voice.maxLoadAssetCount = 2;
-            Fill(voice);
+            TestScene.Fill(voice);
 
             // The fade plays once the screen's script has loaded; its end is an animation event.
             Assert.True(EngineHost.RunUntil(() => !fade.m_LoadingScene.activeSelf, 100));
-            fadeObject.SendMessage("EndFade");
+            fade.SendMessage("EndFade");
             // A State report of the drone (Ready) reaches the screen.
             EngineHost.Advance(1f);
         }
@@ -202,54 +192,6 @@ namespace Lorvovan.Tests
             EngineHost.Advance(1f);
             Say("take off");
             Assert.Equal(1, drone.TakeOffCount);
-        }
-
-        internal static GameObject Child(GameObject parent, string name, bool active = true)
-        {
-            GameObject child = new GameObject(name);
-            child.transform.parent = parent.transform;
-            child.SetActive(active);
-            return child;
-        }
-
-        // A prefab's inspector references: one child per GameObject or component field left empty.
-        internal static T Prefab<T>(string name) where T : MonoBehaviour
-        {
-            T script = new GameObject(name).AddComponent<T>();
-            Fill(script);
-            return script;
-        }
-
-        internal static void Fill(MonoBehaviour script)
-        {
-            foreach (FieldInfo f in script.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
-            {
-                if (f.GetValue(script) != null)
-                    continue;
-                if (f.FieldType == typeof(GameObject))
-                    f.SetValue(script, Child(script.gameObject, f.Name));
-                else if (typeof(Component).IsAssignableFrom(f.FieldType))
-                    f.SetValue(script, Child(script.gameObject, f.Name).AddComponent(f.FieldType));
-            }
-        }
-
-        // The quick menu and status bar prefabs that the screens load from their bundles.
-        internal static void MenuBundles(string folder)
-        {
-            Lorvovan.Menu.QuickMenu quickMenu = Prefab<Lorvovan.Menu.QuickMenu>("QuickMenu");
-            quickMenu.gameObject.AddComponent<Animation>();
-            Bundle(folder, quickMenu.gameObject);
-            Lorvovan.Menu.StatusBar statusBar = Prefab<Lorvovan.Menu.StatusBar>("StatusBar");
-            statusBar.buttonBack.AddComponent<UISprite>();
-            statusBar.batteryPoint.AddComponent<Animation>();
-            Bundle(folder, statusBar.gameObject);
-        }
-
-        // A bundle file whose main asset is the prefab.
-        internal static void Bundle(string folder, GameObject prefab)
-        {
-            File.WriteAllBytes(Path.Combine(folder, prefab.name + ".unity3d"), new byte[0]);
-            EngineHost.RegisterPrefab(prefab.name + ".unity3d", prefab);
         }
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Threading;
 using Stubs.Servers;
 using UnityEngine;
 using Xunit;
@@ -33,43 +32,27 @@ namespace Lorvovan.Tests
             Directory.Delete(dataFolder, true);
         }
 
-        static T Part<T>(Transform parent, string name) where T : Component
-        {
-            GameObject go = new GameObject(name);
-            go.transform.parent = parent;
-            return go.AddComponent<T>();
-        }
-
-        static bool RunUntil(Func<bool> done)
-        {
-            return EngineHost.RunUntil(() =>
-            {
-                Thread.Sleep(1);
-                return done();
-            }, 3000);
-        }
-
         // The sign-up view with what its scene gives it, run until its text table is on the labels.
         static ViewRegister OpenRegister()
         {
             ViewRegister view = new GameObject("View Register").AddComponent<ViewRegister>();
-            Transform t = view.transform;
-            view.labelButtonVerification = Part<UILabel>(t, "Label Verification Button");
-            view.labelButtonCreate = Part<UILabel>(t, "Label Create Button");
-            view.labelButtonCancel = Part<UILabel>(t, "Label Cancel Button");
-            view.btnVerification = Part<UIButton>(t, "Button Verification");
-            view.btnCreate = Part<UIButton>(t, "Button Create");
-            view.labelMessage = Part<UILabel>(t, "Label Message");
-            view.inputID = Part<UIInput>(t, "Input ID");
-            view.inputPassword = Part<UIInput>(t, "Input Password");
-            view.inputPasswordAgain = Part<UIInput>(t, "Input Password Again");
-            view.inputVerification = Part<UIInput>(t, "Input Verification");
-            view.labalID = Part<UILabel>(t, "Label ID");
-            view.labelPassword = Part<UILabel>(t, "Label Password");
-            view.labelPasswordAgain = Part<UILabel>(t, "Label Password Again");
-            view.labelVerification = Part<UILabel>(t, "Label Verification");
-            view.labelVerificationTitle = Part<UILabel>(t, "Label Verification Title");
-            Assert.True(RunUntil(() => view.labelMessage.text.Length > 0));
+            GameObject t = view.gameObject;
+            view.labelButtonVerification = TestScene.Child(t, "Label Verification Button").AddComponent<UILabel>();
+            view.labelButtonCreate = TestScene.Child(t, "Label Create Button").AddComponent<UILabel>();
+            view.labelButtonCancel = TestScene.Child(t, "Label Cancel Button").AddComponent<UILabel>();
+            view.btnVerification = TestScene.Child(t, "Button Verification").AddComponent<UIButton>();
+            view.btnCreate = TestScene.Child(t, "Button Create").AddComponent<UIButton>();
+            view.labelMessage = TestScene.Child(t, "Label Message").AddComponent<UILabel>();
+            view.inputID = TestScene.Child(t, "Input ID").AddComponent<UIInput>();
+            view.inputPassword = TestScene.Child(t, "Input Password").AddComponent<UIInput>();
+            view.inputPasswordAgain = TestScene.Child(t, "Input Password Again").AddComponent<UIInput>();
+            view.inputVerification = TestScene.Child(t, "Input Verification").AddComponent<UIInput>();
+            view.labalID = TestScene.Child(t, "Label ID").AddComponent<UILabel>();
+            view.labelPassword = TestScene.Child(t, "Label Password").AddComponent<UILabel>();
+            view.labelPasswordAgain = TestScene.Child(t, "Label Password Again").AddComponent<UILabel>();
+            view.labelVerification = TestScene.Child(t, "Label Verification").AddComponent<UILabel>();
+            view.labelVerificationTitle = TestScene.Child(t, "Label Verification Title").AddComponent<UILabel>();
+            Assert.True(TestScene.RunUntil(() => view.labelMessage.text.Length > 0));
             return view;
         }
 
@@ -80,7 +63,7 @@ namespace Lorvovan.Tests
             view.inputID.value = Email;
             Assert.True(view.btnVerification.isEnabled);
             view.ButtonVerification();
-            Assert.True(RunUntil(() => view.btnCreate.isEnabled));
+            Assert.True(TestScene.RunUntil(() => view.btnCreate.isEnabled));
             Assert.Equal("A code was sent to your e-mail.", view.labelMessage.text);
             return server.CodeMailedTo(Email);
         }
@@ -105,7 +88,7 @@ namespace Lorvovan.Tests
             Assert.NotNull(code);
 
             TypeAndCreate(view, "wings123", code);
-            Assert.True(RunUntil(() => view.labelMessage.text == "Your account was created."));
+            Assert.True(TestScene.RunUntil(() => view.labelMessage.text == "Your account was created."));
 
             Assert.Equal("wings123", server.PasswordOf(Email));
             Assert.False(view.btnVerification.isEnabled);
@@ -120,7 +103,7 @@ namespace Lorvovan.Tests
             string code = RequestCode(view);
 
             TypeAndCreate(view, "wings123", code == "123456" ? "654321" : "123456");
-            Assert.True(RunUntil(() => view.btnCreate.isEnabled));
+            Assert.True(TestScene.RunUntil(() => view.btnCreate.isEnabled));
 
             Assert.Equal("Wrong code.", view.labelMessage.text);
             Assert.Null(server.PasswordOf(Email));
@@ -131,18 +114,17 @@ namespace Lorvovan.Tests
         {
             server.AddAccount(Email, "wings123", "us");
             ViewResetPassword view = new GameObject("View Reset Password").AddComponent<ViewResetPassword>();
-            Transform t = view.transform;
-            view.labelTitle = Part<UILabel>(t, "Label Title");
-            view.labelInformation = Part<UILabel>(t, "Label Information");
-            view.labelHelp = Part<UILabel>(t, "Label Help");
-            view.btnSend = Part<UIButton>(t, "Button Send");
-            view.btnDone = Part<UIButton>(t, "Button Done");
-            view.labelSend = Part<UILabel>(t, "Label Send");
-            view.labelDone = Part<UILabel>(t, "Label Done");
-            view.labelEmail = Part<UILabel>(t, "Label Email");
-            view.inputEmail = Part<UIInput>(t, "Input Email");
-            view.spriteInput = new GameObject("Sprite Input");
-            view.spriteInput.transform.parent = t;
+            GameObject t = view.gameObject;
+            view.labelTitle = TestScene.Child(t, "Label Title").AddComponent<UILabel>();
+            view.labelInformation = TestScene.Child(t, "Label Information").AddComponent<UILabel>();
+            view.labelHelp = TestScene.Child(t, "Label Help").AddComponent<UILabel>();
+            view.btnSend = TestScene.Child(t, "Button Send").AddComponent<UIButton>();
+            view.btnDone = TestScene.Child(t, "Button Done").AddComponent<UIButton>();
+            view.labelSend = TestScene.Child(t, "Label Send").AddComponent<UILabel>();
+            view.labelDone = TestScene.Child(t, "Label Done").AddComponent<UILabel>();
+            view.labelEmail = TestScene.Child(t, "Label Email").AddComponent<UILabel>();
+            view.inputEmail = TestScene.Child(t, "Input Email").AddComponent<UIInput>();
+            view.spriteInput = TestScene.Child(t, "Sprite Input");
             EngineHost.RunFrames(2);
 
             // One input field for the three steps: e-mail, then the mailed code, then the new password.
@@ -153,7 +135,7 @@ namespace Lorvovan.Tests
                 view.inputEmail.value = typed ?? server.CodeMailedTo(Email);
                 view.ButtonSend();
                 Assert.False(view.btnSend.gameObject.activeSelf);
-                Assert.True(RunUntil(() => view.btnDone.gameObject.activeSelf));
+                Assert.True(TestScene.RunUntil(() => view.btnDone.gameObject.activeSelf));
             }
 
             Assert.Equal("Password reset complete.", view.labelHelp.text);

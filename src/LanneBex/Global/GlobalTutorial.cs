@@ -46,7 +46,7 @@ namespace LanneBex.Global
             }
         }
 
-        void OnDestroy()
+        void OnDestory()
         {
             instance = null;
         }

@@ -26,7 +26,7 @@ namespace LanneBex.Tutorial
 				instance = this;
 			}
 		}
-		void OnDestroy(){
+		void OnDestory(){
 			instance = null;
 		}
 		public int GuideArrowType
