@@ -40,6 +40,8 @@ namespace Lorvovan.Tests
                 saved.wordTakeoff.Add("take off");
                 saved.wordForward.Add("go forward");
                 saved.wordLanding.Add("land now");
+                saved.wordStop.Add("stop");
+                saved.wordTurnLeft.Add("turn left");
             }
 
             EngineHost.SetLoadedLevel((int)SceneLevel.SCENE_VOICECONTROL, "VoiceControl");
@@ -192,6 +194,42 @@ namespace Lorvovan.Tests
             EngineHost.Advance(1f);
             Say("take off");
             Assert.Equal(1, drone.TakeOffCount);
+        }
+
+        // Drive mode: a turn word steers on roll; "stop" ends the stream at once, with no move
+        // after it. A phrase that is not recognised shows the fail label until the next listening.
+        [Fact]
+        public void DriveTurnSteersStopHaltsAndAMissShowsTheFailLabel()
+        {
+            StartScreen();
+            drone.ModeLorvovan = (byte)Core.Lorvovan.Protocol.ModeLorvovan.Drive;
+            EngineHost.Advance(1f);
+
+            Say("turn left");
+            EngineHost.Advance(0.1f);
+            Assert.Equal(new sbyte[] { -50, 0, 0, 0 }, drone.LastControl);
+
+            Say("stop");
+            int before = drone.Received.Count;
+            EngineHost.Advance(0.5f);
+            Assert.DoesNotContain(drone.Received.GetRange(before, drone.Received.Count - before), f => f[0] == Drone.TypeControl && (f[1] | f[2] | f[3] | f[4]) != 0);
+
+            Say("hello");
+            Assert.True(voice.noMatchLabel.gameObject.activeSelf);
+            voice.ButtonStartVoice();
+            Assert.False(voice.noMatchLabel.gameObject.activeSelf);
+        }
+
+        // Registration: a turn-right sample that a turn-left word contains is refused.
+        [Fact]
+        public void ATurnRightWordInsideTheTurnLeftWordIsRefused()
+        {
+            StartScreen(false);
+            voice.ButtonRegisterNext();
+            for (int i = 0; i < 36; i++)
+                Say(i == 30 ? "turn left" : i == 33 ? "turn" : "w" + (100 + i));
+            voice.ButtonRegisterFinish();
+            Assert.Equal(new[] { "w134", "w135" }, SecurityPlayerPrefs.Instance.saveVoiceControl.wordTurnRight);
         }
     }
 }

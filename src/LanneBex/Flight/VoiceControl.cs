@@ -915,6 +915,8 @@ namespace LanneBex.Flight
 
                 buttonVoice.SetActive(false);
                 m_IconVoice.SetActive(true);
+                noMatchLabel.gameObject.SetActive(false);
+                timeoutLabel.gameObject.SetActive(false);
 
                 // Touches go only to the Popup layer while listening. EnableTextSpeak rolls this
                 // back.
@@ -1063,6 +1065,28 @@ namespace LanneBex.Flight
                 for (i = 0; i < wordHover.Count; i++)
                 {
                     if (wordHover[i].Contains(word))
+                    {
+                        bResult = true;
+                        break;
+                    }
+                }
+            }
+            else if (cmd == VoiceCommand.Cmd_TurnLeft)
+            {
+                for (i = 0; i < wordTurnLeft.Count; i++)
+                {
+                    if (wordTurnLeft[i].Contains(word))
+                    {
+                        bResult = true;
+                        break;
+                    }
+                }
+            }
+            else if (cmd == VoiceCommand.Cmd_TurnRight)
+            {
+                for (i = 0; i < wordTurnRight.Count; i++)
+                {
+                    if (wordTurnRight[i].Contains(word))
                     {
                         bResult = true;
                         break;
@@ -1430,8 +1454,6 @@ namespace LanneBex.Flight
             m_IconVoice.SetActive(false);
             buttonVoice.SetActive(true);
             isVoice = false;
-            noMatchLabel.gameObject.SetActive(false);
-            timeoutLabel.gameObject.SetActive(false);
 
             // Pairs with the Popup mask set in ButtonStartVoice.
             GlobalInstance.Instance.RollBackEventMask(uiCamera);
@@ -2294,10 +2316,10 @@ namespace LanneBex.Flight
                         case FlightState.Flight_Back:
                             m_Control.throttle = (sbyte)(-speedThrottle + trimThrottle);
                             break;
-                        case FlightState.Flight_Left:
+                        case FlightState.Flight_LeftYaw:
                             m_Control.roll = (sbyte)(-speedRoll + trimRoll);
                             break;
-                        case FlightState.Flight_Right:
+                        case FlightState.Flight_RightYaw:
                             m_Control.roll = (sbyte)(speedRoll + trimRoll);
                             break;
                     }
@@ -2654,10 +2676,8 @@ namespace LanneBex.Flight
                     {
                         if (CheckDriveVoice(sSpeech))
                         {
-                            // This repeats what CheckDriveVoice already set and also starts the 2
-                            // s apply window. Without it the drive values would apply only if an
-                            // earlier window were still open.
-                            isSendControlData = true;
+                            // Starts the 2 s apply window. A move has turned the stream on in
+                            // CheckDriveVoice; Stop has turned it off.
                             checkExperiencePointTime = Time.time;
                             checkApplyCommandTime = Time.time;
                             EnableApplyCommandText();
