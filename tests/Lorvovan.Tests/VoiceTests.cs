@@ -196,8 +196,9 @@ namespace Lorvovan.Tests
             Assert.Equal(1, drone.TakeOffCount);
         }
 
-        // Drive mode: a turn word steers on roll; "stop" ends the stream at once, with no move
-        // after it. A phrase that is not recognised shows the fail label until the next listening.
+        // Drive mode: a turn word steers on roll; "stop" sends zeros at once and ends the stream,
+        // with no move after it. A phrase that is not recognised shows the fail label until the
+        // next listening.
         [Fact]
         public void DriveTurnSteersStopHaltsAndAMissShowsTheFailLabel()
         {
@@ -209,8 +210,9 @@ namespace Lorvovan.Tests
             EngineHost.Advance(0.1f);
             Assert.Equal(new sbyte[] { -50, 0, 0, 0 }, drone.LastControl);
 
-            Say("stop");
             int before = drone.Received.Count;
+            Say("stop");
+            Assert.Equal(new sbyte[] { 0, 0, 0, 0 }, drone.LastControl);
             EngineHost.Advance(0.5f);
             Assert.DoesNotContain(drone.Received.GetRange(before, drone.Received.Count - before), f => f[0] == Drone.TypeControl && (f[1] | f[2] | f[3] | f[4]) != 0);
 

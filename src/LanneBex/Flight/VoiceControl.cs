@@ -1122,7 +1122,11 @@ namespace LanneBex.Flight
                 }
                 else if (StopAvailable(sWord[i]))
                 {
-                    // In drive mode, Stop just halts the control stream. No stop event is sent.
+                    // In drive mode, Stop sends one all-zero control packet and halts the
+                    // control stream. No stop event is sent.
+                    m_FlightState = FlightState.Flight_Stop;
+                    SetFlightData();
+                    PairingManager.instance.SendData(m_Control.ToTransferDataBlock());
                     isSendControlData = false;
                     return true;
                 }
