@@ -39,7 +39,6 @@ public class FPVFirmwareDownloader : MonoBehaviour {
         yield return download;
  
         Debug.Log("FPVFirmwareUpdateManager DownloadFirmware done");
-        _progress = 1.0f;
         try
         {
             if (download.error == null)
@@ -57,10 +56,12 @@ public class FPVFirmwareDownloader : MonoBehaviour {
                 {
                     _errorInfo = _errorInfo | 0x01;
                 }
+                _progress = 1.0f;
             }
             else
             {
                 Debug.Log("main firmware a download fail.");
+                _errorInfo = _errorInfo | 0x01;
             }
         }
         catch

@@ -125,6 +125,8 @@ public class FirmwareDownloader : MonoBehaviour
             else
             {
                 Debug.Log("main firmware a download fail.");
+                _errorInfo = _errorInfo | 1;
+                _progressMain = 1.0f;
             }
         }
         catch
@@ -159,6 +161,8 @@ public class FirmwareDownloader : MonoBehaviour
             else
             {
                 Debug.Log("main firmware b download fail.");
+                _errorInfo = _errorInfo | 1;
+                _progressMain = 2.0f;
             }
         }
         catch
@@ -205,6 +209,8 @@ public class FirmwareDownloader : MonoBehaviour
             else
             {
                 Debug.Log("sub firmware a download fail.");
+                _errorInfo = _errorInfo | 2;
+                _progressSub = 1.0f;
             }
         }
         catch
@@ -236,6 +242,8 @@ public class FirmwareDownloader : MonoBehaviour
             else
             {
                 Debug.Log("sub firmware b download fail.");
+                _errorInfo = _errorInfo | 2;
+                _progressSub = 2.0f;
             }
         }
         catch

@@ -73,6 +73,7 @@ namespace Network
         private const float _timeRepeat = 0.1f;
         byte[] firmware = null;
         int firmwareOffset = -1;
+        List<byte> recvBuffer = new List<byte>();
 
         public Action<string, string, byte[]> actionFPVRecv;
         public Action connectAction;
@@ -159,30 +160,34 @@ namespace Network
         }
 
         /// <summary>
-        /// Reply layout: two header bytes, a command at [2], a payload length at [3], and the
-        /// payload from [4]. Both length checks keep every index read here inside the buffer.
+        /// Reply layout: two header bytes, a command at [2], a payload length at [3], the
+        /// payload from [4], then a 2-byte CRC. Every complete reply received is handled; the
+        /// bytes of an incomplete one are kept for the next read.
         /// </summary>
         private void OnRecv(object sender, AsyncSocketReceiveEventArgs e)
         {
-            if (e != null && e.ReceiveData != null
-                && e.ReceiveData.Length >= 4
-                && e.ReceiveData.Length >= 4 + e.ReceiveData[3])
+            if (e != null && e.ReceiveData != null)
+                recvBuffer.AddRange(e.ReceiveData);
+            while (recvBuffer.Count >= 4
+                && recvBuffer.Count >= 6 + recvBuffer[3])
             {
-                string str = String.Format("{0:X}", e.ReceiveData[2]);
-                for (int i = 0; i < e.ReceiveData[3]; i++)
+                byte[] frame = recvBuffer.GetRange(0, 6 + recvBuffer[3]).ToArray();
+                recvBuffer.RemoveRange(0, frame.Length);
+                string str = String.Format("{0:X}", frame[2]);
+                for (int i = 0; i < frame[3]; i++)
                 {
-                    str = string.Format("{0}:{1:X}", str, e.ReceiveData[4 + i]);
+                    str = string.Format("{0}:{1:X}", str, frame[4 + i]);
                 }
 
                 // Only replies longer than 7 bytes are passed on. The app receives the command
                 // byte followed by the payload, e.g. a 3-byte payload becomes a 4-byte array.
-                if (e.ReceiveData.Length > 7)
+                if (frame.Length > 7)
                 {
-                    byte[] recvData = new byte[e.ReceiveData[3]+1];
-                    recvData[0] = e.ReceiveData[2];
-                    for (int i = 0; i < e.ReceiveData[3]; i++)
+                    byte[] recvData = new byte[frame[3]+1];
+                    recvData[0] = frame[2];
+                    for (int i = 0; i < frame[3]; i++)
                     {
-                        recvData[i+1] = e.ReceiveData[4 + i];
+                        recvData[i+1] = frame[4 + i];
                     }
                     if (null != actionFPVRecv)
                     {
@@ -328,6 +333,9 @@ namespace Network
             }
             m_client = null;
             m_clientSetting = null;
+            firmware = null;
+            firmwareOffset = -1;
+            recvBuffer.Clear();
 
             _isConnecting = false;
             _isConnectingSettting = false;
@@ -468,12 +476,17 @@ namespace Network
                         }
                     }
                 }
-                // data stays null once the offset passes the image end, so no further frame is
-                // sent after the last chunk.
+                // data stays null once the offset passes the image end: the last chunk is
+                // acknowledged, so the upload ends and the next SendFirmware starts a new one.
                 if (data != null)
                 {
                     Debug.Log(string.Format("{0:X} {1:X} {2:X} {3:X} {4:X}", data[0], data[1], data[2], data[3], data[4]));
                     SendFirmware(0x02, data);
+                }
+                else
+                {
+                    firmwareOffset = -1;
+                    firmware = null;
                 }
             }
         }

@@ -7,7 +7,8 @@
 // (0 = done). It answers the version (0x01) and resolution (0x02) settings and takes a firmware image:
 // a start frame (flash 0x01: u32 size, u32 0), then chunks in order (flash 0x02: s32 chunk index and
 // up to 1024 image bytes). Frames whose CRC does not match are dropped unanswered. CRC16 is
-// polynomial 0x1021, initial 0xFFFF, no reflection, low byte first on the wire.
+// polynomial 0x1021, initial 0xFFFF, no reflection, low byte first on the wire. Drone frames sent
+// together on the control link go out in one packet.
 using System;
 using System.Collections.Generic;
 using System.Net;
@@ -139,8 +140,19 @@ namespace Stubs.Devices
 
         void ServeControl(Socket link)
         {
-            // The newest control link is the drone's way to the phone.
-            Action<byte[]> notify = frame => Write(link, ControlFrame(frame));
+            // The newest control link is the drone's way to the phone. As a Wi-Fi module packs what
+            // its serial link gathered, the frames the drone sends in one pass of the frame loop's
+            // posted work go out together, in one packet.
+            List<byte> outgoing = new List<byte>();
+            Action<byte[]> notify = frame =>
+            {
+                lock (outgoing)
+                {
+                    if (outgoing.Count == 0)
+                        EngineHost.Post(() => { lock (outgoing) { Write(link, outgoing.ToArray()); outgoing.Clear(); } });
+                    outgoing.AddRange(ControlFrame(frame));
+                }
+            };
             lock (m_Lock)
                 m_Notify = notify;
             Drone.Notify = notify;

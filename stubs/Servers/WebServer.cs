@@ -4,7 +4,7 @@
 // CHECK_NEW_PASSWORD sets the password). Plain HTTP/1.1 on 127.0.0.1; forms are url-encoded POSTs,
 // answers JSON. Accounts and codes live in memory. The mail is the user's side: a code "sent" is kept
 // in a mailbox the host reads (CodeMailedTo). Accounts are this server's own, apart from GameServer's.
-// Files the host puts in (AddFile: firmware version JSON, images) are served as they are at their path.
+// Files the host puts in (AddFile: firmware version JSON, images) are served as they are at their path, until RemoveFile.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -61,6 +61,13 @@ namespace Stubs.Servers
         {
             lock (m_Lock)
                 m_Files[path] = content;
+        }
+
+        // No longer serves path (answered 404 Not Found).
+        public void RemoveFile(string path)
+        {
+            lock (m_Lock)
+                m_Files.Remove(path);
         }
 
         public void AddAccount(string email, string password, string country)

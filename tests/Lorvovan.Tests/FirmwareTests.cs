@@ -134,6 +134,18 @@ namespace Lorvovan.Tests
             Assert.False(PairingManager.instance.FirmwareUpdating);
         }
 
+        [Fact]
+        public void AnImageMissingOnTheServerEndsInThePopupsError()
+        {
+            FirmwareUpdateManager screen = OpenCheckedScreen();
+            server.RemoveFile("/Lorvovan/firmware/main/4/image_b.eb");
+
+            screen.VersionUpdate();
+            Assert.True(TestScene.RunUntil(() => screen.downloader.lblPercentage.text == "Error!"));
+            Assert.False(PairingManager.instance.FirmwareUpdating);
+            Assert.Null(drone.SubSlots[2]);
+        }
+
         // A sub updater with the given folder's version-3 images, its drone board running image A,
         // after blocks 0 and 1 went out.
         static UpdaterSub UpdaterAfterTwoBlocks(string folder)

@@ -93,22 +93,24 @@ namespace Lorvovan.Tests
             Assert.Equal(ModeLorvovan.Drive, manager.m_ModeLorvovan);
         }
 
+        // Over Wi-Fi the drone's two lookup answers come back together; both are taken.
         [Fact]
-        public void FirmwareUpdateDownloadsTheImageAndUploadsItToTheCamera()
+        public void WifiLookupFillsBothTheMainAndTheSubVersion()
         {
-            StartPaired();
-            web = new WebServer();
-            EngineHost.HostMap[WebHost] = "127.0.0.1:" + web.Port;
-            // Two whole 1024-byte chunks and a short last one.
-            byte[] image = new byte[2500];
-            new System.Random(2500).NextBytes(image);
-            web.AddFile("/Lorvovan/firmwareFPV.php", Encoding.UTF8.GetBytes(
-                "{\"version\":3,\"url\":\"http://" + WebHost + "/Lorvovan/fpv\",\"filename\":\"fpv_3.bin\"}"));
-            web.AddFile("/Lorvovan/fpv/fpv_3.bin", image);
+            PairingManager manager = StartPaired();
+            manager.ResetMainInfomation();
+            manager.ResetSubInfomation();
 
-            // The firmware screen as its scene holds it.
-            GameObject screen = new GameObject("FPV Firmware Update");
-            FPVFirmwareUpdateManager update = screen.AddComponent<FPVFirmwareUpdateManager>();
+            manager.SendBLELookup();
+            Assert.True(TestScene.RunUntil(() => manager.FirmwareUpdateMainInfomation != null && manager.FirmwareUpdateSubInfomation != null));
+            Assert.Equal(3, manager.FirmwareUpdateMainInfomation.imageVersion);
+            Assert.Equal(2, manager.FirmwareUpdateSubInfomation.imageVersion);
+        }
+
+        // The firmware screen as its scene holds it, checked: the server's version is offered.
+        FPVFirmwareUpdateManager OpenFirmwareScreen()
+        {
+            FPVFirmwareUpdateManager update = new GameObject("FPV Firmware Update").AddComponent<FPVFirmwareUpdateManager>();
             update.downloader = new GameObject("Downloader").AddComponent<FPVFirmwareDownloader>();
             update.btnUpdate = new GameObject("Button Update").AddComponent<UIButton>();
             update.btnCheck = new GameObject("Button Check").AddComponent<UIButton>();
@@ -120,17 +122,44 @@ namespace Lorvovan.Tests
             update.VersionCheck();
             Assert.True(TestScene.RunUntil(() => update.btnUpdate.gameObject.activeSelf));
             Assert.False(update.btnCheck.gameObject.activeSelf);
-
             update.StartDownload();
             Assert.False(update.btnUpdate.gameObject.activeSelf);
-            Assert.True(TestScene.RunUntil(() => update.ValidUpdate()));
-            Assert.True(update.btnUpdate.gameObject.activeSelf);
-            Assert.Equal(image, File.ReadAllBytes(Path.Combine(Application.persistentDataPath, "fpv", "fpv_3.bin")));
+            return update;
+        }
 
-            update.StartDownload();
-            Assert.True(TestScene.RunUntil(() => camera.Firmware != null));
-            Assert.Equal(image, camera.Firmware);
-            Assert.True(update.btnDone.gameObject.activeSelf);
+        // A download that fails offers no update; then two updates in one session (a popup each),
+        // each downloaded, saved and uploaded whole to the camera.
+        [Fact]
+        public void FirmwareUpdatesUploadEachImageToTheCameraAndAFailedDownloadOffersNone()
+        {
+            StartPaired();
+            web = new WebServer();
+            EngineHost.HostMap[WebHost] = "127.0.0.1:" + web.Port;
+            web.AddFile("/Lorvovan/firmwareFPV.php", Encoding.UTF8.GetBytes(
+                "{\"version\":3,\"url\":\"http://" + WebHost + "/Lorvovan/fpv\",\"filename\":\"fpv_3.bin\"}"));
+
+            FPVFirmwareUpdateManager update = OpenFirmwareScreen();
+            Assert.True(TestScene.RunUntil(() => update.downloader.ErrorCode != 0));
+            EngineHost.Frame();
+            Assert.False(update.btnUpdate.gameObject.activeSelf);
+            Assert.False(update.ValidUpdate());
+
+            // Two whole 1024-byte chunks and a short last one; then one and a short one.
+            foreach (int size in new[] { 2500, 1500 })
+            {
+                byte[] image = new byte[size];
+                new System.Random(size).NextBytes(image);
+                web.AddFile("/Lorvovan/fpv/fpv_3.bin", image);
+
+                update = OpenFirmwareScreen();
+                Assert.True(TestScene.RunUntil(() => update.ValidUpdate()));
+                Assert.True(update.btnUpdate.gameObject.activeSelf);
+                Assert.Equal(image, File.ReadAllBytes(Path.Combine(Application.persistentDataPath, "fpv", "fpv_3.bin")));
+
+                update.StartDownload();
+                Assert.True(TestScene.RunUntil(() => image.AsSpan().SequenceEqual(camera.Firmware)));
+                Assert.True(update.btnDone.gameObject.activeSelf);
+            }
         }
 
         [Fact]
