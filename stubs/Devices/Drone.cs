@@ -28,7 +28,7 @@ namespace Stubs.Devices
         public const byte TypeUpdate = 0x92;
         public const byte TypeUpdateLocationCorrect = 0x93;
 
-        // Command types: 1 flight event (option 1 take off, 6 stop, 7 landing), 5 mode change.
+        // Command types: 1 flight event (option 1 take off, or turn over when upside down; 6 stop, 7 landing), 5 mode change.
         const byte CommandFlightEvent = 1;
         const byte CommandModeChange = 5;
 
@@ -47,6 +47,9 @@ namespace Stubs.Devices
         public byte ModeFlight = FlightReady;
         public byte ModeDrive;
         public byte Battery = 100;
+        // Set by the host: the drone lies upside down, and reports an orientation other than 1
+        // (Normal) until a take-off command turns it back over, on the ground.
+        public bool TurnedOver;
 
         public sbyte[] LastControl;
         public short[] Trim = new short[5];
@@ -115,7 +118,7 @@ namespace Stubs.Devices
 
         internal byte[] StateFrame()
         {
-            return new byte[] { TypeState, ModeLorvovan, 0, ModeFlight, ModeDrive, 1, 0, Battery };
+            return new byte[] { TypeState, ModeLorvovan, 0, ModeFlight, ModeDrive, (byte)(TurnedOver ? 2 : 1), 0, Battery };
         }
 
         /// <summary>
@@ -254,7 +257,11 @@ namespace Stubs.Devices
             }
             else if (commandType == CommandFlightEvent)
             {
-                if (option == 1)
+                if (option == 1 && TurnedOver)
+                {
+                    TurnedOver = false;
+                }
+                else if (option == 1)
                 {
                     ModeFlight = FlightFlight;
                     TakeOffCount++;

@@ -1,4 +1,4 @@
-// Stands in for the Unity engine: Input, fed by the host (touches, acceleration, gyro, keys, axes, mouse).
+// Stands in for the Unity engine: Input, fed by the host (touches, acceleration, gyro, keys, axes, mouse, joysticks).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -55,12 +55,19 @@ namespace UnityEngine
         public static Gyroscope gyro = new Gyroscope();
         public static Vector3 mousePosition;
         public static DeviceOrientation deviceOrientation = DeviceOrientation.LandscapeLeft;
+        // Names of the connected joysticks (gamepads).
+        public static string[] joystickNames = new string[0];
 
         public static int touchCount { get { return touches == null ? 0 : touches.Length; } }
 
         public static Touch GetTouch(int index)
         {
             return touches[index];
+        }
+
+        public static string[] GetJoystickNames()
+        {
+            return joystickNames;
         }
 
         public static bool GetKeyDown(KeyCode key)
@@ -110,6 +117,7 @@ namespace UnityEngine
             gyro = new Gyroscope();
             mousePosition = Vector3.zero;
             deviceOrientation = DeviceOrientation.LandscapeLeft;
+            joystickNames = new string[0];
         }
     }
 }

@@ -109,20 +109,23 @@ namespace Lorvovan.Tests
             return sprites;
         }
 
-        // MainMenu's battle button opens BattleSubMenu; online with one channel goes on to the
-        // BattleMenu scene, with the objects that scene holds (GlobalBattle and the lobby screen).
-        BattleMenu OpenBattleMenu()
+        // MainMenu's battle button opens BattleSubMenu; offline, or online with one channel, goes on
+        // to the BattleMenu scene, with the objects that scene holds (GlobalBattle and the lobby screen).
+        BattleMenu OpenBattleMenu(bool online = true)
         {
             GameObject subMenuPrefab = MenuBundles();
             Scene((int)SceneLevel.SCENE_MAINMENU, "MainMenu");
             BattleSubMenu mode = UnityEngine.Object.Instantiate(subMenuPrefab).GetComponent<BattleSubMenu>();
             mode.EnableBattleMode();
             EngineHost.RunFrames(2);
-            mode.ButtonOnline();
+            if (online)
+                mode.ButtonOnline();
+            else
+                mode.ButtonOffline();
             Assert.True(mode.m_Mode.GetComponent<Animation>().IsPlaying("BattleMode_close"));
             mode.EndBattleModeCloseAni();
             Assert.Equal("BattleMenu", EngineHost.RequestedLevel);
-            Assert.True(GlobalInstance.Instance.IsBattleOnline);
+            Assert.Equal(online, GlobalInstance.Instance.IsBattleOnline);
 
             FadeScreen fade = Scene((int)SceneLevel.SCENE_BATTLEMENU, "BattleMenu");
             StateTests.ClearSingleton(typeof(GlobalBattle));
@@ -212,6 +215,7 @@ namespace Lorvovan.Tests
 
             GameObject screen = new GameObject("Battle");
             screen.AddComponent<Animation>();
+            FlightTests.Alarm(screen, "DroneFighter Alarm");
             LanneBex.Battle.BattleMain battle = screen.AddComponent<LanneBex.Battle.BattleMain>();
             battle.m_BlueTeam = Parts<LanneBex.Battle.Member>(screen, "Blue", 4);
             battle.m_RedTeam = Parts<LanneBex.Battle.Member>(screen, "Red", 4);
@@ -221,11 +225,13 @@ namespace Lorvovan.Tests
             battle.m_ItemSlotIcon = Parts<UISprite>(screen, "Slot Icon", 4);
             battle.itemSlotOff = Array.ConvertAll(Parts<Transform>(screen, "Slot Off", 4), t => t.gameObject);
             battle.clipSfx = new AudioClip[15];
+            battle.TPBarSprite = TestScene.Child(TestScene.Child(screen, "TP Bar"), "TPBarSprite").AddComponent<UISprite>();
             battle.maxLoadAssetCount = 1;
             TestScene.Fill(battle);
             battle.flightControl.leftLeverGauge = Parts<UISprite>(battle.flightControl.gameObject, "Left Gauge", 4);
             battle.flightControl.rightLeverGauge = Parts<UISprite>(battle.flightControl.gameObject, "Right Gauge", 4);
             TestScene.Fill(battle.flightControl);
+            battle.driveControl.leftLeverGauge = Parts<UISprite>(battle.driveControl.gameObject, "Left Gauge", 4);
             TestScene.Fill(battle.driveControl);
             TestScene.Fill(battle.itemEffect);
             foreach (LanneBex.Control.Joystick lever in screen.GetComponentsInChildren<LanneBex.Control.Joystick>())
@@ -285,6 +291,34 @@ namespace Lorvovan.Tests
             Assert.Equal(1u, GlobalBattle.instance.m_RedTeam[0].ranking);
             Assert.Equal(1, GlobalBattle.instance.m_RedTeam[0].killCount);
             Assert.Equal(1u, ace.Win);
+        }
+
+        // An offline battle with the drone in drive mode: the battle's search finds the DroneFighter
+        // pad plugged in, its first report shows the alarm, and once driving its sticks steer the
+        // drone (full throttle, full roll, x 0.7).
+        [Fact]
+        public void ADroneFighterPadSteersTheDroneInADriveBattle()
+        {
+            drone.ModeLorvovan = (byte)Core.Lorvovan.Protocol.ModeLorvovan.Drive;
+            LogInAndPair();
+            GlobalInstance.Instance.ApplyDroneSetting(); // the saved speeds, as Intro applies them
+            OpenBattleMenu(online: false).ButtonOfflineStart();
+            Assert.Equal("Battle", EngineHost.RequestedLevel);
+            PairingTests.ResetSingleton(typeof(LanneBex.Etc.NativeMainBridge));
+            AndroidActivity activity = AndroidActivity.Register();
+            activity.DroneFighterAttached = true;
+            LanneBex.Battle.BattleMain battle = OpenBattle();
+            EngineHost.Advance(5f);
+            Assert.True(activity.IsDroneFighterStarted);
+
+            activity.PushSerial("0", "0", "0", "0", "-128", "-1", "-128", "0", "0", "0");
+            EngineHost.Frame();
+            Transform alarm = battle.transform.FindChild("DroneFighter Alarm");
+            Assert.True(alarm.gameObject.activeSelf);
+            Assert.True(alarm.FindChild("Text 1").gameObject.activeSelf);
+            battle.driveControl.PressDrive();
+            EngineHost.Advance(1.2f);
+            Assert.Equal(new sbyte[] { 70, 0, 0, 70 }, drone.LastControl);
         }
     }
 }

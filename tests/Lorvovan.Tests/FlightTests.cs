@@ -1,5 +1,7 @@
 using System;
+using System.IO;
 using Core.Lorvovan.Protocol;
+using LanneBex.Common;
 using LanneBex.Control;
 using LanneBex.Global;
 using LanneBex.Manager;
@@ -232,6 +234,85 @@ namespace Lorvovan.Tests
             Sticks(flight.OnLeftLeverDrag, flight.OnRightLeverDrag, new Vector2(lx, ly), new Vector2(rx, ry));
             EngineHost.RunFrames(4);
             Assert.Equal(new sbyte[] { (sbyte)roll, (sbyte)pitch, (sbyte)yaw, (sbyte)throttle }, drone.LastControl);
+        }
+
+        // An alarm as the screens hold it: its animation and its two texts.
+        internal static GameObject Alarm(GameObject parent, string name)
+        {
+            GameObject alarm = TestScene.Child(parent, name);
+            alarm.AddComponent<Animation>();
+            TestScene.Child(alarm, "Text 1");
+            TestScene.Child(alarm, "Text 2");
+            return alarm;
+        }
+
+        // Single's own start, after Pair: the load manager, the parts of the UI root it finds by name
+        // (stars, SFX, fade screen), the FPV view, the quick menu and status bar bundles, and the
+        // screen with its controllers (the three unused ones inactive) and alarms; the fade's end
+        // starts the scene.
+        internal SingleScreen StartSingle()
+        {
+            string bundles = Path.Combine(Application.persistentDataPath, "bundles");
+            Directory.CreateDirectory(bundles);
+            GlobalInstance.Instance.BundlePath = bundles;
+            TestScene.MenuBundles(bundles);
+            StateTests.ClearSingleton(typeof(PopupManager));
+            new GameObject("Popup Manager").AddComponent<PopupManager>().textAsset = Resources.Load("Common/PopupMessage") as TextAsset;
+            LoadSceneManager load = new GameObject("Load Manager").AddComponent<LoadSceneManager>();
+            load.m_sBG = new[] { "Single BG" };
+            load.m_sScene = new[] { "Single" };
+            load.m_MaxInitScript = 2;
+            TestScene.Child(uiRoot, "SpaceStars");
+            TestScene.Child(uiRoot, "SFX").AddComponent<AudioSource>();
+            GameObject fadeObject = TestScene.Child(uiRoot, "FadeScreen");
+            fadeObject.AddComponent<Animation>();
+            FadeScreen fade = fadeObject.AddComponent<FadeScreen>();
+            fade.m_LoadingScene = TestScene.Child(fadeObject, "Loading");
+            GameObject fpv = new GameObject("FPVController");
+            fpv.AddComponent<MeshRenderer>();
+
+            FlightController flight = BuildFlightController();
+            GameObject screen = TestScene.Child(uiRoot, "Single");
+            screen.AddComponent<StringManager>();
+            Alarm(screen, "DroneFighter Alarm");
+            Alarm(screen, "ChangeControl Alarm");
+            SingleScreen single = screen.AddComponent<SingleScreen>();
+            single.flightControl = flight;
+            single.fpvControl = fpv.AddComponent<FPVController>();
+            single.driveControl = TestScene.Child(screen, "DriveControl", false).AddComponent<DriveController>();
+            single.motionFlightControl = TestScene.Child(screen, "MotionFlightControl", false).AddComponent<MotionFlightController>();
+            single.motionDriveControl = TestScene.Child(screen, "MotionDriveControl", false).AddComponent<MotionDriveController>();
+            single.clipSfx = new AudioClip[2];
+            TestScene.Fill(single);
+            Assert.True(EngineHost.RunUntil(() => !fade.m_LoadingScene.activeSelf, 300));
+            fade.EndFade();
+            return single;
+        }
+
+        // Upside down on the ground, the drone's State brings up the turn-over button alone; the
+        // button sends the turn-over command (take-off with the red arm LED), the drone rights
+        // itself without taking off, and the start button is back.
+        [Fact]
+        public void ATurnedOverDroneBringsUpTheTurnOverButton()
+        {
+            Pair(ModeLorvovan.Flight);
+            SingleScreen single = StartSingle();
+            FlightController flight = single.flightControl;
+            drone.TurnedOver = true;
+            drone.SendState();
+            EngineHost.Frame();
+            Assert.True(flight.IsEnabledTurnOver());
+            Assert.True(flight.buttonTurnOver.activeSelf);
+            Assert.False(flight.buttonStart.activeSelf);
+
+            flight.ButtonTurnover();
+            byte[] turnOver = { 0x28, (byte)Light.Mode.ArmHold, (byte)Light.Colors.Red, 0, 0, (byte)CommandType.FlightEvent, (byte)FlightEvent.TakeOff };
+            Assert.Contains(drone.Received, r => ((ReadOnlySpan<byte>)r).SequenceEqual(turnOver));
+            drone.SendState();
+            EngineHost.Frame();
+            Assert.False(flight.buttonTurnOver.activeSelf);
+            Assert.True(flight.buttonStart.activeSelf);
+            Assert.Equal(0, drone.TakeOffCount);
         }
     }
 }

@@ -166,5 +166,40 @@ namespace Lorvovan.Tests
             Press(Steps[step]);
             Assert.Equal(step + 1 < Arrows.Length ? Arrows[step + 1] : null, ShownArrow(wizard));
         }
+
+        // Single with a gamepad connected (and no DroneFighter) opens the wizard from its prefab;
+        // once mapped (Steps: left stick LeverVertical / LeverHorizontal, right stick Lever_4th /
+        // Lever_3rd, each -1 at up and at left), the pad flies the drone 5 s later, in mode 2.
+        [Fact]
+        public void WithAJoystickSingleOpensTheWizardWhoseMappingFliesTheDrone()
+        {
+            FlightTests scene = new FlightTests();
+            scene.Pair(ModeLorvovan.Flight);
+            GamePadSetting prefab = new GameObject("GamePadSetting").AddComponent<GamePadSetting>();
+            foreach (string arrow in Arrows)
+                typeof(GamePadSetting).GetField(arrow).SetValue(prefab, TestScene.Child(prefab.gameObject, arrow, false));
+            EngineHost.RegisterPrefab("Common/GamePadSetting", prefab.gameObject);
+            Input.joystickNames = new[] { "Gamepad" };
+            SingleScreen single = scene.StartSingle();
+            EngineHost.Frame();
+            GamePadSetting wizard = UnityEngine.Object.FindObjectOfType<GamePadSetting>();
+            Assert.Equal("ArrowLeftLeverUp", ShownArrow(wizard));
+            foreach (string step in Steps)
+                Press(step);
+            EngineHost.Frame();
+            Assert.Null(UnityEngine.Object.FindObjectOfType<GamePadSetting>());
+
+            FlightController flight = single.flightControl;
+            flight.ButtonTakeoff();
+            Assert.True(EngineHost.RunUntil(() => flight.IsEnabled(), 60));
+            EngineHost.Advance(5f);
+            // Left stick full up and half left, right stick full right: throttle 100, yaw -50,
+            // roll 100, each x 0.7.
+            Input.SetAxis("LeverVertical", -1f);
+            Input.SetAxis("LeverHorizontal", -0.5f);
+            Input.SetAxis("Lever_3rd", 1f);
+            EngineHost.RunFrames(4);
+            Assert.Equal(new sbyte[] { 70, 0, -35, 70 }, scene.drone.LastControl);
+        }
     }
 }

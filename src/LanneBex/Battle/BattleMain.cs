@@ -157,6 +157,12 @@ namespace LanneBex.Battle
             sceneManager = GameObject.Find("Load Manager").GetComponent<LanneBex.Manager.LoadSceneManager>();
             trUiRoot = GameObject.Find("UI Root").transform;
             uiCamera = trUiRoot.FindChild("Camera").GetComponent<UICamera>();
+            dronefighterAlarm = transform.FindChild("DroneFighter Alarm").gameObject;
+            textDroneFighterConnected = dronefighterAlarm.transform.FindChild("Text 1").gameObject;
+            textDroneFighterDisconnected = dronefighterAlarm.transform.FindChild("Text 2").gameObject;
+            dronefighterAlarm.SetActive(false);
+            textDroneFighterConnected.SetActive(false);
+            textDroneFighterDisconnected.SetActive(false);
             m_FadeScreen = GameObject.Find("FadeScreen").GetComponent<FadeScreen>();
             // The rest of the setup runs from the fade screen callback once the scene is shown.
             m_FadeScreen.m_StartScene = StartScene;
@@ -289,6 +295,20 @@ namespace LanneBex.Battle
                         GlobalInstance.Instance.CurrentFlightTime -= 60;
                         NetworkManager.instance.KeepConnect(DorreniaPacket.CS_Packet.PCS_FREE_FLIGHT, (byte)0);
                     }
+                }
+            }
+            // While no Dronefighter is connected, search for one every 5 s, as Single does; only the
+            // drive controller takes its reports.
+            if (battleMode != 0 && !driveControl.IsEnabledDroneFighter() && (Time.time - checkDroneFighterSearchTime) >= dronefighterSearchTime)
+            {
+                if (NativeMainBridge.Instance.IsDroneFighterAvailable())
+                {
+                    checkDroneFighterSearchTime = Time.time + (dronefighterSearchTime * 2);
+                    NativeMainBridge.Instance.StartDroneFighterControl(driveControl.ReceiveSerialDataAction);
+                }
+                else
+                {
+                    checkDroneFighterSearchTime = Time.time;
                 }
             }
             if (!isStart)

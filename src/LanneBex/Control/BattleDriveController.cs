@@ -249,13 +249,15 @@ namespace LanneBex.Control {
 
             int joystickinfo = Convert.ToInt32(message[1]);
 
-            // The first data packet only switches input over to the controller and hides the
-            // levers. Shooting is only considered from the second packet on, and only while
-            // driving.
+            // The first data packet only switches input over to the controller, hides the levers
+            // and tells of the connection. Shooting is only considered from the second packet on,
+            // and only while driving.
             if (!isEnabledDroneFighter)
             {
                 isEnabledDroneFighter = true;
                 DisableLever();
+                if (connectedDroneFighterAction != null)
+                    connectedDroneFighterAction();
             }
             else
             {
@@ -384,6 +386,10 @@ namespace LanneBex.Control {
 
         public bool IsEnabled() {
             return m_isEnabled;
+        }
+
+        public bool IsEnabledDroneFighter() {
+            return isEnabledDroneFighter;
         }
 
         public void OnLeftLeverDrag() {

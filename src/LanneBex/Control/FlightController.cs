@@ -172,9 +172,8 @@ namespace LanneBex.Control
 				// rate also caps how often this runs.
 				if(Time.time - this.checkSendControlTime >= sendControlTime ) {
 
-                    // Serial gamepad values take priority over the touch levers. When the in-app
-                    // game pad is enabled and no serial pad is active, m_Control is not updated
-                    // here, so the last values sent are sent again.
+                    // Serial gamepad values take priority over the in-app game pad, and the in-app
+                    // game pad over the touch levers.
                     if (isEnabledDroneFighter)
                     {
                         // Each axis is scaled by its speed setting and then cast to sbyte. If the
@@ -206,6 +205,20 @@ namespace LanneBex.Control
                                 this.m_Control.pitch = (sbyte)(this.m_RightLever.LeverY * GlobalInstance.Instance.droneSetting.flightSpeedPitch);
                                 this.m_Control.roll = (sbyte)(this.m_RightLever.LeverX * GlobalInstance.Instance.droneSetting.flightSpeedRoll);
                             }
+                        }
+                        else
+                        {
+                            // The mapped axes times the signs the wizard saw at up and at left, in
+                            // the levers' -100..100 and layout.
+                            float leftX = -Input.GetAxis(leftLeverHorizontalKey) * leftLeverHorizontalValue * 100f;
+                            float leftY = Input.GetAxis(leftLeverVerticalKey) * leftLeverVerticalValue * 100f;
+                            float rightX = -Input.GetAxis(rightLeverHorizontalKey) * rightLeverHorizontalValue * 100f;
+                            float rightY = Input.GetAxis(rightLeverVerticalKey) * rightLeverVerticalValue * 100f;
+                            bool modeOne = GlobalInstance.Instance.droneSetting.flightControlMode == 1;
+                            this.m_Control.throttle = (sbyte)((modeOne ? rightY : leftY) * GlobalInstance.Instance.droneSetting.flightSpeedThrottle);
+                            this.m_Control.yaw = (sbyte)(leftX * GlobalInstance.Instance.droneSetting.flightSpeedYaw);
+                            this.m_Control.pitch = (sbyte)((modeOne ? leftY : rightY) * GlobalInstance.Instance.droneSetting.flightSpeedPitch);
+                            this.m_Control.roll = (sbyte)(rightX * GlobalInstance.Instance.droneSetting.flightSpeedRoll);
                         }
                     }
                     

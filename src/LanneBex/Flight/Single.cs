@@ -322,6 +322,14 @@ namespace LanneBex.Flight
             {
                 Etc.NativeMainBridge.Instance.StartDroneFighterControl(new Action<string[]>(flightControl.ReceiveSerialDataAction));
             }
+            // With a gamepad instead, its mapping wizard opens; UI input waits until it ends.
+            else if (Input.GetJoystickNames().Length > 0)
+            {
+                gamepadSetting = Instantiate(Resources.Load("Common/GamePadSetting")) as GameObject;
+                gamepadSetting.GetComponent<GamePadSetting>().endSetting = EndGamePadSetting;
+                GlobalInstance.Instance.ChangeEventMask(uiCamera, "Loading");
+                SetTransform(gamepadSetting.transform);
+            }
             // Gives the connection attempt above 10 seconds before Update searches again.
             checkDroneFighterSearchTime = Time.time + (dronefighterSearchTime * 2);
 
