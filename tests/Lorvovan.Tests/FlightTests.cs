@@ -16,8 +16,9 @@ namespace Lorvovan.Tests
     /// <summary>
     /// Flying and driving the paired drone: the Single scene's FlightController / DriveController and
     /// their Joysticks, fed by touches, sending Control frames and commands through PairingManager to
-    /// the simulated drone. Single's own start (asset bundles of the quick menu and status bar, FPV,
-    /// fade screen) is not built: the controllers are joined as Single joins them.
+    /// the simulated drone. Most tests join the controllers as Single joins them; StartSingle builds
+    /// Single's own start (quick menu and status bar bundles, FPV view, fade screen) for those that
+    /// need the screen itself.
     /// </summary>
     [Collection("Engine")]
     public class FlightTests
