@@ -1,5 +1,5 @@
-// Stands in for the Unity engine: rendering, audio, animation, physics and camera components that hold
-// their values and do nothing else; LayerMask.
+// Stands in for the Unity engine: rendering, audio, animation, 2D collider and camera components that hold
+// their values and do nothing else; LayerMask. The 3D physics is in Physics.cs.
 using System;
 using System.Collections.Generic;
 
@@ -228,39 +228,6 @@ namespace UnityEngine
     {
     }
 
-    public enum ForceMode
-    {
-        Force = 0,
-        Acceleration = 5,
-        Impulse = 1,
-        VelocityChange = 2
-    }
-
-    public class Rigidbody : Component
-    {
-        public Vector3 velocity;
-        public float drag;
-
-        public void AddRelativeForce(Vector3 force, ForceMode mode)
-        {
-        }
-    }
-
-    public class Collider : Component
-    {
-        bool m_Enabled = true;
-
-        public bool enabled
-        {
-            get { return m_Enabled; }
-            set { m_Enabled = value; }
-        }
-    }
-
-    public class BoxCollider : Collider
-    {
-    }
-
     public class Collider2D : Behaviour
     {
         public virtual bool OverlapPoint(Vector2 point)
@@ -281,11 +248,6 @@ namespace UnityEngine
             Vector3 local = transform.InverseTransformPoint(new Vector3(point.x, point.y, transform.position.z));
             return Math.Abs(local.x) <= size.x * 0.5f && Math.Abs(local.y) <= size.y * 0.5f;
         }
-    }
-
-    public class Collision
-    {
-        public GameObject gameObject;
     }
 
     public class Collision2D

@@ -73,6 +73,7 @@ namespace UnityEngine
                 }
             }
             CallAll("FixedUpdate");
+            Physics.Step(FrameTime);
             ResumeCoroutines(Coroutine.Wait.FixedUpdate);
             CallAll("Update");
             ResumeCoroutines(Coroutine.Wait.NextFrame);
@@ -438,6 +439,7 @@ namespace UnityEngine
             Time.s_FrameCount = 0;
             Input.ResetAll();
             WebCamTexture.ResetAll();
+            Physics.Reset();
         }
     }
 }

@@ -98,7 +98,8 @@ namespace UnityEngine
             return new Vector3(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t);
         }
 
-        // Spherical interpolation: direction turns along the arc, length goes linearly.
+        // Spherical interpolation: direction turns along the arc, length goes linearly. Nearly parallel
+        // vectors take a plain lerp, as the engine does (the arc's angle is lost to rounding there).
         public static Vector3 Slerp(Vector3 a, Vector3 b, float t)
         {
             t = Mathf.Clamp01(t);
@@ -109,6 +110,8 @@ namespace UnityEngine
             Vector3 na = a / ma;
             Vector3 nb = b / mb;
             float dot = Mathf.Clamp(Dot(na, nb), -1f, 1f);
+            if (dot > 1f - 1e-5f)
+                return Lerp(a, b, t);
             float theta = (float)Math.Acos(dot) * t;
             Vector3 rel = nb - na * dot;
             if (rel.sqrMagnitude < 1e-10f)

@@ -57,7 +57,7 @@ namespace Lorvovan.Tests
             return go;
         }
 
-        static GameObject Area(GameObject parent, string name, float x)
+        internal static GameObject Area(GameObject parent, string name, float x)
         {
             GameObject area = TestScene.Child(parent, name);
             area.transform.localPosition = new Vector3(x, 0f, 0f);

@@ -161,7 +161,7 @@ namespace Lorvovan.Tests
 
         // The simulator scene with its status bar, three stage icons (the left arrow hidden on the
         // first) and the stage table in the bundle folder.
-        SimulatorMenu OpenSimulatorMenu()
+        internal SimulatorMenu OpenSimulatorMenu()
         {
             menu.ButtonSimulator();
             Assert.Equal("SimulatorMenu", EngineHost.RequestedLevel);
