@@ -210,6 +210,7 @@ namespace Lorvovan.Tests
             entries[1].SelectItem();
             Assert.True(shop.buttonBuyPopup.activeSelf);
             Assert.Equal("Shield", shop.itemNameLabel.text);
+            Assert.Equal("Makes you invincible for 5 s.", shop.explainLabel.text);
             shop.ButtonBuyPopup();
             shop.ButtonBuyItem();
 
