@@ -390,7 +390,8 @@ namespace UnityEngine
 
         public static string ResourcesFolder = System.IO.Path.Combine(AppContext.BaseDirectory, "Resources");
 
-        // The prefab leaves the scene and becomes an asset, as a Unity prefab is.
+        // The prefab leaves the scene and becomes an asset, as a Unity prefab is. The path is a Resources
+        // path, or a bundle's path as the code loads it (Path.Combine(BundlePath, "QuickMenu.unity3d")).
         public static void RegisterPrefab(string path, GameObject prefab)
         {
             prefab.RemoveFromScene();

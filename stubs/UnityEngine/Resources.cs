@@ -73,15 +73,17 @@ namespace UnityEngine
     }
 
     // An asset bundle over a file's bytes: its main asset (and any asset asked for by name) is a TextAsset of them,
-    // or a copy of the prefab the host registered under the bundle's file name.
+    // or a copy of the prefab the host registered under the bundle's path, as the code loads it.
     public class AssetBundle : Object
     {
         readonly byte[] m_Bytes;
+        readonly string m_Path;
 
-        internal AssetBundle(byte[] bytes, string name)
+        internal AssetBundle(byte[] bytes, string name, string path)
         {
             m_Bytes = bytes;
             this.name = name;
+            m_Path = path;
         }
 
         public Object mainAsset
@@ -89,8 +91,8 @@ namespace UnityEngine
             get
             {
                 // A bundle of a prefab (UI parts): the host registers the prefab under the bundle's
-                // file name, e.g. "QuickMenu.unity3d".
-                GameObject prefab = EngineHost.FindPrefab(name + ".unity3d");
+                // path as the code loads it, e.g. "<BundlePath>/QuickMenu.unity3d".
+                GameObject prefab = EngineHost.FindPrefab(m_Path);
                 if (prefab != null)
                     return CloneAsset(prefab, new System.Collections.Generic.Dictionary<Object, Object>(System.Collections.Generic.ReferenceEqualityComparer.Instance));
                 TextAsset asset = new TextAsset(m_Bytes);

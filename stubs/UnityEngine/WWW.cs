@@ -96,7 +96,7 @@ namespace UnityEngine
                     if (!m_Done || m_Error != null || m_Bytes == null)
                         return null;
                     if (m_AssetBundle == null)
-                        m_AssetBundle = new AssetBundle(m_Bytes, BundleName());
+                        m_AssetBundle = new AssetBundle(m_Bytes, BundleName(), m_Url);
                     return m_AssetBundle;
                 }
             }

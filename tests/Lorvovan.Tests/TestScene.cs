@@ -88,8 +88,9 @@ namespace Lorvovan.Tests
         // A bundle file whose main asset is the prefab.
         internal static void Bundle(string folder, GameObject prefab)
         {
-            File.WriteAllBytes(Path.Combine(folder, prefab.name + ".unity3d"), new byte[0]);
-            EngineHost.RegisterPrefab(prefab.name + ".unity3d", prefab);
+            string path = Path.Combine(folder, prefab.name + ".unity3d");
+            File.WriteAllBytes(path, new byte[0]);
+            EngineHost.RegisterPrefab(path, prefab);
         }
     }
 }
