@@ -22,7 +22,7 @@ namespace Lorvovan.Tests
         internal readonly GameServer server = new GameServer();
         readonly string dataFolder = Path.Combine(Path.GetTempPath(), "lorvovan-login-" + Guid.NewGuid().ToString("N"));
         GameServer.Account account;
-        Lorvovan.Login.Login login;
+        internal Lorvovan.Login.Login login;
         FadeScreen fade;
 
         public LoginTests()
@@ -77,7 +77,12 @@ namespace Lorvovan.Tests
             GameObject t = loginObject;
             login.viewDefault = TestScene.Child(t, "View Default");
             login.viewRegister = TestScene.Child(t, "View Register");
-            login.viewRegister.AddComponent<MemberRegistration>();
+            MemberRegistration register = login.viewRegister.AddComponent<MemberRegistration>();
+            register.viewDefault = login.viewDefault;
+            register.countryListGrid = TestScene.Child(login.viewRegister, "Country Grid").transform;
+            TestScene.Fill(register);
+            register.countryJson = Resources.Load("Login/Country") as TextAsset;
+            EngineHost.RegisterPrefab("Login/Country List", TestScene.Prefab<CountryList>("Country List").gameObject);
             login.viewRegister.SetActive(false);
             login.m_DefaultLogin = TestScene.Child(t, "Default Login");
             login.m_Channel = TestScene.Child(t, "Channel");
