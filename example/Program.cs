@@ -86,6 +86,8 @@ static class Program
 
         new GameObject("Pairing Manager").AddComponent<PairingManager>();
 
+        new GameObject("ItemManager").AddComponent<ItemManager>();
+
         new GameObject("Network Manager").AddComponent<Network.NetworkManager>();
 
         new GameObject("Init").AddComponent<Init>();

@@ -19,10 +19,6 @@ namespace Lorvovan.Tests
         // view and bar) and the text table, in the main menu's bundle folder.
         static HelpMain HelpBundle()
         {
-            string data = Path.Combine(GlobalInstance.Instance.BundlePath, "Data");
-            Directory.CreateDirectory(data);
-            File.Copy(Path.Combine(Application.streamingAssetsPath, "Data", "Help_Text.unity3d"), Path.Combine(data, "Help_Text.unity3d"));
-
             GameObject help = new GameObject("Help");
             HelpMain helpMain = help.AddComponent<HelpMain>();
             help.AddComponent<HelpInfo>();

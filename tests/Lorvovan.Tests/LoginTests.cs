@@ -63,6 +63,7 @@ namespace Lorvovan.Tests
             EngineHost.SetLoadedLevel(0, "Init");
             new GameObject("Popup Manager").AddComponent<PopupManager>().textAsset = Resources.Load("Common/PopupMessage") as TextAsset;
             new GameObject("Pairing Manager").AddComponent<PairingManager>();
+            new GameObject("ItemManager").AddComponent<ItemManager>();
             NetworkManager network = new GameObject("Network Manager").AddComponent<NetworkManager>();
             network.Service_IP = "203.0.113.10";
             network.Port = server.ChannelPort;

@@ -28,12 +28,13 @@ namespace Lorvovan.Tests
         internal MainMenu menu;
         internal StatusBar statusBar;
 
-        // A new app start with the drone in range (a saved pairing: it was paired in an earlier run):
-        // the first scene's managers, then the MainMenu scene (load manager, UI root with camera and
-        // fade screen, the MainMenu object) with its bundles, run up to the fade's end.
-        internal void OpenMainMenu(bool savedPairing, Action<string> moreBundles = null)
+        // A new app start with the drone in range (a saved pairing: it was paired in an earlier run)
+        // in a new data folder, or the given one: the first scene's managers for its 2 s, then the
+        // MainMenu scene (load manager, UI root with camera and fade screen, the MainMenu object)
+        // with its bundles and tables, run up to the fade's end.
+        internal void OpenMainMenu(bool savedPairing, Action<string> moreBundles = null, string dataFolder = null)
         {
-            StateTests.StartApp(Path.Combine(Path.GetTempPath(), "lorvovan-menu-" + Guid.NewGuid().ToString("N")));
+            StateTests.StartApp(dataFolder ?? Path.Combine(Path.GetTempPath(), "lorvovan-menu-" + Guid.NewGuid().ToString("N")));
             Directory.CreateDirectory(Application.persistentDataPath);
             PairingTests.ResetSingleton(typeof(BluetoothBridge));
             PairingTests.ResetSingleton(typeof(ADBleBridge));
@@ -56,6 +57,7 @@ namespace Lorvovan.Tests
             EngineHost.RegisterPrefab("Common/Popup_Select", ManagerTests.PopupPrefab("Popup_Select"));
             string bundles = Path.Combine(Application.persistentDataPath, "bundles");
             Directory.CreateDirectory(bundles);
+            TestScene.DataBundles(bundles);
             TestScene.MenuBundles(bundles);
             Lorvovan.SubMenu.ModeChange modeChange = TestScene.Prefab<Lorvovan.SubMenu.ModeChange>("ModeChange");
             modeChange.gameObject.AddComponent<Animation>();
@@ -71,6 +73,8 @@ namespace Lorvovan.Tests
             new GameObject("Pairing Manager").AddComponent<PairingManager>();
             GlobalInstance.Instance.IsFirstRun = true;
             GlobalInstance.Instance.BundlePath = bundles;
+            new GameObject("ItemManager").AddComponent<ItemManager>();
+            EngineHost.Advance(2f); // the Init scene's 2 s
 
             EngineHost.SetLoadedLevel((int)SceneLevel.SCENE_MAINMENU, "MainMenu");
             FadeScreen fade = TestScene.Scene("MainMenu", null, 2, out GameObject uiRoot);
@@ -165,9 +169,6 @@ namespace Lorvovan.Tests
         {
             menu.ButtonSimulator();
             Assert.Equal("SimulatorMenu", EngineHost.RequestedLevel);
-            string data = Path.Combine(GlobalInstance.Instance.BundlePath, "Data");
-            Directory.CreateDirectory(data);
-            File.Copy(Path.Combine(Application.streamingAssetsPath, "Data", "StageInfo.unity3d"), Path.Combine(data, "StageInfo.unity3d"));
 
             SimulatorMenu simulator = null;
             OpenScene(SceneLevel.SCENE_SIMULATORMENU, "SimulatorMenu", 1, uiRoot =>
@@ -285,6 +286,25 @@ namespace Lorvovan.Tests
             special.ButtonPattern();
             Assert.Equal("Please change the drone to flight mode.", ShownPopup().messageLabel.text);
             Assert.Null(EngineHost.RequestedLevel);
+        }
+
+        // The first run records every item of the table (loaded by the first scene's ItemManager) as
+        // owned; a second start finds them saved, records nothing again and loads them.
+        [Fact]
+        public void FirstRunRecordsTheOwnedItemsOnceAndASecondStartLoadsThem()
+        {
+            OpenMainMenu(false);
+            string dir = Application.persistentDataPath, file = Path.Combine(dir, "\\sdata_4.dat");
+            DateTime written = File.GetLastWriteTimeUtc(file);
+            uint[] items = new uint[ItemManager.Instance.GetCount()];
+            for (int i = 0; i < items.Length; i++)
+                items[i] = ItemManager.Instance.GetItemNum(i);
+            Assert.Equal(21, items.Length);
+
+            OpenMainMenu(false, null, dir);
+            Assert.Equal(written, File.GetLastWriteTimeUtc(file));
+            SecurityPlayerPrefs.Instance.LoadBuyItem();
+            Assert.Equal(items, SecurityPlayerPrefs.Instance.buyFlightItem.ConvertAll(i => i.itemNum.Value).ToArray());
         }
     }
 }

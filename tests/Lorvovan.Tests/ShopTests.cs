@@ -44,9 +44,7 @@ namespace Lorvovan.Tests
             login.OpenLoginScene();
             GlobalInstance.Instance.InitDefaultCharacterStatus(); // as Intro leaves it
             string bundles = Path.Combine(Application.persistentDataPath, "bundles");
-            Directory.CreateDirectory(Path.Combine(bundles, "Data"));
-            foreach (string file in Directory.GetFiles(Path.Combine(Application.streamingAssetsPath, "Data")))
-                File.Copy(file, Path.Combine(bundles, "Data", Path.GetFileName(file)));
+            TestScene.DataBundles(bundles);
             GlobalInstance.Instance.BundlePath = bundles;
             StateTests.ClearSingleton(typeof(ItemManager));
             Assert.True(TestScene.RunUntil(() => ItemManager.Instance.GetCount() > 0, sleepMs: 2));

@@ -92,5 +92,13 @@ namespace Lorvovan.Tests
             File.WriteAllBytes(path, new byte[0]);
             EngineHost.RegisterPrefab(path, prefab);
         }
+
+        // The tables in a bundle folder: a copy of StreamingAssets/Data.
+        internal static void DataBundles(string folder)
+        {
+            Directory.CreateDirectory(Path.Combine(folder, "Data"));
+            foreach (string file in Directory.GetFiles(Path.Combine(Application.streamingAssetsPath, "Data")))
+                File.Copy(file, Path.Combine(folder, "Data", Path.GetFileName(file)), true);
+        }
     }
 }

@@ -27,8 +27,6 @@ namespace Lorvovan.Tests
             menu.OpenMainMenu(savedPairing, bundles =>
             {
                 SecurityPlayerPrefs.Instance.saveTutorial.tutorialPairing.Value = tutorialDone; // as Intro loads it
-                Directory.CreateDirectory(Path.Combine(bundles, "Data"));
-                File.Copy(Path.Combine(Application.streamingAssetsPath, "Data", "TutorialPairing.unity3d"), Path.Combine(bundles, "Data", "TutorialPairing.unity3d"));
                 TestScene.Bundle(bundles, TutorialPrefab());
                 TestScene.Bundle(bundles, PairingPrefab());
                 EngineHost.RegisterPrefab("Pairing/BluetoothScanList", TestScene.Prefab<BluetoothScanDevice>("BluetoothScanList").gameObject);
