@@ -48,9 +48,15 @@ static class Program
         while (true)
         {
             EngineHost.RequestedLevel = null;
-            if (!EngineHost.RunUntil(() => EngineHost.RequestedLevel != null, MaxFramesPerScene))
+            if (!EngineHost.RunUntil(() => EngineHost.RequestedLevel != null || EngineHost.QuitRequested, MaxFramesPerScene))
             {
                 Console.WriteLine("Stopped in scene \"" + current + "\": it asked for no next scene.");
+                return 1;
+            }
+            // Application.Quit (e.g. a tamper check of a secured value) ends the run, as it ends the app.
+            if (EngineHost.QuitRequested)
+            {
+                Console.WriteLine("Quit in scene \"" + current + "\": the app called Application.Quit.");
                 return 1;
             }
 
