@@ -24,8 +24,9 @@ namespace Lorvovan.Tests
         VoiceControl voice;
 
         // A paired drone, the words of an earlier registration (unless none was done), and the
-        // VoiceControl scene started up to its fade's end.
-        void StartScreen(bool registered = true)
+        // VoiceControl scene started up to its fade's end; with tables, the shipped text and default
+        // phrase tables are in its bundle folder.
+        void StartScreen(bool registered = true, bool tables = false)
         {
             drone = new Drone("LanneBex_01", "C3:20:DF:00:00:01", -48);
             PairingTests pairing = new PairingTests();
@@ -49,6 +50,12 @@ namespace Lorvovan.Tests
             Directory.CreateDirectory(bundles);
             GlobalInstance.Instance.BundlePath = bundles;
             TestScene.MenuBundles(bundles);
+            if (tables)
+            {
+                Directory.CreateDirectory(Path.Combine(bundles, "Data"));
+                foreach (string table in new[] { "VoiceControl.unity3d", "Voice_Command.unity3d" })
+                    File.Copy(Path.Combine(Application.streamingAssetsPath, "Data", table), Path.Combine(bundles, "Data", table));
+            }
 
             // The scene: load manager, UI root with camera and fade screen, the screen's popups and
             // menus found by name, the SFX source, and the VoiceControl object.
@@ -104,6 +111,24 @@ namespace Lorvovan.Tests
             Say("go forward");
             EngineHost.Advance(0.1f);
             Assert.Equal(new sbyte[] { 0, 50, 0, 0 }, drone.LastControl);
+        }
+
+        // Nothing registered and the registration declined (cancel, then close): a default phrase of
+        // Voice_Command takes off; the prompts and the command label come from VoiceControl's table.
+        [Fact]
+        public void ADefaultPhraseFliesTheDroneWithNothingRegistered()
+        {
+            StartScreen(false, true);
+            UILabel prompt = GameObject.Find("CommandRegister Popup").transform.FindChild("Text").GetComponent<UILabel>();
+            Assert.Equal("Register your own words for the voice commands.", prompt.text);
+            voice.ButtonRegisterCancel();
+            Assert.Equal("Stop the registration?", prompt.text);
+            voice.ButtonRegisterNext();
+            EngineHost.Advance(1f); // a State report (Ready), ignored while the popup was up
+
+            Say("take off");
+            Assert.Equal(1, drone.TakeOffCount);
+            Assert.Equal("Take off", voice.applyCommandLabel.text);
         }
 
         // On the ground only the take-off word counts. A saved phrase matches when it contains what

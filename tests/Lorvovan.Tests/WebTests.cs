@@ -138,7 +138,7 @@ namespace Lorvovan.Tests
                 Assert.True(TestScene.RunUntil(() => view.btnDone.gameObject.activeSelf));
             }
 
-            Assert.Equal("Password reset complete.", view.labelHelp.text);
+            Assert.Equal("Password reset complete.", view.labelInformation.text);
             Assert.False(view.btnSend.gameObject.activeSelf);
             Assert.Equal("rotor456", server.PasswordOf(Email));
         }
