@@ -1123,6 +1123,7 @@ namespace Network
 			{
 				SecurityPlayerPrefs.Instance.buyFlightItem.Clear();
 			}
+			SecurityPlayerPrefs.Instance.buyDriveItem.Clear();
 
 			for (int i = 0; i < itemCount && offset + 8 <= packet.Length; i++)
 			{
@@ -1133,7 +1134,10 @@ namespace Network
 				item.itemDBNum.Value = dbNum;
 				item.itemNum.Value = itemNum;
 
-				SecurityPlayerPrefs.Instance.buyFlightItem.Add(item);
+				if (LanneBex.Manager.ItemManager.Instance.GetEquipStyle(itemNum) == LanneBex.Item.EquipStyle.Flight)
+					SecurityPlayerPrefs.Instance.buyFlightItem.Add(item);
+				else
+					SecurityPlayerPrefs.Instance.buyDriveItem.Add(item);
 			}
 		}
 

@@ -292,10 +292,9 @@ namespace LanneBex.Item
 		private bool ApplyCleanse()
 		{ 
 			int itemNum = 1;
-			// Loops until the table is empty, probing keys 1, 2, 3 and so on; it only ends if
-			// every debuff held has a removal path that deletes its key. Flight and defense
-			// removals do nothing, so such an entry would keep the loop probing.
-			while( deBuffItem.Count > 0 )
+			// Probes keys 1 to 22 once each, passing each debuff held to its removal. Flight and
+			// defense removals do nothing, so such an entry stays.
+			while( deBuffItem.Count > 0 && itemNum <= (int)Item_Number.ItemNum_TeamKill )
 			{
 				if(  deBuffItem.ContainsKey( (Item_Number)itemNum ) == true )
 				{

@@ -359,6 +359,7 @@ namespace LanneBex.Manager
             yield return wData;
             if (wData.error == null)
             {
+                productList.Clear();
                 byte[] bData = new byte[wData.bytes.Length];
                 Array.Copy(wData.bytes, 0, bData, 0, bData.Length);
 

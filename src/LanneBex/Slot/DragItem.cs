@@ -65,15 +65,12 @@ namespace LanneBex.Slot
 			return this.invenItem;
 		}
 		
-		/// <summary>
-		/// Reads m_Item, which is only cleared here, never set, so this returns 0.
-		/// </summary>
 		public uint GetItemNum()
 		{
-			if (m_Item == null)
+			if (invenItem == null)
 				return 0;
 			
-			return m_Item.ItemNum;
+			return invenItem.GetItemNum();
 		}
 
 		public bool IsDrag()
