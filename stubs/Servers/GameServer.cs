@@ -1,6 +1,6 @@
 // Stands in for the game's servers that Network.NetworkManager talks to over TCP: the channel server
-// (account login, channel list) and, on a second port, the game server of the one channel it lists
-// (game login, nickname, inventory, quick-slot list, quick-slot equip, shop, rooms and battles).
+// (account login, channel list) and, on a port per channel it lists, the game server (one channel at
+// start, more added by the host; game login, nickname, inventory, quick-slot list, quick-slot equip, shop, rooms and battles).
 // Plain TCP on 127.0.0.1; accounts, products on sale and rooms live in memory; accounts and products
 // are added by the host. Only the commands the client sends are served.
 // Frames from the client: u16 size, u16 cmd, u16 session, u8 comm, body, check byte (size counts all).
@@ -152,6 +152,14 @@ namespace Stubs.Servers
             }
         }
 
+        // A channel the channel server lists: a name and the game server port behind it.
+        public class Channel
+        {
+            public string Name;
+            public int Port;
+            internal Socket Listener;
+        }
+
         // A product on sale: the item it gives and its price in DP.
         public class Product
         {
@@ -204,15 +212,15 @@ namespace Stubs.Servers
         readonly List<Socket> m_Links = new List<Socket>();
         readonly Random m_Random = new Random();
         readonly Socket m_ChannelListener;
-        readonly Socket m_GameListener;
+        readonly List<Channel> m_Channels = new List<Channel>();
         readonly Encoding m_EucKr;
         volatile bool m_Stopped;
 
         // The address the channel list gives for the game server, as the client's fixed host.
         public string GameHost = "203.0.113.10";
-        public string ChannelName = "Lorvovan";
         public int ChannelPort { get; private set; }
-        public int GamePort { get; private set; }
+        // The first channel's game port.
+        public int GamePort { get { return m_Channels[0].Port; } }
 
         // Listens on 127.0.0.1; 0 = any free port.
         public GameServer(int channelPort = 0, int gamePort = 0)
@@ -220,11 +228,21 @@ namespace Stubs.Servers
             Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
             m_EucKr = Encoding.GetEncoding(51949);
             m_ChannelListener = Listen(channelPort);
-            m_GameListener = Listen(gamePort);
             ChannelPort = ((IPEndPoint)m_ChannelListener.LocalEndPoint).Port;
-            GamePort = ((IPEndPoint)m_GameListener.LocalEndPoint).Port;
             StartAccepting(m_ChannelListener, false);
-            StartAccepting(m_GameListener, true);
+            AddChannel("Lorvovan", gamePort);
+        }
+
+        // A channel listed after those before it, with its own game port (0 = any free); every
+        // channel serves the same accounts and rooms.
+        public Channel AddChannel(string name, int port = 0)
+        {
+            Socket listener = Listen(port);
+            Channel channel = new Channel { Name = name, Port = ((IPEndPoint)listener.LocalEndPoint).Port, Listener = listener };
+            lock (m_Lock)
+                m_Channels.Add(channel);
+            StartAccepting(listener, true);
+            return channel;
         }
 
         public Account AddAccount(string email, string password, string nickname)
@@ -247,9 +265,10 @@ namespace Stubs.Servers
         {
             m_Stopped = true;
             m_ChannelListener.Close();
-            m_GameListener.Close();
             lock (m_Lock)
             {
+                foreach (Channel c in m_Channels)
+                    c.Listener.Close();
                 foreach (Socket s in m_Links)
                     s.Close();
                 m_Links.Clear();
@@ -863,20 +882,26 @@ namespace Stubs.Servers
                 w.Write((byte)0);
                 return body.ToArray();
             }
-            w.Write((byte)1);
-            w.Write(Fixed(m_EucKr.GetBytes(GameHost), IpLength));
-            w.Write((ushort)GamePort);
-            w.Write(1);
-            w.Write(GameUserCount());
-            w.Write(Fixed(m_EucKr.GetBytes(ChannelName), ChannelNameLength));
+            List<Channel> channels;
+            lock (m_Lock)
+                channels = new List<Channel>(m_Channels);
+            w.Write((byte)channels.Count);
+            for (int i = 0; i < channels.Count; i++)
+            {
+                w.Write(Fixed(m_EucKr.GetBytes(GameHost), IpLength));
+                w.Write((ushort)channels[i].Port);
+                w.Write(i + 1);
+                w.Write(UserCount(channels[i]));
+                w.Write(Fixed(m_EucKr.GetBytes(channels[i].Name), ChannelNameLength));
+            }
             return body.ToArray();
         }
 
-        // Open links to the game port.
-        int GameUserCount()
+        // Open links to the channel's game port.
+        public int UserCount(Channel channel)
         {
             lock (m_Lock)
-                return m_Links.FindAll(l => ((IPEndPoint)l.LocalEndPoint).Port == GamePort).Count;
+                return m_Links.FindAll(l => ((IPEndPoint)l.LocalEndPoint).Port == channel.Port).Count;
         }
 
         // Body: u8 result, u32 user key, u8 level, u16 exp, u32 flight time, u32 drive time, u32 DP,

@@ -34,10 +34,10 @@ namespace Lorvovan.Tests
             account.DP = 4500;
             account.FlightTime = 95;
             account.Win = 7;
-            account.AddItem(1001);
-            account.AddItem(1004);
-            account.FlightSlots[0] = 1001;
-            account.FlightSlots[2] = 1004;
+            account.AddItem(1);
+            account.AddItem(12);
+            account.FlightSlots[0] = 1;
+            account.FlightSlots[2] = 12;
             account.DriveSlots[1] = 2002;
         }
 
@@ -113,6 +113,8 @@ namespace Lorvovan.Tests
         public void LoginReachesTheGameServerSavesAndEntersMainMenu()
         {
             OpenLoginScene();
+            StateTests.ClearSingleton(typeof(ItemManager)); // the items table, as the earlier scenes leave it
+            Assert.True(TestScene.RunUntil(() => ItemManager.Instance.GetCount() > 0));
             TypeAndLogin("pilot@example.com", "wings123");
 
             Assert.True(TestScene.RunUntil(() => EngineHost.RequestedLevel != null, sleepMs: 2));
@@ -135,10 +137,10 @@ namespace Lorvovan.Tests
             prefs.LoadBuyItem();
             prefs.LoadSlot();
             prefs.LoadAccount();
-            Assert.Equal(new uint[] { 1001, 1004 }, prefs.buyFlightItem.ConvertAll(i => i.itemNum.Value).ToArray());
+            Assert.Equal(new uint[] { 1, 12 }, prefs.buyFlightItem.ConvertAll(i => i.itemNum.Value).ToArray());
             Assert.Equal(new uint[] { 1, 2 }, prefs.buyFlightItem.ConvertAll(i => i.itemDBNum.Value).ToArray());
-            Assert.Equal(1001u, prefs.saveSlot.flightOneItemNum.Value);
-            Assert.Equal(1004u, prefs.saveSlot.flightThreeItemNum.Value);
+            Assert.Equal(1u, prefs.saveSlot.flightOneItemNum.Value);
+            Assert.Equal(12u, prefs.saveSlot.flightThreeItemNum.Value);
             Assert.Equal(2002u, prefs.saveSlot.driveTwoItemNum.Value);
             Assert.Equal("pilot@example.com", prefs.saveAccount.email.Value);
             Assert.Equal(99, prefs.saveAccount.auto.Value);
@@ -160,6 +162,34 @@ namespace Lorvovan.Tests
             Assert.False(GlobalInstance.Instance.IsLogin);
             Assert.Null(GameObject.Find("LoadingBar_Normal(Clone)"));
             Assert.Single(GameObject.Find("UI Root").GetComponentsInChildren<Popup>());
+        }
+
+        // With two channels the picker opens listing both; the one the user picks is where the
+        // game login goes.
+        [Fact]
+        public void WithTwoChannelsTheChosenOneIsLoggedInto()
+        {
+            GameServer.Channel second = server.AddChannel("Sky");
+            OpenLoginScene();
+            login.m_Channel.SetActive(false);
+            login.m_Scroll = TestScene.Child(login.m_Channel, "Scroll").AddComponent<UIScrollView>();
+            login.m_ChannelList = new ChannelList[2];
+            for (int i = 0; i < 2; i++)
+                login.m_ChannelList[i] = TestScene.Child(login.m_Scroll.gameObject, "List " + (i + 1), false).AddComponent<ChannelList>();
+            Array.ForEach(login.m_ChannelList, TestScene.Fill);
+            TypeAndLogin("pilot@example.com", "wings123");
+
+            Assert.True(TestScene.RunUntil(() => login.m_Channel.activeSelf, sleepMs: 2));
+            Assert.Equal("Lorvovan1", login.m_ChannelList[0].m_NameLabel.text);
+            Assert.Equal("Sky2", login.m_ChannelList[1].m_NameLabel.text);
+            Assert.True(login.m_ChannelList[1].gameObject.activeSelf);
+
+            login.SelectChannel(login.m_ChannelList[1].name);
+            Assert.True(login.m_ChannelList[1].m_BarOn.activeSelf);
+            login.ButtonGameLogin();
+            Assert.True(TestScene.RunUntil(() => EngineHost.RequestedLevel == "MainMenu", sleepMs: 2));
+            Assert.Equal(1, GlobalInstance.Instance.LoginChannel);
+            Assert.Equal(1, server.UserCount(second));
         }
     }
 }

@@ -1,8 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using LanneBex.Global;
 using LanneBex.Manager;
 using LanneBex.Common;
+using LanneBex.Item;
 using LanneBex.Security;
 using LanneBex.Shop;
 using LanneBex.Slot;
@@ -38,8 +41,9 @@ namespace Lorvovan.Tests
 
         // Logs in through the Login scene and the server stand-in (LoginTests), with the items table
         // loaded first as the earlier scenes leave it, then stands in MainMenu (level 3) with the
-        // link to the game server kept. Returns the bundle folder (a copy of StreamingAssets/Data).
-        internal static string LogInToMainMenu(LoginTests login, string email, string password)
+        // link to the game server kept; itemsLoaded runs once the table is in. Returns the bundle
+        // folder (a copy of StreamingAssets/Data).
+        internal static string LogInToMainMenu(LoginTests login, string email, string password, Action itemsLoaded = null)
         {
             login.OpenLoginScene();
             GlobalInstance.Instance.InitDefaultCharacterStatus(); // as Intro leaves it
@@ -50,6 +54,7 @@ namespace Lorvovan.Tests
             GlobalInstance.Instance.BundlePath = bundles;
             StateTests.ClearSingleton(typeof(ItemManager));
             Assert.True(TestScene.RunUntil(() => ItemManager.Instance.GetCount() > 0, sleepMs: 2));
+            itemsLoaded?.Invoke();
 
             login.TypeAndLogin(email, password);
             Assert.True(TestScene.RunUntil(() => EngineHost.RequestedLevel == "MainMenu", sleepMs: 2));
@@ -151,8 +156,8 @@ namespace Lorvovan.Tests
 
         // Logged in, with the Init scene's Shop Manager; the server puts Water Bomb (owned) and
         // Shield on sale, which MainMenu's reply handler answers by reading the product file; then
-        // the Shop bundle as QuickMenu opens it, with its ShopItem entries.
-        ShopMain OpenShop()
+        // the Shop bundle as QuickMenu opens it, with its ShopItem entries (listed runs before).
+        ShopMain OpenShop(Action listed = null)
         {
             bundles = LogInToMainMenu(login, "ace@example.com", "pass1234");
             StateTests.ClearSingleton(typeof(ShopManager));
@@ -166,6 +171,7 @@ namespace Lorvovan.Tests
             }, null);
             login.server.PutOnSale(new GameServer.Product { ProductNum = 101, ItemNum = 1 }, new GameServer.Product { ProductNum = 115, ItemNum = 15 });
             Assert.True(TestScene.RunUntil(() => ShopManager.instance.GetItemCount() == 2 && ShopManager.instance.GetPaidDP(0) > 0, sleepMs: 2));
+            listed?.Invoke();
 
             ShopItem entry = TestScene.Prefab<ShopItem>("ShopItem");
             entry.ownedIcon.AddComponent<UILabel>();
@@ -187,7 +193,7 @@ namespace Lorvovan.Tests
                 shop.paidDPLabel[i] = TestScene.Child(screen, "DP " + i).AddComponent<UILabel>();
             TestScene.Fill(shop);
             shop.SetUICamera(uiCamera);
-            Assert.True(TestScene.RunUntil(() => shop.itemListGridTrans.GetComponentsInChildren<ShopItem>().Length == 2, sleepMs: 2));
+            Assert.True(TestScene.RunUntil(() => shop.itemListGridTrans.GetComponentsInChildren<ShopItem>().Length == ShopManager.instance.GetItemCount(), sleepMs: 2));
             return shop;
         }
 
@@ -242,6 +248,63 @@ namespace Lorvovan.Tests
             Assert.Equal("The purchase failed.", ShownPopup().messageLabel.text);
             Assert.Equal(dp, GlobalInstance.Instance.m_Login.DP);
             Assert.Equal(dp, ace.DP);
+        }
+            // A second product list (Cure put on sale too) replaces the first: the shop then lists
+        // each product once.
+        [Fact]
+        public void TheShopListsEachProductOnceAfterASecondList()
+        {
+            ShopMain shop = OpenShop(() =>
+            {
+                login.server.PutOnSale(new GameServer.Product { ProductNum = 112, ItemNum = 12 });
+                Assert.True(TestScene.RunUntil(() => ShopManager.instance.GetItemCount() != 2, sleepMs: 2));
+            });
+            ShopItem[] entries = shop.itemListGridTrans.GetComponentsInChildren<ShopItem>();
+            Assert.Equal(new[] { "Water Bomb", "Cure", "Shield" }, Array.ConvertAll(entries, e => e.nameLabel.text));
+        }
+
+        // An item lifted from its quick slot (held, the icon leaves the slot) and dropped back on
+        // the same slot stays there, in the app and on the server.
+        [Fact]
+        public void AQuickSlotItemDroppedBackOnItsSlotStaysThere()
+        {
+            bundles = LogInToMainMenu(login, "ace@example.com", "pass1234");
+            Inventory inventory = OpenInventory();
+            QuickSlot cure = inventory.quickSlot[1];
+            Collider2D icon = inventory.dragItem.GetComponent<Collider2D>();
+            cure.SendMessage("OnPress", true);
+            EngineHost.Advance(0.6f);
+            Assert.True(inventory.dragItem.IsDrag());
+            cure.SendMessage("OnTriggerExit2D", icon);
+            cure.SendMessage("OnTriggerEnter2D", icon);
+            cure.SendMessage("OnPress", false);
+            cure.SendMessage("OnTriggerExit2D", icon);
+
+            Assert.False(cure.IsServerWork());
+            EngineHost.RunFrames(20);
+            Assert.True(cure.iconSpr.enabled);
+            Assert.Equal(12u, QuickSlotManager.instance.GetItemNum(0, 1));
+            Assert.Equal((ushort)12, ace.FlightSlots[1]);
+        }
+
+        // An owned drive item (equip style 2, built here: the table has none) is saved at login
+        // with the drive items, so it shows on the drive page and not on the flight page.
+        [Fact]
+        public void ADriveItemShowsOnTheDrivePageOnly()
+        {
+            ace.AddItem(2001);
+            bundles = LogInToMainMenu(login, "ace@example.com", "pass1234", () =>
+            {
+                FieldInfo items = typeof(ItemManager).GetField("m_ItemList", BindingFlags.NonPublic | BindingFlags.Instance);
+                ((List<ItemStatus>)items.GetValue(ItemManager.Instance)).Add(new ItemStatus { ItemNum = 2001, equipStyle = (EquipStyle)2, IconSpriteName = "Item_Booster" });
+            });
+            Inventory inventory = OpenInventory();
+            Assert.Equal(new uint[] { 1, 12 }, Array.ConvertAll(inventory.m_ItemSlot[..2], slot => slot.GetItemNum()));
+            Assert.Null(inventory.m_ItemSlot[2].GetItem());
+
+            inventory.EnableItemType(1);
+            Assert.Equal(2001u, inventory.m_ItemSlot[0].GetItemNum());
+            Assert.Equal("Item_Booster", inventory.m_ItemSlot[0].iconSpr.spriteName);
         }
     }
 }
