@@ -1,6 +1,7 @@
 // Stands in for the game's servers that Network.NetworkManager talks to over TCP: the channel server
-// (account login, channel list) and, on a port per channel it lists, the game server (one channel at
-// start, more added by the host; game login, nickname, inventory, quick-slot list, quick-slot equip, shop, rooms and battles).
+// (account login, channel list) and, on a port per channel it lists, the game server (one channel
+// at start, more added by the host with AddChannel; game login, nickname, inventory, quick-slot
+// list, quick-slot equip, shop, rooms and battles).
 // Plain TCP on 127.0.0.1; accounts, products on sale and rooms live in memory; accounts and products
 // are added by the host. Only the commands the client sends are served.
 // Frames from the client: u16 size, u16 cmd, u16 session, u8 comm, body, check byte (size counts all).
