@@ -31,7 +31,6 @@ namespace Lorvovan.Tests
         {
             Directory.CreateDirectory(dataFolder);
             StateTests.StartApp(dataFolder);
-            StateTests.ClearSingleton(typeof(ItemManager));
             Assert.True(TestScene.RunUntil(() => ItemManager.Instance.GetCount() > 0));
             StateTests.ClearSingleton(typeof(GlobalBattle));
             new GameObject("Global Battle").AddComponent<GlobalBattle>();

@@ -119,7 +119,6 @@ namespace Lorvovan.Tests
         public void LoginReachesTheGameServerSavesAndEntersMainMenu()
         {
             OpenLoginScene();
-            StateTests.ClearSingleton(typeof(ItemManager)); // the items table, as the earlier scenes leave it
             Assert.True(TestScene.RunUntil(() => ItemManager.Instance.GetCount() > 0));
             TypeAndLogin("pilot@example.com", "wings123");
 

@@ -39,7 +39,6 @@ namespace Lorvovan.Tests
             PairingTests.ResetSingleton(typeof(BluetoothBridge));
             PairingTests.ResetSingleton(typeof(ADBleBridge));
             StateTests.ClearSingleton(typeof(PopupManager));
-            StateTests.ClearSingleton(typeof(ItemManager));
             PairingManager.instance = null;
             plugin = DroneBlePlugin.Register(drone);
             if (savedPairing)

@@ -50,7 +50,6 @@ namespace Lorvovan.Tests
             string bundles = Path.Combine(Application.persistentDataPath, "bundles");
             TestScene.DataBundles(bundles);
             GlobalInstance.Instance.BundlePath = bundles;
-            StateTests.ClearSingleton(typeof(ItemManager));
             Assert.True(TestScene.RunUntil(() => ItemManager.Instance.GetCount() > 0, sleepMs: 2));
             itemsLoaded?.Invoke();
 

@@ -23,6 +23,7 @@ namespace Lorvovan.Tests
             ClearSingleton(typeof(SecurityPlayerPrefs));
             ClearSingleton(typeof(NativeMainBridge));
             ClearSingleton(typeof(LanneBex.Global.GlobalInstance));
+            ClearSingleton(typeof(LanneBex.Manager.ItemManager));
             Application.platform = RuntimePlatform.Android;
             Application.persistentDataPath = dataFolder;
             return AndroidActivity.Register();
