@@ -259,16 +259,9 @@ namespace Lorvovan.Tests
             TestScene.MenuBundles(bundles);
             StateTests.ClearSingleton(typeof(PopupManager));
             new GameObject("Popup Manager").AddComponent<PopupManager>().textAsset = Resources.Load("Common/PopupMessage") as TextAsset;
-            LoadSceneManager load = new GameObject("Load Manager").AddComponent<LoadSceneManager>();
-            load.m_sBG = new[] { "Single BG" };
-            load.m_sScene = new[] { "Single" };
-            load.m_MaxInitScript = 2;
             TestScene.Child(uiRoot, "SpaceStars");
             TestScene.Child(uiRoot, "SFX").AddComponent<AudioSource>();
-            GameObject fadeObject = TestScene.Child(uiRoot, "FadeScreen");
-            fadeObject.AddComponent<Animation>();
-            FadeScreen fade = fadeObject.AddComponent<FadeScreen>();
-            fade.m_LoadingScene = TestScene.Child(fadeObject, "Loading");
+            FadeScreen fade = TestScene.Scene("Single", "Single BG", 2, uiRoot);
             GameObject fpv = new GameObject("FPVController");
             fpv.AddComponent<MeshRenderer>();
 

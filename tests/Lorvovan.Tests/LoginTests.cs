@@ -101,6 +101,8 @@ namespace Lorvovan.Tests
 
             Assert.True(EngineHost.RunUntil(() => fade.GetComponent<Animation>().IsPlaying("FadeScreen"), 300));
             fade.EndFade(); // the fade clip's end event
+            // Init's ItemManager has its table in, as the Init scene's 2 s leave it.
+            Assert.True(TestScene.RunUntil(() => ItemManager.Instance.GetCount() > 0));
         }
 
         // The user types into the login inputs and presses the login button.
@@ -119,7 +121,6 @@ namespace Lorvovan.Tests
         public void LoginReachesTheGameServerSavesAndEntersMainMenu()
         {
             OpenLoginScene();
-            Assert.True(TestScene.RunUntil(() => ItemManager.Instance.GetCount() > 0));
             TypeAndLogin("pilot@example.com", "wings123");
 
             Assert.True(TestScene.RunUntil(() => EngineHost.RequestedLevel != null, sleepMs: 2));

@@ -50,7 +50,6 @@ namespace Lorvovan.Tests
             string bundles = Path.Combine(Application.persistentDataPath, "bundles");
             TestScene.DataBundles(bundles);
             GlobalInstance.Instance.BundlePath = bundles;
-            Assert.True(TestScene.RunUntil(() => ItemManager.Instance.GetCount() > 0, sleepMs: 2));
             itemsLoaded?.Invoke();
 
             login.TypeAndLogin(email, password);
@@ -246,7 +245,8 @@ namespace Lorvovan.Tests
             Assert.Equal(dp, GlobalInstance.Instance.m_Login.DP);
             Assert.Equal(dp, ace.DP);
         }
-            // A second product list (Cure put on sale too) replaces the first: the shop then lists
+
+        // A second product list (Cure put on sale too) replaces the first: the shop then lists
         // each product once.
         [Fact]
         public void TheShopListsEachProductOnceAfterASecondList()

@@ -30,13 +30,19 @@ namespace Lorvovan.Tests
         // the UI root with its camera and the fade screen, whose loading view is a child.
         internal static FadeScreen Scene(string scene, string bg, int maxInitScript, out GameObject uiRoot)
         {
+            uiRoot = new GameObject("UI Root");
+            Child(uiRoot, "Camera").AddComponent<UICamera>();
+            return Scene(scene, bg, maxInitScript, uiRoot);
+        }
+
+        // The same on a UI root that is already there.
+        internal static FadeScreen Scene(string scene, string bg, int maxInitScript, GameObject uiRoot)
+        {
             LoadSceneManager loadManager = new GameObject("Load Manager").AddComponent<LoadSceneManager>();
             if (bg != null)
                 loadManager.m_sBG = new[] { bg };
             loadManager.m_sScene = new[] { scene };
             loadManager.m_MaxInitScript = maxInitScript;
-            uiRoot = new GameObject("UI Root");
-            Child(uiRoot, "Camera").AddComponent<UICamera>();
             GameObject fadeObject = Child(uiRoot, "FadeScreen");
             fadeObject.AddComponent<Animation>();
             FadeScreen fade = fadeObject.AddComponent<FadeScreen>();

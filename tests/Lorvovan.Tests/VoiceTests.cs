@@ -53,11 +53,7 @@ namespace Lorvovan.Tests
             GlobalInstance.Instance.BundlePath = bundles;
             TestScene.MenuBundles(bundles);
             if (tables)
-            {
-                Directory.CreateDirectory(Path.Combine(bundles, "Data"));
-                foreach (string table in new[] { "VoiceControl.unity3d", "Voice_Command.unity3d" })
-                    File.Copy(Path.Combine(Application.streamingAssetsPath, "Data", table), Path.Combine(bundles, "Data", table));
-            }
+                TestScene.DataBundles(bundles);
 
             // The scene: load manager, UI root with camera and fade screen, the screen's popups and
             // menus found by name, the SFX source, and the VoiceControl object.
