@@ -610,6 +610,7 @@ namespace Lorvovan. Menu
 
 		private void PairingSuccessAction()
 		{
+			isWorkPairing = false;
 			DestroyLoadingBar();
 			EnableBattery();
 			EnableSignalIcon();
@@ -877,6 +878,7 @@ namespace Lorvovan. Menu
 
 		private void WifiConnectSuccessAction()
 		{
+			isWorkPairing = false;
 			DestroyLoadingBar();
 			EnableBattery();
 			EnableSignalIcon();

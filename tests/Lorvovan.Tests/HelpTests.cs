@@ -42,8 +42,6 @@ namespace Lorvovan.Tests
         public void QuickMenuHelpShowsThePagesOfTheTableAndCloses()
         {
             main.OpenMainMenu(false);
-            Network.NetworkManager.instance = null;
-            new GameObject("Network Manager").AddComponent<Network.NetworkManager>(); // kept from the first scene
             HelpBundle();
             QuickMenu quickMenu = GameObject.Find("UI Root").GetComponentInChildren<QuickMenu>();
             quickMenu.ButtonHelp();

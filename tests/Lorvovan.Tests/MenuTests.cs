@@ -73,6 +73,8 @@ namespace Lorvovan.Tests
             GlobalInstance.Instance.IsFirstRun = true;
             GlobalInstance.Instance.BundlePath = bundles;
             new GameObject("ItemManager").AddComponent<ItemManager>();
+            Network.NetworkManager.instance = null;
+            new GameObject("Network Manager").AddComponent<Network.NetworkManager>();
             EngineHost.Advance(2f); // the Init scene's 2 s
 
             EngineHost.SetLoadedLevel((int)SceneLevel.SCENE_MAINMENU, "MainMenu");

@@ -1,6 +1,8 @@
 using Core.Lorvovan.Protocol;
+using LanneBex.Global;
 using LanneBex.Manager;
 using Lorvovan.Menu;
+using Stubs.Servers;
 using UnityEngine;
 using Xunit;
 
@@ -94,6 +96,25 @@ namespace Lorvovan.Tests
             Assert.True(bar.signalOn.activeSelf);
             Assert.True(bar.batteryGaugeSpr.enabled);
             Assert.NotNull(MenuTests.ShownModeChange());
+        }
+
+        // A returning user's start while the web server holds a newer version (read as Intro asks):
+        // the saved drone is reconnected first, and the update prompt shows once that pairing is over.
+        [Fact]
+        public void UpdatePromptShowsAfterTheSavedDroneIsReconnected()
+        {
+            using (WebServer web = new WebServer { AndroidVersion = 7 })
+            {
+                scene.OpenMainMenu(true, bundles =>
+                {
+                    EngineHost.HostMap["203.0.113.10"] = "127.0.0.1:" + web.Port;
+                    GlobalInstance.Instance.IsCheckUpdateVersion = true;
+                });
+                Assert.True(EngineHost.RunUntil(Paired, 300));
+                Assert.True(TestScene.RunUntil(() => MenuTests.ShownPopup() != null));
+                Assert.Equal(7, GlobalInstance.Instance.WebVersionCode);
+                Assert.Equal("A new version is available. Update now?", MenuTests.ShownPopup().messageLabel.text);
+            }
         }
 
         // The saved drone is not in range at the start: the bar says so, and it is connected once it
