@@ -11,9 +11,8 @@
 // together on the control link go out in one packet.
 using System;
 using System.Collections.Generic;
-using System.Net;
 using System.Net.Sockets;
-using System.Threading;
+using Stubs.Servers;
 using UnityEngine;
 
 namespace Stubs.Devices
@@ -34,11 +33,8 @@ namespace Stubs.Devices
         const byte StatusRefused = 1;
 
         readonly object m_Lock = new object();
-        readonly Socket m_ControlListener;
-        readonly Socket m_SettingListener;
-        readonly List<Socket> m_Links = new List<Socket>();
+        readonly TcpLinks m_Links = new TcpLinks();
         Action<byte[]> m_Notify;
-        volatile bool m_Stopped;
 
         // The image being received: its announced size, the bytes so far, the next chunk expected.
         byte[] m_Image;
@@ -58,10 +54,8 @@ namespace Stubs.Devices
         public FpvCamera(Drone drone)
         {
             Drone = drone;
-            m_ControlListener = Listen(ControlPort);
-            m_SettingListener = Listen(SettingPort);
-            Start(() => Accept(m_ControlListener, ServeControl));
-            Start(() => Accept(m_SettingListener, ServeSetting));
+            m_Links.Listen(ControlPort, ServeControl, true);
+            m_Links.Listen(SettingPort, ServeSetting, true);
         }
 
         // The last complete image taken over the settings link, or null.
@@ -72,68 +66,9 @@ namespace Stubs.Devices
 
         public void Dispose()
         {
-            m_Stopped = true;
-            m_ControlListener.Close();
-            m_SettingListener.Close();
-            lock (m_Lock)
-            {
-                foreach (Socket s in m_Links)
-                    s.Close();
-                m_Links.Clear();
-            }
+            m_Links.Close();
             if (Drone.Notify == m_Notify)
                 Drone.Notify = null;
-        }
-
-        static Socket Listen(int port)
-        {
-            Socket s = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
-            s.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
-            s.Bind(new IPEndPoint(IPAddress.Loopback, port));
-            s.Listen(4);
-            return s;
-        }
-
-        static void Start(ThreadStart work)
-        {
-            Thread t = new Thread(work);
-            t.IsBackground = true;
-            t.Start();
-        }
-
-        void Accept(Socket listener, Action<Socket> serve)
-        {
-            while (!m_Stopped)
-            {
-                Socket link;
-                try
-                {
-                    link = listener.Accept();
-                }
-                catch (Exception)
-                {
-                    return;
-                }
-                link.NoDelay = true;
-                lock (m_Lock)
-                    m_Links.Add(link);
-                Start(() =>
-                {
-                    try
-                    {
-                        serve(link);
-                    }
-                    catch (Exception)
-                    {
-                    }
-                    finally
-                    {
-                        lock (m_Lock)
-                            m_Links.Remove(link);
-                        link.Close();
-                    }
-                });
-            }
         }
 
         // ---- control link: drone frames to and from the drone ----

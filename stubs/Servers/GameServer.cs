@@ -14,7 +14,6 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
-using System.Threading;
 
 namespace Stubs.Servers
 {
@@ -158,7 +157,6 @@ namespace Stubs.Servers
         {
             public string Name;
             public int Port;
-            internal Socket Listener;
         }
 
         // A product on sale: the item it gives and its price in DP.
@@ -210,12 +208,10 @@ namespace Stubs.Servers
 
         readonly object m_Lock = new object();
         readonly List<Account> m_Accounts = new List<Account>();
-        readonly List<Socket> m_Links = new List<Socket>();
+        readonly TcpLinks m_Links = new TcpLinks();
         readonly Random m_Random = new Random();
-        readonly Socket m_ChannelListener;
         readonly List<Channel> m_Channels = new List<Channel>();
         readonly Encoding m_EucKr;
-        volatile bool m_Stopped;
 
         // The address the channel list gives for the game server, as the client's fixed host.
         public string GameHost = "203.0.113.10";
@@ -228,9 +224,7 @@ namespace Stubs.Servers
         {
             Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
             m_EucKr = Encoding.GetEncoding(51949);
-            m_ChannelListener = Listen(channelPort);
-            ChannelPort = ((IPEndPoint)m_ChannelListener.LocalEndPoint).Port;
-            StartAccepting(m_ChannelListener, false);
+            ChannelPort = m_Links.Listen(channelPort, link => Serve(link, false));
             AddChannel("Lorvovan", gamePort);
         }
 
@@ -238,11 +232,9 @@ namespace Stubs.Servers
         // channel serves the same accounts and rooms.
         public Channel AddChannel(string name, int port = 0)
         {
-            Socket listener = Listen(port);
-            Channel channel = new Channel { Name = name, Port = ((IPEndPoint)listener.LocalEndPoint).Port, Listener = listener };
+            Channel channel = new Channel { Name = name, Port = m_Links.Listen(port, link => Serve(link, true)) };
             lock (m_Lock)
                 m_Channels.Add(channel);
-            StartAccepting(listener, true);
             return channel;
         }
 
@@ -264,51 +256,7 @@ namespace Stubs.Servers
 
         public void Dispose()
         {
-            m_Stopped = true;
-            m_ChannelListener.Close();
-            lock (m_Lock)
-            {
-                foreach (Channel c in m_Channels)
-                    c.Listener.Close();
-                foreach (Socket s in m_Links)
-                    s.Close();
-                m_Links.Clear();
-            }
-        }
-
-        static Socket Listen(int port)
-        {
-            Socket s = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
-            s.Bind(new IPEndPoint(IPAddress.Loopback, port));
-            s.Listen(8);
-            return s;
-        }
-
-        void StartAccepting(Socket listener, bool game)
-        {
-            Thread t = new Thread(() =>
-            {
-                while (!m_Stopped)
-                {
-                    Socket link;
-                    try
-                    {
-                        link = listener.Accept();
-                    }
-                    catch (Exception)
-                    {
-                        return;
-                    }
-                    link.NoDelay = true;
-                    lock (m_Lock)
-                        m_Links.Add(link);
-                    Thread serve = new Thread(() => Serve(link, game));
-                    serve.IsBackground = true;
-                    serve.Start();
-                }
-            });
-            t.IsBackground = true;
-            t.Start();
+            m_Links.Close();
         }
 
         // One client link: the hello first (the client sends nothing before it), then request -> reply.
@@ -348,9 +296,7 @@ namespace Stubs.Servers
                 if (session.Room != null)
                     LeaveRoom(session);
                 m_Sessions.Remove(session);
-                m_Links.Remove(link);
             }
-            link.Close();
         }
 
         void ServeChannel(Socket link, Session session, ushort cmd, byte[] frame)
@@ -902,7 +848,7 @@ namespace Stubs.Servers
         public int UserCount(Channel channel)
         {
             lock (m_Lock)
-                return m_Links.FindAll(l => ((IPEndPoint)l.LocalEndPoint).Port == channel.Port).Count;
+                return m_Links.Count(l => ((IPEndPoint)l.LocalEndPoint).Port == channel.Port);
         }
 
         // Body: u8 result, u32 user key, u8 level, u16 exp, u32 flight time, u32 drive time, u32 DP,

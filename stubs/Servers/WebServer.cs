@@ -8,11 +8,9 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Net;
 using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Text;
-using System.Threading;
 
 namespace Stubs.Servers
 {
@@ -32,10 +30,8 @@ namespace Stubs.Servers
         readonly Dictionary<string, string> m_SignUpCodes = new Dictionary<string, string>();
         readonly Dictionary<string, string> m_ResetCodes = new Dictionary<string, string>();
         readonly Dictionary<string, string> m_Mailbox = new Dictionary<string, string>();
-        readonly List<Socket> m_Links = new List<Socket>();
+        readonly TcpLinks m_Links = new TcpLinks();
         readonly Dictionary<string, byte[]> m_Files = new Dictionary<string, byte[]>();
-        readonly Socket m_Listener;
-        volatile bool m_Stopped;
 
         // version.php: "version" and the version codes of the Android and iOS builds.
         public string Version = "1.0.1";
@@ -47,13 +43,7 @@ namespace Stubs.Servers
         // Listens on 127.0.0.1; 0 = any free port.
         public WebServer(int port = 0)
         {
-            m_Listener = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
-            m_Listener.Bind(new IPEndPoint(IPAddress.Loopback, port));
-            m_Listener.Listen(8);
-            Port = ((IPEndPoint)m_Listener.LocalEndPoint).Port;
-            Thread t = new Thread(Accept);
-            t.IsBackground = true;
-            t.Start();
+            Port = m_Links.Listen(port, Serve);
         }
 
         // Serves content at path (e.g. "/Lorvovan/firmwareFPV.php") from now on.
@@ -98,35 +88,7 @@ namespace Stubs.Servers
 
         public void Dispose()
         {
-            m_Stopped = true;
-            m_Listener.Close();
-            lock (m_Lock)
-            {
-                foreach (Socket s in m_Links)
-                    s.Close();
-                m_Links.Clear();
-            }
-        }
-
-        void Accept()
-        {
-            while (!m_Stopped)
-            {
-                Socket link;
-                try
-                {
-                    link = m_Listener.Accept();
-                }
-                catch (Exception)
-                {
-                    return;
-                }
-                lock (m_Lock)
-                    m_Links.Add(link);
-                Thread serve = new Thread(() => Serve(link));
-                serve.IsBackground = true;
-                serve.Start();
-            }
+            m_Links.Close();
         }
 
         // One request per link: request line, headers, body of Content-Length; the answer closes the link.
@@ -179,12 +141,6 @@ namespace Stubs.Servers
             }
             catch (Exception)
             {
-            }
-            finally
-            {
-                lock (m_Lock)
-                    m_Links.Remove(link);
-                link.Close();
             }
         }
 
