@@ -97,18 +97,19 @@ namespace BLE.Bridge
 			if(bluetoothDevice != null)
 				bluetoothDevice.DiscoveredPeripheralAction = action;
 
-			// A null array sends null. Otherwise the IDs are lowercased and joined with "|", for
+			// A null or empty array sends null. Otherwise the IDs are lowercased and joined with "|", for
 			// example {"180A","FFF0"} gives "180a|fff0".
 			string serviceList = null;
 
 			if (serviceUUIDs != null)
 			{
-				serviceList = string.Empty;
+				serviceList = serviceUUIDs.Length > 0 ? string.Empty : null;
 				foreach (string sUUID in serviceUUIDs)
 				{
 					serviceList += (sUUID.ToLower() + "|");
 				}
-				serviceList = serviceList.Substring(0, serviceList.Length - 1);
+				if (serviceList != null)
+					serviceList = serviceList.Substring(0, serviceList.Length - 1);
 			}
 
 			adObject.Call("scanForPeripheralsWithServiceUUIDs", new object[] { serviceList, isFirst });
