@@ -83,13 +83,17 @@ namespace BLE.Bridge
 				return;
 			}
 
-			_isInitComplete = true;
-			bridge = new ADBleBridge();
-
 			if(bluetoothDevice == null)
 			{
 				bluetoothDevice = gameObject.GetComponent<BluetoothLeDevice>();
 			}
+			if(bluetoothDevice == null)
+			{
+				return;
+			}
+
+			_isInitComplete = true;
+			bridge = new ADBleBridge();
 			bridge.init(bluetoothDevice);
 
 			// Keeps the bridge and device alive across scene loads. Only Cleanup destroys them.
@@ -114,6 +118,7 @@ namespace BLE.Bridge
 		public void Cleanup()
 		{
 			bridge.Cleanup();
+			_isInitComplete = false;
 		}
 
 		public void PauseWithState(bool isPaused)
