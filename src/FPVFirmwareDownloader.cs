@@ -30,7 +30,7 @@ public class FPVFirmwareDownloader : MonoBehaviour {
     {
         WWW download = new WWW(Path.Combine(url,filename));
 
-        while (download.progress < 1) 
+        while (!download.isDone) 
         {
             _progress = download.progress;
             yield return new WaitForSeconds(0.1f);
@@ -52,7 +52,7 @@ public class FPVFirmwareDownloader : MonoBehaviour {
                     Directory.CreateDirectory(Path.Combine(Application.persistentDataPath, "fpv"));
                 }
 
-                if (SaveFile(Path.Combine(Application.persistentDataPath, "fpv/" + filename), _firmware) == 0)
+                if (SaveFile(Path.Combine(Application.persistentDataPath, "fpv/" + Path.GetFileName(filename)), _firmware) == 0)
                 {
                     _errorInfo = _errorInfo | 0x01;
                 }
