@@ -46,15 +46,13 @@ public class FPVFirmwareUpdateManager : MonoBehaviour
 
     public void FPVVersionCheck()
     {
-        string path = System.IO.Path.Combine(Application.persistentDataPath, localFile);
-
-        WWW local = new WWW(path);
+        string path = System.IO.Path.Combine(Application.persistentDataPath, localFile.TrimStart('/'));
 
         try
         {
-            if (local.error == null && local.text != null)
+            if (System.IO.File.Exists(path))
             {
-                _localVersion = SimpleJSON.JSON.Parse(local.text);
+                _localVersion = SimpleJSON.JSON.Parse(System.IO.File.ReadAllText(path));
             }
         }
         catch
