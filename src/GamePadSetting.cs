@@ -47,8 +47,7 @@ public class GamePadSetting : MonoBehaviour
     private bool isSetting;
 
     /// <summary>
-    /// Seven axes are read, but GetLeverName names only the first six. A hit on index 6 maps to an
-    /// empty name.
+    /// Seven axes are read, and GetLeverName names each of them.
     /// </summary>
     private int[] leverVal = new int[7];
     private bool[] buttonVal = new bool[8];
@@ -430,6 +429,9 @@ public class GamePadSetting : MonoBehaviour
                 break;
             case 5:
                 rValue = "Lever_6th";
+                break;
+            case 6:
+                rValue = "Lever_7th";
                 break;
             default:
                 break;
