@@ -105,7 +105,8 @@ public class IOSMainBridge
             FileStream _fs = new FileStream(_name, FileMode.Open, FileAccess.Read);
             if (null != _fs)
             {
-                return (int)_fs.Length;
+                result = (int)_fs.Length;
+                _fs.Close();
             }
         }
         catch (Exception)
