@@ -1372,7 +1372,7 @@ namespace LanneBex.Battle
             int absorbDamage = UnityEngine.Random.Range(0, 10);
             // Base damage is half of (attack + random 0..9 − half of defense). Example: attack
             // 100, roll 4, defense 40 gives (100 + 4 − 20) × 0.5 = 42.
-            damage = (uint)(((attackerATK + absorbDamage - (receiverDEF * 0.5f)) * 0.5f));
+            damage = (uint)Mathf.Max(0f, ((attackerATK + absorbDamage - (receiverDEF * 0.5f)) * 0.5f));
             // Flat additions come next: the fixed damage of item 1 and the receiver's own
             // item-effect damage.
             damage = (uint)(damage+fixedDamage + GlobalBattle.instance.m_BuffPlayer.itemEffect.Damage);
@@ -1427,7 +1427,7 @@ namespace LanneBex.Battle
             receiverDEF += (uint)((float)GlobalBattle.instance.m_OriginalPlayer.defense * (GlobalBattle.instance.m_BuffPlayer.itemEffect.DefensePercent * 0.01f));
             // The online roll is 0 to 5, narrower than the offline 0 to 9.
             int absorbDamage = UnityEngine.Random.Range(0, 6);
-            damage = (uint)(((attackerATK + absorbDamage - (receiverDEF * 0.5f)) * 0.5f));
+            damage = (uint)Mathf.Max(0f, ((attackerATK + absorbDamage - (receiverDEF * 0.5f)) * 0.5f));
             damage = (uint)(damage + fixedDamage + GlobalBattle.instance.m_BuffPlayer.itemEffect.Damage);
             damage = (uint)(damage + (damage * (GlobalBattle.instance.m_BuffPlayer.itemEffect.DamagePercent * 0.01f)));
             return damage;
