@@ -285,9 +285,9 @@ namespace LanneBex.BattleMenu
             if (m_RoomKeyLabel.text.Length < 1)
                 return;
 
-            CreateLoadingBar();
-
             UInt32 roomkey = Convert.ToUInt32(m_RoomKeyLabel.text);
+
+            CreateLoadingBar();
 
             Network.NetworkManager.instance.KeepConnect(Network.DorreniaPacket.CS_Packet.PCS_ROOM_IN, roomkey);
         }
@@ -480,6 +480,8 @@ namespace LanneBex.BattleMenu
             {
                 Network.NetworkManager.instance.KeepConnect(Network.DorreniaPacket.CS_Packet.PCS_CLIENT_DISCONNECT);
 
+                DestroyLoadingBar();
+
                 PopupManager.instance.CreatePopup(PopupMessage.ServerConnectFail, uiCamera, trUiRoot);
 
                 return;
@@ -508,7 +510,11 @@ namespace LanneBex.BattleMenu
                 }
             }
             else
+            {
+                DestroyLoadingBar();
+
                 PopupManager.instance.CreatePopup(PopupMessage.ServerConnectFail, uiCamera, trUiRoot);
+            }
         }
         #endregion
 
