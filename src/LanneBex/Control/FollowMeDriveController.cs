@@ -417,6 +417,20 @@ namespace LanneBex.Control
 			
 			StopFollowMe();
 			
+			// Follow-me ends with the drive even while a lever is still held.
+			if(isFollowMe == true)
+			{
+				isFollowMe = false;
+				pitchDir = 0;
+				speedPitchData.Clear();
+				speedRollData.Clear();
+				
+				if(stopFollowMeAction != null)
+				{
+					stopFollowMeAction();
+				}
+			}
+			
 			buttonStart.SetActive(true);
 			buttonStop.SetActive(false);
 			
