@@ -266,6 +266,7 @@ namespace LanneBex.Control
                 stopAction();
             }
 
+            CancelInvoke("IsFollowMeTrue");
             isFollowMe = false;
 
             buttonFollowOff.SetActive(true);
@@ -279,6 +280,7 @@ namespace LanneBex.Control
                 landingAction();
             }
 
+            CancelInvoke("IsFollowMeTrue");
             isFollowMe = false;
 
             buttonFollowOff.SetActive(true);
