@@ -237,6 +237,22 @@ namespace Lorvovan.Tests
             Assert.Equal(new sbyte[] { (sbyte)roll, (sbyte)pitch, (sbyte)yaw, (sbyte)throttle }, drone.LastControl);
         }
 
+        // A lever whose finger is gone while the other finger still holds returns to its centre.
+        [Fact]
+        public void ALeverWhoseTouchIsGoneReturnsToItsCentre()
+        {
+            Pair(ModeLorvovan.Flight);
+            FlightController flight = BuildFlightController();
+            EngineHost.RunFrames(2);
+            flight.EnableControl();
+
+            Sticks(flight.OnLeftLeverDrag, flight.OnRightLeverDrag, new Vector2(-48f, 64f), new Vector2(96f, -32f));
+            EngineHost.RunFrames(4);
+            Input.touches = new[] { Input.touches[1] };
+            EngineHost.RunFrames(4);
+            Assert.Equal(new sbyte[] { 42, -14, 0, 0 }, drone.LastControl);
+        }
+
         // An alarm as the screens hold it: its animation and its two texts.
         internal static GameObject Alarm(GameObject parent, string name)
         {

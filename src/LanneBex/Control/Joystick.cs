@@ -256,6 +256,7 @@ namespace LanneBex.Control
 
             Touch t;
             t = new Touch();
+            bool isFound = false;
 
             // If the owning finger is not found, t stays a default Touch.
             for (int i = 0; i < Input.touchCount; i++)
@@ -264,11 +265,12 @@ namespace LanneBex.Control
                 if (touch.fingerId == m_nFingerId)
                 {
                     t = touch;
+                    isFound = true;
                     break;
                 }
             }
 
-            if (t.phase == TouchPhase.Ended)
+            if (!isFound || t.phase == TouchPhase.Ended || t.phase == TouchPhase.Canceled)
             {
                 m_isDrag = false;
                 m_nFingerId = -1;
