@@ -125,6 +125,7 @@ namespace LanneBex.Flight
             {
                 Vector3 worldVec = new Vector3(0, 0, 0);
                 Vector2 pressVec = new Vector2(0, 0);
+                bool isInside = false;
 
                 for (int i = 0; i < Input.touchCount; i++)
                 {
@@ -139,6 +140,7 @@ namespace LanneBex.Flight
                     if (drawArea.GetComponent<BoxCollider2D>().OverlapPoint(pressVec))
                     {
                         pointer.position = worldVec;
+                        isInside = true;
 
                         break;
                     }
@@ -148,14 +150,16 @@ namespace LanneBex.Flight
                     worldVec = new Vector3(0, 0, 0);
                 }
 
-                // Every frame of a stroke adds one vertex, even when no touch is inside the draw
-                // area; in that case the vertex lands at the origin, because worldVec was reset to
-                // zero after the last touch tested.
-                lineSize++;
+                // A frame of a stroke adds one vertex only when a touch is inside the draw area,
+                // so no vertex lands at the origin.
+                if (isInside)
+                {
+                    lineSize++;
 
-                drawLine.SetVertexCount(lineSize);
-                drawLine.SetPosition(lineIndex, worldVec);
-                lineIndex++;
+                    drawLine.SetVertexCount(lineSize);
+                    drawLine.SetPosition(lineIndex, worldVec);
+                    lineIndex++;
+                }
 
                 // The controller gets the pointer's local position, not the line vertex. When no
                 // touch is inside the area, the pointer keeps its last position, so the pattern
