@@ -243,6 +243,24 @@ namespace Lorvovan.Tests
             Assert.False(voice.noMatchLabel.gameObject.activeSelf);
         }
 
+        // Registration: cancel, then back to recording, during the second command (Landing); the
+        // next samples still go to Landing.
+        [Fact]
+        public void RegistrationResumedAfterCancelKeepsSamplesOnTheCommandInProgress()
+        {
+            StartScreen(false);
+            voice.ButtonRegisterNext();
+            for (int i = 0; i < 4; i++)
+                Say("w" + i);
+            voice.ButtonRegisterCancel();
+            voice.ButtonRegisterCancel();
+            Say("w4");
+            Say("w5");
+            voice.ButtonRegisterFinish();
+            Assert.Equal(new[] { "w0", "w1", "w2" }, SecurityPlayerPrefs.Instance.saveVoiceControl.wordTakeoff);
+            Assert.Equal(new[] { "w3", "w4", "w5" }, SecurityPlayerPrefs.Instance.saveVoiceControl.wordLanding);
+        }
+
         // Registration: a turn-right sample that a turn-left word contains is refused.
         [Fact]
         public void ATurnRightWordInsideTheTurnLeftWordIsRefused()

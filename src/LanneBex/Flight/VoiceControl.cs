@@ -813,9 +813,8 @@ namespace LanneBex.Flight
                 else
                 {
                     recordStep = 2;
-                    // SetRegisterText prompts for currentRecord + 1, so stepping back one here
-                    // re-shows the prompt for the command in progress.
-                    currentRecord -= 1;
+                    // SetRegisterText prompts for currentRecord + 1, which is already the
+                    // command in progress, so this re-shows its prompt.
                     SetRegisterText();
                     registButtonOk.SetActive(false);
                     registButtonMic.SetActive(true);
@@ -853,6 +852,7 @@ namespace LanneBex.Flight
                 isRegist = false;
                 CommandRegistPopup.SetActive(false);
                 buttonVoice.SetActive(true);
+                uiStatusBar.buttonBack.layer = LayerMask.NameToLayer("Default");
                 GlobalInstance.Instance.RollBackEventMask(uiCamera);
             }
             else
