@@ -126,6 +126,7 @@ namespace LanneBex.Global
             _battlePlayer.team = team;
             _battlePlayer.placeNum = placeNum;
             _battlePlayer.ready = ready;
+            _battlePlayer.observer = observer;
             // The effect is cloned rather than shared, so buffs applied to the copy do not change
             // the source player's effect.
             _battlePlayer.itemEffect = (ItemEffect)itemEffect.Clone();
