@@ -929,6 +929,8 @@ namespace LanneBex.Global
 			string inputString = string.Empty;
 			
 			while ((inputString = inputFile.ReadLine()) != null) {
+				if (length >= textLines.Length)
+					System.Array.Resize(ref textLines, textLines.Length * 2);
 				textLines[length] = inputString;
 				length++;
 			}
