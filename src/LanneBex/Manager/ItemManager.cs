@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Globalization;
 using LanneBex.Etc;
 using LanneBex.Global;
 using LanneBex.Item;
@@ -283,10 +284,10 @@ namespace LanneBex.Manager
 				iTemp.itemEffect.YawSpeed = sbyte.Parse(oldReader.GetString(i, 20));
 				iTemp.itemEffect.PitchSpeed = sbyte.Parse(oldReader.GetString(i, 21));
 				iTemp.itemEffect.RollSpeed = sbyte.Parse(oldReader.GetString(i, 22));
-				iTemp.itemEffect.ThrottleSpeedRate = float.Parse(oldReader.GetString(i, 23));
-				iTemp.itemEffect.YawSpeedRate = float.Parse(oldReader.GetString(i, 24));
-				iTemp.itemEffect.PitchSpeedRate = float.Parse(oldReader.GetString(i, 25));
-				iTemp.itemEffect.RollSpeedRate = float.Parse(oldReader.GetString(i, 26));
+				iTemp.itemEffect.ThrottleSpeedRate = float.Parse(oldReader.GetString(i, 23), CultureInfo.InvariantCulture);
+				iTemp.itemEffect.YawSpeedRate = float.Parse(oldReader.GetString(i, 24), CultureInfo.InvariantCulture);
+				iTemp.itemEffect.PitchSpeedRate = float.Parse(oldReader.GetString(i, 25), CultureInfo.InvariantCulture);
+				iTemp.itemEffect.RollSpeedRate = float.Parse(oldReader.GetString(i, 26), CultureInfo.InvariantCulture);
 
 				byte ThrottleLock = byte.Parse(oldReader.GetString(i, 27));
 				byte YawLock = byte.Parse(oldReader.GetString(i, 28));
@@ -303,8 +304,8 @@ namespace LanneBex.Manager
 				byte ClearDebuff = byte.Parse(oldReader.GetString(i, 37));
 				byte ChangeTeam = byte.Parse(oldReader.GetString(i, 38));
 
-				iTemp.DurationTime = float.Parse(oldReader.GetString(i, 39));
-				iTemp.Cooltime = float.Parse(oldReader.GetString(i, 40));
+				iTemp.DurationTime = float.Parse(oldReader.GetString(i, 39), CultureInfo.InvariantCulture);
+				iTemp.Cooltime = float.Parse(oldReader.GetString(i, 40), CultureInfo.InvariantCulture);
 				iTemp.IconSpriteName = oldReader.GetString(i, 41);
 
 				iTemp.itemEffect.ThrottleLock = ThrottleLock == 0 ? false : true;
