@@ -121,6 +121,11 @@ namespace UnityEngine
             return StartCoroutineNamed(routine, methodName);
         }
 
+        public void StopAllCoroutines()
+        {
+            EngineHost.StopCoroutines(this, null);
+        }
+
         Coroutine StartCoroutineNamed(IEnumerator routine, string methodName)
         {
             if (routine == null)

@@ -76,11 +76,9 @@ namespace Lorvovan.Tests
             return go;
         }
 
-        [Theory]
-        [InlineData(PopupMessage.ComingSoon, "Coming soon.", "ok")]
-        [InlineData(PopupMessage.WouldQuit, "Do you want to quit?", "yes")]
-        [InlineData(PopupMessage.WouldQuit, "Do you want to quit?", "no")]
-        public void PopupShowsTheRowTextAndRunsTheActionOfItsButton(PopupMessage message, string text, string button)
+        // The popup manager of the first scene, with the popup prefabs and text table; a UI camera
+        // taking Default-layer input, and a UI root.
+        static PopupManager OpenPopupManager(out UICamera uiCamera, out Transform uiRoot)
         {
             StateTests.StartApp(Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "lorvovan-popup-" + Guid.NewGuid().ToString("N"))).FullName);
             StateTests.ClearSingleton(typeof(PopupManager));
@@ -88,10 +86,20 @@ namespace Lorvovan.Tests
             EngineHost.RegisterPrefab("Common/Popup_Select", PopupPrefab("Popup_Select"));
             PopupManager manager = new GameObject("Popup Manager").AddComponent<PopupManager>();
             manager.textAsset = Resources.Load("Common/PopupMessage") as TextAsset;
-            UICamera uiCamera = new GameObject("Camera").AddComponent<UICamera>();
+            uiCamera = new GameObject("Camera").AddComponent<UICamera>();
             uiCamera.eventReceiverMask = 1 << LayerMask.NameToLayer("Default");
-            Transform uiRoot = new GameObject("UI Root").transform;
+            uiRoot = new GameObject("UI Root").transform;
             EngineHost.Frame();
+            return manager;
+        }
+
+        [Theory]
+        [InlineData(PopupMessage.ComingSoon, "Coming soon.", "ok")]
+        [InlineData(PopupMessage.WouldQuit, "Do you want to quit?", "yes")]
+        [InlineData(PopupMessage.WouldQuit, "Do you want to quit?", "no")]
+        public void PopupShowsTheRowTextAndRunsTheActionOfItsButton(PopupMessage message, string text, string button)
+        {
+            PopupManager manager = OpenPopupManager(out UICamera uiCamera, out Transform uiRoot);
 
             string fired = null;
             manager.CreatePopup(message, uiCamera, uiRoot, () => fired += "ok", () => fired += "yes", () => fired += "no");
@@ -113,6 +121,28 @@ namespace Lorvovan.Tests
             EngineHost.Advance(0.2f);
 
             Assert.Equal(button, fired);
+            Assert.False(manager.IsShow());
+            Assert.True(uiCamera.eventReceiverMask == 1 << LayerMask.NameToLayer("Default"));
+        }
+
+        // A popup opened over an auto popup and over another popup stays past the auto popup's
+        // timed close; its answer runs its action once and gives input back.
+        [Fact]
+        public void APopupOpenedOverOthersStaysAndAnswersOnce()
+        {
+            PopupManager manager = OpenPopupManager(out UICamera uiCamera, out Transform uiRoot);
+            string fired = null;
+            manager.CreateAutoPopup(PopupMessage.ComingSoon, uiCamera, uiRoot);
+            manager.CreatePopup(PopupMessage.ComingSoon, uiCamera, uiRoot, () => fired += "first");
+            manager.CreatePopup(PopupMessage.WouldQuit, uiCamera, uiRoot, null, () => fired += "yes");
+            EngineHost.Advance(4f);
+            Assert.True(manager.IsShow());
+
+            Popup popup = uiRoot.GetComponentInChildren<Popup>();
+            popup.ButtonYes();
+            popup.EndHideAni();
+            EngineHost.Advance(0.2f);
+            Assert.Equal("yes", fired);
             Assert.False(manager.IsShow());
             Assert.True(uiCamera.eventReceiverMask == 1 << LayerMask.NameToLayer("Default"));
         }

@@ -27,6 +27,7 @@ namespace LanneBex.Manager
         // 스트링 관련
         bool isLoaded = false;
         bool isDestoryed = false;
+        bool isChecking = false;
         Dictionary<int, string> _textTable = new Dictionary<int, string>();
 
         public static PopupManager instance = null;
@@ -53,6 +54,7 @@ namespace LanneBex.Manager
         // 팝업 체크 
         IEnumerator CheckPopup()
         {
+            isChecking = true;
             bool isEnd = false;
             while (!isEnd)
             {
@@ -68,6 +70,7 @@ namespace LanneBex.Manager
             }
 
             GlobalInstance.Instance.RollBackEventMask(uiCamera);
+            isChecking = false;
 
             if (popup.IsOk())
             {
@@ -136,6 +139,13 @@ namespace LanneBex.Manager
         public void CreatePopup(PopupMessage messageType, UICamera _uiCamera, Transform parentTrans, 
                                 System.Action _okAction = null, System.Action _yesAction = null, System.Action _noAction = null)
         {
+            CancelInvoke();
+            if (isChecking)
+            {
+                StopAllCoroutines();
+                GlobalInstance.Instance.RollBackEventMask(uiCamera);
+                isChecking = false;
+            }
             uiCamera = _uiCamera;
             isDestoryed = false;
 
@@ -185,6 +195,13 @@ namespace LanneBex.Manager
         public void CreatePopup(string message, PopupMessage messageType, UICamera _uiCamera, Transform parentTrans,
                                         System.Action _okAction = null, System.Action _yesAction = null, System.Action _noAction = null)
         {
+            CancelInvoke();
+            if (isChecking)
+            {
+                StopAllCoroutines();
+                GlobalInstance.Instance.RollBackEventMask(uiCamera);
+                isChecking = false;
+            }
             uiCamera = _uiCamera;
             isDestoryed = false;
 
