@@ -69,6 +69,7 @@ namespace LanneBex.Manager
         public void SetTextAsset(TextAsset ta)
         {
             StringAsset = ta;
+            stringTable.Clear();
             Load();
         }
 
