@@ -81,6 +81,8 @@ namespace LanneBex.Slot
         #region SERVER PROTOCOL
         byte serverWorkEquipSlotNum;
         byte serverWorkRemoveSlotNum;
+        bool isServerWorkEquip = false;
+        bool isServerWorkRemove = false;
         #endregion
 
         bool isEnabledScroll = false;
@@ -238,18 +240,27 @@ namespace LanneBex.Slot
         }
 
         public void EndOpenAni() {
-            CreateSlot(0);
+            CreateSlot(SecurityPlayerPrefs.Instance.buyDriveItem.Count > SecurityPlayerPrefs.Instance.buyFlightItem.Count ? 1 : 0);
         }
 
         /// <summary>
-        /// Only removes the loading bar; the quick slot is not told, so its m_isServerWork stays
-        /// true and its wait coroutine keeps polling.
+        /// Removes the loading bar and reports a failed result to the quick slot waiting on a
+        /// pending equip or remove request.
         /// </summary>
         public void ErrorDone() {
 			Debug.Log("1.ErrorDone : " + NetworkManager.instance.m_CurrentCommand);
 
             if(null != m_LoadingBar) {
                 DestroyLoadingBar();
+            }
+
+            if(isServerWorkEquip) {
+                isServerWorkEquip = false;
+                quickSlot[serverWorkEquipSlotNum].RegistResult(false);
+            }
+            if(isServerWorkRemove) {
+                isServerWorkRemove = false;
+                quickSlot[serverWorkRemoveSlotNum].RegistCancelResult(false);
             }
         }
 
@@ -270,6 +281,7 @@ namespace LanneBex.Slot
             // Only one slot number is kept, so a second equip request sent before the reply
             // overwrites it and the reply goes to the later slot.
             serverWorkEquipSlotNum = slotNum;
+            isServerWorkEquip = true;
 
             // The request is an object array: command, then the item number, the item type and the
             // slot byte.
@@ -285,6 +297,7 @@ namespace LanneBex.Slot
         void ItemRemoveAction(byte itemType, byte slotNum) {
             CreateLoadingBar();
             serverWorkRemoveSlotNum = slotNum;
+            isServerWorkRemove = true;
 
             NetworkManager.instance.KeepConnect(new object[] { CS_Packet.PCS_ITEM_SLOT_OUT, itemType, slotNum });
         }
@@ -407,6 +420,7 @@ namespace LanneBex.Slot
                     quickSlot[serverWorkEquipSlotNum].RegistResult(false);   
                 }
                 serverWorkEquipSlotNum = 0;
+                isServerWorkEquip = false;
             } else if(NetworkManager.instance.m_ResultCommand == SC_Packet.PSC_ITEM_SLOT_OUT) {
                 TYPE_PSC_ITEM_SLOT_OUT result = (TYPE_PSC_ITEM_SLOT_OUT)NetworkManager.instance.m_nResult;
                 if(result == TYPE_PSC_ITEM_SLOT_OUT.TYPE_PSC_ITEM_SLOT_OUT_OK) {
@@ -415,6 +429,7 @@ namespace LanneBex.Slot
                     quickSlot[serverWorkRemoveSlotNum].RegistCancelResult(false);
                 }
                 serverWorkRemoveSlotNum = 0;
+                isServerWorkRemove = false;
             }
         }
 
