@@ -408,6 +408,10 @@ namespace Lorvovan.Menu
 				// Unload(false) frees the bundle but keeps the instantiated objects alive.
 				wSubMenu.assetBundle.Unload(false);	
 			}	
+			else
+			{
+				GlobalInstance.Instance.RollBackEventMask(uiCamera);
+			}
 			wSubMenu.Dispose();
 
 			isLoadBundle = false;
