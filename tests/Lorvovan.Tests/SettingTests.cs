@@ -84,6 +84,19 @@ namespace Lorvovan.Tests
             return drone.Received.FindAll(f => f[0] == type).Count;
         }
 
+        // Another camera resolution, picked alone, can be applied and is saved.
+        [Fact]
+        public void AResolutionPickedAloneIsAppliedAndSaved()
+        {
+            OpenScreen();
+            setting.ButtonApply();
+            Assert.False(setting.buttonControlApplyOn.activeSelf);
+            setting.ButtonVGA();
+            Assert.True(setting.buttonControlApplyOn.activeSelf);
+            setting.ButtonApply();
+            Assert.Equal(2u, SecurityPlayerPrefs.Instance.saveDroneSetting.resolution.Value);
+        }
+
         [Fact]
         public void SlidersPreviewColoursApplySendsAndSavesAndANewStartLoadsThem()
         {

@@ -753,6 +753,7 @@ namespace Lorvovan.Menu
         {
             nResolution = 1;
             ChangeResolution();
+            EnableApplyButtonOn();
         }
 
         public void ButtonDriveJoystick()
@@ -825,12 +826,14 @@ namespace Lorvovan.Menu
         {
             nResolution = 2;
             ChangeResolution();
+            EnableApplyButtonOn();
         }
 
         public void ButtonSD()
         {
             nResolution = 3;
             ChangeResolution();
+            EnableApplyButtonOn();
         }
 
         /// <summary>
