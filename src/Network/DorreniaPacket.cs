@@ -1547,6 +1547,8 @@ namespace Network
 						BattlePlayer player = GlobalBattle.instance.m_RedTeam[i];
 						player.hp = hp;
 						GlobalBattle.instance.m_RedTeam[i] = player;
+						GlobalBattle.instance.m_AttackUser = attackUser;
+						GlobalBattle.instance.m_UnderAttackUser = underAttackUser;
 						break;
 					}
 				}
