@@ -263,14 +263,14 @@ namespace Network
 						m_bDump = packet.bDump;
 						m_bPwKey = (byte)(packet.bPwKey ^ 0xB7);
 						
+						m_CurrentStep = NetworkStep.CheckTimeOut;
 						SendPacket();
 					}
 					else
 					{					
 						m_ResultCommand = (DorreniaPacket.SC_Packet)command;
+						m_CurrentStep = NetworkStep.ReceiveDone;
 					}
-					
-					m_CurrentStep = NetworkStep.CheckTimeOut;
 
 				}
 				break;
@@ -1050,7 +1050,7 @@ namespace Network
 		
 		public void CreateConnect( DoneDele doneClose, DoneDele errorClose, params object[] parameters )
 		{
-			if (m_Sock != null) m_Sock = null;
+			if (m_Sock != null) ReleaseSocket();
 			m_isSetTime = false;
 			
 			m_bPacket = null;
@@ -1215,6 +1215,18 @@ namespace Network
 			((AsyncSocket.AsyncSocketClass)m_Sock).OnSend += new AsyncSocket.AsyncSocketSendEventHandler(OnSend);
 			((AsyncSocket.AsyncSocketClass)m_Sock).OnReceive += new AsyncSocket.AsyncSocketReceiveEventHandler(OnReceive);
 			((AsyncSocket.AsyncSocketClass)m_Sock).OnError += new AsyncSocket.AsyncSocketErrorEventHandler(OnError);
+		}
+		
+		private void ReleaseSocket()
+		{
+			AsyncSocket.AsyncSocketInterface oldSock = m_Sock;
+			m_Sock = null;
+			((AsyncSocket.AsyncSocketClass)oldSock).OnConnet -= new AsyncSocket.AsyncSocketConnectEventHandler(OnConnet);
+			((AsyncSocket.AsyncSocketClass)oldSock).OnClose -= new AsyncSocket.AsyncSocketCloseEventHandler(OnClose);
+			((AsyncSocket.AsyncSocketClass)oldSock).OnSend -= new AsyncSocket.AsyncSocketSendEventHandler(OnSend);
+			((AsyncSocket.AsyncSocketClass)oldSock).OnReceive -= new AsyncSocket.AsyncSocketReceiveEventHandler(OnReceive);
+			((AsyncSocket.AsyncSocketClass)oldSock).OnError -= new AsyncSocket.AsyncSocketErrorEventHandler(OnError);
+			oldSock.Close();
 		}
 		
 		public bool IsConnect()
