@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using System.IO;
+using System.Globalization;
 using Ionic.Zlib;
 using LitJson;
 
@@ -84,7 +85,7 @@ namespace LanneBex.Etc
             if (_data[iRow, iColumn] == null)
                 return 0;
 
-            return Convert.ToSingle(_data[iRow, iColumn]);
+            return Convert.ToSingle(_data[iRow, iColumn], CultureInfo.InvariantCulture);
         }
 
         public int GetInt(int iRow, int iColumn)

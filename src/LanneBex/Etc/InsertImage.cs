@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Text;
 using System.IO;
+using System.Globalization;
 
 namespace LanneBex.Etc
 {
@@ -107,8 +108,8 @@ namespace LanneBex.Etc
                 InsertInfo info     = new InsertInfo();
                 info.imageNum   = int.Parse(er.GetString(i, 1));
                 info.imageName  = er.GetString(i, 2);
-                xpos            = float.Parse(er.GetString(i, language));
-                ypos            = float.Parse(er.GetString(i, language + 1));
+                xpos            = float.Parse(er.GetString(i, language), CultureInfo.InvariantCulture);
+                ypos            = float.Parse(er.GetString(i, language + 1), CultureInfo.InvariantCulture);
                 info.pos        = new Vector3(xpos, ypos, 0);
 
                 insertInfo.Add(info);

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using System.Collections;
 using System.IO;
+using System.Globalization;
 
 using LanneBex.Etc;
 using LanneBex.Global;
@@ -76,8 +77,8 @@ namespace LanneBex.Help
                 AtlasInfo info = new AtlasInfo();
 
                 info.pageNum = int.Parse(reader.GetString(row, 1));
-                info.width = float.Parse(reader.GetString(row, 2));
-                info.height = float.Parse(reader.GetString(row, 3));
+                info.width = float.Parse(reader.GetString(row, 2), CultureInfo.InvariantCulture);
+                info.height = float.Parse(reader.GetString(row, 3), CultureInfo.InvariantCulture);
                 info.atlasName = reader.GetString(row, 4);
                 info.spriteName = reader.GetString(row, 5);
 
@@ -161,8 +162,8 @@ namespace LanneBex.Help
                 info.text_En = reader.GetString(row, 6);
                 info.spacingX_En = int.Parse(reader.GetString(row, 7));
                 info.spacingY_En = int.Parse(reader.GetString(row, 8));
-                float x = float.Parse(reader.GetString(row, 9));
-                float y = float.Parse(reader.GetString(row, 10));
+                float x = float.Parse(reader.GetString(row, 9), CultureInfo.InvariantCulture);
+                float y = float.Parse(reader.GetString(row, 10), CultureInfo.InvariantCulture);
                 info.position = new Vector3(x, y, 0);
                 info.fontSize = int.Parse(reader.GetString(row, 11));
 
