@@ -112,6 +112,13 @@ namespace LanneBex.Manager
         /// </summary>
         public void CreateAutoPopup(PopupMessage messageType, UICamera _uiCamera, Transform parentTrans)
         {
+            CancelInvoke();
+            if (isChecking)
+            {
+                StopAllCoroutines();
+                GlobalInstance.Instance.RollBackEventMask(uiCamera);
+                isChecking = false;
+            }
             string message = GetMessage((int)messageType);
 
             if (popupObject != null)
