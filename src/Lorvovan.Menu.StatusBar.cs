@@ -156,8 +156,8 @@ namespace Lorvovan. Menu
 			if (PairingManager.instance.pairingMode == PairingManager.PairingMode.None) {
 				PopupManager.instance.CreatePopup(PopupMessage.PleasePairing, uiCamera, trUiRoot, null, null, null);
 			} else {
-				// Mode change is blocked in these two scene indices even when paired.
-				if (Application.loadedLevel == 8 || Application.loadedLevel == 11) {
+				// Mode change is blocked in these two scenes even when paired.
+				if (Application.loadedLevel == (int)SceneLevel.SCENE_BATTLE || Application.loadedLevel == (int)SceneLevel.SCENE_FOLLOWME) {
 					return ;
 				}
 				

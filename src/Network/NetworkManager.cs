@@ -4,6 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using LanneBex.Data;
 using LanneBex.Global;
+using LanneBex.Manager;
 using LitJson;
 
 namespace Network
@@ -228,21 +229,21 @@ namespace Network
 
 			switch(Application.loadedLevel)
 			{
-			case 2:
+			case (int)SceneLevel.SCENE_LOGIN:
 				ProcReceiveLogin( command );
 				break;
-			case 3:
+			case (int)SceneLevel.SCENE_MAINMENU:
 				ProcReceiveMainMenu( command );
 				break;
-			case 4:
+			case (int)SceneLevel.SCENE_BATTLEMENU:
 				ProcReceiveBattleMenu( command );
 				break;
-			case 8:
+			case (int)SceneLevel.SCENE_BATTLE:
 				ProcReceiveBattle( command );
 				break;
-			case 7:
-			case 10:
-			case 11:
+			case (int)SceneLevel.SCENE_SINGLE:
+			case (int)SceneLevel.SCENE_VOICECONTROL:
+			case (int)SceneLevel.SCENE_FOLLOWME:
 				ProcReceiveSingle( command );
 				break;
 			}

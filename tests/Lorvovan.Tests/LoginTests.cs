@@ -69,7 +69,7 @@ namespace Lorvovan.Tests
             network.Port = server.ChannelPort;
             network.PingTime = 10f;
 
-            EngineHost.SetLoadedLevel(2, "Login");
+            EngineHost.SetLoadedLevel((int)SceneLevel.SCENE_LOGIN, "Login");
             fade = TestScene.Scene("Login", null, 2, out _);
 
             GameObject loginObject = new GameObject("Login");
