@@ -123,8 +123,7 @@ namespace Stubs.Devices
 
         public void setVibrate(string millisecond)
         {
-            float ms = Convert.ToSingle(millisecond);
-            Vibrations.Add(ms);
+            Vibrations.Add(Convert.ToSingle(millisecond));
             Debug.Log("[activity] vibrate " + millisecond + " ms");
         }
 

@@ -31,7 +31,7 @@ namespace UnityEngine
         AssetBundle m_AssetBundle;
 
         public WWW(string url)
-            : this(url, (WWWForm)null)
+            : this(url, null)
         {
         }
 

@@ -153,7 +153,7 @@ namespace Lorvovan.Tests
             EngineHost.RunFrames(3);
             Assert.Null(drone.LastControl);
 
-            byte[] takeoff = { 0x28, (byte)Light.Mode.ArmHold, (byte)Light.Colors.Red, 0, 0, (byte)CommandType.FlightEvent, (byte)FlightEvent.TakeOff };
+            byte[] takeoff = { Drone.TypeLedEventCommand, (byte)Light.Mode.ArmHold, (byte)Light.Colors.Red, 0, 0, (byte)CommandType.FlightEvent, (byte)FlightEvent.TakeOff };
             flight.ButtonTakeoff();
             Assert.Contains(drone.Received, r => ((ReadOnlySpan<byte>)r).SequenceEqual(takeoff));
             Assert.True(EngineHost.RunUntil(() => flight.IsEnabled(), 60));
@@ -171,7 +171,7 @@ namespace Lorvovan.Tests
             EngineHost.RunFrames(4);
             Assert.Equal(new sbyte[] { 0, 0, 0, 0 }, drone.LastControl);
 
-            byte[] landing = { 0x28, (byte)Light.Mode.ArmHold, (byte)Light.Colors.Red, 0, 0, (byte)CommandType.FlightEvent, (byte)FlightEvent.Landing };
+            byte[] landing = { Drone.TypeLedEventCommand, (byte)Light.Mode.ArmHold, (byte)Light.Colors.Red, 0, 0, (byte)CommandType.FlightEvent, (byte)FlightEvent.Landing };
             flight.ButtonLanding();
             Assert.Contains(drone.Received, r => ((ReadOnlySpan<byte>)r).SequenceEqual(landing));
             Assert.True(EngineHost.RunUntil(() => manager.m_LorvovanState.modeFlight == ModeFlight.Ready, 60));
@@ -316,7 +316,7 @@ namespace Lorvovan.Tests
             Assert.False(flight.buttonStart.activeSelf);
 
             flight.ButtonTurnover();
-            byte[] turnOver = { 0x28, (byte)Light.Mode.ArmHold, (byte)Light.Colors.Red, 0, 0, (byte)CommandType.FlightEvent, (byte)FlightEvent.TakeOff };
+            byte[] turnOver = { Drone.TypeLedEventCommand, (byte)Light.Mode.ArmHold, (byte)Light.Colors.Red, 0, 0, (byte)CommandType.FlightEvent, (byte)FlightEvent.TakeOff };
             Assert.Contains(drone.Received, r => ((ReadOnlySpan<byte>)r).SequenceEqual(turnOver));
             drone.SendState();
             EngineHost.Frame();

@@ -44,12 +44,12 @@ namespace Lorvovan.Tests
             };
 
             effect.ProcessEnermyAttack(ItemManager.Instance.GetItem(Item_Number.ItemNum_TeamKill));
-            Assert.Equal(22u, effect.GetApplyDebuffItem().ItemNum);
+            Assert.Equal((uint)Item_Number.ItemNum_TeamKill, effect.GetApplyDebuffItem().ItemNum);
             Assert.True(cleansed());
             EngineHost.Advance(6f); // TeamKill's time runs out
 
             effect.ApplyControlItem(ItemManager.Instance.GetItem(Item_Number.ItemNum_Demon));
-            Assert.Equal(2u, effect.GetApplyDebuffItem().ItemNum);
+            Assert.Equal((uint)Item_Number.ItemNum_Demon, effect.GetApplyDebuffItem().ItemNum);
             Assert.True(cleansed());
             Assert.Null(effect.GetApplyDebuffItem());
 

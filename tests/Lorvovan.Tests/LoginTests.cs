@@ -75,9 +75,8 @@ namespace Lorvovan.Tests
             GameObject loginObject = new GameObject("Login");
             loginObject.AddComponent<StringManager>();
             login = loginObject.AddComponent<Lorvovan.Login.Login>();
-            GameObject t = loginObject;
-            login.viewDefault = TestScene.Child(t, "View Default");
-            login.viewRegister = TestScene.Child(t, "View Register");
+            login.viewDefault = TestScene.Child(loginObject, "View Default");
+            login.viewRegister = TestScene.Child(loginObject, "View Register");
             MemberRegistration register = login.viewRegister.AddComponent<MemberRegistration>();
             register.viewDefault = login.viewDefault;
             register.countryListGrid = TestScene.Child(login.viewRegister, "Country Grid").transform;
@@ -85,19 +84,19 @@ namespace Lorvovan.Tests
             register.countryJson = Resources.Load("Login/Country") as TextAsset;
             EngineHost.RegisterPrefab("Login/Country List", TestScene.Prefab<CountryList>("Country List").gameObject);
             login.viewRegister.SetActive(false);
-            login.m_DefaultLogin = TestScene.Child(t, "Default Login");
-            login.m_Channel = TestScene.Child(t, "Channel");
-            login.m_Nickname = TestScene.Child(t, "Nickname");
-            login.m_InputLoginEmail = TestScene.Child(t, "Input Email").AddComponent<UIInput>();
-            login.m_InputLoginPwd = TestScene.Child(t, "Input Password").AddComponent<UIInput>();
-            login.m_InputNickname = TestScene.Child(t, "Input Nickname").AddComponent<UIInput>();
-            login.m_EmailInputOn = TestScene.Child(t, "Email On");
-            login.m_EmailInputOff = TestScene.Child(t, "Email Off");
-            login.m_PasswordInputOn = TestScene.Child(t, "Password On");
-            login.m_PasswordInputOff = TestScene.Child(t, "Password Off");
-            login.m_EmailText = TestScene.Child(t, "Email Text");
-            login.m_PasswordText = TestScene.Child(t, "Password Text");
-            login.verLabel = TestScene.Child(t, "Version").AddComponent<UILabel>();
+            login.m_DefaultLogin = TestScene.Child(loginObject, "Default Login");
+            login.m_Channel = TestScene.Child(loginObject, "Channel");
+            login.m_Nickname = TestScene.Child(loginObject, "Nickname");
+            login.m_InputLoginEmail = TestScene.Child(loginObject, "Input Email").AddComponent<UIInput>();
+            login.m_InputLoginPwd = TestScene.Child(loginObject, "Input Password").AddComponent<UIInput>();
+            login.m_InputNickname = TestScene.Child(loginObject, "Input Nickname").AddComponent<UIInput>();
+            login.m_EmailInputOn = TestScene.Child(loginObject, "Email On");
+            login.m_EmailInputOff = TestScene.Child(loginObject, "Email Off");
+            login.m_PasswordInputOn = TestScene.Child(loginObject, "Password On");
+            login.m_PasswordInputOff = TestScene.Child(loginObject, "Password Off");
+            login.m_EmailText = TestScene.Child(loginObject, "Email Text");
+            login.m_PasswordText = TestScene.Child(loginObject, "Password Text");
+            login.verLabel = TestScene.Child(loginObject, "Version").AddComponent<UILabel>();
 
             Assert.True(EngineHost.RunUntil(() => fade.GetComponent<Animation>().IsPlaying("FadeScreen"), 300));
             fade.EndFade(); // the fade clip's end event

@@ -46,7 +46,7 @@ namespace Lorvovan.Tests
                 SecurityPlayerPrefs.PlayerPrefsPairing pairing = new SecurityPlayerPrefs.PlayerPrefsPairing();
                 pairing.macAddress.Value = DroneAddress;
                 pairing.nickName.Value = "My drone";
-                pairing.connectType.Value = 1;
+                pairing.connectType.Value = (int)LanneBex.Etc.NativeMainBridge.ConnectType.DEVICE;
                 SecurityPlayerPrefs.Instance.m_Pairing.Add(pairing);
                 SecurityPlayerPrefs.Instance.SavePairing();
                 StateTests.ClearSingleton(typeof(SecurityPlayerPrefs));

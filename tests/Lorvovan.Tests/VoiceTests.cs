@@ -102,7 +102,7 @@ namespace Lorvovan.Tests
 
             Say("take off");
             Assert.Equal(1, drone.TakeOffCount);
-            Assert.Equal(3, drone.ModeFlight);
+            Assert.Equal((byte)Core.Lorvovan.Protocol.ModeFlight.Flight, drone.ModeFlight);
 
             // Once the drone reports Flight, a move word drives the Control stream for 2 s.
             EngineHost.Advance(1f);
