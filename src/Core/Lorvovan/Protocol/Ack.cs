@@ -47,7 +47,7 @@ namespace Core.Lorvovan.Protocol
         {
             byte[] buffer = new byte[size + 1];
             Serializer serializer = new Serializer();
-            serializer.add(ref buffer, (byte) 2);
+            serializer.add(ref buffer, (byte)DataType.Ack);
             serializer.add(ref buffer, this.ToArray());
             return buffer;
         }

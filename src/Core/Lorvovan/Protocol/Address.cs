@@ -61,7 +61,7 @@ namespace Core.Lorvovan.Protocol
             // Seven bytes in all: type code 48, then the six address bytes.
             byte[] bytes = new byte[size + 1];
             Serializer serializer = new Serializer();
-            serializer.add(ref bytes, (byte)48);
+            serializer.add(ref bytes, (byte)DataType.Address);
             serializer.add(ref bytes, this.ToArray());
             return bytes;
         }

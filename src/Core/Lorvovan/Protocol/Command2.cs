@@ -38,7 +38,7 @@ namespace Core.Lorvovan.Protocol
         {
             byte[] buffer = new byte[size + 1];
             Serializer serializer = new Serializer();
-            serializer.add(ref buffer, (byte) 0x12);
+            serializer.add(ref buffer, (byte)DataType.Command2);
             serializer.add(ref buffer, this.ToArray());
             return buffer;
         }

@@ -40,7 +40,7 @@ namespace Core.Lorvovan.Protocol
         {
             byte[] buffer = new byte[size + 1];
             Serializer serializer = new Serializer();
-            serializer.add(ref buffer, (byte) 0x10);
+            serializer.add(ref buffer, (byte)DataType.Control);
             serializer.add(ref buffer, this.ToArray());
             return buffer;
         }

@@ -55,7 +55,7 @@ namespace Core.Lorvovan.Protocol
             // Six bytes in all: type code 64, then the five payload bytes.
             byte[] bytes = new byte[size + 1];
             Serializer serializer = new Serializer();
-            serializer.add(ref bytes, (byte)64);
+            serializer.add(ref bytes, (byte)DataType.IrMessage);
             serializer.add(ref bytes, this.ToArray());
             return bytes;
         }

@@ -39,7 +39,7 @@ namespace Core.Lorvovan.Protocol
         {
             byte[] buffer = new byte[size + 1];
             Serializer serializer = new Serializer();
-            serializer.add(ref buffer, (byte) 0x27);
+            serializer.add(ref buffer, (byte)DataType.LedEvent2);
             serializer.add(ref buffer, this.ToArray());
             return buffer;
         }

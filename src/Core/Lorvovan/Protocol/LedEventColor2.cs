@@ -44,7 +44,7 @@ namespace Core.Lorvovan.Protocol
             // layout matches ToArray exactly.
             byte[] bytes = new byte[size + 1];
             Serializer serializer = new Serializer();
-            serializer.add(ref bytes, (byte)43);
+            serializer.add(ref bytes, (byte)DataType.LedEventColor2);
             serializer.add(ref bytes, this.ToArray());
             return bytes;
         }

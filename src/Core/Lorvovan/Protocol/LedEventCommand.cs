@@ -38,7 +38,7 @@ namespace Core.Lorvovan.Protocol
             Serializer serializer = new Serializer();
             // The type byte here is written in decimal; 40 equals 0x28, which follows 0x27 and
             // comes before 0x29.
-            serializer.add(ref buffer, (byte) 40);
+            serializer.add(ref buffer, (byte)DataType.LedEventCommand);
             serializer.add(ref buffer, this.ToArray());
             return buffer;
         }

@@ -41,7 +41,7 @@ namespace Core.Lorvovan.Protocol
         {
             byte[] buffer = new byte[size + 1];
             Serializer serializer = new Serializer();
-            serializer.add(ref buffer, (byte) 0x29);
+            serializer.add(ref buffer, (byte)DataType.LedEventCommandIr);
             serializer.add(ref buffer, this.ToArray());
             return buffer;
         }

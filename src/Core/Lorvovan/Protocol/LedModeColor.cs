@@ -36,7 +36,7 @@ namespace Core.Lorvovan.Protocol
         {
             byte[] buffer = new byte[size + 1];
             Serializer serializer = new Serializer();
-            serializer.add(ref buffer, (byte) 0x24);
+            serializer.add(ref buffer, (byte)DataType.LedModeColor);
             serializer.add(ref buffer, this.ToArray());
             return buffer;
         }

@@ -39,7 +39,7 @@ namespace Core.Lorvovan.Protocol
             // Size plus one leading byte holding the type code 44.
             byte[] bytes = new byte[size + 1];
             Serializer serializer = new Serializer();
-            serializer.add(ref bytes, (byte)44);
+            serializer.add(ref bytes, (byte)DataType.LedModeDefaultColor);
             serializer.add(ref bytes, this.ToArray());
             return bytes;
         }

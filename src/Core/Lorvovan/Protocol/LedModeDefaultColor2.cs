@@ -43,7 +43,7 @@ namespace Core.Lorvovan.Protocol
             // Size plus one leading byte holding the type code 45.
             byte[] bytes = new byte[size + 1];
             Serializer serializer = new Serializer();
-            serializer.add(ref bytes, (byte)45);
+            serializer.add(ref bytes, (byte)DataType.LedModeDefaultColor2);
             serializer.add(ref bytes, this.ToArray());
             return bytes;
         }

@@ -68,7 +68,7 @@ namespace Core.Lorvovan.Protocol
             // so it holds only while size stays at or below 255.
             byte[] bytes = new byte[size + 2];
             Serializer serializer = new Serializer();
-            serializer.add(ref bytes, (byte)85);
+            serializer.add(ref bytes, (byte)DataType.Motor);
             serializer.add(ref bytes, (byte)size);
             serializer.add(ref bytes, this.ToArray());
             return bytes;

@@ -31,7 +31,7 @@ namespace Core.Lorvovan.Protocol
         {
             byte[] buffer = new byte[size + 1];
             Serializer serializer = new Serializer();
-            serializer.add(ref buffer, (byte) 1);
+            serializer.add(ref buffer, (byte)DataType.Ping);
             serializer.add(ref buffer, this.ToArray());
             return buffer;
         }

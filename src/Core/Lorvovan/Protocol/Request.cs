@@ -42,7 +42,7 @@ namespace Core.Lorvovan.Protocol
         {
             byte[] buffer = new byte[size + 1];
             Serializer serializer = new Serializer();
-            serializer.add(ref buffer, (byte) 4);
+            serializer.add(ref buffer, (byte)DataType.Request);
             serializer.add(ref buffer, this.ToArray());
             return buffer;
         }

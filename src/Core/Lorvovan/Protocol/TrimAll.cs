@@ -61,7 +61,7 @@ namespace Core.Lorvovan.Protocol
             // Size plus one leading byte holding the type code 52.
             byte[] bytes = new byte[size + 1];
             Serializer serializer = new Serializer();
-            serializer.add(ref bytes, (byte)52);
+            serializer.add(ref bytes, (byte)DataType.TrimAll);
             serializer.add(ref bytes, this.ToArray());
             return bytes;
         }

@@ -35,7 +35,7 @@ namespace Core.Lorvovan.Protocol
             Serializer serializer = new Serializer();
             // Type code 54 distinguishes this block from flight trim (53) and the combined trim
             // (52).
-            serializer.add(ref bytes, (byte)54);
+            serializer.add(ref bytes, (byte)DataType.TrimDrive);
             serializer.add(ref bytes, this.ToArray());
             return bytes;
         }

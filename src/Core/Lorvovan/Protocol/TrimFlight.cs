@@ -38,7 +38,7 @@ namespace Core.Lorvovan.Protocol
             byte[] bytes = new byte[size + 1];
             Serializer serializer = new Serializer();
             // Type code 53 distinguishes this block from the combined trim (52).
-            serializer.add(ref bytes, (byte)53);
+            serializer.add(ref bytes, (byte)DataType.TrimFlight);
             serializer.add(ref bytes, this.ToArray());
             return bytes;
         }

@@ -53,7 +53,7 @@ namespace Core.Lorvovan.Protocol
             // Five bytes in all: type code 144, then the four-byte device type.
             byte[] bytes = new byte[size + 1];
             Serializer serializer = new Serializer();
-            serializer.add(ref bytes, (byte)144);
+            serializer.add(ref bytes, (byte)DataType.UpdateLookupTarget);
             serializer.add(ref bytes, this.ToArray());
             return bytes;
         }
@@ -175,7 +175,7 @@ namespace Core.Lorvovan.Protocol
             // Nineteen bytes in all: type code 146, then index and data.
             byte[] bytes = new byte[size + 1];
             Serializer serializer = new Serializer();
-            serializer.add(ref bytes, (byte)146);
+            serializer.add(ref bytes, (byte)DataType.Update);
             serializer.add(ref bytes, this.ToArray());
             return bytes;
         }
