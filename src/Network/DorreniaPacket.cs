@@ -473,7 +473,7 @@ namespace Network
 		// PSC_WAR_END
 		public static void BattleEnd(Byte[] packet)
 		{
-			int offset = 7;
+			int offset = HeaderLength;
 
 			NetworkManager.instance.m_nResult = packet[offset];					offset++;
 			byte memberCount = packet[offset];									offset++;
@@ -554,7 +554,7 @@ namespace Network
 		// PSC_LOADING_END
 		public static void BattleLoadingEnd(Byte[] packet)
 		{
-			int offset = 7;
+			int offset = HeaderLength;
 
 			GlobalBattle.instance.battleReadyTime = packet[offset];
 		}
@@ -562,7 +562,7 @@ namespace Network
 		// PSC_WAR_READY
 		public static void BattleReady(Byte[] packet)
 		{
-			int offset = 7;
+			int offset = HeaderLength;
 
 			uint userIndex = BitConverter.ToUInt32(packet, offset);				offset += 4;
 			byte ready = packet[offset];										offset++;
@@ -598,7 +598,7 @@ namespace Network
 		// PSC_WAR_START
 		public static void BattleStart(Byte[] packet)
 		{
-			int offset = 7;
+			int offset = HeaderLength;
 
 			byte result = packet[offset];										offset++;
 			byte groupKey = packet[offset];										offset++;
@@ -648,7 +648,7 @@ namespace Network
 		// PSC_WAR_TIME
 		public static void BattleTime(Byte[] packet)
 		{
-			int offset = 7;
+			int offset = HeaderLength;
 
 			ushort elapsed = BitConverter.ToUInt16(packet, offset);
 			GlobalBattle.instance.m_BattleTime = (ushort)(GlobalBattle.instance.DefaultBattleTime - elapsed);
@@ -658,7 +658,7 @@ namespace Network
 		// PSC_WAR_TIME_HP
 		public static void BattleTimeHp(Byte[] packet)
 		{
-			int offset = 7;
+			int offset = HeaderLength;
 
 			uint userIndex = BitConverter.ToUInt32(packet, offset);				offset += 4;
 			uint damage = BitConverter.ToUInt32(packet, offset);
@@ -685,7 +685,7 @@ namespace Network
 		// PSC_WAR_USER_DIE
 		public static void BattleUserDie(Byte[] packet)
 		{
-			int offset = 7;
+			int offset = HeaderLength;
 
 			uint userIndex = BitConverter.ToUInt32(packet, offset);				offset += 4;
 
@@ -722,7 +722,7 @@ namespace Network
 		// PSC_CUT_USER
 		public static void BlockUser(Byte[] packet)
 		{
-			int offset = 7;
+			int offset = HeaderLength;
 
 			byte result = packet[offset];										offset++;
 			NetworkManager.instance.m_nResult = result;
@@ -740,7 +740,7 @@ namespace Network
 		// PSC_SALE_DRON_POINT
 		public static void BuyGold(Byte[] packet)
 		{
-			int offset = 7;
+			int offset = HeaderLength;
 
 			byte result = packet[offset];										offset++;
 			NetworkManager.instance.m_nResult = result;
@@ -759,7 +759,7 @@ namespace Network
 		// PSC_ITEM_BUY_NEW
 		public static void BuyItem(Byte[] packet)
 		{
-			int offset = 7;
+			int offset = HeaderLength;
 
 			byte result = packet[offset];										offset++;
 			NetworkManager.instance.m_nResult = result;
@@ -782,7 +782,7 @@ namespace Network
 		// PSC_DRON_CHARTERS
 		public static void ChangeMyDrone(Byte[] packet)
 		{
-			int offset = 7;
+			int offset = HeaderLength;
 
 			byte droneType = packet[offset];									offset++;
 
@@ -817,7 +817,7 @@ namespace Network
 		{
 			Debug.Log("1.ChangeDrone : " + packet.Length);
 
-			int offset = 7;
+			int offset = HeaderLength;
 
 			uint userIndex = BitConverter.ToUInt32(packet, offset);				offset += 4;
 			byte droneType = packet[offset];									offset++;
@@ -851,7 +851,7 @@ namespace Network
 		// PSC_TEAM_CHANGE
 		public static void ChangeTeam(Byte[] packet)
 		{
-			int offset = 7;
+			int offset = HeaderLength;
 
 			NetworkManager.instance.m_nResult = packet[offset];					offset++;
 
@@ -906,7 +906,7 @@ namespace Network
 		// PSC_CH_SERVER_LIST
 		public static void ChannelList(Byte[] packet)
 		{
-			int offset = 7;
+			int offset = HeaderLength;
 
 			byte channelCount = packet[offset];									offset++;
 
@@ -942,7 +942,7 @@ namespace Network
 		// PSC_ROOM_CREATE
 		public static void CreateRoom(Byte[] packet)
 		{
-			int offset = 7;
+			int offset = HeaderLength;
 
 			TYPE_PSC_ROOM_CREATE result = (TYPE_PSC_ROOM_CREATE)packet[offset];	offset++;
 
@@ -990,7 +990,7 @@ namespace Network
 		{
 			Debug.Log("1.DeleteItem : " + packet.Length);
 
-			int offset = 7;
+			int offset = HeaderLength;
 
 			TYPE_PSC_ITEM_DEL result = (TYPE_PSC_ITEM_DEL)packet[offset];		offset++;
 			NetworkManager.instance.m_nResult = (int)result;
@@ -1020,7 +1020,7 @@ namespace Network
 		{
 			Debug.Log("1.DoCreateNickname : " + packet.Length);
 
-			int offset = 7;
+			int offset = HeaderLength;
 
 			byte result = packet[offset];
 
@@ -1032,7 +1032,7 @@ namespace Network
 		{
 			Debug.Log("1.DuplicatedLogin");
 
-			int offset = 7;
+			int offset = HeaderLength;
 
 			uint userIndex = BitConverter.ToUInt32(packet, offset);				offset += 4;
 
@@ -1042,7 +1042,7 @@ namespace Network
 		// PSC_FREE_FLIGHT
 		public static void FlightExperience(Byte[] packet)
 		{
-			int offset = 7;
+			int offset = HeaderLength;
 
 			TYPE_PSC_FREE_FLIGHT result = (TYPE_PSC_FREE_FLIGHT)packet[offset];	offset++;
 			NetworkManager.instance.m_nResult = (int)result;
@@ -1069,7 +1069,7 @@ namespace Network
 		// PSC_DIRECT_LOGIN
 		public static void GameLogin(Byte[] packet)
 		{
-			int offset = 7;
+			int offset = HeaderLength;
 
 			TYPE_PSC_DIRECT_LOGIN result = (TYPE_PSC_DIRECT_LOGIN)packet[offset];	offset++;
 			NetworkManager.instance.m_nResult = (int)result;
@@ -1107,7 +1107,7 @@ namespace Network
 		{
 			Debug.Log("1.GameMode : " + packet.Length);
 
-			int offset = 7;
+			int offset = HeaderLength;
 
 			NetworkManager.instance.m_nResult = packet[offset];					offset++;
 		}
@@ -1115,7 +1115,7 @@ namespace Network
 		// PSC_INV_ITEM
 		public static void InventoryItem(Byte[] packet)
 		{
-			int offset = 7;
+			int offset = HeaderLength;
 
 			uint itemCount = BitConverter.ToUInt32(packet, offset);				offset += 4;
 
@@ -1146,7 +1146,7 @@ namespace Network
 		{
 			Debug.Log("1.ItemHeal : " + packet.Length);
 
-			int offset = 7;
+			int offset = HeaderLength;
 
 			uint userIndex = BitConverter.ToUInt32(packet, offset);				offset += 4;
 			uint hp = BitConverter.ToUInt32(packet, offset);					offset += 4;
@@ -1180,7 +1180,7 @@ namespace Network
 		// PSC_ITEM_SLOT_IN
 		public static void ItemQuickSlotIn(Byte[] packet)
 		{
-			int offset = 7;
+			int offset = HeaderLength;
 
 			byte result = packet[offset];										offset++;
 			NetworkManager.instance.m_nResult = result;
@@ -1211,7 +1211,7 @@ namespace Network
 		{
 			Debug.Log("1.ItemQuickSlotOut : " + packet.Length);
 
-			int offset = 7;
+			int offset = HeaderLength;
 
 			byte result = packet[offset];										offset++;
 			NetworkManager.instance.m_nResult = result;
@@ -1238,7 +1238,7 @@ namespace Network
 		// PSC_MEMBER_IN
 		public static void MemberIn(Byte[] packet)
 		{
-			int offset = 7;
+			int offset = HeaderLength;
 
 			BattlePlayer player = new BattlePlayer();
 
@@ -1297,7 +1297,7 @@ namespace Network
 		// PSC_MEMBER_OUT
 		public static void MemberOut(Byte[] packet)
 		{
-			int offset = 7;
+			int offset = HeaderLength;
 
 			uint userIndex = BitConverter.ToUInt32(packet, offset);				offset += 4;
 			uint bossIndex = BitConverter.ToUInt32(packet, offset);				offset += 4;
@@ -1351,7 +1351,7 @@ namespace Network
 		// PSC_INFOMATION_TEXT
 		public static void Notice(Byte[] packet)
 		{
-			int offset = 7;
+			int offset = HeaderLength;
 
 			int str_length = packet.Length - offset;
 			Byte[] message = new Byte[str_length];
@@ -1364,7 +1364,7 @@ namespace Network
 		// PSC_ITEM_SLOT_LIST
 		public static void QuickSlotList(Byte[] packet)
 		{
-			int offset = 7;
+			int offset = HeaderLength;
 
 			ushort flightOne = BitConverter.ToUInt16(packet, offset);			offset += 2;
 			ushort flightTwo = BitConverter.ToUInt16(packet, offset);			offset += 2;
@@ -1388,7 +1388,7 @@ namespace Network
 		// PSC_ROOM_IN
 		public static void RoomIn(Byte[] packet)
 		{
-			int offset = 7;
+			int offset = HeaderLength;
 
 			NetworkManager.instance.m_nResult = packet[offset];					offset++;
 
@@ -1490,7 +1490,7 @@ namespace Network
 		// PSC_ROOM_OUT
 		public static void RoomOut(Byte[] packet)
 		{
-			int offset = 7;
+			int offset = HeaderLength;
 
 			NetworkManager.instance.m_nResult = packet[offset];					offset++;
 		}
@@ -1498,7 +1498,7 @@ namespace Network
 		// PSC_SHOP_ITEM
 		public static void ShopItem(Byte[] packet)
 		{
-			int offset = 7;
+			int offset = HeaderLength;
 
 			uint itemCount = BitConverter.ToUInt32(packet, offset);				offset += 4;
 
@@ -1514,7 +1514,7 @@ namespace Network
 
 		public static void UnderAttack(Byte[] packet)
 		{
-			int offset = 7;
+			int offset = HeaderLength;
 
 			uint attackUser = BitConverter.ToUInt32(packet, offset);			offset += 4;
 			uint underAttackUser = BitConverter.ToUInt32(packet, offset);		offset += 4;
@@ -1558,7 +1558,7 @@ namespace Network
 		// PSC_NICKNAME_UPDATE
 		public static void UpdateNickname(Byte[] packet)
 		{
-			int offset = 7;
+			int offset = HeaderLength;
 
 			TYPE_PSC_NICKNAME_UPDATE result = (TYPE_PSC_NICKNAME_UPDATE)packet[offset];	offset++;
 			NetworkManager.instance.m_nResult = (int)result;
@@ -1694,7 +1694,7 @@ namespace Network
 			
 			public SCChannelLogin(Byte[] packet)
 			{
-				int offset = 7;
+				int offset = HeaderLength;
 				
 				result							= (TYPE_PSC_CH_USER_LOGIN)packet[offset];		offset++;
 				NetworkManager.instance.m_nResult = (int)result;
@@ -1759,7 +1759,7 @@ namespace Network
 
 			public SCDoLogin(Byte[] packet)
 			{
-				int offset = 7;
+				int offset = HeaderLength;
 
 				result							= (TYPE_PSC_CH_DO_LOGIN)packet[offset];		offset++;
 				NetworkManager.instance.m_nResult = (int)result;

@@ -1305,7 +1305,7 @@ namespace Network
 				return cs;
 			}					
 			
-			for ( int i = 7; i < len; i++ )
+			for ( int i = PacketHeaderSize; i < len; i++ )
 			{
 				cs ^= data[i];
 			}
@@ -1323,7 +1323,7 @@ namespace Network
 			pResult = data;
 			datalen = len;
 			int n = pwkey;
-			for ( int i = 7; i < datalen; i++)
+			for ( int i = PacketHeaderSize; i < datalen; i++)
 			{
 				pResult[i] = (byte)(pResult[i] ^ net_getCRC8Table(n));
 
