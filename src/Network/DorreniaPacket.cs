@@ -745,7 +745,7 @@ namespace Network
 			byte result = packet[offset];										offset++;
 			NetworkManager.instance.m_nResult = result;
 
-			if (result != 1)
+			if (result != (byte)TYPE_PSC_CHARGE_GOLD.TYPE_PSC_SALE_DRON_POINT_OK)
 			{
 				return;
 			}
@@ -764,7 +764,7 @@ namespace Network
 			byte result = packet[offset];										offset++;
 			NetworkManager.instance.m_nResult = result;
 
-			if (result == 1)
+			if (result == (byte)TYPE_PSC_ITEM_BUY_NEW.TYPE_PSC_ITEM_BUY_NEW_OK)
 			{
 				SecurityPlayerPrefs.PlayerPrefsBuyItem item = new SecurityPlayerPrefs.PlayerPrefsBuyItem();
 
@@ -855,7 +855,7 @@ namespace Network
 
 			NetworkManager.instance.m_nResult = packet[offset];					offset++;
 
-			if (NetworkManager.instance.m_nResult != 1)
+			if (NetworkManager.instance.m_nResult != (int)TYPE_PSC_TEAM_CHANGE.TYPE_PSC_TEAM_CHANGE_OK)
 			{
 				return;
 			}
@@ -1185,7 +1185,7 @@ namespace Network
 			byte result = packet[offset];										offset++;
 			NetworkManager.instance.m_nResult = result;
 
-			if (result != 1)
+			if (result != (byte)TYPE_PSC_ITEM_SLOT_IN.TYPE_PSC_ITEM_SLOT_IN_OK)
 			{
 				return;
 			}
@@ -1218,7 +1218,7 @@ namespace Network
 
 			Debug.Log("2. result : " + result);
 
-			if (result != 1)
+			if (result != (byte)TYPE_PSC_ITEM_SLOT_OUT.TYPE_PSC_ITEM_SLOT_OUT_OK)
 			{
 				return;
 			}
@@ -1392,7 +1392,7 @@ namespace Network
 
 			NetworkManager.instance.m_nResult = packet[offset];					offset++;
 
-			if (NetworkManager.instance.m_nResult != 1)
+			if (NetworkManager.instance.m_nResult != (int)TYPE_PSC_ROOM_IN.TYPE_PSC_ROOM_IN_OK)
 			{
 				return;
 			}
