@@ -482,17 +482,17 @@ namespace Lorvovan.Menu
                             else
                             {
                                 if (GlobalInstance.Instance.droneSetting.flightMode == 1u)
-                                    pageNum = GlobalInstance.Instance.droneSetting.flightControlMode == 1u ? 3 : 4;
+                                    pageNum = GlobalInstance.Instance.droneSetting.flightControlMode == (uint)LanneBex.Etc.NativeMainBridge.FlightControlMode.Mode1 ? 3 : 4;
                                 else
-                                    pageNum = GlobalInstance.Instance.droneSetting.flightControlMode == 1u ? 5 : 6;
+                                    pageNum = GlobalInstance.Instance.droneSetting.flightControlMode == (uint)LanneBex.Etc.NativeMainBridge.FlightControlMode.Mode1 ? 5 : 6;
                             }
                         }
                         else
                         {
-                            if (GlobalInstance.Instance.droneSetting.driveControlType == 1u)
+                            if (GlobalInstance.Instance.droneSetting.driveControlType == (uint)LanneBex.Etc.NativeMainBridge.DriveControlType.Type1)
                                 pageNum = 10;
                             else
-                                pageNum = GlobalInstance.Instance.droneSetting.driveControlMode == 1u ? 8 : 9;
+                                pageNum = GlobalInstance.Instance.droneSetting.driveControlMode == (uint)LanneBex.Etc.NativeMainBridge.DriveControlMode.Mode1 ? 8 : 9;
                         }
                     }
                     break;

@@ -643,7 +643,7 @@ namespace Lorvovan.Menu
         /// </summary>
         public void ButtonDefaultControl()
         {
-            nDriveControlMode = 1;
+            nDriveControlMode = (uint)LanneBex.Etc.NativeMainBridge.DriveControlMode.Mode1;
             nFlightControlMode = 2;
             nDriveControlType = 2;
             nFlightControlType = 2;
@@ -702,7 +702,7 @@ namespace Lorvovan.Menu
             // dimmed mode sprites that ChangeDriveControlType sets.
             if (nDriveControlType != 2) return;
 
-            nDriveControlMode = 1;
+            nDriveControlMode = (uint)LanneBex.Etc.NativeMainBridge.DriveControlMode.Mode1;
             ChangeDriveControlMode();
             EnableApplyButtonOn();
         }
@@ -720,7 +720,7 @@ namespace Lorvovan.Menu
         {
             if (nDriveControlType != 2) return;
 
-            nDriveControlMode = 2;
+            nDriveControlMode = (uint)LanneBex.Etc.NativeMainBridge.DriveControlMode.Mode2;
             ChangeDriveControlMode();
             EnableApplyButtonOn();
         }
@@ -731,7 +731,7 @@ namespace Lorvovan.Menu
             // is joystick (2).
             if (nFlightControlType != 2) return;
 
-            nFlightControlMode = 1;
+            nFlightControlMode = (uint)LanneBex.Etc.NativeMainBridge.FlightControlMode.Mode1;
             ChangeFlightControlMode();
             EnableApplyButtonOn();
         }
@@ -765,7 +765,7 @@ namespace Lorvovan.Menu
 
         public void ButtonDriveMotion()
         {
-            nDriveControlType = 1;
+            nDriveControlType = (uint)LanneBex.Etc.NativeMainBridge.DriveControlType.Type1;
             ChangeDriveControlType();
             EnableApplyButtonOn();
         }
@@ -959,7 +959,7 @@ namespace Lorvovan.Menu
         /// </summary>
         void ChangeDriveControlType()
         {
-            if (nDriveControlType == 1)
+            if (nDriveControlType == (uint)LanneBex.Etc.NativeMainBridge.DriveControlType.Type1)
             {
                 controlDriveMotionOff.SetActive(false);
                 controlDriveMotionOn.SetActive(true);
@@ -1006,7 +1006,7 @@ namespace Lorvovan.Menu
         /// </summary>
         void ChangeDriveControlMode()
         {
-            if (nDriveControlMode == 1)
+            if (nDriveControlMode == (uint)LanneBex.Etc.NativeMainBridge.DriveControlMode.Mode1)
             {
                 controlDriveModeOneOff.SetActive(false);
                 controlDriveModeOneOn.SetActive(true);
@@ -1015,7 +1015,7 @@ namespace Lorvovan.Menu
                 controlDriveModeTwoOn.SetActive(false);
                 controlDriveModeThreeOn.SetActive(false);
             }
-            else if (nDriveControlMode == 2)
+            else if (nDriveControlMode == (uint)LanneBex.Etc.NativeMainBridge.DriveControlMode.Mode2)
             {
                 controlDriveModeTwoOff.SetActive(false);
                 controlDriveModeTwoOn.SetActive(true);
@@ -1040,7 +1040,7 @@ namespace Lorvovan.Menu
         /// </summary>
         void ChangeFlightControlMode()
         {
-            if (nFlightControlMode == 1)
+            if (nFlightControlMode == (uint)LanneBex.Etc.NativeMainBridge.FlightControlMode.Mode1)
             {
                 controlFlightModeOneOff.SetActive(false);
                 controlFlightModeOneOn.SetActive(true);
