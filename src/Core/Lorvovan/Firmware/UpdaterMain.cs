@@ -62,13 +62,13 @@ namespace Core.Lorvovan.Firmware
                 this.indexBlockUpdateStart = this.indexBlockNext;
                 // The block count (ceiling division); a 40-byte image gives 3, so the last block
                 // (padded) is sent too, as the drone needs every byte of the image.
-                this.indexBlockEnd = (base.arrayImage.Length + 15) / 0x10;
+                this.indexBlockEnd = (base.arrayImage.Length + (BLOCK_SIZE - 1)) / BLOCK_SIZE;
             }
             if (indexBlock < this.indexBlockEnd)
             {
                 update.indexBlock = (ushort) indexBlock;
-                int num = indexBlock * 0x10;
-                for (int i = 0; i < 0x10; i++)
+                int num = indexBlock * BLOCK_SIZE;
+                for (int i = 0; i < BLOCK_SIZE; i++)
                 {
                     if ((num + i) < base.arrayImage.Length)
                     {

@@ -58,18 +58,18 @@ namespace Core.Lorvovan.Firmware
                 this.indexBlockUpdateStart = this.indexBlockNext;
                 // Here the end index is the block count with no minus one; a 40-byte image gives
                 // 3, so the last partial block is sent.
-                this.indexBlockEnd = (base.arrayImage.Length + 15) / 0x10;
+                this.indexBlockEnd = (base.arrayImage.Length + (BLOCK_SIZE - 1)) / BLOCK_SIZE;
             }
             if (indexBlock < this.indexBlockEnd)
             {
                 update.indexBlock = (ushort) indexBlock;
                 try
                 {
-                    int length = 0x10;
-                    int sourceIndex = indexBlock * 0x10;
+                    int length = BLOCK_SIZE;
+                    int sourceIndex = indexBlock * BLOCK_SIZE;
                     // The last block copies only the bytes that remain; for a 40-byte image block
                     // 2 copies 8 bytes.
-                    if ((sourceIndex + 0x10) > base.arrayImage.Length)
+                    if ((sourceIndex + BLOCK_SIZE) > base.arrayImage.Length)
                     {
                         length = base.arrayImage.Length - sourceIndex;
                     }
