@@ -46,10 +46,10 @@ public class AdjustSizeForUI : MonoBehaviour {
             retV = tempV;
         }
 
-        int bigNumber = retV2;
+        int gcd = retV2;
         
-        m_nRatioW = currentW / bigNumber;
-        m_nRatioH = currentH / bigNumber;
+        m_nRatioW = currentW / gcd;
+        m_nRatioH = currentH / gcd;
 
         
         // Ratios are checked as W:H, so only portrait 10:16, 9:16 and 3:5 match.

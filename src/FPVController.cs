@@ -16,7 +16,7 @@ public class FPVController : MonoBehaviour {
 	private static object _lock = new object();
 	private static object _streamLock = new object();
 
-	private float frameMillisec = 1f/30f;
+	private float frameInterval = 1f/30f;
 
     public static FPVController Instance
 	{
@@ -53,7 +53,7 @@ public class FPVController : MonoBehaviour {
 	private bool isConnected = false;
 
 	private bool isProcessingFrame = false;
-	private bool _frameThread = true;
+	private bool _runFrameThread = true;
 	private float fAccum = 0f;
 
 	// Declare Unity's DLL functions:
@@ -129,7 +129,7 @@ public class FPVController : MonoBehaviour {
 		if (isConnected)
         {
 			fAccum += Time.deltaTime;
-			if (fAccum > frameMillisec)
+			if (fAccum > frameInterval)
 			{
 				// Leaving Wi-Fi pairing closes the stream, since the camera is only reached over
 				// Wi-Fi.
@@ -242,7 +242,7 @@ public class FPVController : MonoBehaviour {
 
 	private void onFrameMove()
 	{
-		while (_frameThread == true)
+		while (_runFrameThread == true)
 		{
 			// Decodes only after the render side has taken the previous frame by clearing
 			// hasNewFrame, so at most one frame waits at a time.
@@ -385,7 +385,7 @@ public class FPVController : MonoBehaviour {
 			}
 			if (streamFrameThread == null)
 			{
-				_frameThread = true;
+				_runFrameThread = true;
 				streamFrameThread = new Thread(onFrameMove);
 			}
 			
@@ -404,7 +404,7 @@ public class FPVController : MonoBehaviour {
 
             // Stops the decode loop before joining. Because Join blocks the main thread, the
             // threads have to exit quickly.
-            _frameThread = false;
+            _runFrameThread = false;
 			streamConnectThread.Join();
 			streamFrameThread.Join();
 

@@ -191,10 +191,10 @@ namespace Lorvovan. Menu
 			// Integer tens of the current and last-animated battery values; the point animation is
 			// replayed only when this tens digit changes, e.g. 57 vs 61 gives 5 vs 6, so it
 			// replays, while 61 vs 64 does not.
-			uint num = (uint)((float)nBatteryRemains * 0.1F);
-			uint num2 = (uint)((float)nPointBatteryRemains * 0.1F);
+			uint tensNow = (uint)((float)nBatteryRemains * 0.1F);
+			uint tensAnimated = (uint)((float)nPointBatteryRemains * 0.1F);
 			
-			if (num != num2) {
+			if (tensNow != tensAnimated) {
 				// The stored value is updated only when the clip changes, so later comparisons are
 				// against the level that was last animated, not the last received.
 				nPointBatteryRemains = nBatteryRemains;
@@ -204,11 +204,11 @@ namespace Lorvovan. Menu
 				
 				// Values below 10 are clamped to tens digit 1, so the lowest clip played is
 				// "Battery_per_10" even at 0 percent.
-				if (num < 1U) {
-					num = 1U;
+				if (tensNow < 1U) {
+					tensNow = 1U;
 				}
 				
-				stringBuilder.Append(num.ToString());
+				stringBuilder.Append(tensNow.ToString());
 				stringBuilder.Append("0");
 				batteryPoint.GetComponent<Animation>().Play(stringBuilder.ToString());
 			}
@@ -814,8 +814,8 @@ namespace Lorvovan. Menu
 
 		private void UpdateUI(State state)
 		{
-			uint num = 0U;
-			uint num2 = 0U;
+			uint tens = 0U;
+			uint ones = 0U;
 
 			if (nBatteryRemains != (int)state.battery) {
 				// At 100 or more the display always reads 100, whatever the value above 100; the
@@ -832,10 +832,10 @@ namespace Lorvovan. Menu
 					// Tens digit by float multiply and truncation, e.g. battery 57 gives 5.7 cast
 					// to 5, and 57 % 10 gives ones digit 7, so sprites "Battery_05" and
 					// "Battery_07".
-					num = (uint)(state.battery * 0.1F);
-					num2 = (uint)(state.battery % 10);
-					batteryNum_TenSpr.spriteName = "Battery_0" + num;
-					batteryNum_OneSpr.spriteName = "Battery_0" + num2;
+					tens = (uint)(state.battery * 0.1F);
+					ones = (uint)(state.battery % 10);
+					batteryNum_TenSpr.spriteName = "Battery_0" + tens;
+					batteryNum_OneSpr.spriteName = "Battery_0" + ones;
 				} else {
 					batteryNum_HundredSpr.enabled = false;
 					batteryNum_TenSpr.enabled = false;

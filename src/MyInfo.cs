@@ -465,26 +465,26 @@ public class MyInfo : MonoBehaviour
         if (!rd.LoadAsset(ta))
             return;
 
-        int[] intArray = new int[5];
-        uint[] resArray = new uint[5];
+        int[] levels = new int[5];
+        uint[] exps = new uint[5];
 
         for (int i = 1; i < rd.RowsCount; i++)
         {
-            intArray[0] = int.Parse(rd.GetString(i, 0));
-            resArray[0] = uint.Parse(rd.GetString(i, 1));
-            intArray[1] = int.Parse(rd.GetString(i, 2));
-            resArray[1] = uint.Parse(rd.GetString(i, 3));
-            intArray[2] = int.Parse(rd.GetString(i, 4));
-            resArray[2] = uint.Parse(rd.GetString(i, 5));
-            intArray[3] = int.Parse(rd.GetString(i, 6));
-            resArray[3] = uint.Parse(rd.GetString(i, 7));
-            intArray[4] = int.Parse(rd.GetString(i, 8));
-            resArray[4] = uint.Parse(rd.GetString(i, 9));
+            levels[0] = int.Parse(rd.GetString(i, 0));
+            exps[0] = uint.Parse(rd.GetString(i, 1));
+            levels[1] = int.Parse(rd.GetString(i, 2));
+            exps[1] = uint.Parse(rd.GetString(i, 3));
+            levels[2] = int.Parse(rd.GetString(i, 4));
+            exps[2] = uint.Parse(rd.GetString(i, 5));
+            levels[3] = int.Parse(rd.GetString(i, 6));
+            exps[3] = uint.Parse(rd.GetString(i, 7));
+            levels[4] = int.Parse(rd.GetString(i, 8));
+            exps[4] = uint.Parse(rd.GetString(i, 9));
 
-            for (int j = 0; j < intArray.Length; j++)
+            for (int j = 0; j < levels.Length; j++)
             {
                 // Keys are levels and values are the exp shown as the goal for that level.
-                levelDataDic.Add(intArray[j], resArray[j]);
+                levelDataDic.Add(levels[j], exps[j]);
             }
         }
     }

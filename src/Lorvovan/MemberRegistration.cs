@@ -324,18 +324,18 @@ namespace Lorvovan
 			{
 				// Each row holds two countries, so the row count is half the list rounded up. For
 				// example, 7 countries give 4 rows and the last row holds one name.
-				int _countryCount = countryName.Length / 2;
+				int _rowCount = countryName.Length / 2;
 				bool _isOddCountryCount = false;
 
 				if(countryName.Length % 2 != 0)
 				{
-					_countryCount += 1;
+					_rowCount += 1;
 					_isOddCountryCount = true;
 				}
 
-				countryList = new GameObject[_countryCount];
+				countryList = new GameObject[_rowCount];
 				float _ypos = 0.0f;
-				for(int i = 0; i < _countryCount; ++i)
+				for(int i = 0; i < _rowCount; ++i)
 				{
 					// Needs a prefab at Resources/Login/Country List that carries a CountryList
 					// component.
@@ -350,7 +350,7 @@ namespace Lorvovan
 
 					// Only the last row of an odd-length list gets a null second name, which keeps
 					// i * 2 + 1 inside the array.
-					if(i == _countryCount - 1 && _isOddCountryCount)
+					if(i == _rowCount - 1 && _isOddCountryCount)
 						countryList[i].GetComponent<CountryList>().SetName(countryName[i * 2], null);
 					else
 						countryList[i].GetComponent<CountryList>().SetName(countryName[i * 2], countryName[i * 2 + 1]);

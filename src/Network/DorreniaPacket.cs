@@ -1593,7 +1593,7 @@ namespace Network
 				Byte bType;
 
 
-				Encoding sjis = System.Text.Encoding.GetEncoding(51949);
+				Encoding enc = System.Text.Encoding.GetEncoding(51949);
 
 				string szEmail = GlobalInstance.Instance.Email;
 				string szPassword = GlobalInstance.Instance.Password;
@@ -1604,7 +1604,7 @@ namespace Network
 				// sizeof(UInt16)											user			
 				// sizeof(UInt16)											server			
 				// sizeof(Byte)												bType			
-				int szGameURL	  = 5;
+				int userServerTypeLength	  = 5;
 				int gameNameLength = System.Text.Encoding.Unicode.GetByteCount(m_sGameName);
 				
 				// length(char) + unicode
@@ -1620,7 +1620,7 @@ namespace Network
 				int offset = 0;
 
 				// 최종 패킷 사이즈
-				UInt16 buffSize = (UInt16)(head + szGameURL + (gameNameLength + 1) + (emailLength + 1) + (passwordLength + 1) + (deviceIDLength + 1) + session);
+				UInt16 buffSize = (UInt16)(head + userServerTypeLength + (gameNameLength + 1) + (emailLength + 1) + (passwordLength + 1) + (deviceIDLength + 1) + session);
 
 				this.m_bPacket = new Byte[buffSize];
 
@@ -1649,28 +1649,28 @@ namespace Network
 				this.m_bPacket[offset] = bType;
 				offset += 1;
 
-				Byte[] sGameURL = sjis.GetBytes(m_sGameName);
+				Byte[] sGameURL = enc.GetBytes(m_sGameName);
 
 				Array.Copy(sGameURL, 0, this.m_bPacket, offset, sGameURL.Length);
 				offset += sGameURL.Length;
 				this.m_bPacket[offset] = 0;	// 문자열 끝은 NULL
 				offset += 1;
 
-				Byte[] sEmail = sjis.GetBytes(szEmail);
+				Byte[] sEmail = enc.GetBytes(szEmail);
 
 				Array.Copy(sEmail, 0, this.m_bPacket, offset, sEmail.Length);
 				offset += sEmail.Length;
 				this.m_bPacket[offset] = 0;	// 문자열 끝은 NULL
 				offset += 1;
 
-				Byte[] sPassword = sjis.GetBytes(szPassword);
+				Byte[] sPassword = enc.GetBytes(szPassword);
 				
 				Array.Copy(sPassword, 0, this.m_bPacket, offset, sPassword.Length);
 				offset += sPassword.Length;
 				this.m_bPacket[offset] = 0;	// 문자열 끝은 NULL
 				offset += 1;
 
-				Byte[] sDeviceID = sjis.GetBytes(szDeviceID);
+				Byte[] sDeviceID = enc.GetBytes(szDeviceID);
 				
 				Array.Copy(sDeviceID, 0, this.m_bPacket, offset, sDeviceID.Length);
 				offset += sDeviceID.Length;

@@ -67,12 +67,12 @@ namespace Core.Lorvovan.Firmware
             if (indexBlock < this.indexBlockEnd)
             {
                 update.indexBlock = (ushort) indexBlock;
-                int num = indexBlock * BLOCK_SIZE;
+                int sourceIndex = indexBlock * BLOCK_SIZE;
                 for (int i = 0; i < BLOCK_SIZE; i++)
                 {
-                    if ((num + i) < base.arrayImage.Length)
+                    if ((sourceIndex + i) < base.arrayImage.Length)
                     {
-                        update.dataBlock[i] = base.arrayImage[num + i];
+                        update.dataBlock[i] = base.arrayImage[sourceIndex + i];
                     }
                     else
                     {

@@ -37,14 +37,14 @@ namespace Core.Lorvovan.Protocol
                 return null;
             }
             Extractor extractor = new Extractor(dataArray);
-            LedModeColorBase base2 = new LedModeColorBase {
+            LedModeColorBase ledModeColorBase = new LedModeColorBase {
                 mode = (Core.Lorvovan.Protocol.Light.Mode) extractor.getByte()
             };
-            base2.color.r = extractor.getByte();
-            base2.color.g = extractor.getByte();
-            base2.color.b = extractor.getByte();
-            base2.interval = extractor.getByte();
-            return base2;
+            ledModeColorBase.color.r = extractor.getByte();
+            ledModeColorBase.color.g = extractor.getByte();
+            ledModeColorBase.color.b = extractor.getByte();
+            ledModeColorBase.interval = extractor.getByte();
+            return ledModeColorBase;
         }
 
         public byte[] ToArray()
