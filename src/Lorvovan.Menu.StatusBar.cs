@@ -191,8 +191,8 @@ namespace Lorvovan. Menu
 			// Integer tens of the current and last-animated battery values; the point animation is
 			// replayed only when this tens digit changes, e.g. 57 vs 61 gives 5 vs 6, so it
 			// replays, while 61 vs 64 does not.
-			uint tensNow = (uint)((float)nBatteryRemains * 0.1F);
-			uint tensAnimated = (uint)((float)nPointBatteryRemains * 0.1F);
+			uint tensNow = (uint)(nBatteryRemains * 0.1F);
+			uint tensAnimated = (uint)(nPointBatteryRemains * 0.1F);
 			
 			if (tensNow != tensAnimated) {
 				// The stored value is updated only when the clip changes, so later comparisons are
@@ -393,7 +393,7 @@ namespace Lorvovan. Menu
 			}
 
 			// Drive types get a blue LED, every other type a red one.
-			ModeLorvovan modeLorvovan = (ModeLorvovan)(int)SecurityPlayerPrefs.Instance.saveDroneSetting.deviceType.Value;
+			ModeLorvovan modeLorvovan = (ModeLorvovan)SecurityPlayerPrefs.Instance.saveDroneSetting.deviceType.Value;
 			if (modeLorvovan == ModeLorvovan.Drive || modeLorvovan == ModeLorvovan.DriveFPV) {
 				PairingManager.instance.SendDriveModeLed(modeLorvovan, Light.Colors.Blue);
 			} else {
@@ -817,7 +817,7 @@ namespace Lorvovan. Menu
 			uint tens = 0U;
 			uint ones = 0U;
 
-			if (nBatteryRemains != (int)state.battery) {
+			if (nBatteryRemains != state.battery) {
 				// At 100 or more the display always reads 100, whatever the value above 100; the
 				// tens and ones sprites are left enabled from earlier states.
 				if (state.battery >= 100) {
@@ -850,7 +850,7 @@ namespace Lorvovan. Menu
 
 			// Stored even when unchanged, so the LED and point checks below always see the latest
 			// value.
-			nBatteryRemains = (int)state.battery;
+			nBatteryRemains = state.battery;
 			ChangeBatteryLed();
 			ChangeBatteryPoint();
 			

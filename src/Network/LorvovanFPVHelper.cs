@@ -423,7 +423,7 @@ namespace Network
                     Serializer s = new Serializer();
 
                     s.add(ref data, (byte)0x02);
-                    s.add(ref data, (byte)command);
+                    s.add(ref data, command);
                     s.add(ref data, (ushort)sendData.Length);
                     s.add(ref data, sendData);
 
@@ -546,7 +546,7 @@ namespace Network
                 Serializer s = new Serializer();
 
                 s.add(ref data, (byte)0x01);
-                s.add(ref data, (byte)command);
+                s.add(ref data, command);
                 s.add(ref data, (ushort)sendData.Length);
                 s.add(ref data, sendData);
 
@@ -573,7 +573,7 @@ namespace Network
                 Serializer s = new Serializer();
 
                 s.add(ref data, (byte)0x02);
-                s.add(ref data, (byte)command);
+                s.add(ref data, command);
                 s.add(ref data, (ushort)sendData.Length);
                 s.add(ref data, sendData);
 

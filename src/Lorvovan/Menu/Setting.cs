@@ -1954,8 +1954,8 @@ namespace Lorvovan.Menu
         /// </summary>
         float TrimToSlideValue(float trimValue, float trimMaxValue)
         {
-            float pVlue = (float)trimMaxValue / (float)50;
-            float value = (float)trimValue / (float)pVlue;
+            float pVlue = trimMaxValue / 50f;
+            float value = trimValue / pVlue;
             value += 50;
             value *= 0.01f;
 

@@ -297,7 +297,7 @@ namespace Lorvovan.Menu
                 return null;
             
             byte[] pData = new byte[data.Length - 1];
-            System.Array.ConstrainedCopy((System.Array)data, 1, pData, 0, data.Length - 1);
+            System.Array.ConstrainedCopy(data, 1, pData, 0, data.Length - 1);
 
             return Core.Lorvovan.Protocol.State.parse(pData);
         }
@@ -503,7 +503,7 @@ namespace Lorvovan.Menu
             // The setting is saved first, and deviceType is then read back from the saved setting.
             SecurityPlayerPrefs.Instance.SaveDroneSetting();
 
-            ModeLorvovan modeLorvovan = (ModeLorvovan)(int)SecurityPlayerPrefs.Instance.saveDroneSetting.deviceType.Value;
+            ModeLorvovan modeLorvovan = (ModeLorvovan)SecurityPlayerPrefs.Instance.saveDroneSetting.deviceType.Value;
             //main menu에서 flight mode 설정
             if (modeLorvovan == ModeLorvovan.Drive || modeLorvovan == ModeLorvovan.DriveFPV)
             {

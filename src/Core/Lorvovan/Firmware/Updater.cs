@@ -159,7 +159,7 @@ namespace Core.Lorvovan.Firmware
 
             // Blocks run from 0 to indexBlockEnd - 1. For example, next 50 and end 101 give 0.5.
             // The result is capped at 1.
-            float percentage = (float)((float)(indexBlockNext) / (float)(indexBlockEnd - 1));
+            float percentage = (float)(indexBlockNext) / (float)(indexBlockEnd - 1);
             if (percentage > 1)
             {
                 percentage = 1;
