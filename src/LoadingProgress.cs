@@ -29,7 +29,6 @@ public class LoadingProgress : MonoBehaviour
                 isFill = false;
         }
 
-        Quaternion rot = Quaternion.AngleAxis(-7f, Vector3.forward) * spriteLoading.transform.localRotation;
-        spriteLoading.transform.localRotation = rot;
+        spriteLoading.transform.localRotation = Quaternion.AngleAxis(-7f, Vector3.forward) * spriteLoading.transform.localRotation;
     }
 }

@@ -72,15 +72,13 @@ namespace Lorvovan. Menu
 
 		public bool IsShowSubMenu {
 			get {
-				bool result = isCreateSubMenu;
-				return result;
+				return isCreateSubMenu;
 			}
 		}
 
 		public bool WorkPairing {
 			get {
-				bool result = isWorkPairing;
-				return result;
+				return isWorkPairing;
 			}
 			set {
 				isWorkPairing = value;

@@ -528,7 +528,6 @@ namespace Network
                     // The time value grows by the frame delta on each send, so it accumulates
                     // across calls rather than being a clock reading.
                     timer += Time.deltaTime;
-                    LorvovanFPVPacket fpvPacket = new LorvovanFPVPacket(packet, packet.Length, timer);
                 }
             }
         }

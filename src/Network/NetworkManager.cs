@@ -1317,15 +1317,10 @@ namespace Network
 		
 		public byte[] PW( int pwkey, byte[] data, int len)
 		{
-			byte[] pResult;
-			int datalen = 0;
-			
-			pResult = data;
-			datalen = len;
 			int n = pwkey;
-			for ( int i = PacketHeaderSize; i < datalen; i++)
+			for ( int i = PacketHeaderSize; i < len; i++)
 			{
-				pResult[i] = (byte)(pResult[i] ^ net_getCRC8Table(n));
+				data[i] = (byte)(data[i] ^ net_getCRC8Table(n));
 
 				n++;
 				if( n >= net_getCRC8TableSize() )
@@ -1334,7 +1329,7 @@ namespace Network
 				}
 			}
 				
-			return pResult;
+			return data;
 		}
 		
 		private byte net_getCRC8Table( int index  )
@@ -1360,7 +1355,7 @@ namespace Network
 			
 			int packetLength = DorreniaPacket.GetLengthFromHeader( bPacket );
 			
-			byte[] pBuf = new byte[packetLength];
+			byte[] pBuf;
 			
 			byte cs = GetKeyByte( bPacket, packetLength );		
 			
@@ -1372,14 +1367,7 @@ namespace Network
 						
 			EncodePacket( bPacket, packetLength );
 			
-			bool result =  m_Sock.Send( bPacket );
-			
-			if( !result )
-			{					
-				return false;
-			}
-			
-			return true;			
+			return m_Sock.Send( bPacket );
 		}
 
 		#endregion

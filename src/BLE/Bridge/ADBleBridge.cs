@@ -151,9 +151,8 @@ namespace BLE.Bridge
 
 		public bool IsEnabled ()
 		{
-			int isEnable = 0;
 			// The plugin returns an int: 0 means disabled and any other value means enabled.
-			isEnable = adObject.Call<int>("isEnabled", new object[] { });
+			int isEnable = adObject.Call<int>("isEnabled", new object[] { });
 			if (isEnable == 0)
 			{
 				return false;
@@ -278,8 +277,6 @@ namespace BLE.Bridge
 
 		public void IsEnabledCheckDelay (bool isEnabled)
 		{
-			int isEnable = isEnabled ? 1 : 0;
-
 			adObject.Call("isEnabledCheckDelay", new object[] { isEnabled });	
 		}
 	}

@@ -96,8 +96,7 @@ namespace Core.Communication
 
             ++counter;
             // Stored as a single byte, 1 for true and 0 for false.
-            int convert = value ? 1 : 0;
-            data[counter - 1] = (byte)convert;
+            data[counter - 1] = (byte)(value ? 1 : 0);
 
             return true;
         }

@@ -17,14 +17,12 @@ namespace Core.Lorvovan
         /// </summary>
         public object Clone()
         {
-            Device device = new Device
+            return new Device
             {
                 address = this.address,
                 name = this.name,
                 rssi = this.rssi
             };
-
-            return device;
         }
     }
     public class Devices

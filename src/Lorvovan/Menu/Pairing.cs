@@ -520,8 +520,6 @@ namespace Lorvovan.Menu
 
         public void SelectDeviceAction(string _address)
         {
-            StringBuilder sb = new StringBuilder();
-
             for(int i=0;i<scanList.Length;i++)
             {
                 if(_address.Equals(scanList[i].GetAddress()))

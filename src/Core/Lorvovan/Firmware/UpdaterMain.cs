@@ -30,7 +30,6 @@ namespace Core.Lorvovan.Firmware
         /// </summary>
         public Update getTransferDataBlock()
         {
-            Update update = new Update();
             if (this.indexBlockNext < this.indexBlockEnd)
             {
                 this.indexBlockNext++;
