@@ -423,7 +423,7 @@ namespace Network
                     Serializer s = new Serializer();
 
                     s.add(ref data, (byte)0x02);
-                    s.add(ref data, (byte)command);
+                    s.add(ref data, command);
                     s.add(ref data, (ushort)sendData.Length);
                     s.add(ref data, sendData);
 
@@ -528,7 +528,6 @@ namespace Network
                     // The time value grows by the frame delta on each send, so it accumulates
                     // across calls rather than being a clock reading.
                     timer += Time.deltaTime;
-                    LorvovanFPVPacket fpvPacket = new LorvovanFPVPacket(packet, packet.Length, timer);
                 }
             }
         }
@@ -546,7 +545,7 @@ namespace Network
                 Serializer s = new Serializer();
 
                 s.add(ref data, (byte)0x01);
-                s.add(ref data, (byte)command);
+                s.add(ref data, command);
                 s.add(ref data, (ushort)sendData.Length);
                 s.add(ref data, sendData);
 
@@ -573,7 +572,7 @@ namespace Network
                 Serializer s = new Serializer();
 
                 s.add(ref data, (byte)0x02);
-                s.add(ref data, (byte)command);
+                s.add(ref data, command);
                 s.add(ref data, (ushort)sendData.Length);
                 s.add(ref data, sendData);
 

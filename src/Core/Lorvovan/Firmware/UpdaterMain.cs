@@ -30,7 +30,6 @@ namespace Core.Lorvovan.Firmware
         /// </summary>
         public Update getTransferDataBlock()
         {
-            Update update = new Update();
             if (this.indexBlockNext < this.indexBlockEnd)
             {
                 this.indexBlockNext++;
@@ -62,17 +61,17 @@ namespace Core.Lorvovan.Firmware
                 this.indexBlockUpdateStart = this.indexBlockNext;
                 // The block count (ceiling division); a 40-byte image gives 3, so the last block
                 // (padded) is sent too, as the drone needs every byte of the image.
-                this.indexBlockEnd = (base.arrayImage.Length + 15) / 0x10;
+                this.indexBlockEnd = (base.arrayImage.Length + (BLOCK_SIZE - 1)) / BLOCK_SIZE;
             }
             if (indexBlock < this.indexBlockEnd)
             {
                 update.indexBlock = (ushort) indexBlock;
-                int num = indexBlock * 0x10;
-                for (int i = 0; i < 0x10; i++)
+                int sourceIndex = indexBlock * BLOCK_SIZE;
+                for (int i = 0; i < BLOCK_SIZE; i++)
                 {
-                    if ((num + i) < base.arrayImage.Length)
+                    if ((sourceIndex + i) < base.arrayImage.Length)
                     {
-                        update.dataBlock[i] = base.arrayImage[num + i];
+                        update.dataBlock[i] = base.arrayImage[sourceIndex + i];
                     }
                     else
                     {
