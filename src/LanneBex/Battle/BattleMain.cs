@@ -1625,7 +1625,7 @@ namespace LanneBex.Battle
             {
                 nibbleOne = (byte)(GlobalBattle.instance.m_BuffPlayer.team << 4);
                 // Offline shots always carry place 0.
-                nibbleTwo = (byte)(0);
+                nibbleTwo = 0;
                 data[0] = (byte)(nibbleOne | nibbleTwo);
             }
             data[1] = GlobalBattle.instance.GroupKey;
@@ -1643,7 +1643,7 @@ namespace LanneBex.Battle
             Core.Lorvovan.Protocol.LedEventCommandIr mShootLedCommand = new Core.Lorvovan.Protocol.LedEventCommandIr();
             mShootLedCommand.ledEvent.ledEvent = Core.Lorvovan.Protocol.Light.Mode.ArmFlowReverse;
             mShootLedCommand.ledEvent.color = 
-                (Core.Lorvovan.Protocol.Light.Colors)(m_Team == DorreniaPacket.TYPE_TEAM.TYPE_TEAM_BLUE ? (int)Core.Lorvovan.Protocol.Light.Colors.LightBlue : (int)Core.Lorvovan.Protocol.Light.Colors.Red);
+                m_Team == DorreniaPacket.TYPE_TEAM.TYPE_TEAM_BLUE ? Core.Lorvovan.Protocol.Light.Colors.LightBlue : Core.Lorvovan.Protocol.Light.Colors.Red;
             mShootLedCommand.ledEvent.interval = 2;
             mShootLedCommand.ledEvent.repeat = 1;
             mShootLedCommand.command.commandType = GlobalBattle.instance.battleMode == (int)BattleType.Normal ? Core.Lorvovan.Protocol.CommandType.FlightEvent : Core.Lorvovan.Protocol.CommandType.CarEvent;
@@ -1668,7 +1668,7 @@ namespace LanneBex.Battle
             else
             {
                 nibbleOne = (byte)(GlobalBattle.instance.m_BuffPlayer.team << 4);
-                nibbleTwo = (byte)(0);
+                nibbleTwo = 0;
                 data[0] = (byte)(nibbleOne | nibbleTwo);
             }
             data[1] = GlobalBattle.instance.GroupKey;
@@ -1679,7 +1679,7 @@ namespace LanneBex.Battle
             Core.Lorvovan.Protocol.LedEventCommandIr ledCommand = new Core.Lorvovan.Protocol.LedEventCommandIr();
             ledCommand.ledEvent.ledEvent = Core.Lorvovan.Protocol.Light.Mode.ArmFlowReverse;
             ledCommand.ledEvent.color = 
-                (Core.Lorvovan.Protocol.Light.Colors)(m_Team == DorreniaPacket.TYPE_TEAM.TYPE_TEAM_BLUE ? (int)Core.Lorvovan.Protocol.Light.Colors.LightBlue : (int)Core.Lorvovan.Protocol.Light.Colors.Red);
+                m_Team == DorreniaPacket.TYPE_TEAM.TYPE_TEAM_BLUE ? Core.Lorvovan.Protocol.Light.Colors.LightBlue : Core.Lorvovan.Protocol.Light.Colors.Red;
             ledCommand.ledEvent.interval = 2;
             ledCommand.ledEvent.repeat = 1;
             // Item shots are always sent as a flight event with option 9, whatever the battle
@@ -1946,7 +1946,7 @@ namespace LanneBex.Battle
         {
             Core.Lorvovan.Protocol.LedEventCommand ledCommand = new Core.Lorvovan.Protocol.LedEventCommand();
             ledCommand.ledEvent.ledEvent = Core.Lorvovan.Protocol.Light.Mode.ArmHold;
-            ledCommand.ledEvent.color = (Core.Lorvovan.Protocol.Light.Colors)(m_Team == DorreniaPacket.TYPE_TEAM.TYPE_TEAM_BLUE ? (int)Core.Lorvovan.Protocol.Light.Colors.LightBlue : (int)Core.Lorvovan.Protocol.Light.Colors.Red);
+            ledCommand.ledEvent.color = m_Team == DorreniaPacket.TYPE_TEAM.TYPE_TEAM_BLUE ? Core.Lorvovan.Protocol.Light.Colors.LightBlue : Core.Lorvovan.Protocol.Light.Colors.Red;
             ledCommand.ledEvent.interval = 255;
             ledCommand.ledEvent.repeat = 0;
             ledCommand.command.commandType = Core.Lorvovan.Protocol.CommandType.FlightEvent;
@@ -1979,7 +1979,7 @@ namespace LanneBex.Battle
         {
             Core.Lorvovan.Protocol.LedEventCommand ledCommand = new Core.Lorvovan.Protocol.LedEventCommand();
             ledCommand.ledEvent.ledEvent = Core.Lorvovan.Protocol.Light.Mode.ArmHold;
-            ledCommand.ledEvent.color = (Core.Lorvovan.Protocol.Light.Colors)(m_Team == DorreniaPacket.TYPE_TEAM.TYPE_TEAM_BLUE ? (int)Core.Lorvovan.Protocol.Light.Colors.LightBlue : (int)Core.Lorvovan.Protocol.Light.Colors.Red);
+            ledCommand.ledEvent.color = m_Team == DorreniaPacket.TYPE_TEAM.TYPE_TEAM_BLUE ? Core.Lorvovan.Protocol.Light.Colors.LightBlue : Core.Lorvovan.Protocol.Light.Colors.Red;
             ledCommand.ledEvent.interval = 255;
             ledCommand.ledEvent.repeat = 0;
             ledCommand.command.commandType = Core.Lorvovan.Protocol.CommandType.FlightEvent;
@@ -1990,7 +1990,7 @@ namespace LanneBex.Battle
         {
             Core.Lorvovan.Protocol.LedEventCommand ledCommand = new Core.Lorvovan.Protocol.LedEventCommand();
             ledCommand.ledEvent.ledEvent = Core.Lorvovan.Protocol.Light.Mode.ArmHold;
-            ledCommand.ledEvent.color = (Core.Lorvovan.Protocol.Light.Colors)(m_Team == DorreniaPacket.TYPE_TEAM.TYPE_TEAM_BLUE ? (int)Core.Lorvovan.Protocol.Light.Colors.LightBlue : (int)Core.Lorvovan.Protocol.Light.Colors.Red);
+            ledCommand.ledEvent.color = m_Team == DorreniaPacket.TYPE_TEAM.TYPE_TEAM_BLUE ? Core.Lorvovan.Protocol.Light.Colors.LightBlue : Core.Lorvovan.Protocol.Light.Colors.Red;
             ledCommand.ledEvent.interval = 255;
             ledCommand.ledEvent.repeat = 0;
             ledCommand.command.commandType = Core.Lorvovan.Protocol.CommandType.FlightEvent;
@@ -2010,7 +2010,7 @@ namespace LanneBex.Battle
             }
             else
             {
-                ledCommand.ledEvent.color = (Core.Lorvovan.Protocol.Light.Colors)(m_Team == DorreniaPacket.TYPE_TEAM.TYPE_TEAM_BLUE ? (int)Core.Lorvovan.Protocol.Light.Colors.LightBlue : (int)Core.Lorvovan.Protocol.Light.Colors.Red);
+                ledCommand.ledEvent.color = m_Team == DorreniaPacket.TYPE_TEAM.TYPE_TEAM_BLUE ? Core.Lorvovan.Protocol.Light.Colors.LightBlue : Core.Lorvovan.Protocol.Light.Colors.Red;
             }
             ledCommand.ledEvent.ledEvent = Core.Lorvovan.Protocol.Light.Mode.ArmFlicker;
             ledCommand.ledEvent.interval = 255;
@@ -2028,7 +2028,7 @@ namespace LanneBex.Battle
             mLedMode.ledMode1.color = GetEyeLed();
             mLedMode.ledMode1.interval = 255;
             mLedMode.ledMode2.mode = Core.Lorvovan.Protocol.Light.Mode.ArmHold;
-            mLedMode.ledMode2.color = (Core.Lorvovan.Protocol.Light.Colors)(m_Team == DorreniaPacket.TYPE_TEAM.TYPE_TEAM_BLUE ? (int)Core.Lorvovan.Protocol.Light.Colors.LightBlue : (int)Core.Lorvovan.Protocol.Light.Colors.Red);
+            mLedMode.ledMode2.color = m_Team == DorreniaPacket.TYPE_TEAM.TYPE_TEAM_BLUE ? Core.Lorvovan.Protocol.Light.Colors.LightBlue : Core.Lorvovan.Protocol.Light.Colors.Red;
             mLedMode.ledMode2.interval = 255;
             PairingManager.instance.SendData(mLedMode.ToTransferDataBlock());
         }
@@ -2262,7 +2262,7 @@ namespace LanneBex.Battle
                             nUnderAttackDecreaseHP = nDamage;
                             GlobalBattle.instance.m_RedTeam[i].hp -= nDamage;
                         }
-                        m_RedTeam[i].UpdateEnergy((uint)GlobalBattle.instance.m_RedTeam[i].hp);
+                        m_RedTeam[i].UpdateEnergy(GlobalBattle.instance.m_RedTeam[i].hp);
                         uint prevHP = GlobalBattle.instance.m_BuffPlayer.hp;
                         // The buff player's HP mirrors the team list entry, so the bar and the
                         // alert see the same value the server is told.
@@ -2291,7 +2291,7 @@ namespace LanneBex.Battle
                             nUnderAttackDecreaseHP = nDamage;
                             GlobalBattle.instance.m_BlueTeam[i].hp -= nDamage;
                         }
-                        m_BlueTeam[i].UpdateEnergy((uint)GlobalBattle.instance.m_BlueTeam[i].hp);
+                        m_BlueTeam[i].UpdateEnergy(GlobalBattle.instance.m_BlueTeam[i].hp);
                         uint prevHP = GlobalBattle.instance.m_BuffPlayer.hp;
                         GlobalBattle.instance.m_BuffPlayer.hp = GlobalBattle.instance.m_BlueTeam[i].hp;
                         UpdateHPBar();
@@ -2304,7 +2304,7 @@ namespace LanneBex.Battle
         void OnMoreUnderAttackLed()
         {
             Core.Lorvovan.Protocol.LedEvent ledEvent = new Core.Lorvovan.Protocol.LedEvent();
-            ledEvent.ledEvent.color = (Core.Lorvovan.Protocol.Light.Colors)(m_Team == DorreniaPacket.TYPE_TEAM.TYPE_TEAM_BLUE ? (int)Core.Lorvovan.Protocol.Light.Colors.LightBlue : (int)Core.Lorvovan.Protocol.Light.Colors.Red);
+            ledEvent.ledEvent.color = m_Team == DorreniaPacket.TYPE_TEAM.TYPE_TEAM_BLUE ? Core.Lorvovan.Protocol.Light.Colors.LightBlue : Core.Lorvovan.Protocol.Light.Colors.Red;
             ledEvent.ledEvent.ledEvent = Core.Lorvovan.Protocol.Light.Mode.ArmFlickerDouble;
             ledEvent.ledEvent.interval = 255;
             ledEvent.ledEvent.repeat = 2;
@@ -2480,8 +2480,7 @@ namespace LanneBex.Battle
         }
         public void UseHealItem(ItemStatus item)
         {
-            byte u1 = 1;
-            NetworkManager.instance.KeepConnect(DorreniaPacket.CS_Packet.PCS_WAR_HP, u1, m_MyInfo.UserIndex, (uint)item.HpUpDown);
+            NetworkManager.instance.KeepConnect(DorreniaPacket.CS_Packet.PCS_WAR_HP, (byte)1, m_MyInfo.UserIndex, (uint)item.HpUpDown);
         }
         void UseItemEffect(ItemStatus item)
         {

@@ -361,14 +361,14 @@ namespace LanneBex.BattleMenu
 					// value type, where changing the list element in place would not stick.
 					Global.BattlePlayer temp = GlobalBattle.instance.roomInfoBlue[i];
 					temp.ready = 0;
-					GlobalBattle.instance.roomInfoBlue[i] = (Global.BattlePlayer)temp;
+					GlobalBattle.instance.roomInfoBlue[i] = temp;
 				}
 
 				for(i = 0 ; i < GlobalBattle.instance.roomInfoRed.Count; i++)
 				{
 					Global.BattlePlayer temp = GlobalBattle.instance.roomInfoRed[i];
 					temp.ready = 0;
-					GlobalBattle.instance.roomInfoRed[i] = (Global.BattlePlayer)temp;
+					GlobalBattle.instance.roomInfoRed[i] = temp;
 				}
 
 				SetBattleMember();
