@@ -172,7 +172,7 @@ namespace LanneBex.Battle
                 NetworkManager.instance.SetDoneDelegate(ReceiveDone, ErrorDone);
             }
             // Battle mode 1 hides the item slots and the TP bar before the scene finishes loading.
-            if (GlobalBattle.instance.battleMode == 1)
+            if (GlobalBattle.instance.battleMode == (int)BattleType.Drive)
             {
                 itemSlotObject.SetActive(false);
                 TPBarSprite.transform.parent.gameObject.SetActive(false);
@@ -200,7 +200,7 @@ namespace LanneBex.Battle
             driveControl.m_ShootAction = OnShootAction;
             driveControl.connectedDroneFighterAction = ConnectedDroneFighterAction;
             driveControl.disconnectedDroneFighterAction = DisconnectDroneFighterAction;
-            if (GlobalBattle.instance.battleMode == 0)
+            if (GlobalBattle.instance.battleMode == (int)BattleType.Normal)
             {
                 flightControl.gameObject.SetActive(true);
                 driveControl.gameObject.SetActive(false);
@@ -230,13 +230,13 @@ namespace LanneBex.Battle
                 checkReadyTime = Time.time;
                 GlobalBattle.instance.battleReadyTime = 5;
                 m_TextReady.SetActive(true);
-                if (GlobalBattle.instance.battleMode == 0)
+                if (GlobalBattle.instance.battleMode == (int)BattleType.Normal)
                 {
                     SetOfflinePlayerItem();
                 }
                 m_Team = (DorreniaPacket.TYPE_TEAM)GlobalBattle.instance.OFFLineTeam;
             }
-            if (GlobalBattle.instance.battleMode == 0)
+            if (GlobalBattle.instance.battleMode == (int)BattleType.Normal)
             {
                 SetItemSlotIcon();
             }
@@ -299,7 +299,7 @@ namespace LanneBex.Battle
             }
             // While no Dronefighter is connected, search for one every 5 s, as Single does; only the
             // drive controller takes its reports.
-            if (battleMode != 0 && !driveControl.IsEnabledDroneFighter() && (Time.time - checkDroneFighterSearchTime) >= dronefighterSearchTime)
+            if (battleMode != (int)BattleType.Normal && !driveControl.IsEnabledDroneFighter() && (Time.time - checkDroneFighterSearchTime) >= dronefighterSearchTime)
             {
                 if (NativeMainBridge.Instance.IsDroneFighterAvailable())
                 {

@@ -481,10 +481,10 @@ namespace LanneBex.BattleMenu
 			// choose the quick slot page.
 			if(PairingManager.instance.m_LorvovanState.modeLorvovan == ModeLorvovan.Drive)
 			{
-				GlobalBattle.instance.battleMode = 1;
+				GlobalBattle.instance.battleMode = (int)LanneBex.Etc.BattleType.Drive;
 			}else if(PairingManager.instance.m_LorvovanState.modeLorvovan == ModeLorvovan.Flight || PairingManager.instance.m_LorvovanState.modeLorvovan == ModeLorvovan.FlightNoGuard)
 			{
-				GlobalBattle.instance.battleMode = 0;
+				GlobalBattle.instance.battleMode = (int)LanneBex.Etc.BattleType.Normal;
 			}else
 			{
 				PopupManager.instance.CreatePopup(PopupMessage.ChangeFlightMode, uiCamera, trUiRoot);
@@ -776,7 +776,7 @@ namespace LanneBex.BattleMenu
 
 		private void CheckItemSlot()
 		{
-			if(GlobalBattle.instance.battleMode == 0)
+			if(GlobalBattle.instance.battleMode == (int)LanneBex.Etc.BattleType.Normal)
 			{
 				for(int i = 0; i < m_ItemIcon.Length; i++)
 				{
