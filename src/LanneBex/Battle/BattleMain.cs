@@ -1353,13 +1353,13 @@ namespace LanneBex.Battle
             uint receiverDEF = (uint)(GlobalBattle.instance.m_BuffPlayer.defense+GlobalBattle.instance.m_BuffPlayer.itemEffect.Defense);
             if (item != null)
             {
-                if (item.ItemNum == 18)
+                if (item.ItemNum == (uint)Item_Number.ItemNum_Rage)
                 {
                     // Item 18 raises the attacker's base attack by its AttackPercent. Example:
                     // base 100 with 20 percent gives 120 before the formula.
                     attackerATK += (uint)((float)droneDefaultATK * (item.itemEffect.AttackPercent * 0.01f));
                 }
-                else if (item.ItemNum == 1)
+                else if (item.ItemNum == (uint)Item_Number.ItemNum_WaterBomb)
                 {
                     fixedDamage = item.itemEffect.Damage;
                 }
@@ -1415,11 +1415,11 @@ namespace LanneBex.Battle
             uint receiverDEF = (uint)(GlobalBattle.instance.m_BuffPlayer.defense+GlobalBattle.instance.m_BuffPlayer.itemEffect.Defense);
             if (item != null)
             {
-                if (item.ItemNum == 18)
+                if (item.ItemNum == (uint)Item_Number.ItemNum_Rage)
                 {
                     attackerATK += (uint)((float)attacker.attack * (item.itemEffect.AttackPercent * 0.01f));
                 }
-                else if (item.ItemNum == 1)
+                else if (item.ItemNum == (uint)Item_Number.ItemNum_WaterBomb)
                 {
                     fixedDamage = item.itemEffect.Damage;
                 }
@@ -1489,7 +1489,7 @@ namespace LanneBex.Battle
             // Items 18, 19 and 20 with a negative CheckHP are usable only when HP is at or below
             // that percentage of the original. Example: CheckHP −30 with 1000 HP needs 300 or
             // less.
-            if (item.ItemNum == 18 || item.ItemNum == 19 || item.ItemNum == 20)
+            if (item.ItemNum == (uint)Item_Number.ItemNum_Rage || item.ItemNum == (uint)Item_Number.ItemNum_Protect || item.ItemNum == (uint)Item_Number.ItemNum_Virus)
             {
                 uint standardHP = 0;
                 if (item.CheckHP < 0)
@@ -1635,7 +1635,7 @@ namespace LanneBex.Battle
             ItemStatus applyItem = itemEffect.GetApplyBuffItem();
             if (applyItem != null)
             {
-                if (applyItem.ItemNum == 18)
+                if (applyItem.ItemNum == (uint)Item_Number.ItemNum_Rage)
                 {
                     data[3] = (byte)applyItem.ItemNum;
                 }
@@ -1950,7 +1950,7 @@ namespace LanneBex.Battle
             ledCommand.ledEvent.interval = 255;
             ledCommand.ledEvent.repeat = 0;
             ledCommand.command.commandType = Core.Lorvovan.Protocol.CommandType.FlightEvent;
-            ledCommand.command.option = 7;
+            ledCommand.command.option = (byte)Core.Lorvovan.Protocol.FlightEvent.Landing;
             PairingManager.instance.SendData(ledCommand.ToTransferDataBlock());
         }
         void SendRepeatShotCommand()
@@ -1983,7 +1983,7 @@ namespace LanneBex.Battle
             ledCommand.ledEvent.interval = 255;
             ledCommand.ledEvent.repeat = 0;
             ledCommand.command.commandType = Core.Lorvovan.Protocol.CommandType.FlightEvent;
-            ledCommand.command.option = 6;
+            ledCommand.command.option = (byte)Core.Lorvovan.Protocol.FlightEvent.ForceStop;
             PairingManager.instance.SendData(ledCommand.ToTransferDataBlock());
         }
         void SendTakeoffCommand()
@@ -1994,7 +1994,7 @@ namespace LanneBex.Battle
             ledCommand.ledEvent.interval = 255;
             ledCommand.ledEvent.repeat = 0;
             ledCommand.command.commandType = Core.Lorvovan.Protocol.CommandType.FlightEvent;
-            ledCommand.command.option = 1;
+            ledCommand.command.option = (byte)Core.Lorvovan.Protocol.FlightEvent.TakeOff;
             PairingManager.instance.SendData(ledCommand.ToTransferDataBlock());
         }
         void SendUnderAttackCommand(bool isItem)
