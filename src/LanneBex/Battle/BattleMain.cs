@@ -572,7 +572,7 @@ namespace LanneBex.Battle
         }
         void AttackUiDisable()
         {
-            if (GlobalInstance.Instance.droneSetting.flightControlMode == 1)
+            if (GlobalInstance.Instance.droneSetting.flightControlMode == (uint)NativeMainBridge.FlightControlMode.Mode1)
             {
                 flightControl.m_LeftLeverArea.layer = LayerMask.NameToLayer("Ready");
             }

@@ -73,7 +73,7 @@ namespace LanneBex.Security
 			{
 				deviceType = new SecurityUInt32 (0);
 				flightControlMode = new SecurityUInt32 (2);
-				driveControlMode = new SecurityUInt32 (1);
+				driveControlMode = new SecurityUInt32 ((uint)LanneBex.Etc.NativeMainBridge.DriveControlMode.Mode1);
 				driveControlType = new SecurityUInt32 ((uint)LanneBex.Etc.NativeMainBridge.DriveControlType.ARM);
 				flightControlType = new SecurityUInt32 ((uint)LanneBex.Etc.NativeMainBridge.FlightControlType.MODE_TWO);
 				flightMode = new SecurityUInt32 ((uint)LanneBex.Etc.NativeMainBridge.LorvovanMode.FLIGHT);
