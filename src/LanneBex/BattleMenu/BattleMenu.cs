@@ -1052,10 +1052,10 @@ namespace LanneBex.BattleMenu
 		{
 			Light.Colors color = Light.Colors.White;
 
-			if(GlobalInstance.Instance.m_Login.DroneType == 2)
+			if(GlobalInstance.Instance.m_Login.DroneType == (byte)TYPE_DRON_CHARTERS.TYPE_DRON_CHARTERS_RHINO)
 			{
 				color = Light.Colors.Magenta;
-			}else if(GlobalInstance.Instance.m_Login.DroneType == 3)
+			}else if(GlobalInstance.Instance.m_Login.DroneType == (byte)TYPE_DRON_CHARTERS.TYPE_DRON_CHARTERS_WOOLF)
 			{
 				color = Light.Colors.Yellow;
 			}else{

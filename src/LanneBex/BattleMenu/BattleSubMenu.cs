@@ -303,11 +303,11 @@ namespace LanneBex.BattleMenu
                 // Unit codes are Tiger 1, Rhino 2 and Wolf 3. Online, the code goes to the server
                 // and ChangeDroneReceiveDone continues the flow; offline, it is stored locally and
                 // the callback runs at once.
-                Network.NetworkManager.instance.KeepConnect(Network.DorreniaPacket.CS_Packet.PCS_DRON_CHARTERS, Convert.ToByte(1));
+                Network.NetworkManager.instance.KeepConnect(Network.DorreniaPacket.CS_Packet.PCS_DRON_CHARTERS, (byte)Network.DorreniaPacket.TYPE_DRON_CHARTERS.TYPE_DRON_CHARTERS_TIGER);
             }
             else
             {
-                GlobalInstance.Instance.m_Login.DroneType = 1;
+                GlobalInstance.Instance.m_Login.DroneType = (byte)Network.DorreniaPacket.TYPE_DRON_CHARTERS.TYPE_DRON_CHARTERS_TIGER;
 
                 // m_SelectLorvovanAction has no null check here, so it must be assigned before any
                 // unit button can be pressed offline.
@@ -323,11 +323,11 @@ namespace LanneBex.BattleMenu
             {
                 CreateLoadingBar();
 
-                Network.NetworkManager.instance.KeepConnect(Network.DorreniaPacket.CS_Packet.PCS_DRON_CHARTERS, Convert.ToByte(2));
+                Network.NetworkManager.instance.KeepConnect(Network.DorreniaPacket.CS_Packet.PCS_DRON_CHARTERS, (byte)Network.DorreniaPacket.TYPE_DRON_CHARTERS.TYPE_DRON_CHARTERS_RHINO);
             }
             else
             {
-                GlobalInstance.Instance.m_Login.DroneType = 2;
+                GlobalInstance.Instance.m_Login.DroneType = (byte)Network.DorreniaPacket.TYPE_DRON_CHARTERS.TYPE_DRON_CHARTERS_RHINO;
 
                 m_SelectLorvovanAction();
             }
@@ -341,11 +341,11 @@ namespace LanneBex.BattleMenu
             {
                 CreateLoadingBar();
 
-                Network.NetworkManager.instance.KeepConnect(Network.DorreniaPacket.CS_Packet.PCS_DRON_CHARTERS, Convert.ToByte(3));
+                Network.NetworkManager.instance.KeepConnect(Network.DorreniaPacket.CS_Packet.PCS_DRON_CHARTERS, (byte)Network.DorreniaPacket.TYPE_DRON_CHARTERS.TYPE_DRON_CHARTERS_WOOLF);
             }
             else
             {
-                GlobalInstance.Instance.m_Login.DroneType = 3;
+                GlobalInstance.Instance.m_Login.DroneType = (byte)Network.DorreniaPacket.TYPE_DRON_CHARTERS.TYPE_DRON_CHARTERS_WOOLF;
 
                 m_SelectLorvovanAction();
 
@@ -804,7 +804,7 @@ namespace LanneBex.BattleMenu
 
                 // A DroneType of 0 means no unit has been chosen yet, so unit selection is shown
                 // before the room; otherwise the screen closes straight into the room.
-                if (GlobalInstance.Instance.m_Login.DroneType == 0)
+                if (GlobalInstance.Instance.m_Login.DroneType == (byte)Network.DorreniaPacket.TYPE_DRON_CHARTERS.TYPE_DRON_CHARTERS_NOT)
                 {
                     m_CreateRoom.SetActive(false);
 
@@ -838,7 +838,7 @@ namespace LanneBex.BattleMenu
 
                 DestroyLoadingBar();
 
-                if (GlobalInstance.Instance.m_Login.DroneType == 0)
+                if (GlobalInstance.Instance.m_Login.DroneType == (byte)Network.DorreniaPacket.TYPE_DRON_CHARTERS.TYPE_DRON_CHARTERS_NOT)
                 {
                     m_Password.SetActive(false);
 

@@ -142,9 +142,9 @@ namespace LanneBex.BattleMenu
 		/// </summary>
 		public void SetLorvovanIcon( byte bLorvovan )
 		{
-			if( bLorvovan == 1 )
+			if( bLorvovan == (byte)Network.DorreniaPacket.TYPE_DRON_CHARTERS.TYPE_DRON_CHARTERS_TIGER )
 				m_LorvovanIconSpr.spriteName = "Icon_tiger";
-			else if( bLorvovan == 2 )
+			else if( bLorvovan == (byte)Network.DorreniaPacket.TYPE_DRON_CHARTERS.TYPE_DRON_CHARTERS_RHINO )
 				m_LorvovanIconSpr.spriteName = "Icon_rhino";
 			else
 				m_LorvovanIconSpr.spriteName = "Icon_wolf";

@@ -450,17 +450,17 @@ namespace LanneBex.Global
 
                 // Drone type 1 and 2 have their own defaults. Any other value, including 0, falls
                 // through to type 3.
-                if (GlobalInstance.Instance.m_Login.DroneType == 1)
+                if (GlobalInstance.Instance.m_Login.DroneType == (byte)Network.DorreniaPacket.TYPE_DRON_CHARTERS.TYPE_DRON_CHARTERS_TIGER)
                 {
-                    m_BuffPlayer.droneType = 1;
+                    m_BuffPlayer.droneType = (byte)Network.DorreniaPacket.TYPE_DRON_CHARTERS.TYPE_DRON_CHARTERS_TIGER;
                     m_BuffPlayer.attack = GlobalInstance.Instance.offlineTigerStatus.ATK;
                     m_BuffPlayer.defense = GlobalInstance.Instance.offlineTigerStatus.DEF;
                     m_BuffPlayer.tp = GlobalInstance.Instance.offlineTigerStatus.TP;
                     m_BuffPlayer.hp = GlobalInstance.Instance.offlineTigerStatus.HP;
                 }
-                else if (GlobalInstance.Instance.m_Login.DroneType == 2)
+                else if (GlobalInstance.Instance.m_Login.DroneType == (byte)Network.DorreniaPacket.TYPE_DRON_CHARTERS.TYPE_DRON_CHARTERS_RHINO)
                 {
-                    m_BuffPlayer.droneType = 2;
+                    m_BuffPlayer.droneType = (byte)Network.DorreniaPacket.TYPE_DRON_CHARTERS.TYPE_DRON_CHARTERS_RHINO;
                     m_BuffPlayer.attack = GlobalInstance.Instance.offlineRhinoStatus.ATK;
                     m_BuffPlayer.defense = GlobalInstance.Instance.offlineRhinoStatus.DEF;
                     m_BuffPlayer.tp = GlobalInstance.Instance.offlineRhinoStatus.TP;
@@ -468,7 +468,7 @@ namespace LanneBex.Global
                 }
                 else
                 {
-                    m_BuffPlayer.droneType = 3;
+                    m_BuffPlayer.droneType = (byte)Network.DorreniaPacket.TYPE_DRON_CHARTERS.TYPE_DRON_CHARTERS_WOOLF;
                     m_BuffPlayer.attack = GlobalInstance.Instance.offlineWolfStatus.ATK;
                     m_BuffPlayer.defense = GlobalInstance.Instance.offlineWolfStatus.DEF;
                     m_BuffPlayer.tp = GlobalInstance.Instance.offlineWolfStatus.TP;

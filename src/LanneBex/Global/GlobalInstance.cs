@@ -801,8 +801,8 @@ namespace LanneBex.Global
 		public uint GetCharacterAttack( byte droneType )
 		{
 			uint atk = 0;
-			atk = droneType == 1 ? 	    offlineTigerStatus.ATK : 
-									   (droneType == 2 ? offlineRhinoStatus.ATK :
+			atk = droneType == (byte)Network.DorreniaPacket.TYPE_DRON_CHARTERS.TYPE_DRON_CHARTERS_TIGER ? 	    offlineTigerStatus.ATK : 
+									   (droneType == (byte)Network.DorreniaPacket.TYPE_DRON_CHARTERS.TYPE_DRON_CHARTERS_RHINO ? offlineRhinoStatus.ATK :
 										offlineWolfStatus.ATK);
 			return atk;
 		}
@@ -810,8 +810,8 @@ namespace LanneBex.Global
 		public uint GetCharacterDefense( byte droneType )
 		{
 			uint def = 0;
-			def = droneType == 1 ? 	    offlineTigerStatus.DEF : 
-									   (droneType == 2 ? offlineRhinoStatus.DEF :
+			def = droneType == (byte)Network.DorreniaPacket.TYPE_DRON_CHARTERS.TYPE_DRON_CHARTERS_TIGER ? 	    offlineTigerStatus.DEF : 
+									   (droneType == (byte)Network.DorreniaPacket.TYPE_DRON_CHARTERS.TYPE_DRON_CHARTERS_RHINO ? offlineRhinoStatus.DEF :
 										offlineWolfStatus.DEF);
 			return def;
 		}
@@ -819,8 +819,8 @@ namespace LanneBex.Global
 		public uint GetCharacterHP( byte droneType )
 		{
 			uint hp = 0;
-			hp = droneType == 1 ? 	    offlineTigerStatus.HP : 
-									   (droneType == 2 ? offlineRhinoStatus.HP :
+			hp = droneType == (byte)Network.DorreniaPacket.TYPE_DRON_CHARTERS.TYPE_DRON_CHARTERS_TIGER ? 	    offlineTigerStatus.HP : 
+									   (droneType == (byte)Network.DorreniaPacket.TYPE_DRON_CHARTERS.TYPE_DRON_CHARTERS_RHINO ? offlineRhinoStatus.HP :
 										offlineWolfStatus.HP);
 			return hp;
 		}
@@ -828,8 +828,8 @@ namespace LanneBex.Global
 		public uint GetCharacterTP( byte droneType )
 		{
 			uint tp = 0;
-			tp = droneType == 1 ? 	    offlineTigerStatus.TP : 
-									   (droneType == 2 ? offlineRhinoStatus.TP :
+			tp = droneType == (byte)Network.DorreniaPacket.TYPE_DRON_CHARTERS.TYPE_DRON_CHARTERS_TIGER ? 	    offlineTigerStatus.TP : 
+									   (droneType == (byte)Network.DorreniaPacket.TYPE_DRON_CHARTERS.TYPE_DRON_CHARTERS_RHINO ? offlineRhinoStatus.TP :
 										offlineWolfStatus.TP);
 			return tp;
 		}

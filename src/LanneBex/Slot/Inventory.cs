@@ -483,12 +483,12 @@ namespace LanneBex.Slot
             // Stats come from an online or offline table by drone type: 1 and 2 pick their own
             // rows, any other value takes the third.
             if(GlobalInstance.Instance.IsBattleOnline) {
-                if(GlobalInstance.Instance.m_Login.DroneType == 1) {
+                if(GlobalInstance.Instance.m_Login.DroneType == (byte)TYPE_DRON_CHARTERS.TYPE_DRON_CHARTERS_TIGER) {
                     ATK = GlobalInstance.Instance.onlineTigerStatus.ATK;
                     DEF = GlobalInstance.Instance.onlineTigerStatus.DEF;
                     TP = GlobalInstance.Instance.onlineTigerStatus.TP;
                     HP = GlobalInstance.Instance.onlineTigerStatus.HP;
-                } else if(GlobalInstance.Instance.m_Login.DroneType == 2) {
+                } else if(GlobalInstance.Instance.m_Login.DroneType == (byte)TYPE_DRON_CHARTERS.TYPE_DRON_CHARTERS_RHINO) {
                     ATK = GlobalInstance.Instance.onlineRhinoStatus.ATK;
                     DEF = GlobalInstance.Instance.onlineRhinoStatus.DEF;
                     TP = GlobalInstance.Instance.onlineRhinoStatus.TP;
@@ -500,12 +500,12 @@ namespace LanneBex.Slot
                     HP = GlobalInstance.Instance.onlineWolfStatus.HP;
                 }
             } else {
-                if(GlobalInstance.Instance.m_Login.DroneType == 1) {
+                if(GlobalInstance.Instance.m_Login.DroneType == (byte)TYPE_DRON_CHARTERS.TYPE_DRON_CHARTERS_TIGER) {
                     ATK = GlobalInstance.Instance.offlineTigerStatus.ATK;
                     DEF = GlobalInstance.Instance.offlineTigerStatus.DEF;
                     TP = GlobalInstance.Instance.offlineTigerStatus.TP;
                     HP = GlobalInstance.Instance.offlineTigerStatus.HP;
-                } else if(GlobalInstance.Instance.m_Login.DroneType == 2) {
+                } else if(GlobalInstance.Instance.m_Login.DroneType == (byte)TYPE_DRON_CHARTERS.TYPE_DRON_CHARTERS_RHINO) {
                     ATK = GlobalInstance.Instance.offlineRhinoStatus.ATK;
                     DEF = GlobalInstance.Instance.offlineRhinoStatus.DEF;
                     TP = GlobalInstance.Instance.offlineRhinoStatus.TP;
