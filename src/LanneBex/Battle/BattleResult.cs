@@ -44,7 +44,7 @@ namespace LanneBex.Battle
 
 			// Opens on the player's own team tab: team 1 shows the red tab, any other value shows
 			// the blue tab.
-			if(GlobalBattle.instance.m_OriginalPlayer.team == 1)
+			if(GlobalBattle.instance.m_OriginalPlayer.team == (byte)Network.DorreniaPacket.TYPE_TEAM.TYPE_TEAM_RED)
 				EnableRedTab();
 			else
 				EnableBlueTab();

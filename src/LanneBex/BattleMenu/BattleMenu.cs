@@ -217,7 +217,7 @@ namespace LanneBex.BattleMenu
 
 				// Offline team codes: 1 is red, 2 is blue, matching ButtonOfflineTeamRed and
 				// ButtonOfflineTeamBlue.
-				GlobalBattle.instance.OFFLineTeam = 1;
+				GlobalBattle.instance.OFFLineTeam = (byte)TYPE_TEAM.TYPE_TEAM_RED;
 
 				// Same packet SetLedTeam builds, except the eye LED stays white here instead of
 				// following the drone type.
@@ -498,7 +498,7 @@ namespace LanneBex.BattleMenu
 		{
 			m_MyTeam = TYPE_TEAM.TYPE_TEAM_BLUE;
 
-			GlobalBattle.instance.OFFLineTeam = 2;
+			GlobalBattle.instance.OFFLineTeam = (byte)TYPE_TEAM.TYPE_TEAM_BLUE;
 
 			SetLedTeam();
 		}
@@ -507,7 +507,7 @@ namespace LanneBex.BattleMenu
 		{
 			m_MyTeam = TYPE_TEAM.TYPE_TEAM_RED;
 
-			GlobalBattle.instance.OFFLineTeam = 1;
+			GlobalBattle.instance.OFFLineTeam = (byte)TYPE_TEAM.TYPE_TEAM_RED;
 
 			SetLedTeam();
 		}
@@ -612,7 +612,7 @@ namespace LanneBex.BattleMenu
 		/// </summary>
 		private void SetMyItem(int placeNum)
 		{
-			if (GlobalBattle.instance.OnLineTeam == 2)
+			if (GlobalBattle.instance.OnLineTeam == (byte)TYPE_TEAM.TYPE_TEAM_BLUE)
 			{
 				GlobalBattle.instance.roomInfoBlue[placeNum].driveSlotOne   = QuickSlotManager.instance.GetItemNum(1, 0); ;
 				GlobalBattle.instance.roomInfoBlue[placeNum].driveSlotTwo   = QuickSlotManager.instance.GetItemNum(1, 1); ;
@@ -1412,7 +1412,7 @@ namespace LanneBex.BattleMenu
 
 			JoinAndOutMember();
 
-			if (GlobalBattle.instance.OnLineTeam == 1)
+			if (GlobalBattle.instance.OnLineTeam == (byte)TYPE_TEAM.TYPE_TEAM_RED)
 			{
 				m_ButtonRedTeam.SetActive(true);
 			}
@@ -1522,7 +1522,7 @@ namespace LanneBex.BattleMenu
 
 			useStatusBoxUserIndex = GlobalInstance.Instance.m_Login.UserIndex;
 
-			if (GlobalBattle.instance.OnLineTeam == 1)
+			if (GlobalBattle.instance.OnLineTeam == (byte)TYPE_TEAM.TYPE_TEAM_RED)
 			{
 				m_ButtonRedTeam.SetActive(true);
 				for (int i = 0; i < GlobalBattle.instance.roomInfoRed.Count; i++)
@@ -1573,7 +1573,7 @@ namespace LanneBex.BattleMenu
 
 			useStatusBoxUserIndex = GlobalInstance.Instance.m_Login.UserIndex;
 
-			if (GlobalBattle.instance.OnLineTeam == 1)
+			if (GlobalBattle.instance.OnLineTeam == (byte)TYPE_TEAM.TYPE_TEAM_RED)
 			{
 				SetMyItem(0);
 				UpdateMemberStatus(TYPE_TEAM.TYPE_TEAM_RED, 0);

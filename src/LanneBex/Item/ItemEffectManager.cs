@@ -66,7 +66,7 @@ namespace LanneBex.Item
 			
 			if( GlobalInstance.Instance.IsBattleOnline == true )
 			{
-				if( GlobalBattle.instance.m_OriginalPlayer.team == 1 )
+				if( GlobalBattle.instance.m_OriginalPlayer.team == (byte)DorreniaPacket.TYPE_TEAM.TYPE_TEAM_RED )
 				{
 					for( int i = 0 ; i < GlobalBattle.instance.m_RedTeam.Count ; i++)
 					{
@@ -165,7 +165,7 @@ namespace LanneBex.Item
 		/// </summary>
 		private void ApplyVirus()
 		{
-			if( GlobalBattle.instance.m_OriginalPlayer.team == 1 )
+			if( GlobalBattle.instance.m_OriginalPlayer.team == (byte)DorreniaPacket.TYPE_TEAM.TYPE_TEAM_RED )
 			{
 				for( int i = 0 ; i < GlobalBattle.instance.m_RedTeam.Count ; i++)
 				{
@@ -216,7 +216,7 @@ namespace LanneBex.Item
 
 		private void ApplyLethargy( ItemStatus item )
 		{
-			if( GlobalBattle.instance.m_OriginalPlayer.team == 1 )
+			if( GlobalBattle.instance.m_OriginalPlayer.team == (byte)DorreniaPacket.TYPE_TEAM.TYPE_TEAM_RED )
 			{
 				for( int i = 0 ; i < GlobalBattle.instance.m_RedTeam.Count ; i++)
 				{
@@ -339,7 +339,7 @@ namespace LanneBex.Item
 
 			if( GlobalInstance.Instance.IsBattleOnline == true )
 			{
-				if( GlobalBattle.instance.m_OriginalPlayer.team == 1 )
+				if( GlobalBattle.instance.m_OriginalPlayer.team == (byte)DorreniaPacket.TYPE_TEAM.TYPE_TEAM_RED )
 				{
 					for( int i = 0 ; i < GlobalBattle.instance.m_RedTeam.Count ; i++)
 					{
@@ -409,7 +409,7 @@ namespace LanneBex.Item
 			GlobalBattle.instance.m_BuffPlayer.itemEffect.ChangeTeam = item.itemEffect.ChangeTeam;
 			// The player is put on the opposite team: 2 becomes 1, and anything else becomes 2.
 			// RollBackTeamKill restores the original team.
-			GlobalBattle.instance.m_BuffPlayer.team = (GlobalBattle.instance.m_OriginalPlayer.team == 2) ? (byte)1 : (byte)2;
+			GlobalBattle.instance.m_BuffPlayer.team = (GlobalBattle.instance.m_OriginalPlayer.team == (byte)DorreniaPacket.TYPE_TEAM.TYPE_TEAM_BLUE) ? (byte)DorreniaPacket.TYPE_TEAM.TYPE_TEAM_RED : (byte)DorreniaPacket.TYPE_TEAM.TYPE_TEAM_BLUE;
 			isApplyDebuffItem = true;
 			deBuffItem.Add(Item_Number.ItemNum_TeamKill, item);
 			Invoke("RemoveTeamKill",item.DurationTime);
