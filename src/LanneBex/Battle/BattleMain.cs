@@ -1283,7 +1283,7 @@ namespace LanneBex.Battle
         }
         void FlightExperienceReceiveDone()
         {
-            if (NetworkManager.instance.m_ResultCommand == DorreniaPacket.SC_Packet.PSC_FREE_FLIGHT && NetworkManager.instance.m_nResult == 1)
+            if (NetworkManager.instance.m_ResultCommand == DorreniaPacket.SC_Packet.PSC_FREE_FLIGHT && NetworkManager.instance.m_nResult == (int)DorreniaPacket.TYPE_PSC_FREE_FLIGHT.TYPE_PSC_FREE_FLIGHT_OK)
             {
                 if (GlobalInstance.Instance.IsLevelUP)
                 {

@@ -79,13 +79,13 @@ namespace LanneBex.Battle
 
 			// winTeam 3 is a draw on both tabs. Value 1 counts as a blue defeat here and a red
 			// victory in EnableRedTab, and any other value is the reverse.
-			if(GlobalBattle.instance.winTeam   == 3)
+			if(GlobalBattle.instance.winTeam   == (byte)Network.DorreniaPacket.TYPE_PSC_WAR_END.TYPE_PSC_WAR_END_DRAW)
 			{
 				textDraw.SetActive(true);
 				textVictory.SetActive(false);
 				textDefeat.SetActive(		false);
 			}
-			else if(GlobalBattle.instance.winTeam == 1) 
+			else if(GlobalBattle.instance.winTeam == (byte)Network.DorreniaPacket.TYPE_PSC_WAR_END.TYPE_PSC_WAR_END_RED) 
 			{
 				textDefeat.SetActive(true); 
 				textVictory.SetActive(false);
@@ -113,13 +113,13 @@ namespace LanneBex.Battle
 
 			// Mirror of the blue tab check: winTeam 1 is a red victory and any other value besides
 			// 3 is a red defeat.
-			if(GlobalBattle.instance.winTeam == 3)
+			if(GlobalBattle.instance.winTeam == (byte)Network.DorreniaPacket.TYPE_PSC_WAR_END.TYPE_PSC_WAR_END_DRAW)
 			{
 				textDraw.SetActive(true);
 				textVictory.SetActive(false);
 				textDefeat.SetActive(false);
 			}
-			else if(GlobalBattle.instance.winTeam == 1) 
+			else if(GlobalBattle.instance.winTeam == (byte)Network.DorreniaPacket.TYPE_PSC_WAR_END.TYPE_PSC_WAR_END_RED) 
 			{
 				 
 				 textVictory.SetActive(true);

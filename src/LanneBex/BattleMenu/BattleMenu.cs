@@ -767,7 +767,7 @@ namespace LanneBex.BattleMenu
 
 			// A result of 1 is treated as success. Other results only drop the loading bar, which
 			// ReceiveDone already did.
-			if (res == 1)
+			if (res == (int)TYPE_PSC_TEAM_CHANGE.TYPE_PSC_TEAM_CHANGE_OK)
 			{
 				JoinAndOutMember();
 				SetLedTeam();
