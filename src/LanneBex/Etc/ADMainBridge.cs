@@ -60,11 +60,7 @@ namespace LanneBex.Etc
 		
 		public int GetOsVersion()
 		{
-        	int nResult = 0;
-        	
-        	nResult = adObject.Call<int>("getAndroidOs");
-        	
-			return nResult;
+			return adObject.Call<int>("getAndroidOs");
 		}
 		
 		/// <summary>
@@ -127,9 +123,7 @@ namespace LanneBex.Etc
 		
 		public int IsFileExist(string _name)
 		{
-			int nResult = 0;
-			nResult = adObject.Call<int>("isFileExist", _name);
-			return nResult;
+			return adObject.Call<int>("isFileExist", _name);
 		}
 		
 		public bool IsBluetoothOn()
@@ -170,9 +164,7 @@ namespace LanneBex.Etc
 		
 		public byte[] LoadFile(string _name)
 		{
-            byte[] nResult = null;
-			nResult = adObject.Call<byte[]>("loadFile", _name);
-			return nResult;
+			return adObject.Call<byte[]>("loadFile", _name);
 		}
 		
 		/// <summary>
@@ -216,9 +208,7 @@ namespace LanneBex.Etc
 		
 		public int SaveFile(string _name, byte[] pData)
 		{
-            int nResult = 0;
-			nResult = adObject.Call<int>("saveFile", _name, pData);
-			return nResult;
+			return adObject.Call<int>("saveFile", _name, pData);
 		}
 
 		public bool SetBluetoothOn(bool isEnabled)

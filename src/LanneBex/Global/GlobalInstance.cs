@@ -800,38 +800,30 @@ namespace LanneBex.Global
 
 		public uint GetCharacterAttack( byte droneType )
 		{
-			uint atk = 0;
-			atk = droneType == (byte)Network.DorreniaPacket.TYPE_DRON_CHARTERS.TYPE_DRON_CHARTERS_TIGER ? 	    offlineTigerStatus.ATK : 
+			return droneType == (byte)Network.DorreniaPacket.TYPE_DRON_CHARTERS.TYPE_DRON_CHARTERS_TIGER ? 	    offlineTigerStatus.ATK : 
 									   (droneType == (byte)Network.DorreniaPacket.TYPE_DRON_CHARTERS.TYPE_DRON_CHARTERS_RHINO ? offlineRhinoStatus.ATK :
 										offlineWolfStatus.ATK);
-			return atk;
 		}
 
 		public uint GetCharacterDefense( byte droneType )
 		{
-			uint def = 0;
-			def = droneType == (byte)Network.DorreniaPacket.TYPE_DRON_CHARTERS.TYPE_DRON_CHARTERS_TIGER ? 	    offlineTigerStatus.DEF : 
+			return droneType == (byte)Network.DorreniaPacket.TYPE_DRON_CHARTERS.TYPE_DRON_CHARTERS_TIGER ? 	    offlineTigerStatus.DEF : 
 									   (droneType == (byte)Network.DorreniaPacket.TYPE_DRON_CHARTERS.TYPE_DRON_CHARTERS_RHINO ? offlineRhinoStatus.DEF :
 										offlineWolfStatus.DEF);
-			return def;
 		}
 
 		public uint GetCharacterHP( byte droneType )
 		{
-			uint hp = 0;
-			hp = droneType == (byte)Network.DorreniaPacket.TYPE_DRON_CHARTERS.TYPE_DRON_CHARTERS_TIGER ? 	    offlineTigerStatus.HP : 
+			return droneType == (byte)Network.DorreniaPacket.TYPE_DRON_CHARTERS.TYPE_DRON_CHARTERS_TIGER ? 	    offlineTigerStatus.HP : 
 									   (droneType == (byte)Network.DorreniaPacket.TYPE_DRON_CHARTERS.TYPE_DRON_CHARTERS_RHINO ? offlineRhinoStatus.HP :
 										offlineWolfStatus.HP);
-			return hp;
 		}
 
 		public uint GetCharacterTP( byte droneType )
 		{
-			uint tp = 0;
-			tp = droneType == (byte)Network.DorreniaPacket.TYPE_DRON_CHARTERS.TYPE_DRON_CHARTERS_TIGER ? 	    offlineTigerStatus.TP : 
+			return droneType == (byte)Network.DorreniaPacket.TYPE_DRON_CHARTERS.TYPE_DRON_CHARTERS_TIGER ? 	    offlineTigerStatus.TP : 
 									   (droneType == (byte)Network.DorreniaPacket.TYPE_DRON_CHARTERS.TYPE_DRON_CHARTERS_RHINO ? offlineRhinoStatus.TP :
 										offlineWolfStatus.TP);
-			return tp;
 		}
 
 		public void ClearEventMask()

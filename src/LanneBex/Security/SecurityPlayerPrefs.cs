@@ -401,111 +401,67 @@ namespace LanneBex.Security
 
 		public bool IsExist(string path)
 		{
-			bool value = false;
-
-			value = (0 < LanneBex.Etc.NativeMainBridge.Instance.IsFileExist (path)) ? true : false;
-
-			return value;
+			return 0 < LanneBex.Etc.NativeMainBridge.Instance.IsFileExist (path);
 		}
 
 		// 계정 정보 파일 존재여부
 		public bool IsExistAccount()
 		{
-			bool value = false;
-
-			value = (0 < LanneBex.Etc.NativeMainBridge.Instance.IsFileExist (Path.Combine (_instance.m_Path.Value, saveNameAccount))) ? true : false;
-
-			return value;
+			return 0 < LanneBex.Etc.NativeMainBridge.Instance.IsFileExist (Path.Combine (_instance.m_Path.Value, saveNameAccount));
 		}
 
 		// 구매 목록 정보 파일 존재여부
 		public bool IsExistBuyItem()
 		{		
-			bool value = false;
-
-			value = (0 < LanneBex.Etc.NativeMainBridge.Instance.IsFileExist (Path.Combine (_instance.m_Path.Value, saveNameItemList))) ? true : false;
-
-			return value;
+			return 0 < LanneBex.Etc.NativeMainBridge.Instance.IsFileExist (Path.Combine (_instance.m_Path.Value, saveNameItemList));
 		}
 
 		// 드론 세팅 정보 파일 존재여부
 		public bool IsExistDroneSetting()
 		{
-			bool value = false;
-
-			value = (0 < LanneBex.Etc.NativeMainBridge.Instance.IsFileExist (Path.Combine (_instance.m_Path.Value, saveNameDroneSetting))) ? true : false;
-
-			return value;
+			return 0 < LanneBex.Etc.NativeMainBridge.Instance.IsFileExist (Path.Combine (_instance.m_Path.Value, saveNameDroneSetting));
 		}
 
 		// 기타 정보 파일 존재여부
 		public bool IsExistEtc()
 		{
-			bool value = false;
-
-			value = (0 < LanneBex.Etc.NativeMainBridge.Instance.IsFileExist (Path.Combine (_instance.m_Path.Value, saveNameEtc))) ? true : false;
-
-			return value;
+			return 0 < LanneBex.Etc.NativeMainBridge.Instance.IsFileExist (Path.Combine (_instance.m_Path.Value, saveNameEtc));
 		}
 
 		// 기본 게임 정보 파일 존재여부 
 		public bool IsExistGame()
 		{
-			bool value = false;
-
-			value = (0 < LanneBex.Etc.NativeMainBridge.Instance.IsFileExist (Path.Combine (_instance.m_Path.Value, saveNameGame))) ? true : false;
-
-			return value;
+			return 0 < LanneBex.Etc.NativeMainBridge.Instance.IsFileExist (Path.Combine (_instance.m_Path.Value, saveNameGame));
 		}
 
 		// 페어링 정보 파일 존재여부
 		public bool IsExistPairing()
 		{
-			bool value = false;
-
-			value = (0 < LanneBex.Etc.NativeMainBridge.Instance.IsFileExist (Path.Combine (_instance.m_Path.Value, saveNamePairing))) ? true : false;
-
-			return value;
+			return 0 < LanneBex.Etc.NativeMainBridge.Instance.IsFileExist (Path.Combine (_instance.m_Path.Value, saveNamePairing));
 		}
 
 		// 상점 구매 목록 정보 파일 존재여부
 		public bool IsExistShopItemList()
 		{
-			bool value = false;
-
-			value = (0 < LanneBex.Etc.NativeMainBridge.Instance.IsFileExist (Path.Combine (_instance.m_Path.Value, saveNameShopItemList))) ? true : false;
-
-			return value;
+			return 0 < LanneBex.Etc.NativeMainBridge.Instance.IsFileExist (Path.Combine (_instance.m_Path.Value, saveNameShopItemList));
 		}
 
 		// 아이템 슬롯 정보 파일 존재여부
 		public bool IsExistSlotItem()
 		{
-			bool value = false;
-
-			value = (0 < LanneBex.Etc.NativeMainBridge.Instance.IsFileExist (Path.Combine (_instance.m_Path.Value, saveNameSlot))) ? true : false;
-
-			return value;
+			return 0 < LanneBex.Etc.NativeMainBridge.Instance.IsFileExist (Path.Combine (_instance.m_Path.Value, saveNameSlot));
 		}
 
 		// 튜토리얼 정보 파일 존재여부
 		public bool IsExistTutorial()
 		{
-			bool value = false;
-
-			value = (0 < LanneBex.Etc.NativeMainBridge.Instance.IsFileExist (Path.Combine (_instance.m_Path.Value, saveNameTutorial))) ? true : false;
-
-			return value;
+			return 0 < LanneBex.Etc.NativeMainBridge.Instance.IsFileExist (Path.Combine (_instance.m_Path.Value, saveNameTutorial));
 		}
 
 		// 보이스컨트롤 정보 파일 존재여부
 		public bool IsExistVoiceControl()
 		{
-			bool value = false;
-
-			value = (0 < LanneBex.Etc.NativeMainBridge.Instance.IsFileExist (Path.Combine (_instance.m_Path.Value, saveNameVoiceControl))) ? true : false;
-
-			return value;
+			return 0 < LanneBex.Etc.NativeMainBridge.Instance.IsFileExist (Path.Combine (_instance.m_Path.Value, saveNameVoiceControl));
 		}
 
 		#endregion
@@ -735,11 +691,7 @@ namespace LanneBex.Security
 
 		byte[] LoadFile(string path)
 		{
-			byte[] data;
-
-			data = LanneBex.Etc.NativeMainBridge.Instance.LoadFile (Path.Combine (m_Path.Value, path));
-
-			return data;
+			return LanneBex.Etc.NativeMainBridge.Instance.LoadFile (Path.Combine (m_Path.Value, path));
 		}
 
 		public void LoadGame()
