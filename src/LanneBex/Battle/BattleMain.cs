@@ -1111,11 +1111,11 @@ namespace LanneBex.Battle
         }
         void CreateDamageValueEffect(uint nDamage)
         {
-            GameObject last = Instantiate(Resources.Load("Battle/ValueEffect")) as GameObject;
-            last.GetComponent<ValueEffect>().StartEffect((int)nDamage, ValueType.Damage_Value);
-            last.transform.parent = transform;
-            last.transform.localPosition = new Vector3(0, 0, 0);
-            last.transform.localScale = new Vector3(1, 1, 1);
+            GameObject valueEffect = Instantiate(Resources.Load("Battle/ValueEffect")) as GameObject;
+            valueEffect.GetComponent<ValueEffect>().StartEffect((int)nDamage, ValueType.Damage_Value);
+            valueEffect.transform.parent = transform;
+            valueEffect.transform.localPosition = new Vector3(0, 0, 0);
+            valueEffect.transform.localScale = new Vector3(1, 1, 1);
         }
         void CreateResult()
         {
@@ -2520,11 +2520,11 @@ namespace LanneBex.Battle
         }
         void TestEffect()
         {
-            GameObject last = Instantiate(Resources.Load("Battle/ValueEffect")) as GameObject;
-            last.GetComponent<ValueEffect>().StartEffect(525, ValueType.Damage_Value);
-            last.transform.parent = transform;
-            last.transform.localPosition = new Vector3(0, 0, 0);
-            last.transform.localScale = new Vector3(1, 1, 1);
+            GameObject valueEffect = Instantiate(Resources.Load("Battle/ValueEffect")) as GameObject;
+            valueEffect.GetComponent<ValueEffect>().StartEffect(525, ValueType.Damage_Value);
+            valueEffect.transform.parent = transform;
+            valueEffect.transform.localPosition = new Vector3(0, 0, 0);
+            valueEffect.transform.localScale = new Vector3(1, 1, 1);
         }
 #endregion
     }

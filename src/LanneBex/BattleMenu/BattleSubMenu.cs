@@ -794,9 +794,9 @@ namespace LanneBex.BattleMenu
 
         void CreateRoomReceiveDone()
         {
-            Network.DorreniaPacket.TYPE_PSC_ROOM_CREATE isCreate = (Network.DorreniaPacket.TYPE_PSC_ROOM_CREATE)Network.NetworkManager.instance.m_nResult;
+            Network.DorreniaPacket.TYPE_PSC_ROOM_CREATE createResult = (Network.DorreniaPacket.TYPE_PSC_ROOM_CREATE)Network.NetworkManager.instance.m_nResult;
 
-            if (isCreate == Network.DorreniaPacket.TYPE_PSC_ROOM_CREATE.TYPE_PSC_ROOM_CREATE_OK)
+            if (createResult == Network.DorreniaPacket.TYPE_PSC_ROOM_CREATE.TYPE_PSC_ROOM_CREATE_OK)
             {
                 DestroyLoadingBar();
 
@@ -816,7 +816,7 @@ namespace LanneBex.BattleMenu
                     m_CreateRoom.GetComponent<Animation>().Play("CreateRoom_close");
 
             }
-            else if (isCreate == Network.DorreniaPacket.TYPE_PSC_ROOM_CREATE.TYPE_PSC_ROOM_CREATE_IN)
+            else if (createResult == Network.DorreniaPacket.TYPE_PSC_ROOM_CREATE.TYPE_PSC_ROOM_CREATE_IN)
             {
                 Network.NetworkManager.instance.KeepConnect(Network.DorreniaPacket.CS_Packet.PCS_ROOM_OUT);
             }
@@ -830,9 +830,9 @@ namespace LanneBex.BattleMenu
 
         public void EnterRoomReceiveDone()
         {
-            Network.DorreniaPacket.TYPE_PSC_ROOM_IN isJoin = (Network.DorreniaPacket.TYPE_PSC_ROOM_IN)Network.NetworkManager.instance.m_nResult;
+            Network.DorreniaPacket.TYPE_PSC_ROOM_IN joinResult = (Network.DorreniaPacket.TYPE_PSC_ROOM_IN)Network.NetworkManager.instance.m_nResult;
 
-            if (isJoin == Network.DorreniaPacket.TYPE_PSC_ROOM_IN.TYPE_PSC_ROOM_IN_OK)
+            if (joinResult == Network.DorreniaPacket.TYPE_PSC_ROOM_IN.TYPE_PSC_ROOM_IN_OK)
             {
                 isJoinRoomIn = true;
 
@@ -849,7 +849,7 @@ namespace LanneBex.BattleMenu
                 else
                     m_Password.GetComponent<Animation>().Play("InputPassword_close");
             }
-            else if (isJoin == Network.DorreniaPacket.TYPE_PSC_ROOM_IN.TYPE_PSC_ROOM_IN_ROOM)
+            else if (joinResult == Network.DorreniaPacket.TYPE_PSC_ROOM_IN.TYPE_PSC_ROOM_IN_ROOM)
             {
                 Network.NetworkManager.instance.KeepConnect(Network.DorreniaPacket.CS_Packet.PCS_ROOM_OUT);
             }

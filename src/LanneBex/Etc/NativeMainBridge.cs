@@ -131,10 +131,10 @@ public class NativeMainBridge : MonoBehaviour
         try
         {
             // 공통 문자열 생성
-            string returnVal = currentString.Substring(startIndex);
+            string rest = currentString.Substring(startIndex);
 
             // 문자열 길이값 가져옴
-            length = returnVal.IndexOf(":");
+            length = rest.IndexOf(":");
             if (length < 0)
             {
                 // With no ':' the result is empty and stopIndex moves only one past startIndex.
@@ -142,9 +142,9 @@ public class NativeMainBridge : MonoBehaviour
             }
             else
             {
-                string numString = returnVal.Substring(0, length);
-                int finalValue = int.Parse(numString);
-                rValue = returnVal.Substring(length + 1, finalValue);
+                string numString = rest.Substring(0, length);
+                int tokenLength = int.Parse(numString);
+                rValue = rest.Substring(length + 1, tokenLength);
             }
         }
         catch (System.Exception e)
