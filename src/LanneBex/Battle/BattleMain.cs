@@ -172,7 +172,7 @@ namespace LanneBex.Battle
                 NetworkManager.instance.SetDoneDelegate(ReceiveDone, ErrorDone);
             }
             // Battle mode 1 hides the item slots and the TP bar before the scene finishes loading.
-            if (GlobalBattle.instance.battleMode == 1)
+            if (GlobalBattle.instance.battleMode == (int)BattleType.Drive)
             {
                 itemSlotObject.SetActive(false);
                 TPBarSprite.transform.parent.gameObject.SetActive(false);
@@ -200,7 +200,7 @@ namespace LanneBex.Battle
             driveControl.m_ShootAction = OnShootAction;
             driveControl.connectedDroneFighterAction = ConnectedDroneFighterAction;
             driveControl.disconnectedDroneFighterAction = DisconnectDroneFighterAction;
-            if (GlobalBattle.instance.battleMode == 0)
+            if (GlobalBattle.instance.battleMode == (int)BattleType.Normal)
             {
                 flightControl.gameObject.SetActive(true);
                 driveControl.gameObject.SetActive(false);
@@ -230,13 +230,13 @@ namespace LanneBex.Battle
                 checkReadyTime = Time.time;
                 GlobalBattle.instance.battleReadyTime = 5;
                 m_TextReady.SetActive(true);
-                if (GlobalBattle.instance.battleMode == 0)
+                if (GlobalBattle.instance.battleMode == (int)BattleType.Normal)
                 {
                     SetOfflinePlayerItem();
                 }
                 m_Team = (DorreniaPacket.TYPE_TEAM)GlobalBattle.instance.OFFLineTeam;
             }
-            if (GlobalBattle.instance.battleMode == 0)
+            if (GlobalBattle.instance.battleMode == (int)BattleType.Normal)
             {
                 SetItemSlotIcon();
             }
@@ -299,7 +299,7 @@ namespace LanneBex.Battle
             }
             // While no Dronefighter is connected, search for one every 5 s, as Single does; only the
             // drive controller takes its reports.
-            if (battleMode != 0 && !driveControl.IsEnabledDroneFighter() && (Time.time - checkDroneFighterSearchTime) >= dronefighterSearchTime)
+            if (battleMode != (int)BattleType.Normal && !driveControl.IsEnabledDroneFighter() && (Time.time - checkDroneFighterSearchTime) >= dronefighterSearchTime)
             {
                 if (NativeMainBridge.Instance.IsDroneFighterAvailable())
                 {
@@ -572,7 +572,7 @@ namespace LanneBex.Battle
         }
         void AttackUiDisable()
         {
-            if (GlobalInstance.Instance.droneSetting.flightControlMode == 1)
+            if (GlobalInstance.Instance.droneSetting.flightControlMode == (uint)NativeMainBridge.FlightControlMode.Mode1)
             {
                 flightControl.m_LeftLeverArea.layer = LayerMask.NameToLayer("Ready");
             }
@@ -1111,11 +1111,11 @@ namespace LanneBex.Battle
         }
         void CreateDamageValueEffect(uint nDamage)
         {
-            GameObject last = Instantiate(Resources.Load("Battle/ValueEffect")) as GameObject;
-            last.GetComponent<ValueEffect>().StartEffect((int)nDamage, ValueType.Damage_Value);
-            last.transform.parent = transform;
-            last.transform.localPosition = new Vector3(0, 0, 0);
-            last.transform.localScale = new Vector3(1, 1, 1);
+            GameObject valueEffect = Instantiate(Resources.Load("Battle/ValueEffect")) as GameObject;
+            valueEffect.GetComponent<ValueEffect>().StartEffect((int)nDamage, ValueType.Damage_Value);
+            valueEffect.transform.parent = transform;
+            valueEffect.transform.localPosition = new Vector3(0, 0, 0);
+            valueEffect.transform.localScale = new Vector3(1, 1, 1);
         }
         void CreateResult()
         {
@@ -1283,7 +1283,7 @@ namespace LanneBex.Battle
         }
         void FlightExperienceReceiveDone()
         {
-            if (NetworkManager.instance.m_ResultCommand == DorreniaPacket.SC_Packet.PSC_FREE_FLIGHT && NetworkManager.instance.m_nResult == 1)
+            if (NetworkManager.instance.m_ResultCommand == DorreniaPacket.SC_Packet.PSC_FREE_FLIGHT && NetworkManager.instance.m_nResult == (int)DorreniaPacket.TYPE_PSC_FREE_FLIGHT.TYPE_PSC_FREE_FLIGHT_OK)
             {
                 if (GlobalInstance.Instance.IsLevelUP)
                 {
@@ -1353,13 +1353,13 @@ namespace LanneBex.Battle
             uint receiverDEF = (uint)(GlobalBattle.instance.m_BuffPlayer.defense+GlobalBattle.instance.m_BuffPlayer.itemEffect.Defense);
             if (item != null)
             {
-                if (item.ItemNum == 18)
+                if (item.ItemNum == (uint)Item_Number.ItemNum_Rage)
                 {
                     // Item 18 raises the attacker's base attack by its AttackPercent. Example:
                     // base 100 with 20 percent gives 120 before the formula.
                     attackerATK += (uint)((float)droneDefaultATK * (item.itemEffect.AttackPercent * 0.01f));
                 }
-                else if (item.ItemNum == 1)
+                else if (item.ItemNum == (uint)Item_Number.ItemNum_WaterBomb)
                 {
                     fixedDamage = item.itemEffect.Damage;
                 }
@@ -1415,11 +1415,11 @@ namespace LanneBex.Battle
             uint receiverDEF = (uint)(GlobalBattle.instance.m_BuffPlayer.defense+GlobalBattle.instance.m_BuffPlayer.itemEffect.Defense);
             if (item != null)
             {
-                if (item.ItemNum == 18)
+                if (item.ItemNum == (uint)Item_Number.ItemNum_Rage)
                 {
                     attackerATK += (uint)((float)attacker.attack * (item.itemEffect.AttackPercent * 0.01f));
                 }
-                else if (item.ItemNum == 1)
+                else if (item.ItemNum == (uint)Item_Number.ItemNum_WaterBomb)
                 {
                     fixedDamage = item.itemEffect.Damage;
                 }
@@ -1489,7 +1489,7 @@ namespace LanneBex.Battle
             // Items 18, 19 and 20 with a negative CheckHP are usable only when HP is at or below
             // that percentage of the original. Example: CheckHP −30 with 1000 HP needs 300 or
             // less.
-            if (item.ItemNum == 18 || item.ItemNum == 19 || item.ItemNum == 20)
+            if (item.ItemNum == (uint)Item_Number.ItemNum_Rage || item.ItemNum == (uint)Item_Number.ItemNum_Protect || item.ItemNum == (uint)Item_Number.ItemNum_Virus)
             {
                 uint standardHP = 0;
                 if (item.CheckHP < 0)
@@ -1625,7 +1625,7 @@ namespace LanneBex.Battle
             {
                 nibbleOne = (byte)(GlobalBattle.instance.m_BuffPlayer.team << 4);
                 // Offline shots always carry place 0.
-                nibbleTwo = (byte)(0);
+                nibbleTwo = 0;
                 data[0] = (byte)(nibbleOne | nibbleTwo);
             }
             data[1] = GlobalBattle.instance.GroupKey;
@@ -1635,7 +1635,7 @@ namespace LanneBex.Battle
             ItemStatus applyItem = itemEffect.GetApplyBuffItem();
             if (applyItem != null)
             {
-                if (applyItem.ItemNum == 18)
+                if (applyItem.ItemNum == (uint)Item_Number.ItemNum_Rage)
                 {
                     data[3] = (byte)applyItem.ItemNum;
                 }
@@ -1643,7 +1643,7 @@ namespace LanneBex.Battle
             Core.Lorvovan.Protocol.LedEventCommandIr mShootLedCommand = new Core.Lorvovan.Protocol.LedEventCommandIr();
             mShootLedCommand.ledEvent.ledEvent = Core.Lorvovan.Protocol.Light.Mode.ArmFlowReverse;
             mShootLedCommand.ledEvent.color = 
-                (Core.Lorvovan.Protocol.Light.Colors)(m_Team == DorreniaPacket.TYPE_TEAM.TYPE_TEAM_BLUE ? (int)Core.Lorvovan.Protocol.Light.Colors.LightBlue : (int)Core.Lorvovan.Protocol.Light.Colors.Red);
+                m_Team == DorreniaPacket.TYPE_TEAM.TYPE_TEAM_BLUE ? Core.Lorvovan.Protocol.Light.Colors.LightBlue : Core.Lorvovan.Protocol.Light.Colors.Red;
             mShootLedCommand.ledEvent.interval = 2;
             mShootLedCommand.ledEvent.repeat = 1;
             mShootLedCommand.command.commandType = GlobalBattle.instance.battleMode == (int)BattleType.Normal ? Core.Lorvovan.Protocol.CommandType.FlightEvent : Core.Lorvovan.Protocol.CommandType.CarEvent;
@@ -1668,7 +1668,7 @@ namespace LanneBex.Battle
             else
             {
                 nibbleOne = (byte)(GlobalBattle.instance.m_BuffPlayer.team << 4);
-                nibbleTwo = (byte)(0);
+                nibbleTwo = 0;
                 data[0] = (byte)(nibbleOne | nibbleTwo);
             }
             data[1] = GlobalBattle.instance.GroupKey;
@@ -1679,7 +1679,7 @@ namespace LanneBex.Battle
             Core.Lorvovan.Protocol.LedEventCommandIr ledCommand = new Core.Lorvovan.Protocol.LedEventCommandIr();
             ledCommand.ledEvent.ledEvent = Core.Lorvovan.Protocol.Light.Mode.ArmFlowReverse;
             ledCommand.ledEvent.color = 
-                (Core.Lorvovan.Protocol.Light.Colors)(m_Team == DorreniaPacket.TYPE_TEAM.TYPE_TEAM_BLUE ? (int)Core.Lorvovan.Protocol.Light.Colors.LightBlue : (int)Core.Lorvovan.Protocol.Light.Colors.Red);
+                m_Team == DorreniaPacket.TYPE_TEAM.TYPE_TEAM_BLUE ? Core.Lorvovan.Protocol.Light.Colors.LightBlue : Core.Lorvovan.Protocol.Light.Colors.Red;
             ledCommand.ledEvent.interval = 2;
             ledCommand.ledEvent.repeat = 1;
             // Item shots are always sent as a flight event with option 9, whatever the battle
@@ -1946,11 +1946,11 @@ namespace LanneBex.Battle
         {
             Core.Lorvovan.Protocol.LedEventCommand ledCommand = new Core.Lorvovan.Protocol.LedEventCommand();
             ledCommand.ledEvent.ledEvent = Core.Lorvovan.Protocol.Light.Mode.ArmHold;
-            ledCommand.ledEvent.color = (Core.Lorvovan.Protocol.Light.Colors)(m_Team == DorreniaPacket.TYPE_TEAM.TYPE_TEAM_BLUE ? (int)Core.Lorvovan.Protocol.Light.Colors.LightBlue : (int)Core.Lorvovan.Protocol.Light.Colors.Red);
+            ledCommand.ledEvent.color = m_Team == DorreniaPacket.TYPE_TEAM.TYPE_TEAM_BLUE ? Core.Lorvovan.Protocol.Light.Colors.LightBlue : Core.Lorvovan.Protocol.Light.Colors.Red;
             ledCommand.ledEvent.interval = 255;
             ledCommand.ledEvent.repeat = 0;
             ledCommand.command.commandType = Core.Lorvovan.Protocol.CommandType.FlightEvent;
-            ledCommand.command.option = 7;
+            ledCommand.command.option = (byte)Core.Lorvovan.Protocol.FlightEvent.Landing;
             PairingManager.instance.SendData(ledCommand.ToTransferDataBlock());
         }
         void SendRepeatShotCommand()
@@ -1979,22 +1979,22 @@ namespace LanneBex.Battle
         {
             Core.Lorvovan.Protocol.LedEventCommand ledCommand = new Core.Lorvovan.Protocol.LedEventCommand();
             ledCommand.ledEvent.ledEvent = Core.Lorvovan.Protocol.Light.Mode.ArmHold;
-            ledCommand.ledEvent.color = (Core.Lorvovan.Protocol.Light.Colors)(m_Team == DorreniaPacket.TYPE_TEAM.TYPE_TEAM_BLUE ? (int)Core.Lorvovan.Protocol.Light.Colors.LightBlue : (int)Core.Lorvovan.Protocol.Light.Colors.Red);
+            ledCommand.ledEvent.color = m_Team == DorreniaPacket.TYPE_TEAM.TYPE_TEAM_BLUE ? Core.Lorvovan.Protocol.Light.Colors.LightBlue : Core.Lorvovan.Protocol.Light.Colors.Red;
             ledCommand.ledEvent.interval = 255;
             ledCommand.ledEvent.repeat = 0;
             ledCommand.command.commandType = Core.Lorvovan.Protocol.CommandType.FlightEvent;
-            ledCommand.command.option = 6;
+            ledCommand.command.option = (byte)Core.Lorvovan.Protocol.FlightEvent.ForceStop;
             PairingManager.instance.SendData(ledCommand.ToTransferDataBlock());
         }
         void SendTakeoffCommand()
         {
             Core.Lorvovan.Protocol.LedEventCommand ledCommand = new Core.Lorvovan.Protocol.LedEventCommand();
             ledCommand.ledEvent.ledEvent = Core.Lorvovan.Protocol.Light.Mode.ArmHold;
-            ledCommand.ledEvent.color = (Core.Lorvovan.Protocol.Light.Colors)(m_Team == DorreniaPacket.TYPE_TEAM.TYPE_TEAM_BLUE ? (int)Core.Lorvovan.Protocol.Light.Colors.LightBlue : (int)Core.Lorvovan.Protocol.Light.Colors.Red);
+            ledCommand.ledEvent.color = m_Team == DorreniaPacket.TYPE_TEAM.TYPE_TEAM_BLUE ? Core.Lorvovan.Protocol.Light.Colors.LightBlue : Core.Lorvovan.Protocol.Light.Colors.Red;
             ledCommand.ledEvent.interval = 255;
             ledCommand.ledEvent.repeat = 0;
             ledCommand.command.commandType = Core.Lorvovan.Protocol.CommandType.FlightEvent;
-            ledCommand.command.option = 1;
+            ledCommand.command.option = (byte)Core.Lorvovan.Protocol.FlightEvent.TakeOff;
             PairingManager.instance.SendData(ledCommand.ToTransferDataBlock());
         }
         void SendUnderAttackCommand(bool isItem)
@@ -2010,7 +2010,7 @@ namespace LanneBex.Battle
             }
             else
             {
-                ledCommand.ledEvent.color = (Core.Lorvovan.Protocol.Light.Colors)(m_Team == DorreniaPacket.TYPE_TEAM.TYPE_TEAM_BLUE ? (int)Core.Lorvovan.Protocol.Light.Colors.LightBlue : (int)Core.Lorvovan.Protocol.Light.Colors.Red);
+                ledCommand.ledEvent.color = m_Team == DorreniaPacket.TYPE_TEAM.TYPE_TEAM_BLUE ? Core.Lorvovan.Protocol.Light.Colors.LightBlue : Core.Lorvovan.Protocol.Light.Colors.Red;
             }
             ledCommand.ledEvent.ledEvent = Core.Lorvovan.Protocol.Light.Mode.ArmFlicker;
             ledCommand.ledEvent.interval = 255;
@@ -2028,7 +2028,7 @@ namespace LanneBex.Battle
             mLedMode.ledMode1.color = GetEyeLed();
             mLedMode.ledMode1.interval = 255;
             mLedMode.ledMode2.mode = Core.Lorvovan.Protocol.Light.Mode.ArmHold;
-            mLedMode.ledMode2.color = (Core.Lorvovan.Protocol.Light.Colors)(m_Team == DorreniaPacket.TYPE_TEAM.TYPE_TEAM_BLUE ? (int)Core.Lorvovan.Protocol.Light.Colors.LightBlue : (int)Core.Lorvovan.Protocol.Light.Colors.Red);
+            mLedMode.ledMode2.color = m_Team == DorreniaPacket.TYPE_TEAM.TYPE_TEAM_BLUE ? Core.Lorvovan.Protocol.Light.Colors.LightBlue : Core.Lorvovan.Protocol.Light.Colors.Red;
             mLedMode.ledMode2.interval = 255;
             PairingManager.instance.SendData(mLedMode.ToTransferDataBlock());
         }
@@ -2262,7 +2262,7 @@ namespace LanneBex.Battle
                             nUnderAttackDecreaseHP = nDamage;
                             GlobalBattle.instance.m_RedTeam[i].hp -= nDamage;
                         }
-                        m_RedTeam[i].UpdateEnergy((uint)GlobalBattle.instance.m_RedTeam[i].hp);
+                        m_RedTeam[i].UpdateEnergy(GlobalBattle.instance.m_RedTeam[i].hp);
                         uint prevHP = GlobalBattle.instance.m_BuffPlayer.hp;
                         // The buff player's HP mirrors the team list entry, so the bar and the
                         // alert see the same value the server is told.
@@ -2291,7 +2291,7 @@ namespace LanneBex.Battle
                             nUnderAttackDecreaseHP = nDamage;
                             GlobalBattle.instance.m_BlueTeam[i].hp -= nDamage;
                         }
-                        m_BlueTeam[i].UpdateEnergy((uint)GlobalBattle.instance.m_BlueTeam[i].hp);
+                        m_BlueTeam[i].UpdateEnergy(GlobalBattle.instance.m_BlueTeam[i].hp);
                         uint prevHP = GlobalBattle.instance.m_BuffPlayer.hp;
                         GlobalBattle.instance.m_BuffPlayer.hp = GlobalBattle.instance.m_BlueTeam[i].hp;
                         UpdateHPBar();
@@ -2304,7 +2304,7 @@ namespace LanneBex.Battle
         void OnMoreUnderAttackLed()
         {
             Core.Lorvovan.Protocol.LedEvent ledEvent = new Core.Lorvovan.Protocol.LedEvent();
-            ledEvent.ledEvent.color = (Core.Lorvovan.Protocol.Light.Colors)(m_Team == DorreniaPacket.TYPE_TEAM.TYPE_TEAM_BLUE ? (int)Core.Lorvovan.Protocol.Light.Colors.LightBlue : (int)Core.Lorvovan.Protocol.Light.Colors.Red);
+            ledEvent.ledEvent.color = m_Team == DorreniaPacket.TYPE_TEAM.TYPE_TEAM_BLUE ? Core.Lorvovan.Protocol.Light.Colors.LightBlue : Core.Lorvovan.Protocol.Light.Colors.Red;
             ledEvent.ledEvent.ledEvent = Core.Lorvovan.Protocol.Light.Mode.ArmFlickerDouble;
             ledEvent.ledEvent.interval = 255;
             ledEvent.ledEvent.repeat = 2;
@@ -2480,8 +2480,7 @@ namespace LanneBex.Battle
         }
         public void UseHealItem(ItemStatus item)
         {
-            byte u1 = 1;
-            NetworkManager.instance.KeepConnect(DorreniaPacket.CS_Packet.PCS_WAR_HP, u1, m_MyInfo.UserIndex, (uint)item.HpUpDown);
+            NetworkManager.instance.KeepConnect(DorreniaPacket.CS_Packet.PCS_WAR_HP, (byte)1, m_MyInfo.UserIndex, (uint)item.HpUpDown);
         }
         void UseItemEffect(ItemStatus item)
         {
@@ -2521,11 +2520,11 @@ namespace LanneBex.Battle
         }
         void TestEffect()
         {
-            GameObject last = Instantiate(Resources.Load("Battle/ValueEffect")) as GameObject;
-            last.GetComponent<ValueEffect>().StartEffect(525, ValueType.Damage_Value);
-            last.transform.parent = transform;
-            last.transform.localPosition = new Vector3(0, 0, 0);
-            last.transform.localScale = new Vector3(1, 1, 1);
+            GameObject valueEffect = Instantiate(Resources.Load("Battle/ValueEffect")) as GameObject;
+            valueEffect.GetComponent<ValueEffect>().StartEffect(525, ValueType.Damage_Value);
+            valueEffect.transform.parent = transform;
+            valueEffect.transform.localPosition = new Vector3(0, 0, 0);
+            valueEffect.transform.localScale = new Vector3(1, 1, 1);
         }
 #endregion
     }

@@ -217,7 +217,7 @@ namespace LanneBex.BattleMenu
 
 				// Offline team codes: 1 is red, 2 is blue, matching ButtonOfflineTeamRed and
 				// ButtonOfflineTeamBlue.
-				GlobalBattle.instance.OFFLineTeam = 1;
+				GlobalBattle.instance.OFFLineTeam = (byte)TYPE_TEAM.TYPE_TEAM_RED;
 
 				// Same packet SetLedTeam builds, except the eye LED stays white here instead of
 				// following the drone type.
@@ -361,14 +361,14 @@ namespace LanneBex.BattleMenu
 					// value type, where changing the list element in place would not stick.
 					Global.BattlePlayer temp = GlobalBattle.instance.roomInfoBlue[i];
 					temp.ready = 0;
-					GlobalBattle.instance.roomInfoBlue[i] = (Global.BattlePlayer)temp;
+					GlobalBattle.instance.roomInfoBlue[i] = temp;
 				}
 
 				for(i = 0 ; i < GlobalBattle.instance.roomInfoRed.Count; i++)
 				{
 					Global.BattlePlayer temp = GlobalBattle.instance.roomInfoRed[i];
 					temp.ready = 0;
-					GlobalBattle.instance.roomInfoRed[i] = (Global.BattlePlayer)temp;
+					GlobalBattle.instance.roomInfoRed[i] = temp;
 				}
 
 				SetBattleMember();
@@ -481,10 +481,10 @@ namespace LanneBex.BattleMenu
 			// choose the quick slot page.
 			if(PairingManager.instance.m_LorvovanState.modeLorvovan == ModeLorvovan.Drive)
 			{
-				GlobalBattle.instance.battleMode = 1;
+				GlobalBattle.instance.battleMode = (int)LanneBex.Etc.BattleType.Drive;
 			}else if(PairingManager.instance.m_LorvovanState.modeLorvovan == ModeLorvovan.Flight || PairingManager.instance.m_LorvovanState.modeLorvovan == ModeLorvovan.FlightNoGuard)
 			{
-				GlobalBattle.instance.battleMode = 0;
+				GlobalBattle.instance.battleMode = (int)LanneBex.Etc.BattleType.Normal;
 			}else
 			{
 				PopupManager.instance.CreatePopup(PopupMessage.ChangeFlightMode, uiCamera, trUiRoot);
@@ -498,7 +498,7 @@ namespace LanneBex.BattleMenu
 		{
 			m_MyTeam = TYPE_TEAM.TYPE_TEAM_BLUE;
 
-			GlobalBattle.instance.OFFLineTeam = 2;
+			GlobalBattle.instance.OFFLineTeam = (byte)TYPE_TEAM.TYPE_TEAM_BLUE;
 
 			SetLedTeam();
 		}
@@ -507,7 +507,7 @@ namespace LanneBex.BattleMenu
 		{
 			m_MyTeam = TYPE_TEAM.TYPE_TEAM_RED;
 
-			GlobalBattle.instance.OFFLineTeam = 1;
+			GlobalBattle.instance.OFFLineTeam = (byte)TYPE_TEAM.TYPE_TEAM_RED;
 
 			SetLedTeam();
 		}
@@ -612,7 +612,7 @@ namespace LanneBex.BattleMenu
 		/// </summary>
 		private void SetMyItem(int placeNum)
 		{
-			if (GlobalBattle.instance.OnLineTeam == 2)
+			if (GlobalBattle.instance.OnLineTeam == (byte)TYPE_TEAM.TYPE_TEAM_BLUE)
 			{
 				GlobalBattle.instance.roomInfoBlue[placeNum].driveSlotOne   = QuickSlotManager.instance.GetItemNum(1, 0); ;
 				GlobalBattle.instance.roomInfoBlue[placeNum].driveSlotTwo   = QuickSlotManager.instance.GetItemNum(1, 1); ;
@@ -767,7 +767,7 @@ namespace LanneBex.BattleMenu
 
 			// A result of 1 is treated as success. Other results only drop the loading bar, which
 			// ReceiveDone already did.
-			if (res == 1)
+			if (res == (int)TYPE_PSC_TEAM_CHANGE.TYPE_PSC_TEAM_CHANGE_OK)
 			{
 				JoinAndOutMember();
 				SetLedTeam();
@@ -776,7 +776,7 @@ namespace LanneBex.BattleMenu
 
 		private void CheckItemSlot()
 		{
-			if(GlobalBattle.instance.battleMode == 0)
+			if(GlobalBattle.instance.battleMode == (int)LanneBex.Etc.BattleType.Normal)
 			{
 				for(int i = 0; i < m_ItemIcon.Length; i++)
 				{
@@ -1052,10 +1052,10 @@ namespace LanneBex.BattleMenu
 		{
 			Light.Colors color = Light.Colors.White;
 
-			if(GlobalInstance.Instance.m_Login.DroneType == 2)
+			if(GlobalInstance.Instance.m_Login.DroneType == (byte)TYPE_DRON_CHARTERS.TYPE_DRON_CHARTERS_RHINO)
 			{
 				color = Light.Colors.Magenta;
-			}else if(GlobalInstance.Instance.m_Login.DroneType == 3)
+			}else if(GlobalInstance.Instance.m_Login.DroneType == (byte)TYPE_DRON_CHARTERS.TYPE_DRON_CHARTERS_WOOLF)
 			{
 				color = Light.Colors.Yellow;
 			}else{
@@ -1412,7 +1412,7 @@ namespace LanneBex.BattleMenu
 
 			JoinAndOutMember();
 
-			if (GlobalBattle.instance.OnLineTeam == 1)
+			if (GlobalBattle.instance.OnLineTeam == (byte)TYPE_TEAM.TYPE_TEAM_RED)
 			{
 				m_ButtonRedTeam.SetActive(true);
 			}
@@ -1522,7 +1522,7 @@ namespace LanneBex.BattleMenu
 
 			useStatusBoxUserIndex = GlobalInstance.Instance.m_Login.UserIndex;
 
-			if (GlobalBattle.instance.OnLineTeam == 1)
+			if (GlobalBattle.instance.OnLineTeam == (byte)TYPE_TEAM.TYPE_TEAM_RED)
 			{
 				m_ButtonRedTeam.SetActive(true);
 				for (int i = 0; i < GlobalBattle.instance.roomInfoRed.Count; i++)
@@ -1573,7 +1573,7 @@ namespace LanneBex.BattleMenu
 
 			useStatusBoxUserIndex = GlobalInstance.Instance.m_Login.UserIndex;
 
-			if (GlobalBattle.instance.OnLineTeam == 1)
+			if (GlobalBattle.instance.OnLineTeam == (byte)TYPE_TEAM.TYPE_TEAM_RED)
 			{
 				SetMyItem(0);
 				UpdateMemberStatus(TYPE_TEAM.TYPE_TEAM_RED, 0);

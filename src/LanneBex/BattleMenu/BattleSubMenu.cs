@@ -303,11 +303,11 @@ namespace LanneBex.BattleMenu
                 // Unit codes are Tiger 1, Rhino 2 and Wolf 3. Online, the code goes to the server
                 // and ChangeDroneReceiveDone continues the flow; offline, it is stored locally and
                 // the callback runs at once.
-                Network.NetworkManager.instance.KeepConnect(Network.DorreniaPacket.CS_Packet.PCS_DRON_CHARTERS, Convert.ToByte(1));
+                Network.NetworkManager.instance.KeepConnect(Network.DorreniaPacket.CS_Packet.PCS_DRON_CHARTERS, (byte)Network.DorreniaPacket.TYPE_DRON_CHARTERS.TYPE_DRON_CHARTERS_TIGER);
             }
             else
             {
-                GlobalInstance.Instance.m_Login.DroneType = 1;
+                GlobalInstance.Instance.m_Login.DroneType = (byte)Network.DorreniaPacket.TYPE_DRON_CHARTERS.TYPE_DRON_CHARTERS_TIGER;
 
                 // m_SelectLorvovanAction has no null check here, so it must be assigned before any
                 // unit button can be pressed offline.
@@ -323,11 +323,11 @@ namespace LanneBex.BattleMenu
             {
                 CreateLoadingBar();
 
-                Network.NetworkManager.instance.KeepConnect(Network.DorreniaPacket.CS_Packet.PCS_DRON_CHARTERS, Convert.ToByte(2));
+                Network.NetworkManager.instance.KeepConnect(Network.DorreniaPacket.CS_Packet.PCS_DRON_CHARTERS, (byte)Network.DorreniaPacket.TYPE_DRON_CHARTERS.TYPE_DRON_CHARTERS_RHINO);
             }
             else
             {
-                GlobalInstance.Instance.m_Login.DroneType = 2;
+                GlobalInstance.Instance.m_Login.DroneType = (byte)Network.DorreniaPacket.TYPE_DRON_CHARTERS.TYPE_DRON_CHARTERS_RHINO;
 
                 m_SelectLorvovanAction();
             }
@@ -341,11 +341,11 @@ namespace LanneBex.BattleMenu
             {
                 CreateLoadingBar();
 
-                Network.NetworkManager.instance.KeepConnect(Network.DorreniaPacket.CS_Packet.PCS_DRON_CHARTERS, Convert.ToByte(3));
+                Network.NetworkManager.instance.KeepConnect(Network.DorreniaPacket.CS_Packet.PCS_DRON_CHARTERS, (byte)Network.DorreniaPacket.TYPE_DRON_CHARTERS.TYPE_DRON_CHARTERS_WOOLF);
             }
             else
             {
-                GlobalInstance.Instance.m_Login.DroneType = 3;
+                GlobalInstance.Instance.m_Login.DroneType = (byte)Network.DorreniaPacket.TYPE_DRON_CHARTERS.TYPE_DRON_CHARTERS_WOOLF;
 
                 m_SelectLorvovanAction();
 
@@ -794,9 +794,9 @@ namespace LanneBex.BattleMenu
 
         void CreateRoomReceiveDone()
         {
-            Network.DorreniaPacket.TYPE_PSC_ROOM_CREATE isCreate = (Network.DorreniaPacket.TYPE_PSC_ROOM_CREATE)Network.NetworkManager.instance.m_nResult;
+            Network.DorreniaPacket.TYPE_PSC_ROOM_CREATE createResult = (Network.DorreniaPacket.TYPE_PSC_ROOM_CREATE)Network.NetworkManager.instance.m_nResult;
 
-            if (isCreate == Network.DorreniaPacket.TYPE_PSC_ROOM_CREATE.TYPE_PSC_ROOM_CREATE_OK)
+            if (createResult == Network.DorreniaPacket.TYPE_PSC_ROOM_CREATE.TYPE_PSC_ROOM_CREATE_OK)
             {
                 DestroyLoadingBar();
 
@@ -804,7 +804,7 @@ namespace LanneBex.BattleMenu
 
                 // A DroneType of 0 means no unit has been chosen yet, so unit selection is shown
                 // before the room; otherwise the screen closes straight into the room.
-                if (GlobalInstance.Instance.m_Login.DroneType == 0)
+                if (GlobalInstance.Instance.m_Login.DroneType == (byte)Network.DorreniaPacket.TYPE_DRON_CHARTERS.TYPE_DRON_CHARTERS_NOT)
                 {
                     m_CreateRoom.SetActive(false);
 
@@ -816,7 +816,7 @@ namespace LanneBex.BattleMenu
                     m_CreateRoom.GetComponent<Animation>().Play("CreateRoom_close");
 
             }
-            else if (isCreate == Network.DorreniaPacket.TYPE_PSC_ROOM_CREATE.TYPE_PSC_ROOM_CREATE_IN)
+            else if (createResult == Network.DorreniaPacket.TYPE_PSC_ROOM_CREATE.TYPE_PSC_ROOM_CREATE_IN)
             {
                 Network.NetworkManager.instance.KeepConnect(Network.DorreniaPacket.CS_Packet.PCS_ROOM_OUT);
             }
@@ -830,15 +830,15 @@ namespace LanneBex.BattleMenu
 
         public void EnterRoomReceiveDone()
         {
-            Network.DorreniaPacket.TYPE_PSC_ROOM_IN isJoin = (Network.DorreniaPacket.TYPE_PSC_ROOM_IN)Network.NetworkManager.instance.m_nResult;
+            Network.DorreniaPacket.TYPE_PSC_ROOM_IN joinResult = (Network.DorreniaPacket.TYPE_PSC_ROOM_IN)Network.NetworkManager.instance.m_nResult;
 
-            if (isJoin == Network.DorreniaPacket.TYPE_PSC_ROOM_IN.TYPE_PSC_ROOM_IN_OK)
+            if (joinResult == Network.DorreniaPacket.TYPE_PSC_ROOM_IN.TYPE_PSC_ROOM_IN_OK)
             {
                 isJoinRoomIn = true;
 
                 DestroyLoadingBar();
 
-                if (GlobalInstance.Instance.m_Login.DroneType == 0)
+                if (GlobalInstance.Instance.m_Login.DroneType == (byte)Network.DorreniaPacket.TYPE_DRON_CHARTERS.TYPE_DRON_CHARTERS_NOT)
                 {
                     m_Password.SetActive(false);
 
@@ -849,7 +849,7 @@ namespace LanneBex.BattleMenu
                 else
                     m_Password.GetComponent<Animation>().Play("InputPassword_close");
             }
-            else if (isJoin == Network.DorreniaPacket.TYPE_PSC_ROOM_IN.TYPE_PSC_ROOM_IN_ROOM)
+            else if (joinResult == Network.DorreniaPacket.TYPE_PSC_ROOM_IN.TYPE_PSC_ROOM_IN_ROOM)
             {
                 Network.NetworkManager.instance.KeepConnect(Network.DorreniaPacket.CS_Packet.PCS_ROOM_OUT);
             }
