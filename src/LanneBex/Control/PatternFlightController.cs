@@ -105,8 +105,8 @@ namespace LanneBex.Control
 	                        // sends zero pitch and roll.
 	                        if(drawCurrentIndex == 0)
 	                        {
-	                            m_Control.pitch = (sbyte)(0);
-	                            m_Control.roll  = (sbyte)(0);
+	                            m_Control.pitch = 0;
+	                            m_Control.roll  = 0;
 	                        }
 	                        else
 	                        {

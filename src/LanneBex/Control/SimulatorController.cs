@@ -159,7 +159,7 @@ namespace LanneBex.Control
             this.ChangeLayersRecursively(rightLever.transform, "Flight");
             // From here on only Flight-layer objects get events; the stop button must sit on that
             // layer to stay usable.
-            m_Camera.eventReceiverMask = (int)1 << LayerMask.NameToLayer("Flight");
+            m_Camera.eventReceiverMask = 1 << LayerMask.NameToLayer("Flight");
         }
 
         public void EnablePressStopButton()

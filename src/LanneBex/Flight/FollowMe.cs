@@ -879,7 +879,7 @@ namespace LanneBex.Flight
 			ledCmd.ledEvent.interval = 255;
 			ledCmd.ledEvent.repeat = 0;
 			ledCmd.command.commandType = CommandType.DriveEvent;
-			ledCmd.command.option = (byte)0;
+			ledCmd.command.option = 0;
 		
 			PairingManager.instance.SendData(ledCmd.ToTransferDataBlock());
 		}
@@ -892,7 +892,7 @@ namespace LanneBex.Flight
 			ledCmd.ledEvent.interval = 0;
 			ledCmd.ledEvent.repeat = 0;
 			ledCmd.command.commandType = CommandType.DriveEvent;
-			ledCmd.command.option = (byte)1;
+			ledCmd.command.option = 1;
 			
 			PairingManager.instance.SendData(ledCmd.ToTransferDataBlock());
 		}

@@ -580,8 +580,8 @@ namespace LanneBex.Flight
             LedEventCommand tmpLedEvent = new LedEventCommand();
             tmpLedEvent.ledEvent.ledEvent = Light.Mode.ArmHold;
             tmpLedEvent.ledEvent.color = Light.Colors.Red;
-            tmpLedEvent.ledEvent.interval = (byte)0;
-            tmpLedEvent.ledEvent.repeat = (byte)0;
+            tmpLedEvent.ledEvent.interval = 0;
+            tmpLedEvent.ledEvent.repeat = 0;
             tmpLedEvent.command.commandType = CommandType.FlightEvent;
             tmpLedEvent.command.option = (byte)FlightEvent.ForceStop;
             PairingManager.instance.SendData(tmpLedEvent.ToTransferDataBlock());
@@ -593,8 +593,8 @@ namespace LanneBex.Flight
             tmpLedEvent.ledEvent.ledEvent = Light.Mode.ArmHold;
             // In Flight mode the LED is red, otherwise blue. Stop and take-off always use red.
             tmpLedEvent.ledEvent.color = PairingManager.instance.m_ModeLorvovan == ModeLorvovan.Flight ? Light.Colors.Red : Light.Colors.Blue;
-            tmpLedEvent.ledEvent.interval = (byte)0;
-            tmpLedEvent.ledEvent.repeat = (byte)0;
+            tmpLedEvent.ledEvent.interval = 0;
+            tmpLedEvent.ledEvent.repeat = 0;
             tmpLedEvent.command.commandType = CommandType.FlightEvent;
             tmpLedEvent.command.option = (byte)FlightEvent.Landing;
             PairingManager.instance.SendData(tmpLedEvent.ToTransferDataBlock());
@@ -605,8 +605,8 @@ namespace LanneBex.Flight
             LedEventCommand tmpLedEvent = new LedEventCommand();
             tmpLedEvent.ledEvent.ledEvent = Light.Mode.ArmHold;
             tmpLedEvent.ledEvent.color = Light.Colors.Red;
-            tmpLedEvent.ledEvent.interval = (byte)0;
-            tmpLedEvent.ledEvent.repeat = (byte)0;
+            tmpLedEvent.ledEvent.interval = 0;
+            tmpLedEvent.ledEvent.repeat = 0;
             tmpLedEvent.command.commandType = CommandType.FlightEvent;
             tmpLedEvent.command.option = (byte)FlightEvent.TakeOff;
             PairingManager.instance.SendData(tmpLedEvent.ToTransferDataBlock());

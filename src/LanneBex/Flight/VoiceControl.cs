@@ -2174,7 +2174,7 @@ namespace LanneBex.Flight
             LedEventCommand ledEvent = new LedEventCommand();
             ledEvent.ledEvent.ledEvent = Light.Mode.ArmHold;
             // The landing LED colour depends on whether the paired drone is in Flight mode.
-            ledEvent.ledEvent.color = (Light.Colors)((PairingManager.instance.m_ModeLorvovan == ModeLorvovan.Flight) ? 114 : 9);
+            ledEvent.ledEvent.color = (PairingManager.instance.m_ModeLorvovan == ModeLorvovan.Flight) ? Light.Colors.Red : Light.Colors.Blue;
             ledEvent.ledEvent.interval = 0;
             ledEvent.ledEvent.repeat = 0;
             ledEvent.command.commandType = CommandType.FlightEvent;

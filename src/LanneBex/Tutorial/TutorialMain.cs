@@ -682,7 +682,7 @@ namespace LanneBex.Tutorial
 		
 		public void EndFlightReadyAniAni()
 		{
-			m_Camera.eventReceiverMask = (LayerMask) (1 << LayerMask.NameToLayer("Default"));
+			m_Camera.eventReceiverMask = 1 << LayerMask.NameToLayer("Default");
 			m_DroneController.SetDefaultPosition();
 		}
 		
