@@ -479,9 +479,7 @@ namespace LanneBex.Control
 		/// <returns>The command data.</returns>
 		/// <param name="data">Data.</param>
 		private byte[] GetCommandData( byte[] data ) {
-			DataType command			= (DataType)data[0];
-			byte[] sensorData = null;
-			return sensorData;
+			return null;
 		}
 
 		/// <summary>

@@ -1630,10 +1630,8 @@ namespace LanneBex.Flight
 
         bool IsExistVoiceFile()
         {
-            bool bResult = false;
             string path = Path.Combine(Application.persistentDataPath, "sdata_voice.dat");
-            bResult = (NativeMainBridge.Instance.IsFileExist(path) > 0) ? true : false;
-            return bResult;
+            return NativeMainBridge.Instance.IsFileExist(path) > 0;
         }
 
         bool LandingAvailable(string sWord)
