@@ -918,7 +918,7 @@ namespace LanneBex.Flight
 			ledCmd.ledEvent.interval = 0;
 			ledCmd.ledEvent.repeat = 0;
 			ledCmd.command.commandType = CommandType.FlightEvent;
-			ledCmd.command.option = 6;
+			ledCmd.command.option = (byte)FlightEvent.ForceStop;
 			
 			PairingManager.instance.SendData(ledCmd.ToTransferDataBlock());
 		}
@@ -931,7 +931,7 @@ namespace LanneBex.Flight
 			ledCmd.ledEvent.interval = 0;
 			ledCmd.ledEvent.repeat = 0;
 			ledCmd.command.commandType = CommandType.FlightEvent;
-			ledCmd.command.option = 7;
+			ledCmd.command.option = (byte)FlightEvent.Landing;
 			
 			PairingManager.instance.SendData(ledCmd.ToTransferDataBlock());
 		}
@@ -944,7 +944,7 @@ namespace LanneBex.Flight
 			ledCmd.ledEvent.interval = 0;
 			ledCmd.ledEvent.repeat = 0;
 			ledCmd.command.commandType = CommandType.FlightEvent;
-			ledCmd.command.option = 1;
+			ledCmd.command.option = (byte)FlightEvent.TakeOff;
 			
 			PairingManager.instance.SendData(ledCmd.ToTransferDataBlock());
 		}

@@ -1092,7 +1092,7 @@ namespace LanneBex.Flight
             ledEventCommand.ledEvent.repeat = 0;
             ledEventCommand.command.commandType = CommandType.FlightEvent;
             // FlightEvent option 6 is the stop. Landing uses 7 and takeoff uses 1.
-            ledEventCommand.command.option = 6;
+            ledEventCommand.command.option = (byte)FlightEvent.ForceStop;
 
             PairingManager.instance.SendData(ledEventCommand.ToTransferDataBlock());
         }
@@ -1109,7 +1109,7 @@ namespace LanneBex.Flight
             ledEventCommand.ledEvent.interval = 0;
             ledEventCommand.ledEvent.repeat = 0;
             ledEventCommand.command.commandType = CommandType.FlightEvent;
-            ledEventCommand.command.option = 7;
+            ledEventCommand.command.option = (byte)FlightEvent.Landing;
 
             PairingManager.instance.SendData(ledEventCommand.ToTransferDataBlock());
         }
@@ -1127,7 +1127,7 @@ namespace LanneBex.Flight
             ledEventCommand.ledEvent.interval = 0;
             ledEventCommand.ledEvent.repeat = 0;
             ledEventCommand.command.commandType = CommandType.FlightEvent;
-            ledEventCommand.command.option = 1;
+            ledEventCommand.command.option = (byte)FlightEvent.TakeOff;
 
             PairingManager.instance.SendData(ledEventCommand.ToTransferDataBlock());
         }

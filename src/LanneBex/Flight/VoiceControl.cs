@@ -2162,7 +2162,7 @@ namespace LanneBex.Flight
             ledEvent.ledEvent.interval = 0;
             ledEvent.ledEvent.repeat = 0;
             ledEvent.command.commandType = CommandType.FlightEvent;
-            ledEvent.command.option = 6;
+            ledEvent.command.option = (byte)FlightEvent.ForceStop;
 
             PairingManager.instance.SendData(ledEvent.ToTransferDataBlock());
         }
@@ -2176,7 +2176,7 @@ namespace LanneBex.Flight
             ledEvent.ledEvent.interval = 0;
             ledEvent.ledEvent.repeat = 0;
             ledEvent.command.commandType = CommandType.FlightEvent;
-            ledEvent.command.option = 7;
+            ledEvent.command.option = (byte)FlightEvent.Landing;
 
             PairingManager.instance.SendData(ledEvent.ToTransferDataBlock());
         }
@@ -2189,7 +2189,7 @@ namespace LanneBex.Flight
             ledEvent.ledEvent.interval = 0;
             ledEvent.ledEvent.repeat = 0;
             ledEvent.command.commandType = CommandType.FlightEvent;
-            ledEvent.command.option = 1;
+            ledEvent.command.option = (byte)FlightEvent.TakeOff;
 
             PairingManager.instance.SendData(ledEvent.ToTransferDataBlock());
         }
@@ -2598,7 +2598,7 @@ namespace LanneBex.Flight
                     // A spoken word is rejected if any default or already registered word for
                     // these commands contains it. This stops one utterance from being bound to two
                     // commands.
-                    for (int i = 1; i < 13; i++)
+                    for (int i = (int)VoiceCommand.Cmd_Takeoff; i < (int)VoiceCommand.Cmd_Max; i++)
                     {
                         if (CheckDefaultCommand(sSpeech[0], (VoiceCommand)i))
                         {
