@@ -853,7 +853,7 @@ namespace LanneBex.Flight
 			DestroyLoadingBar();
 			
 			if(NetworkManager.instance.m_ResultCommand == SC_Packet.PSC_FREE_FLIGHT && 
-				NetworkManager.instance.m_nResult == 1)
+				NetworkManager.instance.m_nResult == (int)TYPE_PSC_FREE_FLIGHT.TYPE_PSC_FREE_FLIGHT_OK)
 			{
 				if(GlobalInstance.Instance.IsLevelUP == true)
 				{

@@ -556,7 +556,7 @@ namespace LanneBex.Flight
             DestroyLoadingBar();
 
             // Count
-            if (NetworkManager.instance.m_ResultCommand == SC_Packet.PSC_FREE_FLIGHT && NetworkManager.instance.m_nResult == 1)
+            if (NetworkManager.instance.m_ResultCommand == SC_Packet.PSC_FREE_FLIGHT && NetworkManager.instance.m_nResult == (int)TYPE_PSC_FREE_FLIGHT.TYPE_PSC_FREE_FLIGHT_OK)
             {
                 if (GlobalInstance.Instance.IsLevelUP)
                 {

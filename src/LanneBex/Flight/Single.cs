@@ -1009,7 +1009,7 @@ namespace LanneBex.Flight
             // The drive or flight counter is picked by the last known mode.
             if (Network.NetworkManager.instance.m_ResultCommand == SC_Packet.PSC_FREE_FLIGHT)
             {
-                if (Network.NetworkManager.instance.m_nResult == 1)
+                if (Network.NetworkManager.instance.m_nResult == (int)TYPE_PSC_FREE_FLIGHT.TYPE_PSC_FREE_FLIGHT_OK)
                 {
                     if (GlobalInstance.Instance.IsLevelUP == true)
                     {

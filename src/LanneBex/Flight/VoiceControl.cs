@@ -1924,7 +1924,7 @@ namespace LanneBex.Flight
             DestroyLoadingBar();
             // Counters advance only on a successful free-flight reply. Drive modes add drive time
             // and other modes add flight time.
-            if(Network.NetworkManager.instance.m_ResultCommand == Network.DorreniaPacket.SC_Packet.PSC_FREE_FLIGHT && Network.NetworkManager.instance.m_nResult == 1)
+            if(Network.NetworkManager.instance.m_ResultCommand == Network.DorreniaPacket.SC_Packet.PSC_FREE_FLIGHT && Network.NetworkManager.instance.m_nResult == (int)Network.DorreniaPacket.TYPE_PSC_FREE_FLIGHT.TYPE_PSC_FREE_FLIGHT_OK)
             {
                 if(GlobalInstance.Instance.IsLevelUP)
                 {
@@ -1944,7 +1944,7 @@ namespace LanneBex.Flight
 
         void FlightExperienceReceiveDone()
         {
-            if (Network.NetworkManager.instance.m_ResultCommand == Network.DorreniaPacket.SC_Packet.PSC_FREE_FLIGHT && Network.NetworkManager.instance.m_nResult == 1)
+            if (Network.NetworkManager.instance.m_ResultCommand == Network.DorreniaPacket.SC_Packet.PSC_FREE_FLIGHT && Network.NetworkManager.instance.m_nResult == (int)Network.DorreniaPacket.TYPE_PSC_FREE_FLIGHT.TYPE_PSC_FREE_FLIGHT_OK)
             {
                 if (GlobalInstance.Instance.IsLevelUP)
                 {
