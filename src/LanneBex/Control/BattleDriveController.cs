@@ -91,7 +91,7 @@ namespace LanneBex.Control {
                 }
                 else if (isEnabledGamePad)
                 {
-                    if (GlobalInstance.Instance.droneSetting.driveControlMode == 1)
+                    if (GlobalInstance.Instance.droneSetting.driveControlMode == (uint)Etc.NativeMainBridge.DriveControlMode.Mode1)
                     {
                         // The vertical axis is negated so that pushing up gives a positive
                         // throttle. GetAxis is within ±1, so the raw value is within ±100 before
@@ -99,7 +99,7 @@ namespace LanneBex.Control {
                         m_Control.throttle = (sbyte)(Input.GetAxis("LeftJoystickVertical") *-100 * GlobalInstance.Instance.droneSetting.driveSpeedPitch);
                         m_Control.roll = (sbyte)(Input.GetAxis("RightJoystickHorizontal") * 100 * GlobalInstance.Instance.droneSetting.driveSpeedRoll);
                     }
-                    else if (GlobalInstance.Instance.droneSetting.driveControlMode == 2)
+                    else if (GlobalInstance.Instance.droneSetting.driveControlMode == (uint)Etc.NativeMainBridge.DriveControlMode.Mode2)
                     {
                         m_Control.throttle = (sbyte)(Input.GetAxis("LeftJoystickVertical") *-100 * GlobalInstance.Instance.droneSetting.driveSpeedPitch);
                         m_Control.roll = (sbyte)(Input.GetAxis("LeftJoystickHorizontal") * 100 * GlobalInstance.Instance.droneSetting.driveSpeedRoll);
@@ -164,7 +164,7 @@ namespace LanneBex.Control {
 
         private bool CheckDragLeftArea(int fingerId, Vector2 vec)
         {
-            if (GlobalInstance.Instance.droneSetting.driveControlMode == 1)	// L1, R2
+            if (GlobalInstance.Instance.droneSetting.driveControlMode == (uint)Etc.NativeMainBridge.DriveControlMode.Mode1)	// L1, R2
             {
                 if (leftLeverArea.GetComponent<Collider2D>().OverlapPoint(vec))
                     return true;
@@ -179,7 +179,7 @@ namespace LanneBex.Control {
 
         private bool CheckDragRightArea(int fingerId, Vector2 vec)
         {
-            if (GlobalInstance.Instance.droneSetting.driveControlMode == 1)	// L1, R2
+            if (GlobalInstance.Instance.droneSetting.driveControlMode == (uint)Etc.NativeMainBridge.DriveControlMode.Mode1)	// L1, R2
             {
                 if (rightLeverArea.GetComponent<Collider2D>().OverlapPoint(vec))
                 {

@@ -80,7 +80,7 @@ namespace LanneBex.Control {
             if( ( Time.time - checkSendControlTime ) >= sendControlTime ) {
                 // Mode 1 puts throttle and roll on the right lever and pitch on the left; any
                 // other mode puts throttle and yaw on the left and pitch and roll on the right.
-                if( Global.GlobalInstance.Instance.droneSetting.flightControlMode == 1 ) {
+                if( Global.GlobalInstance.Instance.droneSetting.flightControlMode == (uint)Etc.NativeMainBridge.FlightControlMode.Mode1 ) {
                     m_Control.throttle = ( sbyte )( m_RightLever.LeverY * Global.GlobalInstance.Instance.droneSetting.flightSpeedThrottle );
                     m_Control.yaw = ( sbyte )( m_LeftLever.LeverX * Global.GlobalInstance.Instance.droneSetting.flightSpeedYaw );
                     m_Control.pitch = ( sbyte )( m_LeftLever.LeverY * Global.GlobalInstance.Instance.droneSetting.flightSpeedPitch );
@@ -222,7 +222,7 @@ namespace LanneBex.Control {
         // Lever sprites are reloaded only when the mode has changed since the last call.
         // prevControlMode starts at 0, so the first call loads them for any mode other than 0.
         if( prevControlMode != Global.GlobalInstance.Instance.droneSetting.flightControlMode ) {
-          if( Global.GlobalInstance.Instance.droneSetting.flightControlMode == 1 ) {
+          if( Global.GlobalInstance.Instance.droneSetting.flightControlMode == (uint)Etc.NativeMainBridge.FlightControlMode.Mode1 ) {
             m_LeftLever.SetSpriteName( "Flight_leverone_left_bg" );
             m_RightLever.SetSpriteName( "Flight_leverone_right_bg" );
           }

@@ -92,7 +92,7 @@ namespace LanneBex.Control
 					// Layout 1 splits the axes over both levers, layout 2 takes both axes from the
 					// left lever, and any other value takes both from the right lever. ChangeLever
 					// and PressDriveStop must use the same mapping.
-					if (LanneBex.Global.GlobalInstance.Instance.droneSetting.driveControlMode == 1)
+					if (LanneBex.Global.GlobalInstance.Instance.droneSetting.driveControlMode == (uint)LanneBex.Etc.NativeMainBridge.DriveControlMode.Mode1)
 					{
 						// The product is cast to sbyte without clamping, so the lever value times
 						// the speed setting has to stay within -128..127 or the sign and magnitude
@@ -100,7 +100,7 @@ namespace LanneBex.Control
 						this.m_Control.throttle	= (sbyte)(this.leftLever.LeverY * LanneBex.Global.GlobalInstance.Instance.droneSetting.driveSpeedPitch);		// Front/Back	- Left	Lever Y
 						this.m_Control.roll 		= (sbyte)(this.rightLever.LeverX * LanneBex.Global.GlobalInstance.Instance.droneSetting.driveSpeedRoll);	// Right/Left	- Right Lever X
 					}
-					else if (LanneBex.Global.GlobalInstance.Instance.droneSetting.driveControlMode == 2)
+					else if (LanneBex.Global.GlobalInstance.Instance.droneSetting.driveControlMode == (uint)LanneBex.Etc.NativeMainBridge.DriveControlMode.Mode2)
 					{
 						this.m_Control.throttle	= (sbyte)(this.leftLever.LeverY * LanneBex.Global.GlobalInstance.Instance.droneSetting.driveSpeedPitch);		// Front/Back	- Left	Lever Y
 						this.m_Control.roll 		= (sbyte)(this.leftLever.LeverX * LanneBex.Global.GlobalInstance.Instance.droneSetting.driveSpeedRoll);	// Right/Left	- Left	Lever X
@@ -144,7 +144,7 @@ namespace LanneBex.Control
 
 		public void ChangeLever()
 		{
-			if (LanneBex.Global.GlobalInstance.Instance.droneSetting.driveControlMode == 1)
+			if (LanneBex.Global.GlobalInstance.Instance.droneSetting.driveControlMode == (uint)LanneBex.Etc.NativeMainBridge.DriveControlMode.Mode1)
 			{
 				this.leftLever.gameObject.SetActive(true);
 				leftGauge.SetActive(true);
@@ -157,7 +157,7 @@ namespace LanneBex.Control
 				this.leftLever.gameObject.transform.FindChild("BG").GetComponent<UISprite>().spriteName = "Drive_lever_UD";
 				this.rightLever.gameObject.transform.FindChild("BG").GetComponent<UISprite>().spriteName = "Drive_lever_LR";
 			}
-			else if (LanneBex.Global.GlobalInstance.Instance.droneSetting.driveControlMode == 2)
+			else if (LanneBex.Global.GlobalInstance.Instance.droneSetting.driveControlMode == (uint)LanneBex.Etc.NativeMainBridge.DriveControlMode.Mode2)
 			{
 				this.leftLever.gameObject.SetActive(true);
 				leftGauge.SetActive(true);
@@ -185,7 +185,7 @@ namespace LanneBex.Control
 		{
 			// With both levers shown, a finger that already owns the right lever is refused here,
 			// so one touch cannot drive both levers.
-			if (LanneBex.Global.GlobalInstance.Instance.droneSetting.driveControlMode == 1)
+			if (LanneBex.Global.GlobalInstance.Instance.droneSetting.driveControlMode == (uint)LanneBex.Etc.NativeMainBridge.DriveControlMode.Mode1)
 			{
 				if (leftLeverArea.GetComponent<Collider2D>().OverlapPoint(vec) && fingerId != rightLever.GetFingerID())
 				{
@@ -205,7 +205,7 @@ namespace LanneBex.Control
 
 		private bool CheckDragRightArea(int fingerId, Vector2 vec)
 		{
-			if (LanneBex.Global.GlobalInstance.Instance.droneSetting.driveControlMode == 1)
+			if (LanneBex.Global.GlobalInstance.Instance.droneSetting.driveControlMode == (uint)LanneBex.Etc.NativeMainBridge.DriveControlMode.Mode1)
 			{
 				if (rightLeverArea.GetComponent<Collider2D>().OverlapPoint(vec) && fingerId != leftLever.GetFingerID())
 				{
@@ -465,12 +465,12 @@ namespace LanneBex.Control
 			this.buttonStop.SetActive(false);
 
 			// Disables only the levers that the current layout shows, matching ChangeLever.
-			if (LanneBex.Global.GlobalInstance.Instance.droneSetting.driveControlMode == 1)
+			if (LanneBex.Global.GlobalInstance.Instance.droneSetting.driveControlMode == (uint)LanneBex.Etc.NativeMainBridge.DriveControlMode.Mode1)
 			{
 				this.leftLever.Disable();
 				this.rightLever.Disable();
 			}
-			else if (LanneBex.Global.GlobalInstance.Instance.droneSetting.driveControlMode == 2)
+			else if (LanneBex.Global.GlobalInstance.Instance.droneSetting.driveControlMode == (uint)LanneBex.Etc.NativeMainBridge.DriveControlMode.Mode2)
 			{
 				this.leftLever.Disable();
 			}

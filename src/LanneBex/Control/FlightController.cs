@@ -190,7 +190,7 @@ namespace LanneBex.Control
                             // In mode 1, the right lever's Y axis is throttle and the left lever's
                             // Y axis is pitch. Other modes swap them, so throttle goes on the left
                             // lever. ChangeLever picks the matching backgrounds.
-                            if (GlobalInstance.Instance.droneSetting.flightControlMode == 1)
+                            if (GlobalInstance.Instance.droneSetting.flightControlMode == (uint)Etc.NativeMainBridge.FlightControlMode.Mode1)
                             {
                                 this.m_Control.throttle = (sbyte)(this.m_RightLever.LeverY * GlobalInstance.Instance.droneSetting.flightSpeedThrottle);
                                 this.m_Control.yaw = (sbyte)(this.m_LeftLever.LeverX * GlobalInstance.Instance.droneSetting.flightSpeedYaw);
@@ -214,7 +214,7 @@ namespace LanneBex.Control
                             float leftY = Input.GetAxis(leftLeverVerticalKey) * leftLeverVerticalValue * 100f;
                             float rightX = -Input.GetAxis(rightLeverHorizontalKey) * rightLeverHorizontalValue * 100f;
                             float rightY = Input.GetAxis(rightLeverVerticalKey) * rightLeverVerticalValue * 100f;
-                            bool modeOne = GlobalInstance.Instance.droneSetting.flightControlMode == 1;
+                            bool modeOne = GlobalInstance.Instance.droneSetting.flightControlMode == (uint)Etc.NativeMainBridge.FlightControlMode.Mode1;
                             this.m_Control.throttle = (sbyte)((modeOne ? rightY : leftY) * GlobalInstance.Instance.droneSetting.flightSpeedThrottle);
                             this.m_Control.yaw = (sbyte)(leftX * GlobalInstance.Instance.droneSetting.flightSpeedYaw);
                             this.m_Control.pitch = (sbyte)((modeOne ? leftY : rightY) * GlobalInstance.Instance.droneSetting.flightSpeedPitch);
@@ -327,7 +327,7 @@ namespace LanneBex.Control
 			// The sprites change only when the mode has changed since the last call. The stored
 			// mode is updated every time.
 			if( this.prevControlMode != GlobalInstance.Instance.droneSetting.flightControlMode ) {
-				if( GlobalInstance.Instance.droneSetting.flightControlMode == 1 ) {
+				if( GlobalInstance.Instance.droneSetting.flightControlMode == (uint)Etc.NativeMainBridge.FlightControlMode.Mode1 ) {
 					m_LeftLever.SetSpriteName("Flight_leverone_left_bg");
 					m_RightLever.SetSpriteName("Flight_leverone_right_bg");
 				} else {

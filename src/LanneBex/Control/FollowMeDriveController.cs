@@ -123,14 +123,14 @@ namespace LanneBex.Control
             m_Control.pitch = 0;
             m_Control.yaw = 0;
         
-            if (GlobalInstance.Instance.droneSetting.driveControlMode == 1U)
+            if (GlobalInstance.Instance.droneSetting.driveControlMode == (uint)Etc.NativeMainBridge.DriveControlMode.Mode1)
             {
                 // Lever value times the configured speed, cast to sbyte; the cast wraps if the
                 // product leaves -128..127, so the speed settings must keep it in range.
                 m_Control.throttle = (sbyte)((leftLever.LeverY) * GlobalInstance.Instance.droneSetting.driveSpeedPitch);
                 m_Control.roll = (sbyte)((rightLever.LeverX) * GlobalInstance.Instance.droneSetting.driveSpeedRoll);
             }
-            else if (GlobalInstance.Instance.droneSetting.driveControlMode == 2U)
+            else if (GlobalInstance.Instance.droneSetting.driveControlMode == (uint)Etc.NativeMainBridge.DriveControlMode.Mode2)
             {
                 m_Control.throttle = (sbyte)((leftLever.LeverY) * GlobalInstance.Instance.droneSetting.driveSpeedPitch);
                 m_Control.roll = (sbyte)((leftLever.LeverX) * GlobalInstance.Instance.droneSetting.driveSpeedRoll);
@@ -231,7 +231,7 @@ namespace LanneBex.Control
 				
 				// In mode 1 both levers are shown, so a finger already held by the other lever is
 				// skipped to stop one touch driving both.
-				if(GlobalInstance.Instance.droneSetting.driveControlMode == 1U) 
+				if(GlobalInstance.Instance.droneSetting.driveControlMode == (uint)Etc.NativeMainBridge.DriveControlMode.Mode1) 
 				{
 					if(leftLeverArea.GetComponent<Collider2D>().OverlapPoint(touchPos) == true && touch.fingerId != rightLever.GetFingerID())
 					{
@@ -279,7 +279,7 @@ namespace LanneBex.Control
 				
 				Vector2 touchPos = new Vector2(touchPosition.x, touchPosition.y);
                 
-                if (GlobalInstance.Instance.droneSetting.driveControlMode == 1U) 
+                if (GlobalInstance.Instance.droneSetting.driveControlMode == (uint)Etc.NativeMainBridge.DriveControlMode.Mode1) 
 				{
 					if(rightLeverArea.GetComponent<Collider2D>().OverlapPoint(touchPos) == true && touch.fingerId != leftLever.GetFingerID())
 					{
@@ -313,7 +313,7 @@ namespace LanneBex.Control
 			// Mode 1 uses two levers (left for forward, right for turning), mode 2 only the left
 			// lever for both, and any other value only the right lever, matching the axes read in
 			// Update.
-			if(GlobalInstance.Instance.droneSetting.driveControlMode == 1U)
+			if(GlobalInstance.Instance.droneSetting.driveControlMode == (uint)Etc.NativeMainBridge.DriveControlMode.Mode1)
 			{
 				// toggle on and toggle off component, then set button change.
 				leftLever.gameObject.SetActive(true);
@@ -324,7 +324,7 @@ namespace LanneBex.Control
 				leftLever.gameObject.transform.FindChild("BG").GetComponent<UISprite>().spriteName = "Drive_lever_UD";
 				rightLever.gameObject.transform.FindChild("BG").GetComponent<UISprite>().spriteName = "Drive_lever_LR";
 			}
-			else if(GlobalInstance.Instance.droneSetting.driveControlMode == 2U)
+			else if(GlobalInstance.Instance.droneSetting.driveControlMode == (uint)Etc.NativeMainBridge.DriveControlMode.Mode2)
 			{
 				leftLever.gameObject.SetActive(true);
 				leftLeverArea.SetActive(true);
@@ -439,12 +439,12 @@ namespace LanneBex.Control
 
            
             // Only the levers shown by the current mode are disabled.
-            if (GlobalInstance.Instance.droneSetting.driveControlMode == 1U)
+            if (GlobalInstance.Instance.droneSetting.driveControlMode == (uint)Etc.NativeMainBridge.DriveControlMode.Mode1)
             {
                 leftLever.Disable();
                 rightLever.Disable();
             }
-            else if (GlobalInstance.Instance.droneSetting.driveControlMode == 2U)
+            else if (GlobalInstance.Instance.droneSetting.driveControlMode == (uint)Etc.NativeMainBridge.DriveControlMode.Mode2)
             {
                 leftLever.Disable();
             }

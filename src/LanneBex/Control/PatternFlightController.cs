@@ -79,7 +79,7 @@ namespace LanneBex.Control
 				{
 					// Mode 1 puts throttle on the right stick and pitch on the left; any other
 					// mode swaps them. Roll stays on the right stick and yaw on the left in both.
-					if(GlobalInstance.Instance.droneSetting.flightControlMode == 1) //1 mode
+					if(GlobalInstance.Instance.droneSetting.flightControlMode == (uint)Etc.NativeMainBridge.FlightControlMode.Mode1) //1 mode
 					{
 						m_Control.throttle = (sbyte)(rightLever.LeverY * GlobalInstance.Instance.droneSetting.flightSpeedThrottle);
 						m_Control.yaw = (sbyte)(leftLever.LeverX * GlobalInstance.Instance.droneSetting.flightSpeedYaw);
@@ -342,7 +342,7 @@ namespace LanneBex.Control
 			// starts at 0, so the first call in Start always sets them.
 			if(prevControlMode != GlobalInstance.Instance.droneSetting.flightControlMode)
 			{
-				if(GlobalInstance.Instance.droneSetting.flightControlMode == 1)
+				if(GlobalInstance.Instance.droneSetting.flightControlMode == (uint)Etc.NativeMainBridge.FlightControlMode.Mode1)
 				{
 					leftLever.SetSpriteName("Flight_leverone_left_bg");
 					rightLever.SetSpriteName("Flight_leverone_right_bg");

@@ -268,7 +268,7 @@ namespace LanneBex.Flight
             }
             else
             {
-                if (GlobalInstance.Instance.droneSetting.driveControlType == 1)
+                if (GlobalInstance.Instance.droneSetting.driveControlType == (uint)Etc.NativeMainBridge.DriveControlType.Type1)
                 {
                     motionDriveControl.gameObject.SetActive(true);
                     driveControl.gameObject.SetActive(false);
@@ -694,7 +694,7 @@ namespace LanneBex.Flight
                         flightControl.HideControl();
                     }
                     
-                    if (GlobalInstance.Instance.droneSetting.driveControlType == 1)
+                    if (GlobalInstance.Instance.droneSetting.driveControlType == (uint)Etc.NativeMainBridge.DriveControlType.Type1)
                     {
                         Invoke("EnableMotionDriveControl", 0.3f);
                     }
@@ -710,7 +710,7 @@ namespace LanneBex.Flight
             {
                 isChangeUI = true;
                 // hide the drive control
-                if (GlobalInstance.Instance.droneSetting.driveControlType == 1)
+                if (GlobalInstance.Instance.droneSetting.driveControlType == (uint)Etc.NativeMainBridge.DriveControlType.Type1)
                 {
                     motionDriveControl.HideControl();
                 }
@@ -1166,7 +1166,7 @@ namespace LanneBex.Flight
                         // When the drive control mode is changed, change the control mode. 
                         if (currentDriveControlType != GlobalInstance.Instance.droneSetting.driveControlType)
                         {
-                            if (GlobalInstance.Instance.droneSetting.driveControlType == 1)
+                            if (GlobalInstance.Instance.droneSetting.driveControlType == (uint)Etc.NativeMainBridge.DriveControlType.Type1)
                             {
                                 driveControl.HideControl();
                                 Invoke("EnableMotionDriveControl", 0.3f);
@@ -1179,7 +1179,7 @@ namespace LanneBex.Flight
                         }
                         else
                         {
-                            if (GlobalInstance.Instance.droneSetting.driveControlType != 1)
+                            if (GlobalInstance.Instance.droneSetting.driveControlType != (uint)Etc.NativeMainBridge.DriveControlType.Type1)
                                 driveControl.ChangeLever();
                         }
                     }
