@@ -33,7 +33,7 @@ namespace LanneBex.Control
 		public GameObject photoUI = null;
 
 		private const int nGaugeMax = 28;
-		private const float shootDelayTime = 1f;
+		private const float driveStartDelayTime = 1f;
 
 		private UICamera m_Camera = null;
 		private LanneBex.Manager.SceneLevel m_SceneLevel = LanneBex.Manager.SceneLevel.None;
@@ -433,9 +433,9 @@ namespace LanneBex.Control
 			nCurrentRightGauge = 0;
 
 			// Pushing the last-send time into the future holds back the first control packet for
-			// shootDelayTime (1 s) after drive starts, since Update only sends once Time.time -
+			// driveStartDelayTime (1 s) after drive starts, since Update only sends once Time.time -
 			// checkSendControlTime reaches sendControlTime.
-			checkSendControlTime = Time.time + shootDelayTime;
+			checkSendControlTime = Time.time + driveStartDelayTime;
 
 			// Moves the photo UI and its direct children to layer 20. Deeper descendants are not
 			// moved, unlike ChangeLayersRecursively.

@@ -736,27 +736,27 @@ namespace LanneBex.Control
             }
 
 
-			int temp4 = Convert.ToInt32 (message[5]);
-			int temp3 = Convert.ToInt32 (message[4]);
-			int temp2 = Convert.ToInt32 (message[6]);
-			int temp1 = Convert.ToInt32 (message[3]);
+			int throttle = Convert.ToInt32 (message[5]);
+			int yaw = Convert.ToInt32 (message[4]);
+			int pitch = Convert.ToInt32 (message[6]);
+			int roll = Convert.ToInt32 (message[3]);
 
 			// Converts a raw stick byte from -128..127 to about -100..100, inverted so 0 maps to a
 			// full deflection. For example, -128 gives 0, -1 gives (127*1.11111)=141, 0 gives -142
 			// and 127 gives -1. Throttle and yaw use this sign; pitch and roll use the opposite
 			// sign.
-			temp4 = (temp4 < 0) ? (int)((128 + temp4) * 1.11111f) : (int)((128 - temp4) * -1.11111f);
+			throttle = (throttle < 0) ? (int)((128 + throttle) * 1.11111f) : (int)((128 - throttle) * -1.11111f);
 
-			temp3 = (temp3 < 0) ? (int)((128 + temp3) * 1.11111f) : (int)((128 - temp3) * -1.11111f);
-			temp2 = (temp2 < 0) ? (int)((128 + temp2) * -1.11111f) : (int)((128 - temp2) * 1.11111f);
-			temp1 = (temp1 < 0) ? (int)((128 + temp1) * -1.11111f) : (int)((128 - temp1) * 1.11111f);
+			yaw = (yaw < 0) ? (int)((128 + yaw) * 1.11111f) : (int)((128 - yaw) * -1.11111f);
+			pitch = (pitch < 0) ? (int)((128 + pitch) * -1.11111f) : (int)((128 - pitch) * 1.11111f);
+			roll = (roll < 0) ? (int)((128 + roll) * -1.11111f) : (int)((128 - roll) * 1.11111f);
 
             // Clamps to -100..100 before the sbyte cast, because the scaling above can reach about
             // 142 and a direct cast would wrap around.
-            this.dronefighterControl.throttle = (sbyte)(temp4 > 100 ? 100 : (temp4 < -100 ? -100 : temp4));
-			this.dronefighterControl.yaw = (sbyte)(temp3 > 100 ? 100 : (temp3 < -100 ? -100 : temp3));
-            this.dronefighterControl.pitch = (sbyte)(temp2 > 100 ? 100 : (temp2 < -100 ? -100 : temp2));
-            this.dronefighterControl.roll = (sbyte)(temp1 > 100 ? 100 : (temp1 < -100 ? -100 : temp1));
+            this.dronefighterControl.throttle = (sbyte)(throttle > 100 ? 100 : (throttle < -100 ? -100 : throttle));
+			this.dronefighterControl.yaw = (sbyte)(yaw > 100 ? 100 : (yaw < -100 ? -100 : yaw));
+            this.dronefighterControl.pitch = (sbyte)(pitch > 100 ? 100 : (pitch < -100 ? -100 : pitch));
+            this.dronefighterControl.roll = (sbyte)(roll > 100 ? 100 : (roll < -100 ? -100 : roll));
 
             int dronefighterEvent = Convert.ToInt32(message[1]);
 

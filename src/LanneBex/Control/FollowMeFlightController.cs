@@ -740,9 +740,9 @@ namespace LanneBex.Control
                 if (rollVal > 0.1f || rollVal < -0.1f)
                 {
                     float abs_pitchVal = Mathf.Abs(pitchVal);
-                    float abs_rollpms = Mathf.Abs(rollVal);
+                    float abs_rollVal = Mathf.Abs(rollVal);
 
-                    if (abs_pitchVal > abs_rollpms || abs_pitchVal == abs_rollpms)
+                    if (abs_pitchVal > abs_rollVal || abs_pitchVal == abs_rollVal)
                     {
                         rollVal = 0;
                     }

@@ -10,7 +10,7 @@ namespace LanneBex.Control
     {
         private const int nGaugeMax = 28;
         private const float sendControlTime = 0.05f; //50Ms ( 1000/50 = 20frame)
-        private const float shootDelayTime = 1.0f;  //1s
+        private const float driveStartDelayTime = 1.0f;  //1s
 
         // action
         public System.Action m_PressDriveAction;
@@ -313,9 +313,9 @@ namespace LanneBex.Control
 
             this.gyroRoll = 0.0f;
             this.gyroPitch = 0.0f;
-            // Pushing the send timer into the future delays the first packet by shootDelayTime
+            // Pushing the send timer into the future delays the first packet by driveStartDelayTime
             // plus sendControlTime, about 1.05 s.
-            this.checkSendControlTime = Time.time + shootDelayTime;
+            this.checkSendControlTime = Time.time + driveStartDelayTime;
 
             // While driving, touches reach only the Flight layer.
             this.m_Camera.eventReceiverMask = 1 << LayerMask.NameToLayer("Flight");

@@ -1444,7 +1444,7 @@ namespace LanneBex.Flight
 					List<byte> byteStatus = mMOBStatus.toList();
 					
 					// The loop runs to Count - 1, so the last tracked point is never included.
-					int x = byteStatus.Count - 1;
+					int pointLimit = byteStatus.Count - 1;
 					
 					float FinalAverageX = 0;
 					float FinalAverageY = 0;
@@ -1463,7 +1463,7 @@ namespace LanneBex.Flight
 					// Only points whose status byte is 1 (successfully tracked) are binned by the
 					// sign of their displacement. Points with a zero dx or dy fall into no bin and
 					// are ignored.
-					for(int i = 0; i < x; i++)
+					for(int i = 0; i < pointLimit; i++)
 					{
 						if(byteStatus[i] == 1)
 						{
@@ -1561,7 +1561,7 @@ namespace LanneBex.Flight
 						FinalAverageY += CalcY;
 					}
 					
-					float f3 = 0.97f;
+					float smoothingWeight = 0.97f;
 					float accelMagnitude = Mathf.Sqrt(Input.acceleration.x * Input.acceleration.x + Input.acceleration.y * Input.acceleration.y + Input.acceleration.z * Input.acceleration.z);
 					
 					// A zero sum is treated as no motion, which also keeps the division from
@@ -1635,12 +1635,12 @@ namespace LanneBex.Flight
 					// flow keeps its previous value.
 					if(FinalAverageY != 0)
 					{
-						prevPoint.y = prevPoint.y * f3 + CalcY * (1 - f3);
+						prevPoint.y = prevPoint.y * smoothingWeight + CalcY * (1 - smoothingWeight);
 					}
 					
 					if(FinalAverageX != 0)
 					{
-						prevPoint.x = prevPoint.x * f3 + CalcX * (1 - f3);
+						prevPoint.x = prevPoint.x * smoothingWeight + CalcX * (1 - smoothingWeight);
 					}
 					
 					// After subtraction this is the deviation from the calibrated resting

@@ -561,47 +561,47 @@ namespace LanneBex.Tutorial
         }
 
         /// <summary>
-        /// nMin only changes when entry 0 is exactly 0. It then becomes the first later entry that
+        /// nMaxIndex only changes when entry 0 is exactly 0. It then becomes the first later entry that
         /// is strictly larger than that running largest value. With all entries at 0 it stays 0 and
         /// the result is UP.
         /// </summary>
         void SetArrowType()
         {
-            int nMin = 0;
+            int nMaxIndex = 0;
         
             // UP, DOWN, FRONT, BACK, LEFT, RIGHT
             
-            float fSmall    = m_fCheckDistance[0];
+            float fLargest    = m_fCheckDistance[0];
             
             if (m_fCheckDistance[0] == 0.0f)
             {
                 for (int i = 1; i < 6; i++)
                 {
-                    if ( m_fCheckDistance[i] > fSmall)
+                    if ( m_fCheckDistance[i] > fLargest)
                     {
-                        nMin = i;
-                        fSmall = m_fCheckDistance[i];
+                        nMaxIndex = i;
+                        fLargest = m_fCheckDistance[i];
                     }
                 }
             }
             
-            if ( nMin == 0)
+            if ( nMaxIndex == 0)
             {
                 m_Type = HeliPadGuideType.GUIDE_UP;
             }
-            else if ( nMin == 1)
+            else if ( nMaxIndex == 1)
             {
                 m_Type = HeliPadGuideType.GUIDE_DOWN;
             }
-            else if ( nMin == 2)
+            else if ( nMaxIndex == 2)
             {
                 CheckArrowFront();
             }
-            else if ( nMin == 3)
+            else if ( nMaxIndex == 3)
             {
                 CheckArrowBack();
             }
-            else if ( nMin == 4)
+            else if ( nMaxIndex == 4)
             {
                 CheckArrowLeft();
             }
