@@ -268,7 +268,7 @@ namespace LanneBex.Flight
             }
             else
             {
-                if (GlobalInstance.Instance.droneSetting.driveControlType == 1)
+                if (GlobalInstance.Instance.droneSetting.driveControlType == (uint)Etc.NativeMainBridge.DriveControlType.Type1)
                 {
                     motionDriveControl.gameObject.SetActive(true);
                     driveControl.gameObject.SetActive(false);
@@ -694,7 +694,7 @@ namespace LanneBex.Flight
                         flightControl.HideControl();
                     }
                     
-                    if (GlobalInstance.Instance.droneSetting.driveControlType == 1)
+                    if (GlobalInstance.Instance.droneSetting.driveControlType == (uint)Etc.NativeMainBridge.DriveControlType.Type1)
                     {
                         Invoke("EnableMotionDriveControl", 0.3f);
                     }
@@ -710,7 +710,7 @@ namespace LanneBex.Flight
             {
                 isChangeUI = true;
                 // hide the drive control
-                if (GlobalInstance.Instance.droneSetting.driveControlType == 1)
+                if (GlobalInstance.Instance.droneSetting.driveControlType == (uint)Etc.NativeMainBridge.DriveControlType.Type1)
                 {
                     motionDriveControl.HideControl();
                 }
@@ -1009,7 +1009,7 @@ namespace LanneBex.Flight
             // The drive or flight counter is picked by the last known mode.
             if (Network.NetworkManager.instance.m_ResultCommand == SC_Packet.PSC_FREE_FLIGHT)
             {
-                if (Network.NetworkManager.instance.m_nResult == 1)
+                if (Network.NetworkManager.instance.m_nResult == (int)TYPE_PSC_FREE_FLIGHT.TYPE_PSC_FREE_FLIGHT_OK)
                 {
                     if (GlobalInstance.Instance.IsLevelUP == true)
                     {
@@ -1092,7 +1092,7 @@ namespace LanneBex.Flight
             ledEventCommand.ledEvent.repeat = 0;
             ledEventCommand.command.commandType = CommandType.FlightEvent;
             // FlightEvent option 6 is the stop. Landing uses 7 and takeoff uses 1.
-            ledEventCommand.command.option = 6;
+            ledEventCommand.command.option = (byte)FlightEvent.ForceStop;
 
             PairingManager.instance.SendData(ledEventCommand.ToTransferDataBlock());
         }
@@ -1109,7 +1109,7 @@ namespace LanneBex.Flight
             ledEventCommand.ledEvent.interval = 0;
             ledEventCommand.ledEvent.repeat = 0;
             ledEventCommand.command.commandType = CommandType.FlightEvent;
-            ledEventCommand.command.option = 7;
+            ledEventCommand.command.option = (byte)FlightEvent.Landing;
 
             PairingManager.instance.SendData(ledEventCommand.ToTransferDataBlock());
         }
@@ -1127,7 +1127,7 @@ namespace LanneBex.Flight
             ledEventCommand.ledEvent.interval = 0;
             ledEventCommand.ledEvent.repeat = 0;
             ledEventCommand.command.commandType = CommandType.FlightEvent;
-            ledEventCommand.command.option = 1;
+            ledEventCommand.command.option = (byte)FlightEvent.TakeOff;
 
             PairingManager.instance.SendData(ledEventCommand.ToTransferDataBlock());
         }
@@ -1166,7 +1166,7 @@ namespace LanneBex.Flight
                         // When the drive control mode is changed, change the control mode. 
                         if (currentDriveControlType != GlobalInstance.Instance.droneSetting.driveControlType)
                         {
-                            if (GlobalInstance.Instance.droneSetting.driveControlType == 1)
+                            if (GlobalInstance.Instance.droneSetting.driveControlType == (uint)Etc.NativeMainBridge.DriveControlType.Type1)
                             {
                                 driveControl.HideControl();
                                 Invoke("EnableMotionDriveControl", 0.3f);
@@ -1179,7 +1179,7 @@ namespace LanneBex.Flight
                         }
                         else
                         {
-                            if (GlobalInstance.Instance.droneSetting.driveControlType != 1)
+                            if (GlobalInstance.Instance.droneSetting.driveControlType != (uint)Etc.NativeMainBridge.DriveControlType.Type1)
                                 driveControl.ChangeLever();
                         }
                     }

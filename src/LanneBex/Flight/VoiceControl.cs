@@ -1630,10 +1630,8 @@ namespace LanneBex.Flight
 
         bool IsExistVoiceFile()
         {
-            bool bResult = false;
             string path = Path.Combine(Application.persistentDataPath, "sdata_voice.dat");
-            bResult = (NativeMainBridge.Instance.IsFileExist(path) > 0) ? true : false;
-            return bResult;
+            return NativeMainBridge.Instance.IsFileExist(path) > 0;
         }
 
         bool LandingAvailable(string sWord)
@@ -1926,7 +1924,7 @@ namespace LanneBex.Flight
             DestroyLoadingBar();
             // Counters advance only on a successful free-flight reply. Drive modes add drive time
             // and other modes add flight time.
-            if(Network.NetworkManager.instance.m_ResultCommand == Network.DorreniaPacket.SC_Packet.PSC_FREE_FLIGHT && Network.NetworkManager.instance.m_nResult == 1)
+            if(Network.NetworkManager.instance.m_ResultCommand == Network.DorreniaPacket.SC_Packet.PSC_FREE_FLIGHT && Network.NetworkManager.instance.m_nResult == (int)Network.DorreniaPacket.TYPE_PSC_FREE_FLIGHT.TYPE_PSC_FREE_FLIGHT_OK)
             {
                 if(GlobalInstance.Instance.IsLevelUP)
                 {
@@ -1946,7 +1944,7 @@ namespace LanneBex.Flight
 
         void FlightExperienceReceiveDone()
         {
-            if (Network.NetworkManager.instance.m_ResultCommand == Network.DorreniaPacket.SC_Packet.PSC_FREE_FLIGHT && Network.NetworkManager.instance.m_nResult == 1)
+            if (Network.NetworkManager.instance.m_ResultCommand == Network.DorreniaPacket.SC_Packet.PSC_FREE_FLIGHT && Network.NetworkManager.instance.m_nResult == (int)Network.DorreniaPacket.TYPE_PSC_FREE_FLIGHT.TYPE_PSC_FREE_FLIGHT_OK)
             {
                 if (GlobalInstance.Instance.IsLevelUP)
                 {
@@ -2164,7 +2162,7 @@ namespace LanneBex.Flight
             ledEvent.ledEvent.interval = 0;
             ledEvent.ledEvent.repeat = 0;
             ledEvent.command.commandType = CommandType.FlightEvent;
-            ledEvent.command.option = 6;
+            ledEvent.command.option = (byte)FlightEvent.ForceStop;
 
             PairingManager.instance.SendData(ledEvent.ToTransferDataBlock());
         }
@@ -2174,11 +2172,11 @@ namespace LanneBex.Flight
             LedEventCommand ledEvent = new LedEventCommand();
             ledEvent.ledEvent.ledEvent = Light.Mode.ArmHold;
             // The landing LED colour depends on whether the paired drone is in Flight mode.
-            ledEvent.ledEvent.color = (Light.Colors)((PairingManager.instance.m_ModeLorvovan == ModeLorvovan.Flight) ? 114 : 9);
+            ledEvent.ledEvent.color = (PairingManager.instance.m_ModeLorvovan == ModeLorvovan.Flight) ? Light.Colors.Red : Light.Colors.Blue;
             ledEvent.ledEvent.interval = 0;
             ledEvent.ledEvent.repeat = 0;
             ledEvent.command.commandType = CommandType.FlightEvent;
-            ledEvent.command.option = 7;
+            ledEvent.command.option = (byte)FlightEvent.Landing;
 
             PairingManager.instance.SendData(ledEvent.ToTransferDataBlock());
         }
@@ -2191,7 +2189,7 @@ namespace LanneBex.Flight
             ledEvent.ledEvent.interval = 0;
             ledEvent.ledEvent.repeat = 0;
             ledEvent.command.commandType = CommandType.FlightEvent;
-            ledEvent.command.option = 1;
+            ledEvent.command.option = (byte)FlightEvent.TakeOff;
 
             PairingManager.instance.SendData(ledEvent.ToTransferDataBlock());
         }
@@ -2600,7 +2598,7 @@ namespace LanneBex.Flight
                     // A spoken word is rejected if any default or already registered word for
                     // these commands contains it. This stops one utterance from being bound to two
                     // commands.
-                    for (int i = 1; i < 13; i++)
+                    for (int i = (int)VoiceCommand.Cmd_Takeoff; i < (int)VoiceCommand.Cmd_Max; i++)
                     {
                         if (CheckDefaultCommand(sSpeech[0], (VoiceCommand)i))
                         {
