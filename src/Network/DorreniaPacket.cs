@@ -745,7 +745,7 @@ namespace Network
 			byte result = packet[offset];										offset++;
 			NetworkManager.instance.m_nResult = result;
 
-			if (result != (byte)TYPE_PSC_CHARGE_GOLD.TYPE_PSC_SALE_DRON_POINT_OK)
+			if (result != 1)
 			{
 				return;
 			}
@@ -764,7 +764,7 @@ namespace Network
 			byte result = packet[offset];										offset++;
 			NetworkManager.instance.m_nResult = result;
 
-			if (result == (byte)TYPE_PSC_ITEM_BUY_NEW.TYPE_PSC_ITEM_BUY_NEW_OK)
+			if (result == 1)
 			{
 				SecurityPlayerPrefs.PlayerPrefsBuyItem item = new SecurityPlayerPrefs.PlayerPrefsBuyItem();
 

@@ -210,11 +210,11 @@ namespace LanneBex.Shop
 		{
 			DestroyLoadingBar();
 
-			if (NetworkManager.instance.m_nResult == (int)TYPE_PSC_CHARGE_GOLD.TYPE_PSC_SALE_DRON_POINT_OK)	//	성공
+			if (NetworkManager.instance.m_nResult == 1)	//	성공
 			{				
 				PopupManager.instance.CreatePopup(PopupMessage.BuySuccess, uiCamera, this.transform, null,null,null);
 			}
-			else if (NetworkManager.instance.m_nResult == (int)TYPE_PSC_CHARGE_GOLD.TYPE_PSC_SALE_DRON_POINT_FAIL)	//	실패
+			else if (NetworkManager.instance.m_nResult == 2)	//	실패
 			{							
 				PopupManager.instance.CreatePopup(PopupMessage.BuyFail, uiCamera, this.transform, null,null,null);
 			}
@@ -242,14 +242,14 @@ namespace LanneBex.Shop
 
 			// Only success saves the purchase and marks the entry owned, so a failed claim leaves
 			// the buy button visible.
-			if (NetworkManager.instance.m_nResult == (int)TYPE_PSC_ITEM_BUY_NEW.TYPE_PSC_ITEM_BUY_NEW_OK)	//	성공
+			if (NetworkManager.instance.m_nResult == 1)	//	성공
 			{
 				SecurityPlayerPrefs.Instance.SaveBuyItem();
 				PopupManager.instance.CreatePopup(PopupMessage.BuySuccess, uiCamera, this.transform, null, null, null);
 				this.buttonBuyPopup.SetActive(false);
 				this.shopItem[selectItemListIndex].SetOwn(true);
 			}
-			else if (NetworkManager.instance.m_nResult == (int)TYPE_PSC_ITEM_BUY_NEW.TYPE_PSC_ITEM_BUY_NEW_FAIL)	//	실패
+			else if (NetworkManager.instance.m_nResult == 2)	//	실패
 			{
 				PopupManager.instance.CreatePopup(PopupMessage.BuyFail, uiCamera, this.transform, null,null,null);
 			}
