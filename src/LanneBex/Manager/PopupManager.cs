@@ -98,6 +98,19 @@ namespace LanneBex.Manager
             isDestoryed = false;
         }
 
+        // A new popup ends what the last one left pending: the auto popup's timed close, and the
+        // running check with the input block it holds.
+        void EndPendingPopup()
+        {
+            CancelInvoke();
+            if (isChecking)
+            {
+                StopAllCoroutines();
+                GlobalInstance.Instance.RollBackEventMask(uiCamera);
+                isChecking = false;
+            }
+        }
+
         void CloseAutoPopup()
         {
             if (popup != null)
@@ -112,13 +125,7 @@ namespace LanneBex.Manager
         /// </summary>
         public void CreateAutoPopup(PopupMessage messageType, UICamera _uiCamera, Transform parentTrans)
         {
-            CancelInvoke();
-            if (isChecking)
-            {
-                StopAllCoroutines();
-                GlobalInstance.Instance.RollBackEventMask(uiCamera);
-                isChecking = false;
-            }
+            EndPendingPopup();
             string message = GetMessage((int)messageType);
 
             if (popupObject != null)
@@ -146,13 +153,7 @@ namespace LanneBex.Manager
         public void CreatePopup(PopupMessage messageType, UICamera _uiCamera, Transform parentTrans, 
                                 System.Action _okAction = null, System.Action _yesAction = null, System.Action _noAction = null)
         {
-            CancelInvoke();
-            if (isChecking)
-            {
-                StopAllCoroutines();
-                GlobalInstance.Instance.RollBackEventMask(uiCamera);
-                isChecking = false;
-            }
+            EndPendingPopup();
             uiCamera = _uiCamera;
             isDestoryed = false;
 
@@ -202,13 +203,7 @@ namespace LanneBex.Manager
         public void CreatePopup(string message, PopupMessage messageType, UICamera _uiCamera, Transform parentTrans,
                                         System.Action _okAction = null, System.Action _yesAction = null, System.Action _noAction = null)
         {
-            CancelInvoke();
-            if (isChecking)
-            {
-                StopAllCoroutines();
-                GlobalInstance.Instance.RollBackEventMask(uiCamera);
-                isChecking = false;
-            }
+            EndPendingPopup();
             uiCamera = _uiCamera;
             isDestoryed = false;
 
