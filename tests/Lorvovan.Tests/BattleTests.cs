@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using LanneBex.BattleMenu;
 using LanneBex.Common;
 using LanneBex.Global;
+using LanneBex.Item;
 using LanneBex.Manager;
 using Stubs.Devices;
 using Stubs.Servers;
@@ -35,6 +36,8 @@ namespace Lorvovan.Tests
         public BattleTests()
         {
             ace = login.server.AddAccount("ace@example.com", "pass1234", "Ace");
+            ace.AddItem((uint)Item_Number.ItemNum_Cure);
+            ace.FlightSlots[0] = (ushort)Item_Number.ItemNum_Cure;
             login.server.AddAccount("bot@example.com", "pass1234", "Bot");
         }
 
@@ -248,8 +251,9 @@ namespace Lorvovan.Tests
 
         // The war: both loaded (LOADING_END), the ready count, take-off; the drone's IR receiver
         // reports a hit from the blue player, the app works out the damage and reports it
-        // (WAR_ATTACK), the server's HP comes back to every member; then the blue player reports
-        // the red player's hit that takes its last HP: the server ends the war, red wins.
+        // (WAR_ATTACK), the server's HP comes back to every member; a Cure heals it up to full HP;
+        // then the blue player reports the red player's hit that takes its last HP: the server ends
+        // the war, red wins.
         [Fact]
         public void ABattleIsPlayedFromTheRoomToTheWarsEnd()
         {
@@ -279,6 +283,12 @@ namespace Lorvovan.Tests
             Assert.InRange(hp, 400u, 499u);
             Assert.Equal(hp, GlobalBattle.instance.m_RedTeam[0].hp);
             Assert.Equal(hp, battle.m_RedTeam[0].CurrentHP);
+
+            // Cure (+100) from the first slot once the hit's cover is off: the HP kept and the HP
+            // reported to the server are both the full 500.
+            Assert.True(EngineHost.RunUntil(() => { battle.ButtonSlotOne(); return GlobalBattle.instance.m_RedTeam[0].hp != hp; }, 600));
+            Assert.Equal(500u, GlobalBattle.instance.m_RedTeam[0].hp);
+            Assert.Equal(500u, Network.NetworkManager.instance.m_unParameter[1]);
 
             List<byte> report = new List<byte>(BitConverter.GetBytes(500u));
             report.AddRange(BitConverter.GetBytes((ushort)0));

@@ -76,7 +76,7 @@ namespace LanneBex.Item
 							// the add. The result is then clamped to the full-hp value held in
 							// m_OriginalPlayer.
 							hp = (uint)((long)GlobalBattle.instance.m_RedTeam[i].hp+item.HpUpDown);
-							GlobalBattle.instance.m_RedTeam[i].hp = hp> GlobalBattle.instance.m_OriginalPlayer.hp ? GlobalBattle.instance.m_OriginalPlayer.hp : hp ;
+							GlobalBattle.instance.m_RedTeam[i].hp = hp = hp> GlobalBattle.instance.m_OriginalPlayer.hp ? GlobalBattle.instance.m_OriginalPlayer.hp : hp ;
 							GlobalBattle.instance.m_BuffPlayer.hp = GlobalBattle.instance.m_RedTeam[i].hp;
 							break;
 						}
@@ -89,7 +89,7 @@ namespace LanneBex.Item
 						if( GlobalBattle.instance.m_BlueTeam[i].userIndex == GlobalBattle.instance.m_OriginalPlayer.userIndex )
 						{
 							hp = (uint)((long)GlobalBattle.instance.m_BlueTeam[i].hp+item.HpUpDown);
-							GlobalBattle.instance.m_BlueTeam[i].hp = hp> GlobalBattle.instance.m_OriginalPlayer.hp ? GlobalBattle.instance.m_OriginalPlayer.hp : hp ;
+							GlobalBattle.instance.m_BlueTeam[i].hp = hp = hp> GlobalBattle.instance.m_OriginalPlayer.hp ? GlobalBattle.instance.m_OriginalPlayer.hp : hp ;
 							GlobalBattle.instance.m_BuffPlayer.hp = GlobalBattle.instance.m_BlueTeam[i].hp;
 							break;
 						}
@@ -97,8 +97,8 @@ namespace LanneBex.Item
 				}
 				tp = (uint)((long)GlobalBattle.instance.m_OriginalPlayer.tp+item.TpUpDown);
 				GlobalBattle.instance.m_OriginalPlayer.tp = tp;
-				// The healed hp goes to the server. If the player is not found in its team list,
-				// hp is still 0 when it is sent.
+				// The healed hp, clamped as kept above, goes to the server. If the player is not
+				// found in its team list, hp is still 0 when it is sent.
 				NetworkManager.instance.KeepConnect( new object[]{ DorreniaPacket.CS_Packet.PCS_WAR_HP,(byte)1,GlobalBattle.instance.m_OriginalPlayer.userIndex,hp});
 			}
 			else
