@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using LanneBex.Control;
 using LanneBex.Manager;
 using LanneBex.Tutorial;
@@ -121,6 +122,28 @@ namespace Lorvovan.Tests
             Assert.True(EngineHost.RunUntil(until, 300));
             Input.touches = new Touch[0];
             release();
+        }
+
+        // A drone resting on a landing point while the scene still loads, before the point has found
+        // the tutorial: the contact is left unreported, and nothing throws.
+        [Fact]
+        public void AContactWhileTheSceneLoadsIsLeftUnreported()
+        {
+            EngineHost.Reset();
+            Box(new GameObject("Pad"), Vector3.zero, new Vector3(0.3f, 0.0024f, 0.3f)).gameObject.AddComponent<HeliPoint>();
+            Box(new GameObject("Drone"), new Vector3(0f, 0.0212f, 0f), new Vector3(0.2f, 0.04f, 0.2f)).gameObject.AddComponent<Rigidbody>();
+            TextWriter errors = Console.Error;
+            StringWriter log = new StringWriter();
+            Console.SetError(log);
+            try
+            {
+                EngineHost.RunFrames(2); // within the point's first 0.1 s wait
+            }
+            finally
+            {
+                Console.SetError(errors);
+            }
+            Assert.DoesNotContain("Exception", log.ToString());
         }
 
         [Fact]

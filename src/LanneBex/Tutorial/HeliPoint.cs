@@ -32,11 +32,13 @@ namespace LanneBex.Tutorial
         }
 
         /// <summary>
-        /// A collision before the lookup finishes finds m_Tutorial still null.
+        /// A contact before the lookup finishes (m_Tutorial still null) is not reported: the
+        /// scene is still loading, so it is no landing.
         /// </summary>
         void OnCollisionEnter(Collision collision)
         {
-            m_Tutorial.DroneLanding(true);
+            if (m_Tutorial != null)
+                m_Tutorial.DroneLanding(true);
         }
 
 
@@ -44,7 +46,8 @@ namespace LanneBex.Tutorial
         {
             // Pairs with the touchdown report so the tutorial knows when the drone has lifted off
             // this point.
-            m_Tutorial.DroneLanding(false);
+            if (m_Tutorial != null)
+                m_Tutorial.DroneLanding(false);
         }
 
      
